@@ -1,0 +1,4 @@
+namespace ZalroDex.Common.Models.BalsamicVinegarModels
+{
+    
+}

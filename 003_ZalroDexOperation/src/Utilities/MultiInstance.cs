@@ -1,0 +1,17 @@
+using System;
+using System.Diagnostics;
+using System.Linq;
+
+namespace ZalroDex.Operation.Utilities
+{
+  public static class MultiInstance
+  {
+    public static int GetInstanceCount()
+    {
+      var currentProcess = Process.GetCurrentProcess();
+      var instances = Process.GetProcesses().Count(process => process.ProcessName.Equals(currentProcess.ProcessName, StringComparison.InvariantCultureIgnoreCase));
+
+      return instances;
+    }
+  }
+}

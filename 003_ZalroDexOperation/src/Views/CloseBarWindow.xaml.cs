@@ -1,0 +1,29 @@
+using System.Windows;
+
+namespace ZalroDex.Operation.Views
+{
+    /// <summary>
+    /// Interaction logic for CloseBarWindow.xaml
+    /// </summary>
+    public partial class CloseBarWindow : Window
+    {
+        private string _storeDescription;
+
+        public string StoreDescription
+        {
+            get => _storeDescription;
+            // Also rewrites the label. For example, "Main" shows "Close Main In:", and null shows
+            // "Close  In:".
+            set
+            {
+                _storeDescription = value;
+                txtCloseLabel.Text = "Close " + _storeDescription + " In:";
+            }
+        }
+
+        public CloseBarWindow()
+        {
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,23 @@
+using log4net;
+using System.Windows;
+using ZalroDex.Common;
+using ZalroDex.Operation.Controls;
+
+namespace ZalroDex.Operation.Views
+{
+    /// <summary>
+    /// Interaction logic for PutBottleOnWindow.xaml
+    /// </summary>
+    public partial class PutBottleOnWindow 
+    {
+        public PutBottleOnWindow()
+        {
+            InitializeComponent();
+
+            // Set after InitializeComponent, so it overrides any XAML value: 10 units below the
+            // screen top.
+            Top = 10;
+
+        }
+    }
+}

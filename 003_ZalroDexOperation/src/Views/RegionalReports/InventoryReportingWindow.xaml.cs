@@ -1,0 +1,23 @@
+using System.Windows;
+using ZalroDex.Common.BeverageData;
+using ZalroDex.Common.CanopyAccessData;
+using ZalroDex.Common.Models;
+using ZalroDex.Operation.DataAccessLayer;
+using ZalroDex.Operation.ViewModels;
+
+namespace ZalroDex.Operation.Views.RegionalReports
+{
+    /// <summary>
+    /// Interaction logic for InventoryReportingWindow.xaml
+    /// </summary>
+    public partial class InventoryReportingWindow 
+    {
+        /// <summary>
+        /// Only loads the XAML; this window has no code-behind logic.
+        /// </summary>
+        public InventoryReportingWindow()
+        {
+            InitializeComponent();
+        }        
+    }
+}

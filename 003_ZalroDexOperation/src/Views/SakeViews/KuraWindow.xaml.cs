@@ -1,0 +1,29 @@
+using System.Windows;
+using System.Windows.Controls;
+using Telerik.Windows.Controls;
+using ZalroDex.BeverageLogic.BeverageTypes;
+using ZalroDex.Operation.DataAccessLayer;
+using ZalroDex.Operation.ViewModels;
+using ZalroDex.Operation.Widgets;
+using ZalroDex.Services;
+using ZalroDex.Common.BeverageData;
+using ZalroDex.Common.CanopyAccessData;
+using ZalroDex.Common.Models;
+
+namespace ZalroDex.Operation.Views.SakeViews
+{
+    /// <summary>
+    /// Interaction logic for KuraWindow.xaml
+    /// </summary>
+    public partial class KuraWindow 
+    {
+        /// <summary>
+        /// Only loads the XAML; this window has no code-behind logic of its own, all behaviour is
+        /// in markup.
+        /// </summary>
+        public KuraWindow()
+        {
+            InitializeComponent();
+        }     
+    }
+}

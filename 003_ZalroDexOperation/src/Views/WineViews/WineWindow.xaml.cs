@@ -1,0 +1,38 @@
+using System;
+using System.Windows;
+using System.Windows.Controls;
+using ZalroDex.BeverageLogic.BeverageTypes;
+using ZalroDex.Common.BeverageData;
+using ZalroDex.Common.CanopyAccessData;
+using ZalroDex.Common.Models;
+using ZalroDex.Operation.DataAccessLayer;
+using ZalroDex.Operation.ViewModels;
+using ZalroDex.Services;
+using WPF.MVVMFramework.Controls;
+
+namespace ZalroDex.Operation.Views.WineViews
+{
+    public partial class WineWindow : Window
+    {
+        public WineWindow()
+        {
+            InitializeComponent();
+        }
+
+        private void WineWindow_OnActivated(object sender, EventArgs e)
+        {
+            // Runs on every activation, so focus returns to the name field whenever the window
+            // regains focus.
+            BeverageName.Focus();
+        }
+
+        private void CloseWindowTextChanged(object sender, System.Windows.Controls.TextChangedEventArgs e)
+        {
+            // Sets the result only once; on a window opened with ShowDialog this also closes it.
+            if (txtCloseWindow.Text == "True" && DialogResult == null)
+            {
+                DialogResult = true;
+            }
+        }
+    }
+}

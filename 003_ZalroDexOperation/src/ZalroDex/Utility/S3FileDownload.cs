@@ -1,0 +1,55 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Amazon;
+using Amazon.S3;
+using Amazon.S3.Model;
+
+namespace ZalroDex.Utility
+{
+    public class S3FileDownload
+    {
+        private readonly string S3Location = "https://s3.amazonaws.com/";
+        private const string Key = "YOUR_AWS_ACCESS_KEY_ID";
+        private const string Secret = "YOUR_AWS_SECRET_ACCESS_KEY";
+        private const string S3BarLogoLocation = "https://s3-us-west-2.amazonaws.com/";
+        private readonly AmazonS3Client _client;
+        public S3FileDownload()
+        {
+            _client = new AmazonS3Client(Key, Secret, RegionEndpoint.USEast1);
+        }
+
+        public MemoryStream DownloadImage(string bucketName, string objectId)
+        {
+            var company = new MemoryStream();
+            try
+            {
+                var request = new GetObjectRequest { BucketName = bucketName, Key = objectId };
+                using (var response = _client.GetObject(request))
+                using (var responseStream = response.ResponseStream)
+                {
+                    // CopyTo leaves the stream positioned at its end, so callers must seek to zero
+                    // before reading it.
+                    responseStream.CopyTo(company);
+                }
+            }
+            catch (Exception)
+            {
+            }
+            // Any exception is swallowed, so the caller gets an empty or partly filled stream
+            // instead of an error.
+            return company;
+        }
+        public List<string> GetBucketFileList(string bucketName)
+        {
+            // A single call returns one page of at most 1,000 keys.
+            ListObjectsResponse objResponse1 = _client.ListObjects(bucketName);
+            List<S3Object> objectList = objResponse1.S3Objects;
+
+            // The suffix match is case-sensitive, so keys ending in ".PNG" or ".jpeg" are
+            // excluded.
+            return objectList.Where(s => (s.Key.EndsWith(".png") || s.Key.EndsWith(".jpg"))).Select(s3Object => s3Object.Key).ToList();
+        }
+    }
+}
