@@ -1,0 +1,1 @@
+namespace DashboardServer { internal static class Program { private static void Main() { } } }
