@@ -147,7 +147,7 @@ namespace ZalroDex.Common.Models
                         // or earlier; later passes always step forward.
                         if (currentDate > DateTime.Now.Date || stop)
                         {
-                            displayDate = displayDate.AddMonths(MonthlyFrequency ?? 1);
+                            displayDate = displayDate.StartOfMonth().AddMonths(MonthlyFrequency ?? 1);
                         }
                         if (UseDayofMonth)
                         {
@@ -251,7 +251,7 @@ namespace ZalroDex.Common.Models
                     {
                         if (currentDate > DateTime.Now.Date || stop)
                         {
-                            displayDate = displayDate.AddYears(YearlyFrequency ?? 1);
+                            displayDate = displayDate.StartOfMonth().AddYears(YearlyFrequency ?? 1);
                         }
                         if (UseDayofYear)
                         {

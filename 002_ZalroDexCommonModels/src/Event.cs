@@ -285,7 +285,7 @@ namespace ZalroDex.Common.Models
                         // is today or earlier, so the current month can still match; every later
                         // pass advances by MonthlyFrequency (default 1).
                         if (currentDate > DateTime.Now.Date || !first)
-                            eventDate = eventDate.AddMonths(this.MonthlyFrequency ?? 1);
+                            eventDate = eventDate.StartOfMonth().AddMonths(this.MonthlyFrequency ?? 1);
 
                         if (this.UseDayofMonth)
                         {
@@ -416,7 +416,7 @@ namespace ZalroDex.Common.Models
                     do
                     {
                         if (currentDate > DateTime.Now.Date || done)
-                            eventDate = eventDate.AddYears(this.YearlyFrequency ?? 1);
+                            eventDate = eventDate.StartOfMonth().AddYears(this.YearlyFrequency ?? 1);
 
                         if (this.UseDayofYear)
                         {

@@ -25,17 +25,10 @@ namespace ZalroDex.Common.Models
 
 		public double OuncesConsumed { get; set; }
 
-		public double PercentFull { get; set; }
-
 		[PrivateApiData]
 		public double? BatchPrice { get; set; }
 
-		[PrivateApiData]
-		public double GeneratedIncome { get; set; }
-
 		public int DaysOn { get; set; }
-
-		public double TimeOn { get; set; }
 
 		[BsonIgnore]
 		public double EstimatedOzLeft { get { return this.BatchSize - this.OuncesConsumed; } }

@@ -6,7 +6,6 @@ using ZalroDex.Common;
 using MongoDB.Bson.Serialization.IdGenerators;
 using MongoDB.Bson;
 using MongoDB.Bson.Serialization;
-using FromNtp;
 
 
 namespace ZalroDex.Common.Models

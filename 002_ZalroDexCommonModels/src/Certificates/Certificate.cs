@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using ZalroDex.Common.Models.Accounts;
 using ZalroDex.Common.Utilities;
 using MongoDB.Bson.Serialization.Attributes;
 using MongoDB.Bson.Serialization.IdGenerators;

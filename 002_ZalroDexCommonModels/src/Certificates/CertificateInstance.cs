@@ -1,5 +1,4 @@
 using System;
-using ZalroDex.Common.Models.Accounts;
 using MongoDB.Bson.Serialization.Attributes;
 using MongoDB.Bson.Serialization.IdGenerators;
 using Newtonsoft.Json;

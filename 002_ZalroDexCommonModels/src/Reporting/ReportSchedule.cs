@@ -131,7 +131,7 @@ namespace ZalroDex.Common.Models.Reporting
                         {
                             // Before the first pass the month only advances when currentDate lies
                             // in the future, so a past date can still land in its own month.
-                            if (currentDate > DateTime.Now.Date || foundDate) nextDate = nextDate.AddMonths(MonthlyFrequency ?? 1);
+                            if (currentDate > DateTime.Now.Date || foundDate) nextDate = nextDate.StartOfMonth().AddMonths(MonthlyFrequency ?? 1);
 
                             if (UseDayofMonth)
                                 nextDate = new DateTime(nextDate.Year, nextDate.Month, MonthDay ?? 1);
@@ -190,7 +190,7 @@ namespace ZalroDex.Common.Models.Reporting
                         nextDate = new DateTime(currentDate.Year, month, 1);
                         do
                         {
-                            if (currentDate > DateTime.Now.Date || foundDate) nextDate = nextDate.AddYears(YearlyFrequency ?? 1);
+                            if (currentDate > DateTime.Now.Date || foundDate) nextDate = nextDate.StartOfMonth().AddYears(YearlyFrequency ?? 1);
 
                             if (UseDayofYear)
                                 nextDate = new DateTime(nextDate.Year, nextDate.Month, MonthDay.Value);

@@ -1,6 +1,6 @@
 using System;
 
-namespace ZalroDex.Services.Serialization
+namespace ZalroDex.Common.Serialization
 {
     /// <summary>
     /// Applies to properties only. HideOnMobile starts true unless it is set false where the
