@@ -14,7 +14,7 @@ namespace ZalroDex {
         public App() {
             string dir = Directory.GetParent(System.Reflection.Assembly.GetExecutingAssembly().Location).FullName;
             Directory.SetCurrentDirectory(dir);
-            var cultureOverride = Properties.Settings.Default.DefaultCultureOverride;
+            var cultureOverride = ZalroDex.Properties.Settings.Default.DefaultCultureOverride;
             // An empty override leaves the system culture in place; a set value replaces both
             // culture and UI culture.
             if (!string.IsNullOrEmpty(cultureOverride)) {

@@ -32,13 +32,14 @@ namespace ZalroDex {
 
         /// <summary>
         /// Closes this window only when the bound text becomes exactly "True", the string form of a
-        /// boolean.
+        /// boolean. The close waits for the dispatcher: the view model may load the menu while
+        /// this window is still being built.
         /// </summary>
         void CloseWindowTextChanged(object sender, TextChangedEventArgs e)
         {
             if (txtCloseWindow.Text == "True")
             {
-                this.Close();
+                Dispatcher.BeginInvoke(new System.Action(this.Close));
             }
         }
     }

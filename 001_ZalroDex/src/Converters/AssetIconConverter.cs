@@ -39,7 +39,7 @@ namespace ZalroDex.Converters
                 return null;
 
             // The group filter is fixed to MenuIcons, so only menu icon assets match by name.
-            var icon = CurrentLocalState.MenuDisplayAssets.FirstOrDefault(mda => mda.AssetName == assetName && (string.IsNullOrEmpty(assetGroup) || assetGroup == mda.AssetGroup.ToString()));
+            var icon = CurrentLocalState.MenuDisplayAssets?.FirstOrDefault(mda => mda.AssetName == assetName && (string.IsNullOrEmpty(assetGroup) || assetGroup == mda.AssetGroup.ToString()));
             if (icon != null)
             {
                 // Downloads once per asset and caches the decoded bitmap on the shared asset, so

@@ -42,8 +42,10 @@ namespace ZalroDex.Converters
                         suffix = "-" + _menuType;
                     }
 
-                    // A missing resource set fails only at GetString, not at construction.
-                    this._resourceManager = new ResourceManager("ZalroDex.Resources.MenuLiterals" + suffix, this.GetType().Assembly);
+                    // A type with no resource set of its own uses the base set.
+                    var baseName = "ZalroDex.Resources.MenuLiterals";
+                    var hasOwnSet = this.GetType().Assembly.GetManifestResourceInfo(baseName + suffix + ".resources") != null;
+                    this._resourceManager = new ResourceManager(hasOwnSet ? baseName + suffix : baseName, this.GetType().Assembly);
                 }
             }
             catch

@@ -48,7 +48,7 @@ namespace ZalroDex.Converters
                             PosModifier = ip.PosModifier,
                             UPCCode = ip.UPCCode,
                             Calories = ip.DisplaySize * mipd.Beverage.CaloriesPerOz.GetValueOrDefault(),
-                            Price = includeSalesTax ? Math.Round(ip.Price * salesTax + .005, 2) : ip.Price //EventPrices defaults to Prices if no event prices are set, include tax if that's the setting.
+                            Price = includeSalesTax && ip.Price.HasValue ? Math.Round(ip.Price.Value * salesTax, 2, MidpointRounding.AwayFromZero) : ip.Price //EventPrices defaults to Prices if no event prices are set, include tax if that's the setting.
                         });
                 // Largest first unless the parameter is exactly "SmallToLarge".
                 return selectionMethod != "SmallToLarge" ? prices.OrderByDescending(ip => ip.Size) : prices.OrderBy(ip => ip.Size);

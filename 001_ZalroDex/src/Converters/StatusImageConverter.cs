@@ -30,7 +30,7 @@ namespace ZalroDex.Converters
             }
             else
             {
-                var bs = (BottleSupply)mi.MenuItemProductDetail;
+                var bs = mi.MenuItemProductDetail as BottleSupply;
                 // A missing bottle supply counts as 0 percent left, so it reads as sold out.
                 var percentLeft = bs == null ? 0 : bs.PercentLeft;
                 if (mi.DatePutOn > DateTime.UtcNow.AddHours(-24) && percentLeft > 0.85)

@@ -38,6 +38,7 @@ namespace ZalroDex.MenuElementViewModels
         private double _defaultTimeOn = 10;
         private double _timeOff = 10;
         private Brush _backgroundColor;
+        private bool _parametersSet;
 
         [ImportingConstructor]
         public AdSpaceMEViewModel(IMediator mediator)
@@ -81,6 +82,10 @@ namespace ZalroDex.MenuElementViewModels
         [MediatorMessageSink("setparametersAdvertisements", ParameterType = typeof(string))]
         public void SetParameters(string parameters)
         {
+            // Every ad element's parameters go to every ad view model; each one keeps the first,
+            // which its own element sends right after creating it.
+            if (_parametersSet) return;
+            _parametersSet = true;
             // Parameters are "timeOn,timeOff" in seconds, for example "15,5". Any other number of
             // parts keeps the defaults of 10 and 10.
             var parms = parameters?.Split(',') ?? new []{string.Empty};

@@ -24,7 +24,7 @@ namespace ZalroDex.MenuElementViewModels
     [ExportViewModel("BlogTickerMEViewModel")]
     public class BlogTickerMeViewModel : NotifyPropertyChangedBase
     {
-        private static readonly ILog Log = LogManager.GetLogger(typeof(AdSpaceMEViewModel));
+        private static readonly ILog Log = LogManager.GetLogger(typeof(BlogTickerMeViewModel));
 
         private const string CacheFolder = @"C:\temp";
         private readonly CurrentLocalState _currentLocalState;

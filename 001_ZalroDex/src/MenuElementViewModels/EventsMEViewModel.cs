@@ -155,18 +155,19 @@ namespace ZalroDex.MenuElementViewModels
                                 message.EventName = "Happy Hour";
                             // GoInactiveDate is compared against UtcNow, so it is treated as UTC.
                             var countdown = eventLog.GoInactiveDate - DateTime.UtcNow;
-                            // Beyond the countdown window, the end clock time is shown. Inside the
-                            // window, minutes are shown instead. Only the Minutes component is
-                            // used, so 1 hour 5 minutes would read as "5 minutes".
-                            if (countdown >
+                            // Beyond the countdown window, or with the countdown turned off, the end
+                            // clock time is shown. Inside the window, the whole minutes left are
+                            // shown instead, so 1 hour 5 minutes reads as "65 minutes".
+                            var minutesLeft = (int)countdown.TotalMinutes;
+                            if (!_currentLocalState.MenuSettings.ShowHappyHourCountdown || countdown >
                                 TimeSpan.FromMinutes(_currentLocalState.MenuSettings.HappyHourCountdownLength))
                             {
                                 message.EventName = message.EventName + " - Ends at " + eventLog.GoInactiveDate.ToLocalTime().ToString("t");
                             }
                             else
                             {
-                                message.EventName = message.EventName + " - Ends in " + countdown.Minutes.ToString() +
-                                                    " minute" + (countdown.Minutes == 1 ? "" : "s");
+                                message.EventName = message.EventName + " - Ends in " + minutesLeft.ToString() +
+                                                    " minute" + (minutesLeft == 1 ? "" : "s");
                             }
                         }
                     }

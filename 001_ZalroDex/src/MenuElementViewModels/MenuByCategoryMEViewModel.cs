@@ -32,7 +32,7 @@ namespace ZalroDex.MenuElementViewModels
     [ExportViewModel("MenuByCategoryMEViewModel")]
     public class MenuByCategoryMEViewModel : NotifyPropertyChangedBase
     {
-        private static readonly ILog Log = LogManager.GetLogger(typeof(MenuMEViewModel));
+        private static readonly ILog Log = LogManager.GetLogger(typeof(MenuByCategoryMEViewModel));
 
         private readonly IDashboardService _dashboardService;
         private readonly IMediator _mediator;
@@ -233,6 +233,7 @@ namespace ZalroDex.MenuElementViewModels
         }
 
         [MediatorMessageSink("refreshmenu")]
+        [MediatorMessageSink("reloaditems")]
         public void GetMenuItems()
         {
             // Runs the fetch off the UI thread, so DisplayMenuItems sets its bound properties from
@@ -326,6 +327,8 @@ namespace ZalroDex.MenuElementViewModels
                         }
                     }
 
+                    _currentLocalState.MenuPageCount = _displayRanges.Count;
+                    _currentLocalState.CurrentMenuPageNumber = _rangeIndex + 1;
                     var displayItemsCount = displayItems.Count;
                     // The left column takes the extra item when the count is odd, for example 7
                     // items split into 4 and 3.
@@ -367,8 +370,8 @@ namespace ZalroDex.MenuElementViewModels
                 _menuSettings.MasterCurrentMenuType = _menuTypeIndex;
                 _dashboardService.CallDashboardPostMethod("MenuSetting", _menuSettings);
 
-                //skip waiting for the periodic update from dashboard
-                DisplayMenuItems();
+                //skip waiting for the periodic update from dashboard: fetch the new type's items
+                GetMenuItems();
 
                 _menuTypeIndex = (_menuTypeIndex + 1) % _menuTypes.Count;
             }

@@ -707,6 +707,13 @@ namespace ZalroDex.MenuElementViewModels
                     }
                     else
                     {
+                        // Without ranges the page holds every item of the menu's type.
+                        isBottles = MenuType == "Bottle";
+                        sortedMenuItemsByType =
+                            sortedMenuItems.Where(mi => (mi.MenuItemDisplayDetail.ItemType != "Tap") == isBottles
+                                                        && (string.IsNullOrEmpty(_menuSettings.DisplayGroup)
+                                                            || mi.MenuItemDisplayDetail.DisplayGroup ==
+                                                            _menuSettings.DisplayGroup)).ToList();
                         endNow = true;
                     }
 
@@ -737,7 +744,7 @@ namespace ZalroDex.MenuElementViewModels
                 }
 
                 _currentLocalState.MenuPageCount = _displayRanges.Count;
-                _currentLocalState.CurrentMenuPageNumber = _rangeIndex;
+                _currentLocalState.CurrentMenuPageNumber = _rangeIndex + 1;
                 int tapsCount = menuItemsByPage.Count;
 
                 // In two-column layout the left column takes the larger half. For example, 7 items
@@ -795,7 +802,10 @@ namespace ZalroDex.MenuElementViewModels
             {
                 if (_displayRanges.Count > 0)
                 {
-                    if (_menuSettings.TreatAdsAsPages)
+                    // Ads are handed a turn only when the menu has an ad element and ads are
+                    // loaded; otherwise no "showpage" would come back.
+                    if (_menuSettings.TreatAdsAsPages && _currentLocalState.CurrentAdImages != null
+                        && _menuSettings.MenuElements.Any(me => me.ElementType == MenuElements.Advertisements))
                     {
                         _pagesBetweenAdsIndex++;
                         // With TreatAdsAsPages, page changing stops after PagesPerAd + 1 ticks,
@@ -834,7 +844,9 @@ namespace ZalroDex.MenuElementViewModels
         [MediatorMessageSink("showpage")]
         private void ResumeShowingPage()
         {
-            // Resume showing pages 
+            // Resume showing pages; the ad view model also sends "showpage" after its first ad,
+            // while the constructor's timer still runs, so that one is stopped first.
+            _menuChangeSubscription?.Dispose();
             var rangeCultureTimer = Observable.Timer(TimeSpan.FromSeconds(0), TimeSpan.FromSeconds(_menuTypeChangeFrequency));
             _menuChangeSubscription = rangeCultureTimer.ObserveOn(SynchronizationContext.Current)
                 .Subscribe(ChangeMenuRangeCulture);
@@ -868,14 +880,18 @@ namespace ZalroDex.MenuElementViewModels
                     var kegs = _menuItems.Where(mi => mi.MenuItemProductDetail is Keg).ToList();
                     foreach (var menuItem in kegs)
                     {
-                        if (_baseTimeOnTap.ContainsKey(menuItem.Id))
+                        if (_baseTimeOnTap.ContainsKey(menuItem.Id) && menuItem.LastRefreshDateTime != DateTime.MinValue)
                         {
                             // The time on tap grows from the base value saved at merge time by the
                             // minutes since the item's last refresh. For example, a base of 120
-                            // refreshed 30 minutes ago shows 150.
-                            double minutesDifference = (DateTime.UtcNow - menuItem.LastRefreshDateTime).TotalMinutes;
+                            // refreshed 30 minutes ago shows 150. The new value becomes the base as
+                            // of now, so the cached items hold matching values when read at start.
+                            var now = DateTime.UtcNow;
+                            double minutesDifference = (now - menuItem.LastRefreshDateTime).TotalMinutes;
                             ((Keg) menuItem.MenuItemProductDetail).TimeOn =
                                 _baseTimeOnTap[menuItem.Id] + minutesDifference;
+                            _baseTimeOnTap[menuItem.Id] = ((Keg) menuItem.MenuItemProductDetail).TimeOn;
+                            menuItem.LastRefreshDateTime = now;
                             OnPropertyChanged(() => ((Keg) menuItem.MenuItemProductDetail).TimeOn);
                         }
                     }

@@ -23,7 +23,7 @@ namespace ZalroDex.MenuElementViewModels
     [PartCreationPolicy(CreationPolicy.NonShared)]
     public class MenuPageImageMEViewModel : NotifyPropertyChangedBase
     {
-        private static readonly ILog Log = LogManager.GetLogger(typeof(MenuMEViewModel));
+        private static readonly ILog Log = LogManager.GetLogger(typeof(MenuPageImageMEViewModel));
         private readonly CurrentLocalState _currentLocalState;
         private IDisposable _adChangeSubscription;
         private readonly IMediator _mediator;
@@ -62,6 +62,9 @@ namespace ZalroDex.MenuElementViewModels
         [MediatorMessageSink("setparametersMenuPageImage", ParameterType = typeof(string))]
         public void SetParameters(string parameters)
         {
+            // Every element's parameters go to every view model of the type; each one keeps the
+            // first, which its own element sends right after creating it.
+            if (_adChangeSubscription != null) return;
             var parms = parameters.Split(',');
 
             IObservable<long> adChangeTicker = Observable.Timer(TimeSpan.FromSeconds(0), TimeSpan.FromSeconds(5));

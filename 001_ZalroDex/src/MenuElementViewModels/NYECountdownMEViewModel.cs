@@ -66,19 +66,19 @@ namespace ZalroDex.MenuElementViewModels
         {
             get
             {
-                // Each branch shows only one unit, for example 2h 15m left gives "2 hours to New
-                // Year", not the minutes.
+                // Each branch shows only one unit, counted up, for example 2h 15m left gives "3
+                // hours to New Year", not the minutes, and 23:59:00 gives "60 seconds".
                 if (Countdown.TotalHours > 1)
                 {
-                    return Countdown.Hours + " hours to New Year";
+                    return Math.Ceiling(Countdown.TotalHours) + " hours to New Year";
                 }
                 if (Countdown.TotalMinutes > 1)
                 {
-                    return Countdown.Minutes + " minutes to New Year";
+                    return Math.Ceiling(Countdown.TotalMinutes) + " minutes to New Year";
                 }
                 if (Countdown.TotalSeconds > 1)
                 {
-                    return Countdown.Seconds + " seconds to New Year";
+                    return Math.Ceiling(Countdown.TotalSeconds) + " seconds to New Year";
                 }
                 // Covers the last second only, so the singular wording applies; from zero down it
                 // shows the greeting.

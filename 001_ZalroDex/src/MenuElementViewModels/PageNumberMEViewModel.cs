@@ -20,7 +20,7 @@ namespace ZalroDex.MenuElementViewModels
     [ExportViewModel("PageNumberMEViewModel")]
     public class PageNumberMEViewModel : NotifyPropertyChangedBase
     {
-        private static readonly ILog Log = LogManager.GetLogger(typeof(LastCallMEViewModel));
+        private static readonly ILog Log = LogManager.GetLogger(typeof(PageNumberMEViewModel));
 
         private readonly CurrentLocalState _currentLocalState;
         private bool _multiplePages;

@@ -189,6 +189,9 @@ namespace ZalroDex.MenuElementViewModels
         [MediatorMessageSink("setparametersSocialLocation", ParameterType = typeof(string))]
         public void SetParameters(string parameters)
         {
+            // Every element's parameters go to every view model of the type; each one keeps the
+            // first, which its own element sends right after creating it.
+            if (_parameters != null) return;
             Parameters = parameters ?? string.Empty;
             // Case-insensitive substring match, so any parameter text containing "pokemon" enables
             // it.

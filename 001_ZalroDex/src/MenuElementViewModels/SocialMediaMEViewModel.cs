@@ -151,11 +151,11 @@ namespace ZalroDex.MenuElementViewModels
             if (_currentLocalState.SpotifyNowPlaying != null) SpotifyNowPlaying = _currentLocalState.SpotifyNowPlaying;
 
             // In the default mode, both lists must be loaded. An only-mode needs just its own
-            // list. Spotify-only still goes through these checks.
-            if (!_instagramOnly && Tweets == null) return;
-            if (!_twitterOnly && InstagramPosts == null) return;
-            // With both lists empty, the content is cleared even if a song is playing.
-            if (((_twitterOnly && Tweets.Count == 0) || (_instagramOnly && InstagramPosts.Count == 0) ||
+            // list, and Spotify-only none.
+            if (!_instagramOnly && !_spotifyOnly && Tweets == null) return;
+            if (!_twitterOnly && !_spotifyOnly && InstagramPosts == null) return;
+            // With both lists empty, the content is cleared, unless only the song is shown.
+            if (!_spotifyOnly && ((_twitterOnly && Tweets.Count == 0) || (_instagramOnly && InstagramPosts.Count == 0) ||
                  (InstagramPosts.Count == 0 && Tweets.Count == 0)))
             {
                 SocialContent = null;
@@ -258,10 +258,12 @@ namespace ZalroDex.MenuElementViewModels
         [MediatorMessageSink("setparametersSocialMedia", ParameterType = typeof(string))]
         public void SetParameters(string parameters)
         {
+            // Every element's parameters go to every view model of the type; each one keeps the
+            // first, which its own element sends right after creating it.
+            if (_parameters != null) return;
             Parameters = parameters ?? string.Empty;
             // The mode flags are parsed only while neither Twitter-only nor Instagram-only is set.
-            // After that first parse, later parameters cannot change the mode. Matching ignores
-            // case and looks for the text anywhere in the string.
+            // Matching ignores case and looks for the text anywhere in the string.
             if (!_twitterOnly && !_instagramOnly)
             {
                 _twitterOnly = _parameters.ToLowerInvariant().Contains("twitteronly");

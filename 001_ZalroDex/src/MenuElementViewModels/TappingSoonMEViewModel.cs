@@ -6,18 +6,13 @@ using System.ComponentModel.Composition;
 using System.Linq;
 using System.Reactive.Linq;
 using System.Threading;
-using System.Windows;
-using System.Windows.Media.Animation;
-using ZalroDex.Common.Constants;
 using ZalroDex.LocalState;
 using ZalroDex.Services.ServiceInterfaces;
-using ZalroDex.Views;
 using log4net;
 using WPF.MVVMFramework.Common;
 using WPF.MVVMFramework.Services.Contracts;
 using WPF.MVVMFramework.ViewModelLocator;
 using ZalroDex.Common.Models;
-using WPF.MVVMFramework.DelegateCommandBase;
 
 namespace ZalroDex.MenuElementViewModels
 {
@@ -29,7 +24,7 @@ namespace ZalroDex.MenuElementViewModels
     [PartCreationPolicy(CreationPolicy.NonShared)]
     public class TappingSoonMEViewModel : NotifyPropertyChangedBase
     {
-        private static readonly ILog Log = LogManager.GetLogger(typeof(MenuMEViewModel));
+        private static readonly ILog Log = LogManager.GetLogger(typeof(TappingSoonMEViewModel));
         private readonly IDashboardService _dashboardService;
 
         private readonly CurrentLocalState _currentLocalState;
@@ -92,15 +87,16 @@ namespace ZalroDex.MenuElementViewModels
                 var selectMenuType = _currentLocalState.CurrentMenuType == "Draft" ? "KegQueue" : "BottleQueue";
 
                 // Lazy query over the shared list; it is enumerated again in each branch below, so
-                // it reflects the list as it stands then. Only active KegQueue items count, even
-                // for non-draft menus.
-                var upcomingQueue =_currentLocalState.MenuItems.Where(mi => mi.MenuItemDisplayDetail.ItemType == "KegQueue" && mi.Active);
+                // it reflects the list as it stands then. Only active items of the menu type's
+                // queue count.
+                var upcomingQueue =_currentLocalState.MenuItems.Where(mi => mi.MenuItemDisplayDetail.ItemType == selectMenuType && mi.Active);
                 // Everything that is not queued, i.e. already on the menu, used below to drop
                 // queued drinks that are already listed.
-                _menuItems = _currentLocalState.MenuItems.Where(mi => mi.MenuItemDisplayDetail.ItemType != "KegQueue").ToList();
+                _menuItems = _currentLocalState.MenuItems.Where(mi => mi.MenuItemDisplayDetail.ItemType != selectMenuType).ToList();
                 if (_currentLocalState.CurrentMenuType == "Draft")
                 {
-                    var upcomingKegQueue = upcomingQueue.Where(mi => mi.MenuItemProductDetail.DoNotUse == false && mi.MenuItemDisplayDetail.StorageLocation.IsUsable == true).ToList();
+                    // A keg with no storage location is not held back by one.
+                    var upcomingKegQueue = upcomingQueue.Where(mi => mi.MenuItemProductDetail.DoNotUse == false && mi.MenuItemDisplayDetail.StorageLocation?.IsUsable != false).ToList();
                     var distinctUpcomingKegQueue = new List<MenuItem>();
                     foreach (var menuItem in upcomingKegQueue)
                     {

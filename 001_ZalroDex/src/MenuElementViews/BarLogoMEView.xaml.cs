@@ -9,7 +9,6 @@ namespace ZalroDex.MenuElementViews
     {
         public BarLogoMEView()
         {
-            // The XAML declares no children, so the panel starts empty.
             this.InitializeComponent();
         }
     }

@@ -9,7 +9,6 @@ namespace ZalroDex.MenuElementViews
     {
         public SelnoNiaLogoMEView()
         {
-            // The XAML declares no children, so the panel starts empty.
             this.InitializeComponent();
         }
     }

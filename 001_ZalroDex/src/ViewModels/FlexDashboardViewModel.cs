@@ -2,7 +2,6 @@ using ZalroDex.Common.Models;
 using ZalroDex.Common.Utilities;
 using ZalroDex.LocalState;
 using ZalroDex.MenuElementViews;
-using ZalroDex.Services.DTO;
 using ZalroDex.Services.ServiceInterfaces;
 using ZalroDex.Utility;
 using ZalroDex.Views;
@@ -32,6 +31,7 @@ using WPF.MVVMFramework.Services.CommonServices;
 using WPF.MVVMFramework.Services.Contracts;
 using WPF.MVVMFramework.ViewModelLocator;
 using Application = System.Windows.Application;
+using EventLog = ZalroDex.Common.Models.EventLog;
 using MessageBox = System.Windows.MessageBox;
 using ResourceDictionary = System.Windows.ResourceDictionary;
 using UserControl = System.Windows.Controls.UserControl;
@@ -398,15 +398,14 @@ namespace ZalroDex.ViewModels
                 await
                     _dashboardService.DashboardGetMethodAsync($"MenuDisplayAssets/{_menuId}",
                         typeof(IEnumerable<MenuDisplayAsset>));
-            GetBeverageCategories();
-            GetCustomIcons();
-
             if (_storeLocation == null)
             {
                 Log.Error("Error Updating Menu - no store location settings found");
                 Application.Current.Shutdown();
                 return;
             }
+            GetBeverageCategories();
+            GetCustomIcons();
 
             if (_storeLocation.AccountSuspended)
             {
@@ -453,11 +452,20 @@ namespace ZalroDex.ViewModels
                             MessageBoxButton.OK, MessageBoxImage.Exclamation) == MessageBoxResult.OK)
                 {
                     Application.Current.Shutdown();
+                    return;
                 }
             }
 
             OnPropertyChanged(() => Literal);
-            ConfigureDisplay();
+            try
+            {
+                ConfigureDisplay();
+            }
+            catch (Exception ex)
+            {
+                // A menu element that can't be built leaves the others, and the heartbeat below.
+                Log.Error("Error Configuring Display", ex);
+            }
             _mediator.NotifyColleagues("startservices",true);
             _locationId = MenuSettings.LocationId;
             _companyId = _storeLocation.CompanyId;
@@ -552,9 +560,9 @@ namespace ZalroDex.ViewModels
                             typeof(StoreLocationLog));
                 if (_dashboardService.CurrentException != null) return;
                 _currentLocalState.StoreLocationLog = storeLocationLog;
-                if (storeLocationLog != null &&
-                    (!(storeLocationLog.TimeClosed != null && !MenuVisibleOverride) ||
-                     _menuSettings.ShowMenuWhenClosed))
+                if ((storeLocationLog != null &&
+                     !(storeLocationLog.TimeClosed != null && !MenuVisibleOverride)) ||
+                    _menuSettings.ShowMenuWhenClosed)
                 {
                     Status = _isStartingUp ? "Loading Menu Items" : "";
                     MenuVisible = true;
@@ -577,7 +585,7 @@ namespace ZalroDex.ViewModels
                     var osName = ComputerProperties.FriendlyOSName();
 
                     var localIPAddress = Dns.GetHostEntry(Dns.GetHostName())
-                        .AddressList.First(o => o.AddressFamily == AddressFamily.InterNetwork).ToString();
+                        .AddressList.FirstOrDefault(o => o.AddressFamily == AddressFamily.InterNetwork)?.ToString();
 
                     var localMACAddress = NetworkInterface.GetAllNetworkInterfaces()
                         .Where(nic => nic.OperationalStatus == OperationalStatus.Up)
@@ -732,7 +740,7 @@ namespace ZalroDex.ViewModels
                     var osName = ComputerProperties.FriendlyOSName();
 
                     var localIPAddress = Dns.GetHostEntry(Dns.GetHostName())
-                        .AddressList.First(o => o.AddressFamily == AddressFamily.InterNetwork).ToString();
+                        .AddressList.FirstOrDefault(o => o.AddressFamily == AddressFamily.InterNetwork)?.ToString();
 
                     var localMACAddress = NetworkInterface.GetAllNetworkInterfaces()
                         .Where(nic => nic.OperationalStatus == OperationalStatus.Up)
@@ -780,7 +788,7 @@ namespace ZalroDex.ViewModels
                 {
                     switch (menuElement.ElementType)
                     {
-                        case MenuElements.AdSpace:
+                        case MenuElements.Advertisements:
                             newControl = new AdSpaceMEView();
                             break;
                         case MenuElements.BarLogo:
@@ -791,8 +799,6 @@ namespace ZalroDex.ViewModels
                             break;
                         case MenuElements.Events:
                             newControl = is4K ? new Events4KMEView() : (UserControl) new EventsMEView();
-                            break;
-                        case MenuElements.GreatIdeas:
                             break;
                         case MenuElements.LastCall:
                             newControl = new LastCallMEView();
@@ -823,7 +829,7 @@ namespace ZalroDex.ViewModels
                 {
                     switch (menuElement.ElementType)
                     {
-                        case MenuElements.AdSpace:
+                        case MenuElements.Advertisements:
                             newControl = (AdSpaceMEView) XamlReader.Parse(menuElement.Xaml);
                             break;
                         case MenuElements.BarLogo:
@@ -833,24 +839,25 @@ namespace ZalroDex.ViewModels
                             newControl = (SelnoNiaLogoMEView) XamlReader.Parse(menuElement.Xaml);
                             break;
                         case MenuElements.Events:
-                            newControl = (EventsMEView)XamlReader.Parse(menuElement.Xaml);
-                            break;
-                        case MenuElements.GreatIdeas:
+                            newControl = (UserControl)XamlReader.Parse(menuElement.Xaml);
                             break;
                         case MenuElements.LastCall:
                             newControl = (LastCallMEView) XamlReader.Parse(menuElement.Xaml);
                             break;
                         case MenuElements.Menu:
-                            newControl = (MenuMEView) XamlReader.Parse(menuElement.Xaml);
+                            newControl = (UserControl) XamlReader.Parse(menuElement.Xaml);
                             break;
                         case MenuElements.NYECountdown:
                             newControl = (NYECountdownMEView)XamlReader.Parse(menuElement.Xaml);
                             break;
                         case MenuElements.SocialLocation:
-                            newControl = (SocialLocationMEView)XamlReader.Parse(menuElement.Xaml);
+                            newControl = (UserControl)XamlReader.Parse(menuElement.Xaml);
+                            break;
+                        case MenuElements.SocialMedia:
+                            newControl = (UserControl)XamlReader.Parse(menuElement.Xaml);
                             break;
                         case MenuElements.TappingSoon:
-                            newControl = (TappingSoonMEView) XamlReader.Parse(menuElement.Xaml);
+                            newControl = (UserControl) XamlReader.Parse(menuElement.Xaml);
                             break;
                         case MenuElements.MenuPageImage:
                             newControl = (MenuPageImageMEView) XamlReader.Parse(menuElement.Xaml);
@@ -885,7 +892,7 @@ namespace ZalroDex.ViewModels
         {
             var version = Assembly.GetEntryAssembly().GetName().Version.ToString();
             _dashboardService.CallDashboardGetMethod($"ApplicationUpdate/Menu/{version.Replace(".", "-")}",
-                typeof(string), (u) => IsUpdateAvailable(u), "");
+                typeof(string), (u) => IsUpdateAvailable((string)u), "");
         }
 
         private void IsUpdateAvailable(string updateLink)

@@ -14,7 +14,6 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Media.Animation;
 using System.Xml.Serialization;
-using ZalroDex.Common.Enums;
 using ZalroDex.Common.Models;
 using ZalroDex.LocalState;
 using ZalroDex.Services.ServiceInterfaces;
@@ -273,9 +272,9 @@ namespace ZalroDex.ViewModels
                     if (!this.CheckConnection())
                     {
                         MessageBox.Show("There is no Internet connection. Menu will now shut down", "Dashboard", MessageBoxButton.OK, MessageBoxImage.Error);
-                        // Shutdown does not stop this constructor; execution continues into the
-                        // loading code below.
+                        // Shutdown does not stop this constructor, so it returns here.
                         Application.Current.Shutdown();
+                        return;
                     }
 
                     this.Status = "Loading Menu Settings";
@@ -629,7 +628,7 @@ namespace ZalroDex.ViewModels
                 {
                     var deserializer = new XmlSerializer(typeof(InstallInfo));
                     var installInfo = (InstallInfo)deserializer.Deserialize(textReader);
-                    var menuId = installInfo.MenuId;
+                    var menuId = installInfo.MenuId ?? string.Empty;
                     return menuId;
                 }
             }
@@ -667,7 +666,7 @@ namespace ZalroDex.ViewModels
                 }
                 else
                 {
-                    MessageBox.Show("In Menu ID", "SelnoNia", MessageBoxButton.OK, MessageBoxImage.Error);
+                    MessageBox.Show("Invalid Menu ID", "SelnoNia", MessageBoxButton.OK, MessageBoxImage.Error);
                 }
             }
             catch (Exception)
@@ -732,9 +731,8 @@ namespace ZalroDex.ViewModels
             {
 
                 // Lowercasing is effectively a no-op because the regex already allows only
-                // lowercase characters. The untrimmed text is stored, and it is trimmed only when
-                // written to the file.
-                this._menuId = this.EnteredMenuId.ToLowerInvariant();
+                // lowercase characters. The trimmed id is checked, asked for and stored.
+                this._menuId = this.EnteredMenuId.Trim().ToLowerInvariant();
                 //Check to see if this menu has already been installed
                 if (this._alreadyInstalledMenus.Contains(this._menuId))
                 {

@@ -24,7 +24,7 @@ namespace ZalroDex.ViewModels
         /// <summary>
         /// The logging object.
         /// </summary>
-        private static readonly ILog Log = LogManager.GetLogger(typeof(FlexDashboardViewModel));
+        private static readonly ILog Log = LogManager.GetLogger(typeof(MenuSetupViewModel));
 
         /// <summary>
         /// Mediator object.

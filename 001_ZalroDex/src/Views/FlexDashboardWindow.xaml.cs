@@ -34,7 +34,7 @@ namespace ZalroDex.Views
         private int _actualScreenNumber;
         private int _preferredScreenNumber;
 
-        static readonly ILog Log = LogManager.GetLogger(typeof(MainWindow));
+        static readonly ILog Log = LogManager.GetLogger(typeof(FlexDashboardWindow));
         /// <summary>
         /// Image cache location; every png, bmp, jpg and jpeg in it is deleted at startup and on
         /// shutdown.
@@ -204,10 +204,11 @@ namespace ZalroDex.Views
         private void CleanOutImageCache()
         {
             string[] allowedFilters = new string[] { "*.png", "*.bmp", "*.jpg", "*.jpeg" };
+            // The cached images and videos are written here, so the folder is made when missing.
+            this._imageCacheFolder.Create();
             foreach (string filter in allowedFilters)
             {
-                // GetFiles throws if the folder is missing; only per-file delete failures are
-                // caught below.
+                // Only per-file delete failures are caught below.
                 FileInfo[] images = this._imageCacheFolder.GetFiles(filter); //Getting all images with the filter pattern.
                 foreach (FileInfo img in images)     
                 {

@@ -2,7 +2,7 @@ using System;
 using System.Diagnostics;
 using System.Linq;
 
-namespace ZalroDex.Operation.Utilities
+namespace ZalroDex.Utility
 {
   public static class MultiInstance
   {

@@ -10,7 +10,7 @@ namespace ZalroDex.Utility
 {
     public class S3FileDownload
     {
-        private readonly string S3Location = "https://s3.amazonaws.com/";
+        public readonly string S3Location = "https://s3.amazonaws.com/";
         private const string Key = "YOUR_AWS_ACCESS_KEY_ID";
         private const string Secret = "YOUR_AWS_SECRET_ACCESS_KEY";
         private const string S3BarLogoLocation = "https://s3-us-west-2.amazonaws.com/";
@@ -29,8 +29,6 @@ namespace ZalroDex.Utility
                 using (var response = _client.GetObject(request))
                 using (var responseStream = response.ResponseStream)
                 {
-                    // CopyTo leaves the stream positioned at its end, so callers must seek to zero
-                    // before reading it.
                     responseStream.CopyTo(company);
                 }
             }
@@ -38,9 +36,26 @@ namespace ZalroDex.Utility
             {
             }
             // Any exception is swallowed, so the caller gets an empty or partly filled stream
-            // instead of an error.
+            // instead of an error. It is rewound, so that callers read the image from its start.
+            company.Position = 0;
             return company;
         }
+        /// <summary>
+        /// The time the object was last changed in the bucket, or null when it can't be read.
+        /// </summary>
+        public DateTime? ImageLastModified(string bucketName, string objectId)
+        {
+            try
+            {
+                var request = new GetObjectMetadataRequest { BucketName = bucketName, Key = objectId };
+                return _client.GetObjectMetadata(request).LastModified.ToUniversalTime();
+            }
+            catch (Exception)
+            {
+                return null;
+            }
+        }
+
         public List<string> GetBucketFileList(string bucketName)
         {
             // A single call returns one page of at most 1,000 keys.
