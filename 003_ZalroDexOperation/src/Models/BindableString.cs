@@ -1,0 +1,15 @@
+namespace ZalroDex.Operation.Models
+{
+    /// <summary>
+    /// Wraps a string so that a grid row has a property to bind to and edit.
+    /// </summary>
+    public class BindableString
+    {
+        public BindableString(string term)
+        {
+            Term = term;
+        }
+
+        public string Term { get; set; }
+    }
+}
