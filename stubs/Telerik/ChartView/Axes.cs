@@ -13,15 +13,10 @@ namespace Telerik.Windows.Controls.ChartView
     public abstract class CartesianAxis : FrameworkElement
     {
         public AxisHorizontalLocation HorizontalLocation { get; set; }
-
-        public object Title { get; set; }
     }
 
     public class LinearAxis : CartesianAxis
     {
-        public double? Minimum { get; set; }
-
-        public double? Maximum { get; set; }
     }
 
     public class CategoricalAxis : CartesianAxis

@@ -24,8 +24,6 @@ namespace Telerik.Charting
     public class DataPoint
     {
         public object DataItem { get; set; }
-
-        public bool IsSelected { get; set; }
     }
 
     /// <summary>

@@ -62,8 +62,6 @@ namespace Telerik.Windows.Controls.ChartView
         /// <summary>The member of the source item holding the series' items.</summary>
         public string ItemsSourcePath { get; set; }
 
-        public Style Style { get; set; }
-
         internal abstract ChartSeries CreateSeries(object context);
 
         internal static object GetPathValue(object item, string path)
@@ -84,7 +82,6 @@ namespace Telerik.Windows.Controls.ChartView
         internal override ChartSeries CreateSeries(object context)
         {
             var series = (CategoricalSeries)Activator.CreateInstance(SeriesType ?? typeof(LineSeries));
-            if (Style != null) series.Style = Style;
             series.CategoryBinding = new PropertyNameDataPointBinding(CategoryPath);
             series.ValueBinding = new PropertyNameDataPointBinding(ValuePath);
             series.ItemsSource = GetPathValue(context, ItemsSourcePath) as IEnumerable;

@@ -92,12 +92,6 @@ namespace Telerik.Windows.Controls
             set { SetValue(FilteringBehaviorProperty, value); }
         }
 
-        /// <summary>The text typed so far.</summary>
-        public string SearchText
-        {
-            get { return _textBox.Text; }
-        }
-
         private static void OnSelectedItemChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             var box = (RadAutoCompleteBox)d;
