@@ -36,5 +36,10 @@ namespace ZalroDex.Operation.Controls
             get { return (ObservableCollection<CultureSpecificValue>)GetValue(CultureSpecificNamesProperty); }
             set { SetValue(CultureSpecificNamesProperty, value); }
         }
+
+        private void OKButton_OnClick(object sender, RoutedEventArgs e)
+        {
+            DialogResult = true;
+        }
     }
 }

@@ -1,4 +1,9 @@
+using System.Collections.Generic;
+using System.Linq;
 using System.Windows;
+using WPF.MVVMFramework.Services.Contracts;
+using ZalroDex.Common.Models;
+using ZalroDex.Operation.LocalState;
 using ZalroDex.Operation.Views.BeerViews;
 using ZalroDex.Operation.Views.CiderViews;
 using ZalroDex.Operation.Views.KombuchaViews;
@@ -49,9 +54,6 @@ namespace ZalroDex.Operation.Utilities
         case "Coffee":
           return new CoffeeProducerWindow();
 
-        case "Custom":
-          return new CustomBeverageWindow();
-
         default:
           return null;
       }
@@ -97,6 +99,47 @@ namespace ZalroDex.Operation.Utilities
         default:
           return null;
       }
+    }
+
+    /// <summary>
+    /// Opens the editor of an existing beverage: "selectbeveragelist" with the producer's other
+    /// beverages, then "selectbeverage" + its type. True when the beverage was saved.
+    /// </summary>
+    public static bool? EditBeverage(IMediator mediator, Beverage beverage)
+    {
+      var window = BeverageEditWindow(beverage.BeverageType);
+      if (window == null) return null;
+      mediator.NotifyColleagues("selectbeveragelist", ProducerBeverages(beverage.BeverageProducerId));
+      mediator.NotifyColleagues("selectbeverage" + beverage.BeverageType, beverage);
+      return window.ShowDialog();
+    }
+
+    /// <summary>
+    /// Opens the editor of a new beverage of the given type from the given producer. True when
+    /// the beverage was saved.
+    /// </summary>
+    public static bool? NewBeverage(IMediator mediator, string beverageType, BeverageProducer producer)
+    {
+      var window = BeverageEditWindow(beverageType);
+      if (window == null || producer == null) return null;
+      mediator.NotifyColleagues("selectbeveragelist", ProducerBeverages(producer.Id));
+      mediator.NotifyColleagues("selectbeverageproducer" + beverageType, producer);
+      return window.ShowDialog();
+    }
+
+    /// <summary>
+    /// The beverages of one producer that this venue has on tap, on deck or in bottles.
+    /// </summary>
+    public static List<Beverage> ProducerBeverages(string producerId)
+    {
+      var state = CurrentLocalState.GetCurrentLocalState();
+      return new[] { state.CurrentKegs, state.BeveragesInKegQueue, state.CurrentBottles, state.BeveragesInBottleQueue }
+        .Where(items => items != null)
+        .SelectMany(items => items)
+        .Select(item => item.MenuItemProductDetail?.Beverage)
+        .Where(b => b != null && b.BeverageProducerId == producerId)
+        .Distinct()
+        .ToList();
     }
   }
 }

@@ -371,7 +371,7 @@ namespace ZalroDex.Operation.ViewModels.CiderViewModels
         {
             Cider = cider;
             CiderStyle = Cider.CiderStyle;
-            CollaboratingCideries = new ObservableCollection<Cidery>(cider.Collaborators);
+            CollaboratingCideries = new ObservableCollection<Cidery>(cider.Collaborators.OfType<Cidery>());
 
             CanSave = true;
 
@@ -473,8 +473,8 @@ namespace ZalroDex.Operation.ViewModels.CiderViewModels
 
                     Cider.CiderStyle = CiderStyle;
                     Cider.Collaborators = CollaboratingCideries != null
-                        ? CollaboratingCideries.ToList()
-                        : new List<Cidery>();
+                        ? CollaboratingCideries.ToList<BeverageProducer>()
+                        : new List<BeverageProducer>();
 
                     Cider.UpdatedBy = _currentLocalState.CurrentUser.DisplayName;
                     Cider.UpdatedById = _currentLocalState.CurrentUser.Id;

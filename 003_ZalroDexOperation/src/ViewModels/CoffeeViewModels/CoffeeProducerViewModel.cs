@@ -209,7 +209,7 @@ namespace ZalroDex.Operation.ViewModels.CoffeeViewModels
                                 // Load, resize, set the format and quality and save an image.
                                 imageFactory.Load(inStream)
                                     .BackgroundColor(System.Drawing.Color.Transparent)
-                                    .Resize(new ResizeLayer(size, ResizeMode.Pad))
+                                    .Resize(new ResizeLayer(size, ImageProcessor.Imaging.ResizeMode.Pad))
                                     .Format(format)
                                     .Save(outStream);
                             }

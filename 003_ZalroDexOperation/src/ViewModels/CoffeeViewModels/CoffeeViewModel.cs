@@ -19,7 +19,6 @@ using ZalroDex.Operation.Views.CoffeeViews;
 using ZalroDex.Services.ServiceInterfaces;
 using ImageProcessor;
 using ImageProcessor.Imaging.Formats;
-using ImageProcessor.Imaging.Quantizers;
 using log4net;
 
 using Microsoft.Win32;
@@ -558,7 +557,7 @@ namespace ZalroDex.Operation.ViewModels.CoffeeViewModels
       CoffeeVarietal = new ObservableCollection<VarietalMakeup>(
         Coffee.Varietal );
       CollaboratingCoffeeProducers = new ObservableCollection<CoffeeProducer>(
-        Coffee.Collaborators );
+        Coffee.Collaborators.OfType<CoffeeProducer>() );
 
       CanSave = true;
     }
@@ -748,8 +747,8 @@ namespace ZalroDex.Operation.ViewModels.CoffeeViewModels
         Coffee.Varietal = CoffeeVarietal.Where(
           wv => !String.IsNullOrEmpty( wv.Varietal ) ).ToList();
         Coffee.Collaborators = CollaboratingCoffeeProducers != null
-          ? CollaboratingCoffeeProducers.ToList()
-          : new List<CoffeeProducer>();
+          ? CollaboratingCoffeeProducers.ToList<BeverageProducer>()
+          : new List<BeverageProducer>();
         Coffee.UpdatedBy = _currentLocalState.CurrentUser.DisplayName;
         Coffee.UpdatedById = _currentLocalState.CurrentUser.Id;
         Coffee.DateUpdated = DateTime.Now;
@@ -983,7 +982,7 @@ namespace ZalroDex.Operation.ViewModels.CoffeeViewModels
       // Creates the collaborator list when it is missing, so the first add does not fail.
       if( Coffee.Collaborators == null )
       {
-        Coffee.Collaborators = new List<CoffeeProducer>();
+        Coffee.Collaborators = new List<BeverageProducer>();
       }
       Coffee.Collaborators.Add( CollaboratingCoffeeProducer );
       OnPropertyChanged( () => Coffee );
@@ -991,7 +990,7 @@ namespace ZalroDex.Operation.ViewModels.CoffeeViewModels
 
     private void ClearCollaborators()
     {
-      Coffee.Collaborators = new List<CoffeeProducer>();
+      Coffee.Collaborators = new List<BeverageProducer>();
       OnPropertyChanged( () => Coffee );
     }
   }

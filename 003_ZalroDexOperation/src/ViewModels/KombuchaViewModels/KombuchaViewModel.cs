@@ -328,7 +328,7 @@ namespace ZalroDex.Operation.ViewModels.KombuchaViewModels
         {
             Kombucha = kombucha;
             KombuchaStyle = Kombucha.KombuchaStyle;
-            CollaboratingKombuchaMakers = new ObservableCollection<KombuchaMaker>(kombucha.Collaborators);
+            CollaboratingKombuchaMakers = new ObservableCollection<KombuchaMaker>(kombucha.Collaborators.OfType<KombuchaMaker>());
             CanSave = true;
             // Company data can be managed by a super user, or when the kombucha's producer belongs
             // to the current company.
@@ -425,7 +425,7 @@ namespace ZalroDex.Operation.ViewModels.KombuchaViewModels
                     Kombucha.KombuchaName = Kombucha.KombuchaName.Trim();
                     Kombucha.KombuchaStyle = KombuchaStyle;
                     // A null collaborator collection is saved as an empty list.
-                    Kombucha.Collaborators = CollaboratingKombuchaMakers != null ? CollaboratingKombuchaMakers.ToList() : new List<KombuchaMaker>();
+                    Kombucha.Collaborators = CollaboratingKombuchaMakers != null ? CollaboratingKombuchaMakers.ToList<BeverageProducer>() : new List<BeverageProducer>();
                     Kombucha.UpdatedBy = _currentLocalState.CurrentUser.DisplayName;
                     Kombucha.UpdatedById = _currentLocalState.CurrentUser.Id;
                     Kombucha.DateUpdated = DateTime.Now;
@@ -493,7 +493,7 @@ namespace ZalroDex.Operation.ViewModels.KombuchaViewModels
                                     // transparency.
                                     imageFactory.Load(inStream)
                                         .BackgroundColor(System.Drawing.Color.Transparent)
-                                        .Resize(new ResizeLayer(size, ResizeMode.Pad))
+                                        .Resize(new ResizeLayer(size, ImageProcessor.Imaging.ResizeMode.Pad))
                                         .Format(jsonFormat)
                                         .Save(outStream);
                                 }

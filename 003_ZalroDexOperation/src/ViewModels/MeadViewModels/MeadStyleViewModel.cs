@@ -7,7 +7,6 @@ using ZalroDex.Common.Models.MeadModels;
 using WPF.MVVMFramework.Common;
 using WPF.MVVMFramework.Services.CommonServices;
 using WPF.MVVMFramework.Services.Contracts;
-using WPF.MVVMFramework.ViewModelCommon;
 using WPF.MVVMFramework.ViewModelLocator;
 using ZalroDex.Operation.LocalState;
 using ZalroDex.Services.ServiceInterfaces;

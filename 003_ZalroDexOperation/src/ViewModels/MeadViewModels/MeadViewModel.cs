@@ -334,7 +334,7 @@ namespace ZalroDex.Operation.ViewModels.MeadViewModels
 		{
 			Mead = mead;
             MeadStyle = Mead.MeadStyle;
-			CollaboratingMeaderies = new ObservableCollection<Meadery>(mead.Collaborators);
+			CollaboratingMeaderies = new ObservableCollection<Meadery>(mead.Collaborators.OfType<Meadery>());
 			CanSave = true;
             // Editing rights go to super users, or to users whose current company owns the mead's
             // producer.
@@ -438,7 +438,7 @@ namespace ZalroDex.Operation.ViewModels.MeadViewModels
                     Mead.MeadName = Mead.MeadName.Trim();
                     Mead.MeadStyle = MeadStyle;
                     Mead.Collaborators =
-                        CollaboratingMeaderies != null ? CollaboratingMeaderies.ToList() : new List<Meadery>();
+                        CollaboratingMeaderies != null ? CollaboratingMeaderies.ToList<BeverageProducer>() : new List<BeverageProducer>();
                     Mead.UpdatedBy = _currentLocalState.CurrentUser.DisplayName;
                     Mead.UpdatedById = _currentLocalState.CurrentUser.Id;
                     Mead.DateUpdated = DateTime.Now;

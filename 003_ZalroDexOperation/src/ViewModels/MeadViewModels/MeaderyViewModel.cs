@@ -278,7 +278,7 @@ namespace ZalroDex.Operation.ViewModels.MeadViewModels
                                 // Load, resize, set the format and quality and save an image.
                                 imageFactory.Load(inStream)
                                             .BackgroundColor(Color.Transparent)
-                                            .Resize(new ResizeLayer(size, ResizeMode.Pad))
+                                            .Resize(new ResizeLayer(size, ImageProcessor.Imaging.ResizeMode.Pad))
                                             .Format(format)
                                             .Save(outStream);
                             }

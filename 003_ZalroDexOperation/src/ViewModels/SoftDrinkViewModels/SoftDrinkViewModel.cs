@@ -353,7 +353,7 @@ namespace ZalroDex.Operation.ViewModels.SoftDrinkViewModels
             SoftDrinkStyle = SoftDrink.SoftDrinkStyle;
             // softDrink.Collaborators must be non-null, because the ObservableCollection
             // constructor throws on a null source.
-            CollaboratingSoftDrinkMakers = new ObservableCollection<SoftDrinkMaker>(softDrink.Collaborators);
+            CollaboratingSoftDrinkMakers = new ObservableCollection<SoftDrinkMaker>(softDrink.Collaborators.OfType<SoftDrinkMaker>());
             CanSave = true;
 
             // Super users can manage any drink. Other users can manage only drinks whose producer
@@ -448,7 +448,7 @@ namespace ZalroDex.Operation.ViewModels.SoftDrinkViewModels
                 SoftDrink.SoftDrinkStyle = SoftDrinkStyle;
                 // Collaborators are rebuilt from the editable list, so a null list is saved as an
                 // empty one.
-                SoftDrink.Collaborators = CollaboratingSoftDrinkMakers != null ? CollaboratingSoftDrinkMakers.ToList() : new List<SoftDrinkMaker>();
+                SoftDrink.Collaborators = CollaboratingSoftDrinkMakers != null ? CollaboratingSoftDrinkMakers.ToList<BeverageProducer>() : new List<BeverageProducer>();
                 SoftDrink.UpdatedBy = _currentLocalState.CurrentUser.DisplayName;
                 SoftDrink.UpdatedById = _currentLocalState.CurrentUser.Id;
                 SoftDrink.DateUpdated = DateTime.Now;
@@ -609,7 +609,7 @@ namespace ZalroDex.Operation.ViewModels.SoftDrinkViewModels
             // A drink may arrive with no collaborator list, so one is created before adding.
             if (SoftDrink.Collaborators == null)
             {
-                SoftDrink.Collaborators = new List<SoftDrinkMaker>();
+                SoftDrink.Collaborators = new List<BeverageProducer>();
             }
             SoftDrink.Collaborators.Add(CollaboratingSoftDrinkMaker);
             OnPropertyChanged(() => SoftDrink);
@@ -617,7 +617,7 @@ namespace ZalroDex.Operation.ViewModels.SoftDrinkViewModels
 
         private void ClearCollaborators()
         {
-            SoftDrink.Collaborators = new List<SoftDrinkMaker>();
+            SoftDrink.Collaborators = new List<BeverageProducer>();
             OnPropertyChanged(() => SoftDrink);
         }
     }

@@ -325,7 +325,7 @@ namespace ZalroDex.Operation.ViewModels.WineViewModels
         {
             Wine = wine;
             WineVarietal = new ObservableCollection<VarietalMakeup>(Wine.Varietal);
-            CollaboratingWineries = new ObservableCollection<Winery>(wine.Collaborators);
+            CollaboratingWineries = new ObservableCollection<Winery>(wine.Collaborators.OfType<Winery>());
             CanSave = true;
             // Editing is company-managed for super users, or when the wine's producer belongs to
             // the current company.
@@ -459,7 +459,7 @@ namespace ZalroDex.Operation.ViewModels.WineViewModels
                 // Rows with no varietal name are dropped here, although their percentages were
                 // already counted in the validated total.
                 Wine.Varietal = WineVarietal.Where(wv => !string.IsNullOrEmpty(wv.Varietal)).ToList();
-                Wine.Collaborators = CollaboratingWineries == null ? new List<Winery>() : CollaboratingWineries.ToList();
+                Wine.Collaborators = CollaboratingWineries == null ? new List<BeverageProducer>() : CollaboratingWineries.ToList<BeverageProducer>();
                 Wine.UpdatedBy = _currentLocalState.CurrentUser.DisplayName;
                 Wine.UpdatedById = _currentLocalState.CurrentUser.Id;
                 Wine.DateUpdated = DateTime.Now;

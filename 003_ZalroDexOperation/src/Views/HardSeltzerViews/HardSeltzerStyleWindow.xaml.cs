@@ -1,7 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
 using ZalroDex.Common.Models;
-using ZalroDex.Common.ViewModels;
 
 
 namespace ZalroDex.Operation.Views.HardSeltzerViews

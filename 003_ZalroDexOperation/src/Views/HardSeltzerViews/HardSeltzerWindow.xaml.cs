@@ -2,7 +2,6 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using ZalroDex.Common.Models;
-using ZalroDex.Common.ViewModels;
 
 
 namespace ZalroDex.Operation.Views.HardSeltzerViews

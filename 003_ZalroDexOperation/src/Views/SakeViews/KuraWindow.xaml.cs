@@ -1,13 +1,8 @@
 using System.Windows;
 using System.Windows.Controls;
 using Telerik.Windows.Controls;
-using ZalroDex.BeverageLogic.BeverageTypes;
-using ZalroDex.Operation.DataAccessLayer;
 using ZalroDex.Operation.ViewModels;
-using ZalroDex.Operation.Widgets;
 using ZalroDex.Services;
-using ZalroDex.Common.BeverageData;
-using ZalroDex.Common.CanopyAccessData;
 using ZalroDex.Common.Models;
 
 namespace ZalroDex.Operation.Views.SakeViews

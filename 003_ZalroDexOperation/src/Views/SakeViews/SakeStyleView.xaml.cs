@@ -1,15 +1,10 @@
 using System.Windows;
 using System.Windows.Controls;
-using ZalroDex.BeverageLogic.BeverageTypes;
-using ZalroDex.Common.BeverageData;
-using ZalroDex.Common.CanopyAccessData;
 using ZalroDex.Common.Models;
-using ZalroDex.Operation.DataAccessLayer;
 using ZalroDex.Operation.Models;
 using ZalroDex.Operation.ViewModels;
 using ZalroDex.Services;
 using Telerik.Windows.Controls;
-using WPF.MVVMFramework.Controls;
 
 namespace ZalroDex.Operation.Views.SakeViews
 {

@@ -1,11 +1,6 @@
 using System.Windows;
-using ZalroDex.BeverageLogic.BeverageTypes;
-using ZalroDex.Common.BeverageData;
-using ZalroDex.Common.CanopyAccessData;
 using ZalroDex.Common.Models;
-using ZalroDex.Operation.DataAccessLayer;
 using ZalroDex.Operation.ViewModels;
-using ZalroDex.Operation.Widgets;
 using ZalroDex.Services;
 
 namespace ZalroDex.Operation.Views.SakeViews

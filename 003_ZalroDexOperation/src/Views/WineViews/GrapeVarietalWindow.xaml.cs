@@ -1,12 +1,7 @@
 using System.Windows;
-using ZalroDex.BeverageLogic.BeverageTypes;
-using ZalroDex.Common.BeverageData;
-using ZalroDex.Common.CanopyAccessData;
 using ZalroDex.Common.Models;
-using ZalroDex.Operation.DataAccessLayer;
 using ZalroDex.Operation.Models;
 using ZalroDex.Services;
-using ZalroDex.Operation.Widgets;
 
 namespace ZalroDex.Operation.Views.WineViews
 {

@@ -1,14 +1,9 @@
 using System;
 using System.Windows;
 using System.Windows.Controls;
-using ZalroDex.BeverageLogic.BeverageTypes;
-using ZalroDex.Common.BeverageData;
-using ZalroDex.Common.CanopyAccessData;
 using ZalroDex.Common.Models;
-using ZalroDex.Operation.DataAccessLayer;
 using ZalroDex.Operation.ViewModels;
 using ZalroDex.Services;
-using WPF.MVVMFramework.Controls;
 
 namespace ZalroDex.Operation.Views.WineViews
 {
