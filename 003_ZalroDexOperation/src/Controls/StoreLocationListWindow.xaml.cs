@@ -61,5 +61,10 @@ namespace ZalroDex.Operation.Controls
 			if (PropertyChanged != null) PropertyChanged(this, new PropertyChangedEventArgs(propertyInfo.Name));
 		}
 		public event PropertyChangedEventHandler PropertyChanged;
+
+		private void OKButton_OnClick(object sender, RoutedEventArgs e)
+		{
+			DialogResult = true;
+		}
 	}
 }

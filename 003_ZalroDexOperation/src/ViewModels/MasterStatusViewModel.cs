@@ -255,7 +255,7 @@ namespace ZalroDex.Operation.ViewModels
                     StoreLocation locationMatch = filteredStoreLocations.FirstOrDefault(l => l.CompanyId == locationWithIssue.CompanyId && l.LocationId == locationWithIssue.LocationId);
                     if (locationMatch != null)
                     {
-                        locationMatch.HasIssue = true;
+                        locationMatch.HasIssue = locationWithIssue.HasIssue;
                     }
                 }
                 if (_currentLocalState.CurrentUser.CanManageLocations || _currentLocalState.CurrentUser.IsSuperUser)
@@ -297,7 +297,7 @@ namespace ZalroDex.Operation.ViewModels
                     // Issues for companies not in the loaded list are ignored.
                     Company companyMatch = _initialCompanyList.FirstOrDefault(c => c.Id == locationWithIssue.CompanyId);
                     if (companyMatch != null)
-                        companyMatch.HasIssue = true;
+                        companyMatch.HasIssue = (IssueLevel)Math.Max((int)companyMatch.HasIssue, (int)locationWithIssue.HasIssue);
                 }
 
                 // Every "The " is removed for sorting, not just a leading one: "The Tap Room"

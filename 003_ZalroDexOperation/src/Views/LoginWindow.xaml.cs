@@ -37,7 +37,7 @@ namespace ZalroDex.Operation.Views
         {
             if (e.Key == Key.F2)
             {
-                VisualStateManager.GoToState(mainGrid, "FirstTime", false);
+                VisualStateManager.GoToState(mainGrid, "FirstRun", false);
                 // The switch is done by hand: sign-in fields are collapsed and first-run fields
                 // shown.
                 lblUserName.Visibility = Visibility.Collapsed;

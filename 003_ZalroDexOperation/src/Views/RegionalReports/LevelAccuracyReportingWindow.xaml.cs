@@ -1,7 +1,4 @@
-using System.Windows;using ZalroDex.BeverageLogic.Profitability;
-using ZalroDex.Common.BeverageData;
-using ZalroDex.Common.CanopyAccessData;
-using ZalroDex.Operation.DataAccessLayer;
+using System.Windows;
 using ZalroDex.Operation.ViewModels;
 
 namespace ZalroDex.Operation.Views.RegionalReports
