@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using ZalroDex.Common.Classes;
 using ZalroDex.Common.Models;
 using ZalroDex.Common.Models.SakeModels;
 using ZalroDex.Operation.Models;

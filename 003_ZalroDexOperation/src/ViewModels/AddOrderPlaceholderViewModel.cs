@@ -30,7 +30,6 @@ using System.Linq;
 using System.Collections.ObjectModel;
 using System.Windows.Input;
 using System.Windows.Controls;
-using RestSharp;
 using Telerik.Windows.Controls;
 
 namespace ZalroDex.Operation.ViewModels

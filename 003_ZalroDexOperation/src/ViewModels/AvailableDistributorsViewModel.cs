@@ -11,7 +11,6 @@ using WPF.MVVMFramework.Services.CommonServices;
 using System.IO;
 using log4net.Config;
 using ZalroDex.Services.ServiceInterfaces;
-using ZalroDex.Services.Common;
 using ZalroDex.Common.Models;
 using ZalroDex.Operation.LocalState;
 using ZalroDex.Operation.Models;

@@ -9,7 +9,6 @@ using System.Xml.Serialization;
 using ZalroDex.Common.Models;
 using ZalroDex.Operation.LocalState;
 using ZalroDex.Operation.Models;
-using ZalroDex.Operation.ViewModels.Common;
 using WPF.MVVMFramework.Common;
 using WPF.MVVMFramework.Services.CommonServices;
 using WPF.MVVMFramework.Services.Contracts;

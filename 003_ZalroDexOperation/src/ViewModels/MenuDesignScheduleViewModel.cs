@@ -15,8 +15,6 @@ using Newtonsoft.Json;
 using System.ComponentModel.Composition;
 using System.IO;
 using ZalroDex.Common.Models;
-using ImageProcessor.Common.Extensions;
-using Telerik.Windows.Controls.Chart;
 using ZalroDex.Operation.Models;
 
 namespace ZalroDex.Operation.ViewModels

@@ -11,7 +11,6 @@ using ZalroDex.Operation.LocalState;
 using ZalroDex.Common;
 using ZalroDex.Operation.Models;
 using ZalroDex.Operation.Views;
-using ZalroDex.Operation.Windows.PreviewWindows;
 using ZalroDex.Services.ServiceInterfaces;
 using Newtonsoft.Json;
 using System.IO;

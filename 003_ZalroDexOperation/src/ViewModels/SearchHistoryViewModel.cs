@@ -13,7 +13,6 @@ using ZalroDex.Common.Models;
 using ZalroDex.Operation.Views;
 using WPF.MVVMFramework.Services.Contracts;
 using System.Windows.Input;
-using Telerik.Windows.Data;
 using System.Runtime.Remoting;
 
 namespace ZalroDex.Operation.ViewModels

@@ -17,9 +17,6 @@ using WPF.MVVMFramework.Services.CommonServices;
 using WPF.MVVMFramework.ViewModelLocator;
 
 using Microsoft.Win32;
-using ZalroDex.Common.Utility;
-using ZalroDex.Common.ViewModels;
-using ZalroDex.Common.Converters;
 
 #endregion
 

@@ -13,12 +13,8 @@ using WPF.MVVMFramework.Services.Contracts;
 using WPF.MVVMFramework.Services.CommonServices;
 using WPF.MVVMFramework.ViewModelLocator;
 
-using ZalroDex.Common.Utility;
-using ZalroDex.Common.ExceptionManager;
 using System.Windows.Controls;
-using ZalroDex.Common.ViewModels;
 using System.Web.UI.WebControls;
-using Telerik.Windows.Controls.Primitives;
 
 #endregion
 

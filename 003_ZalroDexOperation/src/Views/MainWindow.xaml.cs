@@ -6,17 +6,13 @@ using System.Windows;
 using System.Windows.Controls;
 using ZalroDex.Common.Models;
 using Microsoft.Web.WebView2.Core;
-using ZalroDex.Operation.Control;
 using ZalroDex.Services;
 using ZalroDex.Operation.Controls;
-using ZalroDex.Operation.Controls.DrinkMenuControls;
-using ZalroDex.Operation.Helpers;
 using ZalroDex.Operation.ViewModels;
 using Telerik.Windows.Controls;
 using System.IO;
 using System.Globalization;
 using Telerik.Reporting;
-using Telerik.Reporting.Processing;
 using GridViewColumn = Telerik.Windows.Controls.GridViewColumn;
 using MenuItem = ZalroDex.Common.Models.MenuItem;
 

@@ -1,7 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
 using ZalroDex.Operation.ViewModels;
-using ZalroDex.Operation.Themes;
 using Telerik.Windows.Controls;
 
 namespace ZalroDex.Operation.Views

@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using ZalroDex.Common.Enums;
 using ZalroDex.Common.Models;
-using ZalroDex.Operation.DataTemplates;
 using log4net;
 using log4net.Config;
 using Telerik.Windows.Controls;

@@ -1,6 +1,5 @@
 using System.Windows;
 using Telerik.Reporting;
-using Telerik.Reporting.Processing;
 using ZalroDex.Operation.ViewModels;
 
 namespace ZalroDex.Operation.Views

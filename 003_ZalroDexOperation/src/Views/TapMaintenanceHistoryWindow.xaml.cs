@@ -1,6 +1,5 @@
 using System.Windows;
 using System.Windows.Controls;
-using ZalroDex.Operation.Themes;
 using ZalroDex.Operation.ViewModels;
 using Telerik.Windows.Controls;
 

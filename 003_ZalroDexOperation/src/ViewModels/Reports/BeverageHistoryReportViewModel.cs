@@ -6,7 +6,6 @@ using System.IO;
 using System.Linq;
 using ZalroDex.Common.netfx.System;
 using ZalroDex.Common.Models;
-using ZalroDex.Common.Streams.Schema;
 using WPF.MVVMFramework.Common;
 using ZalroDex.Services.ServiceInterfaces;
 using ZalroDex.Operation.Models;

@@ -1,10 +1,6 @@
 using System.Threading;
 using System.Windows;
-using ZalroDex.BeverageLogic.Profitability;
-using ZalroDex.Common.BeverageData;
-using ZalroDex.Common.CanopyAccessData;
 using ZalroDex.Common.Models;
-using ZalroDex.Operation.DataAccessLayer;
 using ZalroDex.Operation.Models;
 using ZalroDex.Operation.ViewModels;
 using Telerik.Windows.Controls.ChartView;

@@ -1,8 +1,5 @@
 using System.Windows;
-using ZalroDex.Common.BeverageData;
-using ZalroDex.Common.CanopyAccessData;
 using ZalroDex.Common.Models;
-using ZalroDex.Operation.DataAccessLayer;
 using ZalroDex.Operation.ViewModels;
 
 namespace ZalroDex.Operation.Views.RegionalReports
