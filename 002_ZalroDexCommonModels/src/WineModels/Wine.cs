@@ -19,6 +19,7 @@ namespace ZalroDex.Common.Models.WineModels
         {
             Varietal = new List<VarietalMakeup>();
             Collaborators = new List<BeverageProducer>();
+            CultureSpecificWineNames = new Dictionary<string, string>();
         }
 
         public string VinTankId { get; set; }
