@@ -106,7 +106,7 @@ namespace ZalroDex.Operation.ViewModels
             _storeTimeZone = _currentLocalState.StoreLocation.TimeZone;
 
             _dashboardService.CallDashboardGetMethod(string.Format("EventPricingTemplates/{0}/{1}",
-                        _companyId, _locationId), typeof(IEnumerable<EventPricingTemplate>), o => SetEventPricingTemplates(o), "");
+                        _companyId, _locationId), typeof(IEnumerable<EventPricingTemplate>), o => SetEventPricingTemplates((IEnumerable<EventPricingTemplate>)o), "");
         }
 
         /// <summary>

@@ -120,7 +120,7 @@ namespace ZalroDex.Operation.ViewModels
 
 			// Only pages for the current company and location are requested.
 			_dashboardService.CallDashboardGetMethod($"Website/{_companyId}/{_locationId}", typeof(IEnumerable<WebSite>),
-				o => SetWebsitePages(o), "");
+				o => SetWebsitePages((IEnumerable<WebSite>)o), "");
 		}
 		#endregion
 

@@ -471,7 +471,7 @@ namespace ZalroDex.Operation.ViewModels
                 // generated for it.
                 if (CurrentMenuDesignSchedule.Id == null)
                 {
-                    _dashboardService.CallDashboardGetMethodSync(string.Format("MenuDesignSchedules/{0}/{1}", _companyId, _locationId), typeof(IEnumerable<MenuDesignSchedule>), o => SetMenuDesignSchedules(o));
+                    _dashboardService.CallDashboardGetMethodSync(string.Format("MenuDesignSchedules/{0}/{1}", _companyId, _locationId), typeof(IEnumerable<MenuDesignSchedule>), o => SetMenuDesignSchedules((IEnumerable<MenuDesignSchedule>)o));
                 }
                 else
                 {

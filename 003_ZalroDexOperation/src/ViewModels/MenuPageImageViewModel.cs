@@ -198,7 +198,7 @@ namespace ZalroDex.Operation.ViewModels
         if (CurrentMenuPageImage.Id == null)
         {
           _dashboardService.CallDashboardGetMethodSync($"MenuPageImages/{_companyId}/{_locationId}", typeof(IEnumerable<MenuPageImage>),
-              (o) => { SetMenuPageImages(o); });
+              (o) => { SetMenuPageImages((IEnumerable<MenuPageImage>)o); });
 
         }
       }

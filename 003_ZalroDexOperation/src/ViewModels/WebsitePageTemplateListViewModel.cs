@@ -116,7 +116,7 @@ namespace ZalroDex.Operation.ViewModels
 			// Templates are requested without company or location ids, unlike the store's own
 			// pages.
 			_dashboardService.CallDashboardGetMethod($"WebsiteTemplates", typeof(IEnumerable<WebSite>),
-				o => SetWebsiteTemplates(o), "");
+				o => SetWebsiteTemplates((IEnumerable<WebSite>)o), "");
 		}
 		#endregion
 

@@ -113,7 +113,7 @@ namespace ZalroDex.Operation.ViewModels
 			CurrentUserRole = _currentLocalState.CurrentUserRole;
 
 			_dashboardService.CallDashboardGetMethodSync("WhatsNew", typeof(string),
-				o => SetWhatsNew(o));
+				o => SetWhatsNew((string)o));
 		}
 		#endregion
 
