@@ -316,9 +316,7 @@ namespace ZalroDex.Operation.ViewModels.CiderViewModels
             {
                 if (_selectedCiderStyle.Id != null)
                 {
-                    // This assigns Cider.CiderStyle only. SaveCider later copies the CiderStyle
-                    // property over it.
-                    Cider.CiderStyle = _selectedCiderStyle;
+                    CiderStyle = _selectedCiderStyle;
                 }
                 else
                 {
@@ -327,7 +325,7 @@ namespace ZalroDex.Operation.ViewModels.CiderViewModels
                     var matchingStyle = Styles.LastOrDefault(s => s.StyleName == _selectedCiderStyle.StyleName);
                     if (matchingStyle != null)
                     {
-                        Cider.CiderStyle = matchingStyle;
+                        CiderStyle = matchingStyle;
                     }
                 }
                 OnPropertyChanged(()=>Cider);
@@ -343,6 +341,8 @@ namespace ZalroDex.Operation.ViewModels.CiderViewModels
         [MediatorMessageSink("selectbeverageproducerCider", ParameterType = typeof(Cidery))]
         public void GotoCidery(Cidery cidery)
         {
+            // Once a cider is open, this message comes from this editor's own New/Edit Cidery.
+            if (Cider != null) return;
             Cidery = cidery;
             Cider = new Cider
             {

@@ -281,6 +281,7 @@ namespace ZalroDex.Operation.ViewModels.CoffeeViewModels
       {
         _coffeeStyle = value;
         OnPropertyChanged( () => CoffeeStyle );
+        StyleEditingAllowed = CoffeeStyle != null && !CoffeeStyle.LockedForEditing;
       }
     }
 
@@ -481,7 +482,7 @@ namespace ZalroDex.Operation.ViewModels.CoffeeViewModels
       {
         if( _selectedCoffeeStyle.Id != null )
         {
-          Coffee.CoffeeStyle = _selectedCoffeeStyle;
+          CoffeeStyle = _selectedCoffeeStyle;
         }
         else
         {
@@ -513,6 +514,8 @@ namespace ZalroDex.Operation.ViewModels.CoffeeViewModels
       ParameterType = typeof( CoffeeProducer ) )]
     public void GotoCoffeeProducer( CoffeeProducer coffeeProducer )
     {
+      // Once a coffee is open, this message comes from this editor's own New/Edit producer.
+      if( Coffee != null ) return;
       CoffeeProducer = coffeeProducer;
 
       // A new coffee is stamped with the current user and time, and is tied to the producer chosen
@@ -875,8 +878,7 @@ namespace ZalroDex.Operation.ViewModels.CoffeeViewModels
 
     private void EditCoffeeStyle()
     {
-      var coffeeStyle = CoffeeStyles.FirstOrDefault(
-        gv => gv.StyleName == SelectedCoffeeVarietal.Varietal );
+      var coffeeStyle = CoffeeStyle;
       if( coffeeStyle != null )
       {
         _coffeeStyleWindow = new CoffeeStyleWindow();
@@ -933,6 +935,14 @@ namespace ZalroDex.Operation.ViewModels.CoffeeViewModels
       StyleEditingAllowed = _selectedCoffeeStyle != null &&
                             !_selectedCoffeeStyle.LockedForEditing;
       GetStyles( true );
+    }
+
+    [MediatorMessageSink(
+      "updatebeveragestyle", ParameterType = typeof( CoffeeVarietal ) )]
+    public void VarietalUpdated( CoffeeVarietal coffeeVarietal )
+    {
+      // Reloads the varietal list so a new or renamed varietal shows up.
+      GetVarietals( true );
     }
 
     [MediatorMessageSink(

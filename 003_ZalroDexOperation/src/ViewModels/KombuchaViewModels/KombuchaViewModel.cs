@@ -281,7 +281,7 @@ namespace ZalroDex.Operation.ViewModels.KombuchaViewModels
             {
                 if(_selectedKombuchaStyle.Id != null)
                 {
-                    Kombucha.KombuchaStyle = _selectedKombuchaStyle;
+                    KombuchaStyle = _selectedKombuchaStyle;
                 }
                 else
                 {
@@ -291,7 +291,7 @@ namespace ZalroDex.Operation.ViewModels.KombuchaViewModels
                     var mbs = Styles.LastOrDefault(s => s.StyleName == _selectedKombuchaStyle.StyleName);
                     if(mbs != null)
                     {
-                        Kombucha.KombuchaStyle = mbs;
+                        KombuchaStyle = mbs;
                     }
                 }
                 OnPropertyChanged(() => Kombucha);
@@ -305,6 +305,8 @@ namespace ZalroDex.Operation.ViewModels.KombuchaViewModels
         [MediatorMessageSink("selectbeverageproducerKombucha", ParameterType = typeof(KombuchaMaker))]
         public void GotoKombuchaMaker(KombuchaMaker kombuchaMaker)
         {
+            // Once a kombucha is open, this message comes from this editor's own New/Edit maker.
+            if (Kombucha != null) return;
             KombuchaMaker = kombuchaMaker;
             // A new kombucha starts with an empty attribute list and the current user as the one
             // who added it.
@@ -337,9 +339,8 @@ namespace ZalroDex.Operation.ViewModels.KombuchaViewModels
 
         private void GetKombuchaMakers(bool updateKombuchaMaker)
         {
-            // The maker list is requested through the "Breweries" endpoint and passed on the same
-            // way as the styles.
-            _dashboardService.CallDashboardGetMethod("Breweries", typeof(IEnumerable<KombuchaMaker>), o => SetKombuchaMakers((dynamic)o, updateKombuchaMaker), "");
+            // The maker list is passed on the same way as the styles.
+            _dashboardService.CallDashboardGetMethod("KombuchaMaker", typeof(IEnumerable<KombuchaMaker>), o => SetKombuchaMakers((dynamic)o, updateKombuchaMaker), "");
         }
 
         private void SetKombuchaMakers(IEnumerable<KombuchaMaker> breweries, bool updateKombuchaMaker)

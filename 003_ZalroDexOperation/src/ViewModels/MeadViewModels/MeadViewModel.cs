@@ -285,14 +285,14 @@ namespace ZalroDex.Operation.ViewModels.MeadViewModels
 					// If Mead style has an id then it is a new style for the mead being edited and needs to be set otherwise we need to find the matching style in the style list
                     if (_selectedMeadStyle.Id != null)
                     {
-                        Mead.MeadStyle = _selectedMeadStyle;
+                        MeadStyle = _selectedMeadStyle;
                     }
                     else
                     {
                         MeadStyle newStyle = Styles.LastOrDefault(s => s.StyleName == _selectedMeadStyle.StyleName);
                         if (newStyle != null)
                         {
-                            Mead.MeadStyle = newStyle;
+                            MeadStyle = newStyle;
                         }
                     }
                     OnPropertyChanged(() => Mead);
@@ -309,6 +309,8 @@ namespace ZalroDex.Operation.ViewModels.MeadViewModels
         [MediatorMessageSink("selectbeverageproducerMead", ParameterType = typeof(Meadery))]
         public void GotoMeadery(Meadery meadery)
         {
+            // Once a mead is open, this message comes from this editor's own New/Edit Meadery.
+            if (Mead != null) return;
             Meadery = meadery;
             // A new mead starts with an empty attribute list, and it records the current user and
             // time as its creator.

@@ -300,14 +300,14 @@ namespace ZalroDex.Operation.ViewModels.SoftDrinkViewModels
                 // sharing a name, LastOrDefault picks the one the service returned last.
                 if (_selectedSoftDrinkStyle.Id != null)
                 {
-                    SoftDrink.SoftDrinkStyle = _selectedSoftDrinkStyle;
+                    SoftDrinkStyle = _selectedSoftDrinkStyle;
                 }
                 else
                 {
                     var softDrink = Styles.LastOrDefault(s => s.StyleName == _selectedSoftDrinkStyle.StyleName);
                     if (softDrink != null)
                     {
-                        SoftDrink.SoftDrinkStyle = softDrink;
+                        SoftDrinkStyle = softDrink;
                     }
                 }
 
@@ -325,6 +325,8 @@ namespace ZalroDex.Operation.ViewModels.SoftDrinkViewModels
         [MediatorMessageSink("selectbeverageproducerSoft Drink", ParameterType = typeof(SoftDrinkMaker))]
         public void GotoSoftDrinkMaker(SoftDrinkMaker softDrinkMaker)
         {
+            // Once a soft drink is open, this message comes from this editor's own New/Edit maker.
+            if (SoftDrink != null) return;
             SoftDrinkMaker = softDrinkMaker;
             // A new drink starts with an empty attribute list and records the current user and the
             // local time as its creator.
@@ -363,7 +365,7 @@ namespace ZalroDex.Operation.ViewModels.SoftDrinkViewModels
 
         private void GetSoftDrinkMakers(bool updateSoftDrinkMaker)
         {
-            _dashboardService.CallDashboardGetMethod("SoftDrinkMakers", typeof(IEnumerable<SoftDrinkMaker>),
+            _dashboardService.CallDashboardGetMethod("SoftDrinkMaker", typeof(IEnumerable<SoftDrinkMaker>),
                 o => SetSoftDrinkMakers((IEnumerable<SoftDrinkMaker>)o, updateSoftDrinkMaker), "");
         }
 

@@ -298,6 +298,8 @@ namespace ZalroDex.Operation.ViewModels.WineViewModels
         [MediatorMessageSink("selectbeverageproducerWine", ParameterType = typeof(Winery))]
         public void GotoWinery(Winery winery)
         {
+            // Once a wine is open, this message comes from this editor's own New/Edit Winery.
+            if (Wine != null) return;
             Winery = winery;
             // A new wine takes its location fields from the winery it is created under.
             var wine = new Wine() {Winery = Winery, Country = Winery.Country, CountryId = Winery.CountryId,
