@@ -1,5 +1,6 @@
 using System;
 using MongoDB.Bson.Serialization.Attributes;
+using MongoDB.Bson.Serialization.IdGenerators;
 
 namespace ZalroDex.Common.Models
 {
@@ -9,6 +10,8 @@ namespace ZalroDex.Common.Models
     [BsonIgnoreExtraElements]
     public class ItemSale
     {
+        [BsonId(IdGenerator = typeof(StringObjectIdGenerator))]
+        public string Id { get; set; }
         public DateTime DateSold { get; set; }
         public double Size { get; set; }
         public string DisplaySize { get; set; }
