@@ -11,6 +11,7 @@ using log4net.Config;
 
 using ZalroDex.Common.Models;
 using ZalroDex.Operation.LocalState;
+using ZalroDex.Operation.Utilities;
 using ZalroDex.Operation.Views;
 using ZalroDex.Services.ServiceInterfaces;
 
@@ -53,6 +54,8 @@ namespace ZalroDex.Operation.ViewModels
             WhatsNewCommand = new DelegateCommand(WhatsNew);
             LogOutCommand = new DelegateCommand(LogOut);
             ExitCommand = new DelegateCommand(Exit);
+            EditBeverageCommand = new DelegateCommand(EditBeverage);
+            NewBeverageCommand = new DelegateCommand(NewBeverage);
         }
 
         /// <summary>
@@ -62,6 +65,14 @@ namespace ZalroDex.Operation.ViewModels
         public DelegateCommand WhatsNewCommand { get; set; }
         public DelegateCommand LogOutCommand { get; set; }
         public DelegateCommand ExitCommand { get; set; }
+        public DelegateCommand EditBeverageCommand { get; set; }
+        public DelegateCommand NewBeverageCommand { get; set; }
+
+        /// <summary>
+        /// The row last selected in any of the grids; its beverage is the one the beverage
+        /// editor opens.
+        /// </summary>
+        public MenuItem SelectedMenuItem { get; set; }
 
         public StoreLocation StoreLocation
         {
@@ -156,6 +167,18 @@ namespace ZalroDex.Operation.ViewModels
         [MediatorMessageSink("updatebottlestatus", ParameterType = typeof(bool))]
         public void UpdateBottleStatus(bool update)
         {
+            LoadBottles();
+            LoadBottleQueue();
+        }
+
+        /// <summary>
+        /// A saved beverage shows in every list that holds it.
+        /// </summary>
+        [MediatorMessageSink("updatebeverage", ParameterType = typeof(Beverage))]
+        public void BeverageUpdated(Beverage beverage)
+        {
+            LoadTaps();
+            LoadKegQueue();
             LoadBottles();
             LoadBottleQueue();
         }
@@ -329,6 +352,27 @@ namespace ZalroDex.Operation.ViewModels
             var loginWindow = new LoginWindow();
             loginWindow.Show();
             _mediator.NotifyColleagues("logout");
+        }
+
+        private void EditBeverage()
+        {
+            var beverage = SelectedMenuItem?.MenuItemProductDetail?.Beverage;
+            if (beverage != null)
+            {
+                EditWindowFactory.EditBeverage(_mediator, beverage);
+            }
+        }
+
+        /// <summary>
+        /// A new beverage of the selected row's type, from the same producer.
+        /// </summary>
+        private void NewBeverage()
+        {
+            var beverage = SelectedMenuItem?.MenuItemProductDetail?.Beverage;
+            if (beverage != null)
+            {
+                EditWindowFactory.NewBeverage(_mediator, beverage.BeverageType, beverage.BeverageProducer);
+            }
         }
 
         private void Exit()
