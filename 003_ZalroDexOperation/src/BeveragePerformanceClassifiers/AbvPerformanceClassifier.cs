@@ -27,7 +27,7 @@ namespace ZalroDex.Operation.BeveragePerformanceClassifiers
                 BeverageStyle iBeerStyle = _beverageStyleList.First(bs => bs.Id == _selectedStyle.BeverageStyleId);
 
                 // A null or empty category means no category filter.
-                _products = new List<MenuItem>(products.Where(p => (string.IsNullOrEmpty(beverageCategory) || p.MenuItemProductDetail.BeverageCategory == _selectedCategory) && KegIsInStyle(p.MenuItemProductDetail, iBeerStyle)));
+                _products = new List<MenuItem>(products.Where(p => (string.IsNullOrEmpty(beverageCategory) || p.MenuItemProductDetail.BeverageCategory == _selectedCategory) && KegIsInStyle((Keg)p.MenuItemProductDetail, iBeerStyle)));
             }
             else
             {

@@ -23,7 +23,7 @@ namespace ZalroDex.Operation.BeveragePerformanceClassifiers
                 // Needs SetStyleList first. Throws if the selected style id is not in that list.
                 BeerStyle iBeerStyle = this._beerStyleList.First(bs => bs.Id == _selectedStyle.BeverageStyleId);
                 // A null or empty category keeps all categories.
-                this._products = new List<MenuItem>(products.Where(p => p.MenuItemProductDetail.BeverageType == "Beer" && (string.IsNullOrEmpty(beverageCategory) || p.MenuItemProductDetail.BeverageCategory == _selectedCategory)  && KegIsInStyle(p.MenuItemProductDetail, iBeerStyle)));
+                this._products = new List<MenuItem>(products.Where(p => p.MenuItemProductDetail.BeverageType == "Beer" && (string.IsNullOrEmpty(beverageCategory) || p.MenuItemProductDetail.BeverageCategory == _selectedCategory)  && KegIsInStyle((Keg)p.MenuItemProductDetail, iBeerStyle)));
             }
             else
                 this._products = new List<MenuItem>(products.Where(p => p.MenuItemProductDetail.BeverageType == "Beer" && (string.IsNullOrEmpty(beverageCategory) || p.MenuItemProductDetail.BeverageCategory == _selectedCategory)));

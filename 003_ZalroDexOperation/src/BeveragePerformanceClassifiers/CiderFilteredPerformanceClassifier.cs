@@ -25,7 +25,7 @@ namespace ZalroDex.Operation.BeveragePerformanceClassifiers
                 // list.
                 CiderStyle iCiderStyle = this._ciderStyleList.First(bs => bs.Id == _selectedStyle.BeverageStyleId);
                 // A null or empty category matches every category.
-                this._products = new List<MenuItem>(products.Where(p => p.MenuItemProductDetail.BeverageType == "Cider" && (string.IsNullOrEmpty(beverageCategory) || p.MenuItemProductDetail.BeverageCategory == _selectedCategory)  && KegIsInStyle(p.MenuItemProductDetail, iCiderStyle)));
+                this._products = new List<MenuItem>(products.Where(p => p.MenuItemProductDetail.BeverageType == "Cider" && (string.IsNullOrEmpty(beverageCategory) || p.MenuItemProductDetail.BeverageCategory == _selectedCategory)  && KegIsInStyle((Keg)p.MenuItemProductDetail, iCiderStyle)));
             }
             else
                 this._products = new List<MenuItem>(products.Where(p => p.MenuItemProductDetail.BeverageType == "Cider" && (string.IsNullOrEmpty(beverageCategory) || p.MenuItemProductDetail.BeverageCategory == _selectedCategory)));

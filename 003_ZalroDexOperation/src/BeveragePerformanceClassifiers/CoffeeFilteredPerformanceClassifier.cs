@@ -25,8 +25,7 @@ namespace ZalroDex.Operation.BeveragePerformanceClassifiers
                 // that list.
                 var coffeeStyle = _coffeeStyleList.First(bs => bs.Id == styleIdToCheck);
 
-                // The category filter applies only when a style is selected. A null or empty
-                // category matches every category.
+                // A null or empty category matches every category.
                 _products = new List<MenuItem>(products.Where(p =>
                     p.MenuItemProductDetail.BeverageType == "Coffee" &&
                     (string.IsNullOrEmpty(beverageCategory) || (p.MenuItemProductDetail.BeverageCategory == _selectedCategory)) &&
@@ -34,8 +33,8 @@ namespace ZalroDex.Operation.BeveragePerformanceClassifiers
             }
             else
             {
-                // With no style selected, every coffee is kept and beverageCategory is ignored.
-                _products = new List<MenuItem>(products.Where(p => p.MenuItemProductDetail.BeverageType == "Coffee"));
+                // With no style selected, every coffee in the category is kept.
+                _products = new List<MenuItem>(products.Where(p => p.MenuItemProductDetail.BeverageType == "Coffee" && (string.IsNullOrEmpty(beverageCategory) || p.MenuItemProductDetail.BeverageCategory == _selectedCategory)));
             }
 
             // One row per FullBeverageName, so the same name from different categories falls into

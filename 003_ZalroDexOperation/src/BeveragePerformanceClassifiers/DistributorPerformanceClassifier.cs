@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reactive.Linq;
 using ZalroDex.Common.Models;
 using ZalroDex.Operation.Models;
 
@@ -34,7 +33,7 @@ namespace ZalroDex.Operation.BeveragePerformanceClassifiers
 				var iBeerStyle = _beverageStyleList.First(bs => bs.Id == _selectedStyle.BeverageStyleId);
 				// Every keg here needs a Beverage with a BeverageStyle, since KegIsInStyle reads
 				// both without a null check.
-				_products = new List<MenuItem>(products.Where(p => (string.IsNullOrEmpty(beverageCategory) || p.MenuItemProductDetail.BeverageCategory == _selectedCategory) && KegIsInStyle(p.MenuItemProductDetail, iBeerStyle)));
+				_products = new List<MenuItem>(products.Where(p => (string.IsNullOrEmpty(beverageCategory) || p.MenuItemProductDetail.BeverageCategory == _selectedCategory) && KegIsInStyle((Keg)p.MenuItemProductDetail, iBeerStyle)));
 			}
 			else 
 				_products = new List<MenuItem>(products.Where(p => string.IsNullOrEmpty(beverageCategory) || p.MenuItemProductDetail.BeverageCategory == _selectedCategory));

@@ -93,7 +93,7 @@ namespace ZalroDex.Operation.BeveragePerformanceClassifiers
 				var iHardSeltzerStyle = HardSeltzerStyle;
 				// This matches the keg's own style or any ancestor, so a keg in a grandchild style
 				// is counted under its child line.
-				var productsInHardSeltzerStyle = _products.Where(p => KegIsInStyle(p.MenuItemProductDetail, iHardSeltzerStyle)).ToList();
+				var productsInHardSeltzerStyle = _products.Where(p => KegIsInStyle((Keg)p.MenuItemProductDetail, iHardSeltzerStyle)).ToList();
 				if (productsInHardSeltzerStyle.Count > 0)
 				{
 					var reportItem = new ReportItem
@@ -132,7 +132,7 @@ namespace ZalroDex.Operation.BeveragePerformanceClassifiers
 			// _products only when enumerated.
 			var detailHardSeltzerStyle = _HardSeltzerStyleList.FirstOrDefault(b => b.StyleName == selectionCriteria);
 			// KegIsInStyle will handle case where the keg does not have an explicit Hard Seltzer style
-			return (_products.Where(p => KegIsInStyle(p.MenuItemProductDetail, detailHardSeltzerStyle)));
+			return (_products.Where(p => KegIsInStyle((Keg)p.MenuItemProductDetail, detailHardSeltzerStyle)));
 		}
 
 		// No need to set beverage list (not needed for Hard Seltzer)

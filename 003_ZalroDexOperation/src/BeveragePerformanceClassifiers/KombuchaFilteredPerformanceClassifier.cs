@@ -33,7 +33,7 @@ namespace ZalroDex.Operation.BeveragePerformanceClassifiers
             }
             else
             {
-                _products = new List<MenuItem>(products.Where(p => p.MenuItemProductDetail.BeverageType == "Kombucha"));
+                _products = new List<MenuItem>(products.Where(p => p.MenuItemProductDetail.BeverageType == "Kombucha" && (string.IsNullOrEmpty(beverageCategory) || p.MenuItemProductDetail.BeverageCategory == _selectedCategory)));
             }
 
             // Products sharing a FullBeverageName merge into one averaged row with no

@@ -48,7 +48,7 @@ namespace ZalroDex.Operation.BeveragePerformanceClassifiers
 			}
 			else
 			{
-				_products = new List<MenuItem>(products.Where(p => p.MenuItemProductDetail.BeverageType == "Mead"));
+				_products = new List<MenuItem>(products.Where(p => p.MenuItemProductDetail.BeverageType == "Mead" && (string.IsNullOrEmpty(beverageCategory) || p.MenuItemProductDetail.BeverageCategory == _selectedCategory)));
 			}
 
 			// One bar per FullBeverageName, so kegs of the same mead are averaged together.

@@ -36,9 +36,8 @@ namespace ZalroDex.Operation.BeveragePerformanceClassifiers
             }
             else
             {
-                // Without a selected style, every sake item is kept and the category is not
-                // applied.
-                _products = new List<MenuItem>(products.Where(p => p.MenuItemProductDetail.BeverageType == "Sake"));
+                // Without a selected style, every sake item in the category is kept.
+                _products = new List<MenuItem>(products.Where(p => p.MenuItemProductDetail.BeverageType == "Sake" && (string.IsNullOrEmpty(beverageCategory) || p.MenuItemProductDetail.BeverageCategory == _selectedCategory)));
             }
 
             // Rows are grouped by FullBeverageName and leave ClassifierId unset. Per-hour values

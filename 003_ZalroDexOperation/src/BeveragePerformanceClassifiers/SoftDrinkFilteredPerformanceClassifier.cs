@@ -25,7 +25,7 @@ namespace ZalroDex.Operation.BeveragePerformanceClassifiers
             _selectedStyle = beverageStyleTreeItem;
             _selectedCategory = beverageCategory;
 
-            // With no style selected, only the beverage type filters. The category and the null
+            // With no style selected, the beverage type and the category filter. The null
             // checks on beverage and style are skipped.
             if (_selectedStyle != null)
             {
@@ -34,11 +34,11 @@ namespace ZalroDex.Operation.BeveragePerformanceClassifiers
                 SoftDrinkStyle iSoftDrinkStyle = _softDrinkStyleList.First(bs => bs.Id == _selectedStyle.BeverageStyleId);
                 // The null checks come first because KegIsInStyle casts Beverage to SoftDrink and
                 // reads its style unchecked.
-                _products = new List<MenuItem>(products.Where(p => p.MenuItemProductDetail.BeverageType == "Soft Drink" && (string.IsNullOrEmpty(beverageCategory) || p.MenuItemProductDetail.BeverageCategory == _selectedCategory) && p.MenuItemProductDetail.Beverage != null && ((SoftDrink)p.MenuItemProductDetail.Beverage).SoftDrinkStyle != null && KegIsInStyle(p.MenuItemProductDetail, iSoftDrinkStyle)));
+                _products = new List<MenuItem>(products.Where(p => p.MenuItemProductDetail.BeverageType == "Soft Drink" && (string.IsNullOrEmpty(beverageCategory) || p.MenuItemProductDetail.BeverageCategory == _selectedCategory) && p.MenuItemProductDetail.Beverage != null && ((SoftDrink)p.MenuItemProductDetail.Beverage).SoftDrinkStyle != null && KegIsInStyle((Keg)p.MenuItemProductDetail, iSoftDrinkStyle)));
             }
             else
             {
-                _products = new List<MenuItem>(products.Where(p => p.MenuItemProductDetail.BeverageType == "Soft Drink"));
+                _products = new List<MenuItem>(products.Where(p => p.MenuItemProductDetail.BeverageType == "Soft Drink" && (string.IsNullOrEmpty(beverageCategory) || p.MenuItemProductDetail.BeverageCategory == _selectedCategory)));
             }
             // Groups are never empty, so Average cannot throw. Per-hour figures scale by 60:
             // income 30 over TimeOn 120 gives 15. A zero TimeOn, or a missing KegPrice for profit,

@@ -70,7 +70,7 @@ namespace ZalroDex.Operation.BeveragePerformanceClassifiers
             {
                 // KegIsInStyle matches the style and all its descendants, so each child row covers
                 // its whole subtree.
-                List<MenuItem> childStyleProducts = _products.Where(p => KegIsInStyle(p.MenuItemProductDetail, iSoftDrinkStyle)).ToList();             
+                List<MenuItem> childStyleProducts = _products.Where(p => KegIsInStyle((Keg)p.MenuItemProductDetail, iSoftDrinkStyle)).ToList();             
                 // Skipping empty styles also keeps Average from throwing on an empty list.
                 if (childStyleProducts.Count > 0)
                 {
@@ -104,7 +104,7 @@ namespace ZalroDex.Operation.BeveragePerformanceClassifiers
                 // The name must belong to a listed style. With no match the style is null and
                 // KegIsInStyle throws on its Id.
                 SoftDrinkStyle detailSoftDrinkStyle = _softDrinkStyleList.FirstOrDefault(b => b.StyleName == selectionCriteria);
-                return _products.Where(p => KegIsInStyle(p.MenuItemProductDetail, detailSoftDrinkStyle));
+                return _products.Where(p => KegIsInStyle((Keg)p.MenuItemProductDetail, detailSoftDrinkStyle));
             }
         }
 

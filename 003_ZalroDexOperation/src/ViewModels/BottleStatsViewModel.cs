@@ -235,6 +235,8 @@ namespace ZalroDex.Operation.ViewModels
         private void BeverageHistory()
         {
             var rw = new BeverageHistoryReportWindow();
+            // The history report reads the beverage of the keg it is sent.
+            _mediator.NotifyColleagues("selectbeverageforreport", new Keg { Beverage = BottleSupply.Beverage });
             // Modal: blocks this screen until the report window closes.
             rw.ShowDialog();
         }

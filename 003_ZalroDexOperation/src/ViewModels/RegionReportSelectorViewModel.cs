@@ -49,10 +49,11 @@ namespace ZalroDex.Operation.ViewModels
             SalesSummaryReportCommand = new DelegateCommand(SalesSummaryReport);
 
             // Setting TimePeriod through the property also sets IsCustomDate to false.
-            TimePeriod = ReportTimePeriods.MonthToDate;
+            TimePeriod = ReportTimePeriods.TheMonth;
             StartDate = DateTime.Now;
             EndDate = DateTime.Now;
-
+            DayStartsTime = DateTime.Today;
+            DayEndsTime = DateTime.Today.AddDays(1).AddSeconds(-1);
         }
         public DelegateCommand BeveragePerformanceReportsCommand { get; set; }
         public DelegateCommand SalesComparisonReportCommand { get; set; }
@@ -89,9 +90,9 @@ namespace ZalroDex.Operation.ViewModels
             {
                 _timePeriod = value;
                 OnPropertyChanged(() => TimePeriod);
-                // IsCustomDate always follows TimePeriod. It is true only for CustomDateRange, so
+                // IsCustomDate always follows TimePeriod. It is true only for Custom, so
                 // it must not be set on its own.
-                IsCustomDate = _timePeriod == ReportTimePeriods.CustomDateRange;
+                IsCustomDate = _timePeriod == ReportTimePeriods.Custom;
             }
         }
 
@@ -182,8 +183,8 @@ namespace ZalroDex.Operation.ViewModels
 
         private void InventoryReport()
         {
-            // This window is sent only the dates, with no region message.
             var reports = new InventoryReportingWindow();
+            _mediator.NotifyColleagues("selectreportregion", SelectedReportRegion);
             reports.Show();
             GetReportTimes();
         }
@@ -191,6 +192,7 @@ namespace ZalroDex.Operation.ViewModels
         private void SalesComparisonReport()
         {
             var reports = new SalesComparisonReportWindow();
+            _mediator.NotifyColleagues("selectreportregion", SelectedReportRegion);
             reports.Show();
             GetReportTimes();
         }
@@ -234,18 +236,18 @@ namespace ZalroDex.Operation.ViewModels
                     endDate = DateTime.Today.AddDays(-1)
                         .AddSeconds(DayEndsTime.TimeOfDay.TotalSeconds).AddDays(DayEndsTime < DayStartsTime ? 1 : 0);
                     break;
-                case ReportTimePeriods.WeekToDate:
+                case ReportTimePeriods.TheWeek:
                     startDate = DateTime.Today.AddDays(-daysSinceMonday)
                         .AddSeconds(DayStartsTime.TimeOfDay.TotalSeconds);
                     endDate = DateTime.Today
                         .AddSeconds(DayEndsTime.TimeOfDay.TotalSeconds).AddDays(DayEndsTime < DayStartsTime ? 1 : 0);
                     break;
-                case ReportTimePeriods.MonthToDate:
+                case ReportTimePeriods.TheMonth:
                     startDate = DateTime.Today.StartOfMonth().AddSeconds(DayStartsTime.TimeOfDay.TotalSeconds);
                     endDate = DateTime.Today
                         .AddSeconds(DayEndsTime.TimeOfDay.TotalSeconds).AddDays(DayEndsTime < DayStartsTime ? 1 : 0);
                     break;
-                case ReportTimePeriods.YearToDate:
+                case ReportTimePeriods.TheYear:
                     startDate = new DateTime(DateTime.Now.Year, 1, 1).AddSeconds(DayStartsTime.TimeOfDay.TotalSeconds);
                     endDate = DateTime.Today
                         .AddSeconds(DayEndsTime.TimeOfDay.TotalSeconds).AddDays(DayEndsTime < DayStartsTime ? 1 : 0);
@@ -270,13 +272,13 @@ namespace ZalroDex.Operation.ViewModels
                     endDate = new DateTime(DateTime.Now.Year - 1, 12, 31)
                         .AddSeconds(DayEndsTime.TimeOfDay.TotalSeconds).AddDays(DayEndsTime < DayStartsTime ? 1 : 0);
                     break;
-                case ReportTimePeriods.AllTime:
-                    // AllTime starts at a fixed 1 January 2000, not at the first recorded data.
+                case ReportTimePeriods.Forever:
+                    // Forever starts at a fixed 1 January 2000, not at the first recorded data.
                     startDate = new DateTime(2000, 1, 1).AddSeconds(DayStartsTime.TimeOfDay.TotalSeconds);
                     endDate = DateTime.Today
                         .AddSeconds(DayEndsTime.TimeOfDay.TotalSeconds).AddDays(DayEndsTime < DayStartsTime ? 1 : 0);
                     break;
-                case ReportTimePeriods.CustomDateRange:
+                case ReportTimePeriods.Custom:
                     // Only the date part of StartDate and EndDate counts; their time of day is
                     // replaced by the day start and end times.
                     startDate = StartDate.Date.AddSeconds(DayStartsTime.TimeOfDay.TotalSeconds);

@@ -17,7 +17,7 @@ namespace ZalroDex.Operation.ViewModels
     /// View model for the report selection screen. It holds the chosen period, the custom dates and
     /// the business-day hours, and it opens the report windows.
     /// </summary>
-    [ViewModelLocator.ExportViewModel("ReportSelectorViewModel")]
+    [WPF.MVVMFramework.ViewModelLocator.ExportViewModel("ReportSelectorViewModel")]
     public class ReportSelectorViewModel : NotifyPropertyChangedBase
     {
         private readonly IDashboardService _dashboardService;
@@ -52,7 +52,7 @@ namespace ZalroDex.Operation.ViewModels
             TrendingBeveragesReportCommand = new DelegateCommand(TrendingBeveragesReport);
 
             // The period is set before the dates, so IsCustomDate starts as false.
-            TimePeriod = Common.Models.Reporting.ReportTimePeriods.ThisMonth;
+            TimePeriod = Common.Models.Reporting.ReportTimePeriods.TheMonth;
             StartDate = DateTime.Now;
             EndDate = DateTime.Now;
             DayStartsTime = DateTime.Today;
@@ -91,8 +91,8 @@ namespace ZalroDex.Operation.ViewModels
                 _timePeriod = value;
                 OnPropertyChanged(() => TimePeriod);
                 // IsCustomDate is derived here whenever the period changes. It is true only for
-                // CustomDates.
-                IsCustomDate = _timePeriod == Common.Models.Reporting.ReportTimePeriods.CustomDates ? true : false;
+                // Custom.
+                IsCustomDate = _timePeriod == Common.Models.Reporting.ReportTimePeriods.Custom ? true : false;
             }
         }
 
@@ -263,7 +263,7 @@ namespace ZalroDex.Operation.ViewModels
 
         /// <summary>
         /// Turns the selected period and the business-day hours into one start/end pair and
-        /// broadcasts it as "selectreportdates". Every period except CustomDates is measured from
+        /// broadcasts it as "selectreportdates". Every period except Custom is measured from
         /// the current date at the time of the call.
         /// </summary>
         private void GetReportTimes()
@@ -284,16 +284,16 @@ namespace ZalroDex.Operation.ViewModels
                     // TimeOfDay.
                     dateEnd = DateTime.Today.AddDays(-1).AddSeconds(DayEndsTime.TimeOfDay.TotalSeconds).AddDays(DayEndsTime < DayStartsTime ? 1 : 0);
                     break;
-                case Common.Models.Reporting.ReportTimePeriods.ThisWeek:
+                case Common.Models.Reporting.ReportTimePeriods.TheWeek:
                     // This week runs from Monday up to today, so on a Monday it covers only today.
                     dateStart = DateTime.Today.AddDays(-daysSinceMonday).AddSeconds(DayStartsTime.TimeOfDay.TotalSeconds);
                     dateEnd = DateTime.Today.AddSeconds(DayEndsTime.TimeOfDay.TotalSeconds).AddDays(DayEndsTime < DayStartsTime ? 1 : 0);
                     break;
-                case Common.Models.Reporting.ReportTimePeriods.ThisMonth:
+                case Common.Models.Reporting.ReportTimePeriods.TheMonth:
                     dateStart = DateTime.Today.StartOfMonth().AddSeconds(DayStartsTime.TimeOfDay.TotalSeconds);
                     dateEnd = DateTime.Today.AddSeconds(DayEndsTime.TimeOfDay.TotalSeconds).AddDays(DayEndsTime < DayStartsTime ? 1 : 0);
                     break;
-                case Common.Models.Reporting.ReportTimePeriods.ThisYear:
+                case Common.Models.Reporting.ReportTimePeriods.TheYear:
                     dateStart = new DateTime(DateTime.Now.Year, 1, 1).AddSeconds(DayStartsTime.TimeOfDay.TotalSeconds);
                     dateEnd = DateTime.Today.AddSeconds(DayEndsTime.TimeOfDay.TotalSeconds).AddDays(DayEndsTime < DayStartsTime ? 1 : 0);
                     break;
@@ -311,13 +311,13 @@ namespace ZalroDex.Operation.ViewModels
                     dateStart = new DateTime(DateTime.Now.Year - 1, 1, 1).AddSeconds(DayStartsTime.TimeOfDay.TotalSeconds);
                     dateEnd = new DateTime(DateTime.Now.Year - 1, 12, 31).AddSeconds(DayEndsTime.TimeOfDay.TotalSeconds).AddDays(DayEndsTime < DayStartsTime ? 1 : 0);
                     break;
-                case Common.Models.Reporting.ReportTimePeriods.AllTime:
+                case Common.Models.Reporting.ReportTimePeriods.Forever:
                     // "All time" starts at a fixed 1 January 2000, shifted to the business-day
                     // start time.
                     dateStart = new DateTime(2000, 1, 1).AddSeconds(DayStartsTime.TimeOfDay.TotalSeconds);
                     dateEnd = DateTime.Today.AddSeconds(DayEndsTime.TimeOfDay.TotalSeconds).AddDays(DayEndsTime < DayStartsTime ? 1 : 0);
                     break;
-                case Common.Models.Reporting.ReportTimePeriods.CustomDates:
+                case Common.Models.Reporting.ReportTimePeriods.Custom:
                     // Only the date part of StartDate and EndDate is used. The times always come
                     // from DayStartsTime and DayEndsTime.
                     dateStart = StartDate.Date.AddSeconds(DayStartsTime.TimeOfDay.TotalSeconds);

@@ -9,8 +9,6 @@ using ZalroDex.Common.Models;
 using ZalroDex.Common.Models.Reporting;
 using ZalroDex.Common.netfx.System;
 using ZalroDex.Operation.LocalState;
-using ZalroDex.Operation.ViewModels.BeerLogo;
-using ZalroDex.Operation.ViewModels.Contracts;
 using ZalroDex.Operation.ViewModels.Reports;
 using ZalroDex.Operation.Views.Reports;
 using ZalroDex.Operations.ReportDefinitions;
@@ -115,7 +113,7 @@ namespace ZalroDex.Operation.ViewModels.RegionalReports
         [MediatorMessageSink("selectreportregion", ParameterType = typeof(ReportRegion))]
         public void GotoRegion(ReportRegion region)
         {
-            _regionId = region.Id;
+            _regionId = region?.Id;
         }
 
         [MediatorMessageSink("selectreportdates", ParameterType = typeof(Tuple<ReportTimePeriods, DateTime, DateTime>))]

@@ -68,7 +68,7 @@ namespace ZalroDex.Operation.ViewModels.RegionalReports
             _locationId = currentLocalState.StoreLocation.LocationId;
             _companyId = currentLocalState.StoreLocation.CompanyId;
 
-            ItemType = ItemTypes.Draft;
+            ItemType = ItemTypes.Tap;
         }
 
         #endregion

@@ -170,9 +170,9 @@ namespace ZalroDex.Operation.ViewModels.WineViewModels
             {
                 _timePeriod = value;
                 OnPropertyChanged(() => TimePeriod);
-                // Only DateRange makes GenerateReport use StartDate and EndDate; every other
+                // Only Custom makes GenerateReport use StartDate and EndDate; every other
                 // period ignores them.
-                IsCustomDate = _timePeriod == ReportTimePeriods.DateRange;
+                IsCustomDate = _timePeriod == ReportTimePeriods.Custom;
             }
         }
 
@@ -365,20 +365,20 @@ namespace ZalroDex.Operation.ViewModels.WineViewModels
 
             switch (TimePeriod)
             {
-                case ReportTimePeriods.MonthToDate:
+                case ReportTimePeriods.TheMonth:
                     reportStartDate = DateTime.Now.StartOfMonth();
                     reportEndDate = DateTime.Today;
                     break;
-                case ReportTimePeriods.YearToDate:
+                case ReportTimePeriods.TheYear:
                     reportStartDate = new DateTime(DateTime.Now.Year, 1, 1);
                     reportEndDate = DateTime.Today;
                     break;
-                case ReportTimePeriods.AllTimeSummary:
+                case ReportTimePeriods.Forever:
                     // All time starts from a fixed early date instead of an open bound.
                     reportStartDate = new DateTime(2000, 1, 1);
                     reportEndDate = DateTime.Today;
                     break;
-                case ReportTimePeriods.DateRange:
+                case ReportTimePeriods.Custom:
                     reportStartDate = StartDate;
                     reportEndDate = EndDate;
                     break;
@@ -429,8 +429,8 @@ namespace ZalroDex.Operation.ViewModels.WineViewModels
                         ClassifierId = SelectedStyle.BeverageStyleId,
                         AverageTimeOn = productsForThisStyle.Average(a => ((Keg)a.MenuItemProductDetail).TimeOn) / 60,
                         AverageGeneratedIncome = productsForThisStyle.Average(a => ((Keg)a.MenuItemProductDetail).GeneratedIncome),
-                        AverageIncomePerHour = productsForThisStyle.Average(a => ((Keg)a.MenuItemProductDetail).TimeOn > 0 ? ((Keg)a.MenuItemProductDetail).GeneratedIncome / ((Keg)a.MenuItemProductDetail).TimeOn : 0), 
-                        AverageProfitPerHour = productsForThisStyle.Average(a => (!(((Keg)a.MenuItemProductDetail).TimeOn > 0) || ((Keg)a.MenuItemProductDetail).KegPrice == null) ? 0 : (((Keg)a.MenuItemProductDetail).GeneratedIncome - ((Keg)a.MenuItemProductDetail).KegPrice.Value) / ((Keg)a.MenuItemProductDetail).TimeOn),
+                        AverageIncomePerHour = productsForThisStyle.Average(a => ((Keg)a.MenuItemProductDetail).TimeOn > 0 ? ((Keg)a.MenuItemProductDetail).GeneratedIncome / ((Keg)a.MenuItemProductDetail).TimeOn * 60 : 0), 
+                        AverageProfitPerHour = productsForThisStyle.Average(a => (!(((Keg)a.MenuItemProductDetail).TimeOn > 0) || ((Keg)a.MenuItemProductDetail).KegPrice == null) ? 0 : (((Keg)a.MenuItemProductDetail).GeneratedIncome - ((Keg)a.MenuItemProductDetail).KegPrice.Value) / ((Keg)a.MenuItemProductDetail).TimeOn * 60),
                         AveragePercentConsumptionBySample = productsForThisStyle.Average(a => ((Keg)a.MenuItemProductDetail).PercentConsumedBySamples.GetValueOrDefault()) * 100
                     };                
                     _unsortedReportItems.Add(reportItem);
@@ -456,8 +456,8 @@ namespace ZalroDex.Operation.ViewModels.WineViewModels
                         ClassifierId = iCiderStyle.Id,
                         AverageTimeOn = productsForThisStyle.Average(a => ((Keg)a.MenuItemProductDetail).TimeOn) / 60,
                         AverageGeneratedIncome = productsForThisStyle.Average(a => ((Keg)a.MenuItemProductDetail).GeneratedIncome),
-                        AverageIncomePerHour = productsForThisStyle.Average(a => ((Keg)a.MenuItemProductDetail).TimeOn > 0 ? ((Keg)a.MenuItemProductDetail).GeneratedIncome / ((Keg)a.MenuItemProductDetail).TimeOn : 0), 
-                        AverageProfitPerHour = productsForThisStyle.Average(a => (!(((Keg)a.MenuItemProductDetail).TimeOn > 0) || ((Keg)a.MenuItemProductDetail).KegPrice == null) ? 0 : (((Keg)a.MenuItemProductDetail).GeneratedIncome - ((Keg)a.MenuItemProductDetail).KegPrice.Value) / ((Keg)a.MenuItemProductDetail).TimeOn),
+                        AverageIncomePerHour = productsForThisStyle.Average(a => ((Keg)a.MenuItemProductDetail).TimeOn > 0 ? ((Keg)a.MenuItemProductDetail).GeneratedIncome / ((Keg)a.MenuItemProductDetail).TimeOn * 60 : 0), 
+                        AverageProfitPerHour = productsForThisStyle.Average(a => (!(((Keg)a.MenuItemProductDetail).TimeOn > 0) || ((Keg)a.MenuItemProductDetail).KegPrice == null) ? 0 : (((Keg)a.MenuItemProductDetail).GeneratedIncome - ((Keg)a.MenuItemProductDetail).KegPrice.Value) / ((Keg)a.MenuItemProductDetail).TimeOn * 60),
                         AveragePercentConsumptionBySample = productsForThisStyle.Average(a => ((Keg)a.MenuItemProductDetail).PercentConsumedBySamples.GetValueOrDefault()) * 100
                     }; 
                     _unsortedReportItems.Add(reportItem);

@@ -1,5 +1,5 @@
 using System.Windows;
-using ZalroDex.Common.Constants;
+using static ZalroDex.Common.Constants;
 using ZalroDex.Operation.ViewModels;
 
 namespace ZalroDex.Operation.Views.RegionalReports

@@ -20,13 +20,13 @@ namespace ZalroDex.Operation.Views.RegionalReports
         /// Set through a binding to the DataContext's WeatherStatus, so it stays null until a
         /// DataContext supplies it.
         /// </summary>
-        public static readonly DependencyProperty WeatherStatusProperty = DependencyProperty.Register("WeatherStatus", typeof(ObservableCollection<WeatherStatus>), typeof(Reports.SalesComparisonReportWindow), new PropertyMetadata(null, OnSalesReportItemChanged));
+        public static readonly DependencyProperty WeatherStatusProperty = DependencyProperty.Register("WeatherStatus", typeof(ObservableCollection<WeatherStatus>), typeof(SalesComparisonReportWindow), new PropertyMetadata(null, OnSalesReportItemChanged));
         public ObservableCollection<WeatherStatus> WeatherStatus
         {
             get { return (ObservableCollection<WeatherStatus>)this.GetValue(WeatherStatusProperty); }
             set { this.SetValue(WeatherStatusProperty, value); }
         }
-        public static readonly DependencyProperty BeverageColorModeProperty = DependencyProperty.Register("BeverageColorMode", typeof(bool), typeof(Reports.SalesComparisonReportWindow), new PropertyMetadata(false, OnSalesReportItemChanged));
+        public static readonly DependencyProperty BeverageColorModeProperty = DependencyProperty.Register("BeverageColorMode", typeof(bool), typeof(SalesComparisonReportWindow), new PropertyMetadata(false, OnSalesReportItemChanged));
         public bool BeverageColorMode
         {
             get { return (bool)this.GetValue(BeverageColorModeProperty); }

@@ -10,6 +10,7 @@ using System.Windows.Media;
 using ZalroDex.Common.Models;
 using ZalroDex.Common.Models.Reporting;
 using ZalroDex.Operation.Utilities;
+using ZalroDex.Utility;
 using ExportUIElement;
 using Telerik.Charting;
 using Telerik.Windows.Controls;
@@ -74,9 +75,9 @@ namespace ZalroDex.Operation.Views.Reports
                     ZIndex = 200
                 };
 
-                // Only the first label definition's format is changed. It shows one decimal with a
+                // The temperature labels show one decimal with a
                 // degree sign, so 23.46 becomes "23.5°".
-                var labelDefinition = series.LabelDefinitions.FirstOrDefault();
+                var labelDefinition = new ChartSeriesLabelDefinition();
                 labelDefinition.Format = "{0:##0.0°}";
 
                 series.LabelDefinitions.Add(labelDefinition);
