@@ -72,7 +72,7 @@ namespace ZalroDex.Operation.Controls
 				{
 					if (LicenseManager.UsageMode == LicenseUsageMode.Runtime)
 					{
-						_exportPdfButton = this.GetNamedDecendent<Button>("exportPDFButton");
+						_exportPdfButton = VisualTree.GetNamedDecendent<Button>(this, "exportPDFButton");
 						if (_exportPdfButton != null)
 						{
 							// Removing the handler before adding it keeps exactly one Click
@@ -82,7 +82,7 @@ namespace ZalroDex.Operation.Controls
 							_exportPdfButton.Click += new RoutedEventHandler(this.ExportPdf);
 						}
 
-						_exportCsvButton = this.GetNamedDecendent<Button>("exportCSVButton");
+						_exportCsvButton = VisualTree.GetNamedDecendent<Button>(this, "exportCSVButton");
 						if (_exportCsvButton != null)
 						{
 							_exportCsvButton.Click -= new RoutedEventHandler(this.ExportCsv);
