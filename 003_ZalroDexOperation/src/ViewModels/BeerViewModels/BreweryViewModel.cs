@@ -88,7 +88,7 @@ namespace ZalroDex.Operation.ViewModels.BeerViewModels
         {
             if (_producers == null) return;
 
-            if (string.IsNullOrEmpty(Brewery.Id) &&
+            if (string.IsNullOrEmpty(Brewery.Id) && !string.IsNullOrWhiteSpace(Brewery.BreweryName) &&
                 _producers.Any(p => p.ProducerName != null && p.ProducerName.ToLowerInvariant() == Brewery.BreweryName.ToLowerInvariant().Trim()))
             {
                 MessageBox.Show("A Brewery with that name already exists", "Brewery", MessageBoxButton.OK, MessageBoxImage.Exclamation);

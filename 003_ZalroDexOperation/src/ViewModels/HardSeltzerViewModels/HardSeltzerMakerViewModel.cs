@@ -88,7 +88,7 @@ namespace ZalroDex.Operation.ViewModels.HardSeltzerViewModels
         {
             if (_producers == null) return;
 
-            if (string.IsNullOrEmpty(HardSeltzerMaker.Id) &&
+            if (string.IsNullOrEmpty(HardSeltzerMaker.Id) && !string.IsNullOrWhiteSpace(HardSeltzerMaker.HardSeltzerMakerName) &&
                 _producers.Any(p => p.ProducerName != null && p.ProducerName.ToLowerInvariant() == HardSeltzerMaker.HardSeltzerMakerName.ToLowerInvariant().Trim()))
             {
                 MessageBox.Show("A Hard Seltzer Maker with that name already exists", "Hard Seltzer Maker", MessageBoxButton.OK, MessageBoxImage.Exclamation);

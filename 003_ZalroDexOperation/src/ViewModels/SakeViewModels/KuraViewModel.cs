@@ -88,7 +88,7 @@ namespace ZalroDex.Operation.ViewModels.SakeViewModels
         {
             if (_producers == null) return;
 
-            if (string.IsNullOrEmpty(Kura.Id) &&
+            if (string.IsNullOrEmpty(Kura.Id) && !string.IsNullOrWhiteSpace(Kura.KuraName) &&
                 _producers.Any(p => p.ProducerName != null && p.ProducerName.ToLowerInvariant() == Kura.KuraName.ToLowerInvariant().Trim()))
             {
                 MessageBox.Show("A Kura with that name already exists", "Kura", MessageBoxButton.OK, MessageBoxImage.Exclamation);
