@@ -70,5 +70,10 @@ namespace ZalroDex.Operation.Controls
         }
 
         public event PropertyChangedEventHandler PropertyChanged;
+
+        private void OKButton_OnClick(object sender, RoutedEventArgs e)
+        {
+            DialogResult = true;
+        }
     }
 }

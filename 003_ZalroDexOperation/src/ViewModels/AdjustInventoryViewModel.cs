@@ -178,9 +178,9 @@ namespace ZalroDex.Operation.ViewModels
             }
 
             //Force On Deck Reload
-            _currentLocalState.TapQueueInitalized = false;
+            _currentLocalState.BottleQueueInitalized = false;
             // This runs even when no item is selected or a post failed. The flag is cleared first
-            // so the refresh reloads the queue.
+            // so the refresh reloads the bottle queue.
             _mediator.NotifyColleagues("updatebottlestatus", true);
         }
     }

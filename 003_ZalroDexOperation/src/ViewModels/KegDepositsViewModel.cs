@@ -191,7 +191,6 @@ namespace ZalroDex.Operation.ViewModels
                         ((Keg)CurrentKeg.MenuItemProductDetail).ShellReturnDate = DateTime.UtcNow;
                         CurrentKeg.LastUpdate = DateTime.UtcNow;
                         _dashboardService.CallDashboardPostMethodSync("MenuItem", CurrentKeg);
-                        KegDepositTotal = KegsToReturn.Sum(kr => ((Keg)kr.MenuItemProductDetail).KegDeposit.GetValueOrDefault());
                         // Kegs whose distributor id is "sd" skip the distributor bookkeeping, and
                         // only the keg record is posted.
                         if (CurrentKeg.MenuItemProductDetail.FromDistributorId != "sd")
@@ -224,6 +223,7 @@ namespace ZalroDex.Operation.ViewModels
                         // stays listed and selected, while the returned flag and dates set above
                         // stay set in memory.
                         KegsToReturn.Remove(CurrentKeg);
+                        KegDepositTotal = KegsToReturn.Sum(kr => ((Keg)kr.MenuItemProductDetail).KegDeposit.GetValueOrDefault());
                     }
                     catch (Exception ex)
                     {

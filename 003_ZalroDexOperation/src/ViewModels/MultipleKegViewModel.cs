@@ -156,6 +156,7 @@ namespace ZalroDex.Operation.ViewModels
                 // reload from local state.
                 _dashboardService.CallDashboardDeleteMethod(String.Format("MenuItem/{0}", this.CurrentKeg.Id));
                 CurrentKegs.Remove(CurrentKeg);
+                CurrentKegsBusy = false;
             }
         }
 

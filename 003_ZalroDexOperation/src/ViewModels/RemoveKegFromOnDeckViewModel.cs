@@ -17,8 +17,8 @@ namespace ZalroDex.Operation.ViewModels
 {
     /// <summary>
     /// Removes a beverage's kegs from the on-deck queue. The item arrives through the
-    /// "selectmenuitem" message, and the OK command logs the action, deactivates every queued keg
-    /// of that beverage and lowers the on-deck count.
+    /// "selectmenuitem" message, and the OK command logs the action, deactivates NumberToRemove
+    /// queued kegs of that beverage and lowers the on-deck count.
     /// </summary>
     [ExportViewModel("RemoveKegFromOnDeckViewModel")]
     public class RemoveKegFromOnDeckViewModel : NotifyPropertyChangedBase
@@ -123,10 +123,9 @@ namespace ZalroDex.Operation.ViewModels
 
                     _dashboardService.CallDashboardPostMethod("ActivityHistory", activityEntry);
 
-                    // mark all kegs of that beverage as "pulled off"
-                    var beveragesToPullOff = _currentLocalState.AllBeveragesInKegQueue.Where(mi => mi.MenuItemProductDetail.Beverage.Id == MenuItem.MenuItemProductDetail.Beverage.Id);
-                    // Every queued keg of the same beverage is pulled off and posted one by one,
-                    // whatever NumberToRemove is.
+                    // mark NumberToRemove kegs of that beverage as "pulled off"
+                    var beveragesToPullOff = _currentLocalState.AllBeveragesInKegQueue.Where(mi => mi.MenuItemProductDetail.Beverage.Id == MenuItem.MenuItemProductDetail.Beverage.Id).Take(NumberToRemove).ToList();
+                    // Each keg pulled off is posted one by one.
                     foreach (var bev in beveragesToPullOff)
                     {
                         bev.DatePulledOff = DateTime.UtcNow;

@@ -288,8 +288,8 @@ namespace ZalroDex.Operation.ViewModels
         }
 
         /// <summary>
-        /// The record is prefilled for the current store location and dated with local time. The
-        /// dialog edits it before anything is saved.
+        /// The record is prefilled for the current store location and dated in UTC, as the day
+        /// counts expect. The dialog edits it before anything is saved.
         /// </summary>
         private void NewMaintenanceRecord()
         {
@@ -299,7 +299,7 @@ namespace ZalroDex.Operation.ViewModels
                 CompanyName = _currentLocalState.StoreLocation.CompanyName,
                 LocationId = _currentLocalState.StoreLocation.LocationId,
                 LocationName = _currentLocalState.StoreLocation.StoreName,
-                MaintenanceDate = DateTime.Now,
+                MaintenanceDate = DateTime.UtcNow,
                 CleanerUsed = "Alkaline",
                 TapsCleaned = new List<string>()
             };

@@ -23,7 +23,7 @@ namespace ZalroDex.Operation.Views
         }
 
         /// <summary>
-        /// registers a key down handler for the window class, including handled key presses
+        /// registers a key down handler on this window, including handled key presses
         /// </summary>
         private void ManageSalesWindow_Loaded(object sender, EventArgs e)
         {
@@ -31,8 +31,7 @@ namespace ZalroDex.Operation.Views
             {
                 // Passing true makes the handler run even after a child such as the grid has
                 // already marked Delete as handled.
-                EventManager.RegisterClassHandler(typeof(ManageSalesWindow), Keyboard.KeyDownEvent,
-                    new KeyEventHandler(ManageSalesWindow_OnKeyDown), true);
+                AddHandler(Keyboard.KeyDownEvent, new KeyEventHandler(ManageSalesWindow_OnKeyDown), true);
                 _deleteKeyCaptured = true;
             }
         }

@@ -18,5 +18,14 @@ namespace ZalroDex.Operation.Views
             // screen top.
             Top = 10;      
         }
+
+        private void CloseWindowTextChanged(object sender, System.Windows.Controls.TextChangedEventArgs e)
+        {
+            // Closes the dialog with a true result once txtCloseWindow reads "True".
+            if (txtCloseWindow.Text == "True" && DialogResult == null)
+            {
+                DialogResult = true;
+            }
+        }
     }
 }

@@ -1,0 +1,92 @@
+using System;
+using System.ComponentModel.Composition;
+using System.IO;
+using System.Windows;
+using ZalroDex.Common.Models;
+using ZalroDex.Operation.LocalState;
+using ZalroDex.Services.ServiceInterfaces;
+using log4net;
+using log4net.Config;
+using WPF.MVVMFramework.Common;
+using WPF.MVVMFramework.Services.CommonServices;
+using WPF.MVVMFramework.Services.Contracts;
+using WPF.MVVMFramework.ViewModelLocator;
+
+namespace ZalroDex.Operation.ViewModels
+{
+    /// <summary>
+    /// Announces last call: the store's open log gets the announcement time and the minutes left,
+    /// which the menus count down ("Closing in N Minutes").
+    /// </summary>
+    [ExportViewModel("CloseBarViewModel")]
+    public class CloseBarViewModel : NotifyPropertyChangedBase
+    {
+        private static readonly ILog Log = LogManager.GetLogger(typeof(CloseBarViewModel));
+
+        private readonly IDashboardService _dashboardService;
+        private readonly IMediator _mediator;
+        private readonly CurrentLocalState _currentLocalState;
+        private int _minutesToClose;
+        private bool _closeWindow;
+
+        [ImportingConstructor]
+        public CloseBarViewModel(IDashboardService dashboardService, IMediator mediator)
+        {
+            XmlConfigurator.Configure(new FileInfo("ZalroDex.Operation.exe.log4net"));
+            _dashboardService = dashboardService;
+            _mediator = mediator;
+            _mediator.Register(this);
+            _currentLocalState = CurrentLocalState.GetCurrentLocalState();
+
+            MinutesToClose = 30;
+            OKCommand = new DelegateCommand(CloseBar);
+        }
+
+        public DelegateCommand OKCommand { get; set; }
+
+        public int MinutesToClose
+        {
+            get { return _minutesToClose; }
+            set
+            {
+                _minutesToClose = value;
+                OnPropertyChanged(() => MinutesToClose);
+            }
+        }
+
+        public bool CloseWindow
+        {
+            get { return _closeWindow; }
+            set
+            {
+                _closeWindow = value;
+                OnPropertyChanged(() => CloseWindow);
+            }
+        }
+
+        private void CloseBar()
+        {
+            var companyId = _currentLocalState.StoreLocation.CompanyId;
+            var locationId = _currentLocalState.StoreLocation.LocationId;
+            try
+            {
+                _dashboardService.CallDashboardGetMethodSync($"StoreLocationLogs/{companyId}/{locationId}", typeof(StoreLocationLog), o =>
+                {
+                    var storeLocationLog = (StoreLocationLog)o ?? new StoreLocationLog { CompanyId = companyId, LocationId = locationId, TimeOpened = DateTime.UtcNow };
+                    storeLocationLog.LastCallAnnounced = DateTime.UtcNow;
+                    storeLocationLog.LastCallInMinutes = MinutesToClose;
+                    storeLocationLog.LastCalledBy = _currentLocalState.CurrentUser.DisplayName;
+                    storeLocationLog.LastCalledById = _currentLocalState.CurrentUser.Id;
+                    _dashboardService.CallDashboardPostMethodSync("StoreLocationLog", storeLocationLog);
+                });
+                CloseWindow = true;
+                CloseWindow = false;
+            }
+            catch (Exception ex)
+            {
+                Log.Error("Error Closing Bar", ex);
+                MessageBox.Show("Error Closing Bar: " + ex.Message, "Error", MessageBoxButton.OK, MessageBoxImage.Hand);
+            }
+        }
+    }
+}
