@@ -56,6 +56,12 @@ namespace ZalroDex.Operation.ViewModels
             ExitCommand = new DelegateCommand(Exit);
             EditBeverageCommand = new DelegateCommand(EditBeverage);
             NewBeverageCommand = new DelegateCommand(NewBeverage);
+            ReportsCommand = new DelegateCommand(() => new ReportSelectorWindow().Show());
+            CiderStyleReportCommand = new DelegateCommand(() => new Views.Reports.CiderStyleReportWindow().Show());
+            SearchHistoryCommand = new DelegateCommand(() => new SearchHistoryWindow().Show());
+            DataExportCommand = new DelegateCommand(() => new DataExportWindow().Show());
+            PosApiUsageCommand = new DelegateCommand(PosApiUsage);
+            BottleStatsCommand = new DelegateCommand(BottleStats);
         }
 
         /// <summary>
@@ -67,6 +73,12 @@ namespace ZalroDex.Operation.ViewModels
         public DelegateCommand ExitCommand { get; set; }
         public DelegateCommand EditBeverageCommand { get; set; }
         public DelegateCommand NewBeverageCommand { get; set; }
+        public DelegateCommand ReportsCommand { get; set; }
+        public DelegateCommand CiderStyleReportCommand { get; set; }
+        public DelegateCommand SearchHistoryCommand { get; set; }
+        public DelegateCommand DataExportCommand { get; set; }
+        public DelegateCommand PosApiUsageCommand { get; set; }
+        public DelegateCommand BottleStatsCommand { get; set; }
 
         /// <summary>
         /// The row last selected in any of the grids; its beverage is the one the beverage
@@ -378,6 +390,26 @@ namespace ZalroDex.Operation.ViewModels
         private void Exit()
         {
             Application.Current.Shutdown();
+        }
+
+        private void PosApiUsage()
+        {
+            var posApiUsageWindow = new PosApiUsageWindow();
+            _mediator.NotifyColleagues("getapiusage");
+            posApiUsageWindow.Show();
+        }
+
+        /// <summary>
+        /// The sales of the selected bottle.
+        /// </summary>
+        private void BottleStats()
+        {
+            if (SelectedMenuItem?.MenuItemProductDetail is BottleSupply bottleSupply)
+            {
+                var bottleStatsWindow = new BottleStatsWindow();
+                _mediator.NotifyColleagues("selectbottlesupply", bottleSupply);
+                bottleStatsWindow.Show();
+            }
         }
     }
 }
