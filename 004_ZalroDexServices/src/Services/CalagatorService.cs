@@ -12,6 +12,12 @@ namespace ZalroDex.Services.Services
 	public class CalagatorService : ServiceInterfaces.ICalagatorService
 	{
 		/// <summary>
+		/// When set (e.g. "http://127.0.0.1:5000/"), takes the place of the scheme, host and port of
+		/// every address this service uses; null keeps them as written.
+		/// </summary>
+		public static string ServerAddress { get; set; }
+
+		/// <summary>
 		/// The query argument is not used. The search URL is fixed.
 		/// </summary>
 		public List<string> FindApplicableEvents(string query)
@@ -20,7 +26,7 @@ namespace ZalroDex.Services.Services
 			try
 			{
 				var parser = new FeedParser();
-				var items = parser.Parse("http://calagator.org/events/search.atom?query=Example+Pub", FeedType.Atom);
+				var items = parser.Parse(ServerAddresses.Apply(ServerAddress, "http://calagator.org/events/search.atom?query=Example+Pub"), FeedType.Atom);
 				foreach (var item in items)
 				{
 					var content = item.Content;

@@ -12,6 +12,12 @@ namespace ZalroDex.Services.Services
 	{
 		private readonly WebClient _temperatureClient;
 
+		/// <summary>
+		/// When set (e.g. "http://127.0.0.1:5000/"), takes the place of the scheme, host and port of
+		/// every address this service uses; null keeps them as written.
+		/// </summary>
+		public static string ServerAddress { get; set; }
+
 		private const string CelsiusUrl = "http://celci.us/api/v1/public/latest?username={0}&id={1}";
 
 		/// <summary>
@@ -45,7 +51,7 @@ namespace ZalroDex.Services.Services
 			// The user state carries a closure bound to this sensor id, so the completion handler
 			// can report the reading without tracking which request finished.
 			Action< double > callback = d => callbackFunction( sensorId, d );
-			_temperatureClient.DownloadStringAsync( new Uri( string.Format( CelsiusUrl, userId, sensorId ), UriKind.Absolute ), callback );
+			_temperatureClient.DownloadStringAsync( new Uri( ServerAddresses.Apply( ServerAddress, string.Format( CelsiusUrl, userId, sensorId ) ), UriKind.Absolute ), callback );
 		}
 
 		private void GetTemperatureCompleted( object sender, DownloadStringCompletedEventArgs e )

@@ -51,7 +51,7 @@ namespace ZalroDex.Services.Services
                 string apiMethod = _isAdminMode ? "DashboardAdmin" : "Dashboard";
                 // Admin endpoints are on v3 and the regular dashboard is on v4.
                 string apiVersion = _isAdminMode ? "3" : "4";
-                _apiUrl = UseDevServer ? "https://devserver.example/DashboardServer/v" + apiVersion + "/" + apiMethod + "/{0}" : "https://server.example/DashboardServer/v" + apiVersion + "/" + apiMethod + "/{0}";
+                _apiUrl = UseDevServer ? "https://devserver.example/DashboardServer/v" + apiVersion + "/" + apiMethod + "/{0}" : ServerAddresses.Apply(ServerAddress, "https://server.example/DashboardServer/v" + apiVersion + "/" + apiMethod + "/{0}");
             }
         }
 
@@ -63,7 +63,7 @@ namespace ZalroDex.Services.Services
                 _isProducerAdminMode = value;
                 string apiMethod = _isProducerAdminMode ? "ProducerAdmin" : "Dashboard";
                 string apiVersion = _isProducerAdminMode ? "3" : "4";
-                _apiUrl = "https://server.example/DashboardServer/v" + apiVersion + "/" + apiMethod + "/{0}";
+                _apiUrl = ServerAddresses.Apply(ServerAddress, "https://server.example/DashboardServer/v" + apiVersion + "/" + apiMethod + "/{0}");
             }
         }
 
@@ -77,11 +77,19 @@ namespace ZalroDex.Services.Services
                 string apiVersion = _isSystemAdminMode ? "3" : "4";
                 // System admin always targets a local server on port 40152, whatever UseDevServer
                 // says.
-                _apiUrl = "http://localhost:40152/v" + apiVersion + "/" + apiMethod + "/{0}";
+                _apiUrl = ServerAddresses.Apply(ServerAddress, "http://localhost:40152/v" + apiVersion + "/" + apiMethod + "/{0}");
             }
         }
 
         public static bool UseDevServer { get; set; }
+
+        /// <summary>
+        /// When set (e.g. "http://127.0.0.1:5000/"), takes the place of the scheme, host and port of
+        /// the server addresses above and of the default one, for services created or modes set
+        /// afterwards; the dev server of UseDevServer stays. Null keeps the addresses as written.
+        /// Starts from the ZALRODEX_SERVER_ADDRESS environment variable.
+        /// </summary>
+        public static string ServerAddress { get; set; } = Environment.GetEnvironmentVariable("ZALRODEX_SERVER_ADDRESS");
 
         private static readonly ILog Log = LogManager.GetLogger(typeof(DashboardService));
         /// <summary>
@@ -108,7 +116,7 @@ namespace ZalroDex.Services.Services
         /// <summary>
         /// {0} receives the method path. This default applies until a mode setter runs.
         /// </summary>
-        private string _apiUrl = "https://server.example/DashboardServer/v4/Dashboard/{0}";
+        private string _apiUrl = ServerAddresses.Apply(ServerAddress, "https://server.example/DashboardServer/v4/Dashboard/{0}");
         private bool _hasConnectivity;
         /// <summary>
         /// This is updated only by async download completions.
@@ -188,7 +196,7 @@ namespace ZalroDex.Services.Services
                 // The server reply is deserialized as a bool.
                 var queObject = new QueueObject(typeof(bool), callback);
 
-                var uri = new Uri(string.Format(_apiUrl, HttpUtility.UrlEncode(string.Format("ChangePassword2/{0}", newPassword))), UriKind.Absolute);
+                var uri = new Uri(string.Format(_apiUrl, string.Format("ChangePassword2/{0}", HttpUtility.UrlEncode(newPassword))), UriKind.Absolute);
                 client.DownloadStringAsync(uri, queObject);
             }
         }
@@ -236,10 +244,10 @@ namespace ZalroDex.Services.Services
                 using (dashboardClient)
                 {
                     var uri = new Uri(string.Format(_apiUrl, methodString), UriKind.Absolute);
-                    var dashboardMethodResult = dashboardClient.DownloadString(uri);
                     dashboardClient.Headers.Add(HttpRequestHeader.ContentType, "application/json");
                     dashboardClient.Headers.Add(HttpRequestHeader.Accept, "application/json");
                     dashboardClient.Headers.Add(HttpRequestHeader.AcceptEncoding, "gzip");
+                    var dashboardMethodResult = dashboardClient.DownloadString(uri);
                     // Length counts characters of the decoded string, not bytes on the wire.
                     ByteTransferTotal.AddBytes(dashboardMethodResult.Length, 1);
                     var callbackObject = JsonConvert.DeserializeObject(dashboardMethodResult, T);
@@ -265,10 +273,10 @@ namespace ZalroDex.Services.Services
                 using (dashboardClient)
                 {
                     var uri = new Uri(string.Format(_apiUrl, methodString), UriKind.Absolute);
-                    var dashboardMethodResult = dashboardClient.DownloadString(uri);
                     dashboardClient.Headers.Add(HttpRequestHeader.ContentType, "application/json");
                     dashboardClient.Headers.Add(HttpRequestHeader.Accept, "application/json");
                     dashboardClient.Headers.Add(HttpRequestHeader.AcceptEncoding, "gzip");
+                    var dashboardMethodResult = dashboardClient.DownloadString(uri);
                     ByteTransferTotal.AddBytes(dashboardMethodResult.Length, 1);
                     var callbackObject = JsonConvert.DeserializeObject(dashboardMethodResult, T);
                     Log.Debug("Completed Dashboard Download Method Sync Call");

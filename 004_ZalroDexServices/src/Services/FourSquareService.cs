@@ -31,11 +31,17 @@ namespace ZalroDex.Services.Services
         private readonly WebClient _hereNowclient;
         private static readonly ILog Log = LogManager.GetLogger(typeof(FourSquareService));
 
+        /// <summary>
+        /// When set (e.g. "http://127.0.0.1:5000/"), takes the place of the scheme, host and port of
+        /// every address this service uses; null keeps them as written.
+        /// </summary>
+        public static string ServerAddress { get; set; }
+
         private Uri GetVenueDetailsUri(string authorizationToken, string vid)
         {
             // The format arguments are out of order on purpose: {3} is the token and {4} the API
             // version, giving e.g. venues/abc/herenow?v=20130805&oauth_token=tok.
-            var uri = new Uri(string.Format("{0}/{1}/{2}?v={4}&oauth_token={3}", VenueUrl, vid, "herenow", authorizationToken, ApiDate));
+            var uri = new Uri(ServerAddresses.Apply(ServerAddress, string.Format("{0}/{1}/{2}?v={4}&oauth_token={3}", VenueUrl, vid, "herenow", authorizationToken, ApiDate)));
             return uri;
         }
 
@@ -103,7 +109,7 @@ namespace ZalroDex.Services.Services
 
         public Uri GetAuthorizationUri()
         {
-            return new Uri(string.Format("https://foursquare.com/oauth2/authenticate?client_id={0}&response_type=token&redirect_uri={1}", ClientId, HttpUtility.UrlEncode("http://server.tapapp.example")));
+            return new Uri(ServerAddresses.Apply(ServerAddress, string.Format("https://foursquare.com/oauth2/authenticate?client_id={0}&response_type=token&redirect_uri={1}", ClientId, HttpUtility.UrlEncode("http://server.tapapp.example"))));
         }
 
         /// <summary>
@@ -113,10 +119,10 @@ namespace ZalroDex.Services.Services
         public void GetAuthorizationToken(string code, Action<string> callback)
         {
             var requestUri =
-                new Uri(
+                new Uri(ServerAddresses.Apply(ServerAddress,
                     string.Format(
                         "https://foursquare.com/oauth2/access_token?client_id={0}&client_secret={1}&grant_type=authorization_code&redirect_uri=YOUR_REGISTERED_REDIRECT_URI&code={2}",
-                        ClientId, ClientSecret, code));
+                        ClientId, ClientSecret, code)));
 
             // A new client replaces the field on each call, so an earlier pending request still
             // completes through its own client.

@@ -5,7 +5,6 @@ using System.Web;
 using ZalroDex.Common.Models;
 using ZalroDex.Services.ServiceInterfaces;
 using Newtonsoft.Json.Linq;
-using WPF.MVVMFramework.Helper;
 using WPF.MVVMFramework.ViewModelLocator;
 
 namespace ZalroDex.Services.Services
@@ -24,9 +23,15 @@ namespace ZalroDex.Services.Services
         private const string UrlBase = "https://www.googleapis.com/calendar/v3/calendars/{0}/events";
         private const string CalendarListUrl = "https://www.googleapis.com/calendar/v3/users/me/calendarList";
 
+        /// <summary>
+        /// When set (e.g. "http://127.0.0.1:5000/"), takes the place of the scheme, host and port of
+        /// every address this service uses; null keeps them as written.
+        /// </summary>
+        public static string ServerAddress { get; set; }
+
         public Uri GetAuthorizationUri()
         {
-            var uri = new Uri(string.Format(AuthorizationUrl, ClientId));
+            var uri = new Uri(ServerAddresses.Apply(ServerAddress, string.Format(AuthorizationUrl, ClientId)));
             return uri;
         }
 
@@ -47,7 +52,7 @@ namespace ZalroDex.Services.Services
                          HttpUtility.UrlEncode(ClientSecret),
                          HttpUtility.UrlEncode(refreshToken));
 
-            var uri = new Uri(AuthorizationResponseUrl);
+            var uri = new Uri(ServerAddresses.Apply(ServerAddress, AuthorizationResponseUrl));
             try
             {
                 var result = wc.UploadString(uri, "POST", response1);
@@ -80,7 +85,7 @@ namespace ZalroDex.Services.Services
                                 HttpUtility.UrlEncode(ClientSecret),
                                 HttpUtility.UrlEncode("urn:ietf:wg:oauth:2.0:oob"));
 
-            var uri = new Uri(AuthorizationResponseUrl);
+            var uri = new Uri(ServerAddresses.Apply(ServerAddress, AuthorizationResponseUrl));
             try
             {
                 var result = wc.UploadString(uri, "POST", response);

@@ -29,6 +29,12 @@ namespace ZalroDex.Services.Services
         private readonly string _authenticationUrl = "https://instagram.com/oauth/authorize/?client_id={0}&redirect_uri=http://www.tapapp.example&response_type=token&scope=basic+public_content";
         
         private static readonly ILog Log = LogManager.GetLogger(typeof(InstagramService));
+
+        /// <summary>
+        /// When set (e.g. "http://127.0.0.1:5000/"), takes the place of the scheme, host and port of
+        /// every address this service uses; null keeps them as written.
+        /// </summary>
+        public static string ServerAddress { get; set; }
         public InstagramService()
         {
             XmlConfigurator.Configure(new FileInfo("ZalroDex.exe.log4net"));
@@ -37,7 +43,7 @@ namespace ZalroDex.Services.Services
 
         public Uri GetAuthenticationUrl()
         {
-            return new Uri(string.Format(_authenticationUrl, _clientId));
+            return new Uri(ServerAddresses.Apply(ServerAddress, string.Format(_authenticationUrl, _clientId)));
         }
 
         public async Task<IEnumerable<InstagramPost>> GetVenuePhotos(string venueId, string accessToken)
@@ -51,7 +57,7 @@ namespace ZalroDex.Services.Services
                     ? string.Format(_url, venueId, accessToken)
                     : string.Format(_backupurl, venueId, _clientId);
                 var json =
-                    await _recentPhotosClient.DownloadStringTaskAsync(new Uri(uriString));
+                    await _recentPhotosClient.DownloadStringTaskAsync(new Uri(ServerAddresses.Apply(ServerAddress, uriString)));
                 var jsonObject = JObject.Parse(json);
                 var instagramData = (JArray)jsonObject["data"];
 
@@ -114,7 +120,7 @@ namespace ZalroDex.Services.Services
             var instagramId = string.Empty;
             var uriString = string.Format("https://api.instagram.com/v1/locations/search?facebook_places_id={0}&access_token={1}", facebookId, accessToken);
             var json =
-                await _recentPhotosClient.DownloadStringTaskAsync(new Uri(uriString));
+                await _recentPhotosClient.DownloadStringTaskAsync(new Uri(ServerAddresses.Apply(ServerAddress, uriString)));
             var jsonObject = JObject.Parse(json);
             var instagramData = (JArray)jsonObject["data"];
 

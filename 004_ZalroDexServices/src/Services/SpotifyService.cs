@@ -20,13 +20,19 @@ namespace ZalroDex.Services.Services
         /// </summary>
         private const string SPOTIFY_AUTHORIZATION_URL = "https://accounts.spotify.com/authorize/?client_id={0}&response_type=code&redirect_uri={1}&scope={2}&show_dialog=true";
 
+        /// <summary>
+        /// When set (e.g. "http://127.0.0.1:5000/"), takes the place of the scheme, host and port of
+        /// every address this service uses; null keeps them as written.
+        /// </summary>
+        public static string ServerAddress { get; set; }
+
         public Uri GetAuthorizationUri()
         {
             // The redirect and space-separated scopes are URL-encoded so they survive as single
             // query values.
-            var uri = new Uri(string.Format(SPOTIFY_AUTHORIZATION_URL, CLIENT_ID,
+            var uri = new Uri(ServerAddresses.Apply(ServerAddress, string.Format(SPOTIFY_AUTHORIZATION_URL, CLIENT_ID,
                 HttpUtility.UrlEncode("https://server.tapapp.example"),
-                HttpUtility.UrlEncode("user-read-playback-state user-read-currently-playing")));
+                HttpUtility.UrlEncode("user-read-playback-state user-read-currently-playing"))));
             return uri;
         }
 

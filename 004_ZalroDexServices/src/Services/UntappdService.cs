@@ -36,6 +36,12 @@ namespace ZalroDex.Services.Services
         private int _offset;
         private IList<UntappdCheckin> _untappdUsers;
 
+        /// <summary>
+        /// When set (e.g. "http://127.0.0.1:5000/"), takes the place of the scheme, host and port of
+        /// every address this service uses; null keeps them as written.
+        /// </summary>
+        public static string ServerAddress { get; set; }
+
         #endregion
 
         #region Constructor
@@ -57,7 +63,7 @@ namespace ZalroDex.Services.Services
         public Uri GetAuthorizationUri()
         {
             var url = string.Format("https://untappd.com/oauth/authenticate/?client_id={0}&response_type=token&redirect_url=http://server.example", ApiKey);
-            return new Uri(url);
+            return new Uri(ServerAddresses.Apply(ServerAddress, url));
         }
 
         /// <summary>
@@ -112,7 +118,7 @@ namespace ZalroDex.Services.Services
 
             try
             {
-                var untappdCheckinResult = await _hereNowClient.DownloadStringTaskAsync(new Uri(url));
+                var untappdCheckinResult = await _hereNowClient.DownloadStringTaskAsync(new Uri(ServerAddresses.Apply(ServerAddress, url)));
                 JObject jsonObject = JObject.Parse(untappdCheckinResult);
                 JToken utResponse = jsonObject["response"];
                 JToken utCheckins = utResponse["checkins"];
@@ -190,12 +196,12 @@ namespace ZalroDex.Services.Services
             try
             {
                 _hereNowClient.Headers.Add(HttpRequestHeader.ContentType, "application/x-www-form-urlencoded");
-                _hereNowClient.UploadString(url, "POST", data);
+                _hereNowClient.UploadString(ServerAddresses.Apply(ServerAddress, url), "POST", data);
 
                 // find the venueId for the checked in venue
                 url = string.Format("https://api.untappd.com/v4/venue/foursquare_lookup/{0}?access_token={1}",
                                   foursquarev2Id, accessToken);
-                var json = _hereNowClient.DownloadString(url);
+                var json = _hereNowClient.DownloadString(ServerAddresses.Apply(ServerAddress, url));
                 JObject jsonObject = JObject.Parse(json);
                 JToken utResponse = jsonObject["response"];
                 JToken utVenue = utResponse["venue"];
