@@ -62,6 +62,7 @@ namespace ZalroDex.Operation.ViewModels
             DataExportCommand = new DelegateCommand(() => new DataExportWindow().Show());
             PosApiUsageCommand = new DelegateCommand(PosApiUsage);
             BottleStatsCommand = new DelegateCommand(BottleStats);
+            OpenScreenCommand = new DelegateCommand<string>(screen => ScreenOpener.Open(screen, SelectedMenuItem, _mediator));
         }
 
         /// <summary>
@@ -79,6 +80,11 @@ namespace ZalroDex.Operation.ViewModels
         public DelegateCommand DataExportCommand { get; set; }
         public DelegateCommand PosApiUsageCommand { get; set; }
         public DelegateCommand BottleStatsCommand { get; set; }
+
+        /// <summary>
+        /// Opens a day-to-day screen by name (see <see cref="ScreenOpener"/>) for the selected row.
+        /// </summary>
+        public DelegateCommand<string> OpenScreenCommand { get; set; }
 
         /// <summary>
         /// The row last selected in any of the grids; its beverage is the one the beverage
