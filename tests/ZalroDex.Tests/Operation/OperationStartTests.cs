@@ -10,8 +10,10 @@ namespace ZalroDex.Tests.Operation
 {
     /// <summary>
     /// The management program's start: the sign-in rules and the session state they set, and the
-    /// screen-usage record. The state is one instance per process, so these run in one class.
+    /// screen-usage record. The state is one instance per process, so these run apart from the
+    /// other tests that sign in (collection "CatalogSession").
     /// </summary>
+    [Collection("CatalogSession")]
     public class OperationStartTests
     {
         private static readonly StoreLocation Store = new StoreLocation { CompanyId = "c1", CompanyName = "Tap Room", LocationId = "l1", StoreName = "Downtown" };
@@ -49,10 +51,18 @@ namespace ZalroDex.Tests.Operation
             state.StoreLocation = new StoreLocation { CompanyId = "c1", LocationId = "l2" };
             Assert.True(state.CurrentUserRole.CanPrintMenu);
             Assert.False(state.CurrentUserRole.CanDesignPrintMenus);
+        }
+
+        [Fact]
+        public void ScreenUsageEntryNamesTheVenueTheUserAndTheScreen()
+        {
+            var state = CurrentLocalState.GetCurrentLocalState();
+            Assert.True(state.SignIn(Bartender(), "c1", Store));
 
             var entry = state.CreateScreenUsageLogEntry("Scheduled Reports List");
+
             Assert.Equal("c1", entry.CompanyId);
-            Assert.Equal("l2", entry.LocationId);
+            Assert.Equal("l1", entry.LocationId);
             Assert.Equal("Sam", entry.PerformedBy);
             Assert.Equal("Scheduled Reports List", entry.ScreenName);
             Assert.True(DateTime.UtcNow - entry.LogDateTime < TimeSpan.FromMinutes(1));
