@@ -65,5 +65,10 @@ namespace ZalroDex.Operation.Controls
 				PropertyChanged(this, new PropertyChangedEventArgs(propertyName));
 			}
 		}
+
+		private void OKButton_OnClick(object sender, RoutedEventArgs e)
+		{
+			DialogResult = true;
+		}
 	}
 }

@@ -65,7 +65,7 @@ namespace ZalroDex.Operation.ViewModels
             // the same collection instance.
             AvailableBeverageTypes = new ObservableCollection<AvailableBeverageType>();
             // These defaults hold until a menu is selected: kegs, sorted by tap number.
-            ItemType = ItemTypes.Keg;
+            ItemType = ItemTypes.Tap;
             SortOrder = PrintMenuSortOrder.TapNumber;                                 
 
         }
@@ -169,7 +169,7 @@ namespace ZalroDex.Operation.ViewModels
             // Any sort text other than "Tap Number" becomes Alphabetical, and any container other
             // than "Bottle/Can" becomes Keg. SavePrintedMenu writes these same strings back.
             SortOrder = CurrentPrintedMenu.SortOrder == "Tap Number" ? PrintMenuSortOrder.TapNumber : PrintMenuSortOrder.Alphabetical;
-            ItemType = CurrentPrintedMenu.ContainerType == "Bottle/Can" ? ItemTypes.Bottle : ItemTypes.Keg;
+            ItemType = CurrentPrintedMenu.ContainerType == "Bottle/Can" ? ItemTypes.BottleDisplay : ItemTypes.Tap;
             // A saved design is written to C:\temp so the designer opens it instead of the bundled
             // default. This also changes the process current directory.
             if (!string.IsNullOrEmpty(CurrentPrintedMenu.MenuDesignTemplate))
@@ -234,7 +234,7 @@ namespace ZalroDex.Operation.ViewModels
                 CurrentPrintedMenu.UpdatedBy = _userName;
                 // These strings must match the ones parsed in GotoPrintedMenu.
                 CurrentPrintedMenu.SortOrder = SortOrder == PrintMenuSortOrder.Alphabetical ? "Alphabetical" : "Tap Number";
-                CurrentPrintedMenu.ContainerType = ItemType == ItemTypes.Keg ? "Keg" : "Bottle/Can";
+                CurrentPrintedMenu.ContainerType = ItemType == ItemTypes.Tap ? "Keg" : "Bottle/Can";
                 // The list is rebuilt from ticked rows only, so a type not on tap is dropped from
                 // the menu on save.
                 CurrentPrintedMenu.SupportedBeverageTypes.Clear();

@@ -47,7 +47,7 @@ namespace ZalroDex.Operation.ViewModels
 		[ImportingConstructor]
 		public ManageSubscriptionViewModel(IDashboardService dashboardService, IMediator mediator)
 		{
-			XmlConfigurator.Configure(new FileInfo("PosEmulator.exe.log4net"));
+			XmlConfigurator.Configure(new FileInfo("ZalroDex.Operation.exe.log4net"));
 			_dashboardService = dashboardService;
 			// This switches the injected service object itself, so it affects every later call
 			// made through that object.

@@ -197,7 +197,7 @@ namespace ZalroDex.Operation.ViewModels
             // added, removed or template elements once SaveMenu or MenuDesigns writes the
             // collection back.
             MenuElementsCollection = new ObservableCollection<MenuElement>(menuSettings.MenuElements);
-            var adDisplay = MenuElementsCollection.FirstOrDefault(mec => mec.ElementType == MenuElements.AdImageRotation);
+            var adDisplay = MenuElementsCollection.FirstOrDefault(mec => mec.ElementType == MenuElements.Advertisements);
             if (adDisplay != null)
             {
                 // A null Parameters falls back to "10,120", read as on 10 and off 120. Anything
@@ -515,7 +515,7 @@ namespace ZalroDex.Operation.ViewModels
             MenuSettings.LastUpdate = DateTime.Now;
             // Only the first AdImageRotation element carries the timing, matching the one GotoMenu
             // reads from.
-            var adImageMenuElement = MenuElementsCollection.FirstOrDefault(mec => mec.ElementType == MenuElements.AdImageRotation);
+            var adImageMenuElement = MenuElementsCollection.FirstOrDefault(mec => mec.ElementType == MenuElements.Advertisements);
             // The stored Parameters are only rewritten when both durations have values. If either
             // is null, the element keeps its old text. Without an ad element the durations are not
             // saved anywhere.

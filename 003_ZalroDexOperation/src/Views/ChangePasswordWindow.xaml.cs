@@ -35,5 +35,12 @@ namespace ZalroDex.Operation.Views
             txtConfirmPassword.Text = confirmPassword.Password;
             txtConfirmPassword.GetBindingExpression(TextBox.TextProperty)?.UpdateSource();
         }
+
+        private void CloseWindowTextChanged(object sender, TextChangedEventArgs e)
+        {
+            // Setting DialogResult closes the dialog once the password has been changed.
+            if (txtCloseWindow.Text == "True" && !DialogResult.HasValue)
+                DialogResult = true;
+        }
     }
 }
