@@ -483,7 +483,10 @@ namespace ZalroDex.Operation.ViewModels
 
             foreach (var price in itemPrice)
             {
-                price.CostOz = KegSize > 0 ? KegPrice / KegSize : double.NaN;
+                var fractionalQuantity = (price.FractionalQuantity > 0) ? price.FractionalQuantity : 1;
+                price.CostOz = IsKegPricingFormula
+                    ? KegSize > 0 ? KegPrice / KegSize : double.NaN
+                    : NbrPerCase > 0 ? CasePrice / (NbrPerCase * price.DisplaySize) * fractionalQuantity : double.NaN;
             }
 
             var optPricesWindow = new OptionalPricesWindow();

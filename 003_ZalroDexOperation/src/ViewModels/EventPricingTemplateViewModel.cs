@@ -95,9 +95,9 @@ namespace ZalroDex.Operation.ViewModels
         {
             var beverageListWindow = new BeverageListWindow();
             beverageListWindow.ShowDialog();
-            if (beverageListWindow.DialogResult == true)
+            // Only a keg can be tried: the formula reads keg fields.
+            if (beverageListWindow.DialogResult == true && beverageListWindow.SelectedMenuItem?.MenuItemProductDetail is Keg keg)
             {
-                var keg = (Keg) beverageListWindow.SelectedMenuItem.MenuItemProductDetail;
 
                 if (string.IsNullOrEmpty(CurrentEventPricingTemplate.EventPricingFormula))
                 {

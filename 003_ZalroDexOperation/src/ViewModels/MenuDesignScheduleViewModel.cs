@@ -419,6 +419,9 @@ namespace ZalroDex.Operation.ViewModels
                 // contribute. An entry is null when no design was picked for that menu.
                 CurrentMenuDesignSchedule.StartMenuDesign = new List<string>();
                 CurrentMenuDesignSchedule.StopMenuDesign = new List<string>();
+                // The menus are stored in the same order as their designs, which GetMenus pairs
+                // by index.
+                CurrentMenuDesignSchedule.MenusToDisplayOn = AssignedMenus.Where(am => am.Selected).Select(am => am.MenuId).ToList();
                 foreach (AssignedMenu menu in AssignedMenus.Where(am => am.Selected))
                 {
                     CurrentMenuDesignSchedule.StartMenuDesign.Add(menu.ActiveMenuDesign);

@@ -112,9 +112,8 @@ namespace ZalroDex.Operation.ViewModels
 
         private void SaveFormula()
         {
-            // Removing LF and splitting on CR handles both CRLF and CR line endings. A formula
-            // using only LF becomes a single block.
-            var formulaBlocks = _pricingFormula.Replace("\n","").Split('\r');
+            // CRLF, CR and LF line endings all split the formula into its lines.
+            var formulaBlocks = _pricingFormula.Replace("\r\n", "\n").Replace('\r', '\n').Split('\n');
 
             foreach (var surfacedVariable in SurfacedVariables)
             {
