@@ -63,6 +63,7 @@ namespace ZalroDex.Operation.ViewModels
             PosApiUsageCommand = new DelegateCommand(PosApiUsage);
             BottleStatsCommand = new DelegateCommand(BottleStats);
             OpenScreenCommand = new DelegateCommand<string>(screen => ScreenOpener.Open(screen, SelectedMenuItem, _mediator));
+            OpenVenueScreenCommand = new DelegateCommand<string>(screen => VenueScreenOpener.Open(screen, StoreLocation, _mediator));
         }
 
         /// <summary>
@@ -85,6 +86,11 @@ namespace ZalroDex.Operation.ViewModels
         /// Opens a day-to-day screen by name (see <see cref="ScreenOpener"/>) for the selected row.
         /// </summary>
         public DelegateCommand<string> OpenScreenCommand { get; set; }
+
+        /// <summary>
+        /// Opens a venue settings screen by name (see <see cref="VenueScreenOpener"/>).
+        /// </summary>
+        public DelegateCommand<string> OpenVenueScreenCommand { get; set; }
 
         /// <summary>
         /// The row last selected in any of the grids; its beverage is the one the beverage
@@ -284,7 +290,7 @@ namespace ZalroDex.Operation.ViewModels
         }
 
         /// <summary>
-        /// The venue's taps and the company's beverage categories.
+        /// The venue's taps, storage locations and glassware, and the company's beverage categories.
         /// </summary>
         private void LoadVenueLists()
         {
@@ -294,6 +300,10 @@ namespace ZalroDex.Operation.ViewModels
                     o => _currentLocalState.Taps = (IEnumerable<Tap>)o);
                 _dashboardService.CallDashboardGetMethod(string.Format("BeverageCategories/{0}", _storeLocation.CompanyId), typeof(IEnumerable<BeverageCategory>),
                     o => _currentLocalState.BeverageCategories = (IEnumerable<BeverageCategory>)o);
+                _dashboardService.CallDashboardGetMethod(StorePath("StorageLocations"), typeof(IEnumerable<StorageLocation>),
+                    o => _currentLocalState.StorageLocations = new ObservableCollection<StorageLocation>((IEnumerable<StorageLocation>)o ?? new List<StorageLocation>()));
+                _dashboardService.CallDashboardGetMethod("Glassware", typeof(IEnumerable<Glassware>),
+                    o => _currentLocalState.Glassware = ((IEnumerable<Glassware>)o ?? new List<Glassware>()).Select(g => g.Name).ToList());
             }
             catch (Exception ex)
             {
