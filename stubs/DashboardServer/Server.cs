@@ -22,7 +22,7 @@
 // - GET ChangePassword2/{new}: Authorization is UrlEncode(Base64("companyId|userName|oldPassword"));
 //   a matching User gets the new password; the answer is true or false.
 // - A request that accepts gzip gets a gzip answer. Anything else answers 404, a body that is not
-//   JSON 400.
+//   JSON 400, any other failure 500.
 using System;
 using System.Collections.Generic;
 using System.IO;
