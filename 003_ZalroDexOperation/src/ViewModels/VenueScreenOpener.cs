@@ -7,8 +7,8 @@ namespace ZalroDex.Operation.ViewModels
 {
     /// <summary>
     /// Opens the venue's settings screens from the main window (menus and their designs,
-    /// schedules and page images, printed menus, website pages, event pricing templates, multi
-    /// items, notices, password, subscription): each window is built, then told to load its list
+    /// schedules and page images, printed menus, website pages, events and their pricing templates,
+    /// multi items, notices, password, subscription): each window is built, then told to load its list
     /// with the message its view model listens on, then shown.
     /// </summary>
     public static class VenueScreenOpener
@@ -34,6 +34,9 @@ namespace ZalroDex.Operation.ViewModels
                     break;
                 case "Website":
                     Show(new ManageWebsiteWindow(), mediator, "getwebsitepagelist");
+                    break;
+                case "Events":
+                    new EventsListWindow().ShowDialog();
                     break;
                 case "EventPricingTemplates":
                     Show(new EventPricingTemplatesListWindow(), mediator, "geteventpricingtemplatelist");
