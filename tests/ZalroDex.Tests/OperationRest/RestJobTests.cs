@@ -17,6 +17,7 @@ using MessageBox = rest::System.Windows.MessageBox;
 using ObjectDataSource = rest::Telerik.Reporting.ObjectDataSource;
 using PictureBox = rest::Telerik.Reporting.PictureBox;
 using RoutedEventArgs = rest::System.Windows.RoutedEventArgs;
+using SelectEventPricingTemplateWindow = rest::ZalroDex.Operation.Controls.SelectEventPricingTemplateWindow;
 using ShimWindow = rest::System.Windows.ShimWindow;
 
 namespace ZalroDex.Tests.OperationRest
@@ -292,6 +293,51 @@ namespace ZalroDex.Tests.OperationRest
             picked = new MenuItem { MenuItemDisplayDetail = new MenuItemDisplayDetail(), MenuItemProductDetail = new BottleSupply() };
             viewModel.CalculatePricingCommand.Execute(null);
             Assert.Equal(3, template.Prices.Single().Price);
+        }
+
+        [Fact]
+        public void Event_TakesItsPricingFromATemplateAndIsSavedWithItsRecurrence()
+        {
+            _dashboard.Answers["EventPricingTemplates/c1/l1"] = new List<EventPricingTemplate>
+            {
+                new EventPricingTemplate { EventPricingTemplateName = "Half Off", EventPricingFormula = "var applyEventPrices = true;" }
+            };
+            ShimWindow.Answer = w =>
+            {
+                var select = (SelectEventPricingTemplateWindow)w;
+                select.SelectedTemplate = select.EventPricingTemplates.Single();
+                return true;
+            };
+            var viewModel = new EventViewModel(_dashboard, _mediator);
+            _mediator.NotifyColleagues("selectevent", new Event { EventName = "Happy Hour", IsHappyHour = true });
+
+            viewModel.UsePricingTemplateCommand.Execute(null);
+            viewModel.RecurrencePatternCommand.Execute("Weekly");
+            viewModel.WeekdayCheckedCommand.Execute(viewModel.WeekdayList.Single(d => d.Value == "Friday"));
+            viewModel.RecurrenceRangeCommand.Execute("NoEndDate");
+            viewModel.SaveCommand.Execute(null);
+
+            var saved = (Event)_dashboard.Posted("Event").Single();
+            Assert.Equal("Half Off", saved.EventPricingTemplateName);
+            Assert.Equal("var applyEventPrices = true;", saved.EventPricingFormula);
+            Assert.Equal("Weekly", saved.RecurrencePattern);
+            Assert.Equal(new[] { "Friday" }, saved.OnDays);
+            Assert.True(saved.NoEndDate);
+            Assert.Equal("Sam", saved.UpdatedByName);
+        }
+
+        [Fact]
+        public void MultiItem_SavesItsTapsInTheirRows()
+        {
+            var viewModel = new MultiItemViewModel(_dashboard, _mediator);
+            _mediator.NotifyColleagues("selectmultiitem", new MultiItem { MultiItemName = "Flight", TapOrMenuIds = new List<string> { "t1", "t2" } });
+
+            viewModel.TapList[1].Term = "t3";
+            viewModel.SaveCommand.Execute(null);
+
+            var saved = (MultiItem)_dashboard.Posted("MultiItem").Single();
+            Assert.Equal(new[] { "t1", "t3" }, saved.TapOrMenuIds);
+            Assert.Equal("Sam", saved.UpdatedBy);
         }
     }
 }

@@ -196,6 +196,12 @@ namespace ZalroDex.Operation.Controls
         public string SelectedBackground { get; set; }
     }
 
+    public class SelectEventPricingTemplateWindow : System.Windows.ShimWindow
+    {
+        public System.Collections.ObjectModel.ObservableCollection<ZalroDex.Common.Models.EventPricingTemplate> EventPricingTemplates { get; set; }
+        public ZalroDex.Common.Models.EventPricingTemplate SelectedTemplate { get; set; }
+    }
+
     public class MenuDesignNameWindow : System.Windows.ShimWindow
     {
         public System.Windows.Controls.TextBox menuDesignName { get; } = new System.Windows.Controls.TextBox();
@@ -213,6 +219,10 @@ namespace ZalroDex.Operation.Views
     }
 
     public class PrintedMenuListWindow : System.Windows.ShimWindow
+    {
+    }
+
+    public class EventAssociatedBeveragesWindow : System.Windows.ShimWindow
     {
     }
 
