@@ -17,8 +17,10 @@ using MessageBox = rest::System.Windows.MessageBox;
 using ObjectDataSource = rest::Telerik.Reporting.ObjectDataSource;
 using PictureBox = rest::Telerik.Reporting.PictureBox;
 using RoutedEventArgs = rest::System.Windows.RoutedEventArgs;
+using ClipboardHelper = rest::ZalroDex.Operation.Utilities.ClipboardHelper;
 using SelectEventPricingTemplateWindow = rest::ZalroDex.Operation.Controls.SelectEventPricingTemplateWindow;
 using ShimWindow = rest::System.Windows.ShimWindow;
+using UploadImageControl = rest::ZalroDex.Operation.Controls.UploadImageControl;
 
 namespace ZalroDex.Tests.OperationRest
 {
@@ -337,6 +339,48 @@ namespace ZalroDex.Tests.OperationRest
 
             var saved = (MultiItem)_dashboard.Posted("MultiItem").Single();
             Assert.Equal(new[] { "t1", "t3" }, saved.TapOrMenuIds);
+            Assert.Equal("Sam", saved.UpdatedBy);
+        }
+
+        [Fact]
+        public void MenuPageImage_KeepsEachMenusPageAndUploadsUnderItsId()
+        {
+            _dashboard.Answers["StoreMenuSettings/c1/l1"] = new List<MenuSettings>
+            {
+                new MenuSettings { Id = "a", MenuName = "Alpha", UseFlexLayout = true },
+                new MenuSettings { Id = "b", MenuName = "Bravo", UseFlexLayout = true }
+            };
+            var image = new MenuPageImage { Id = "i9", ImageName = "Brunch", MenusToDisplayOn = new List<string> { "a" }, MenuPageToDisplayOn = new List<int> { 2 } };
+            ShimWindow.Answer = w => { ((UploadImageControl)w).imageFileName.Text = "brunch.png"; return true; };
+            var viewModel = new MenuPageImageViewModel(_dashboard, _mediator);
+            _mediator.NotifyColleagues("selectadimage", image);
+            var bravo = viewModel.AssignedMenus.Single(m => m.MenuId == "b");
+            Assert.Equal(2, viewModel.AssignedMenus.Single(m => m.MenuId == "a").PageNumber);
+
+            viewModel.IsAssignedMenuCheckedCommand.Execute(new RoutedEventArgs { Source = new FrameworkElement { DataContext = bravo } });
+            bravo.PageNumber = 3;
+            viewModel.ChangeMenuPageImageCommand.Execute(null);
+            viewModel.SaveCommand.Execute(null);
+
+            var saved = (MenuPageImage)_dashboard.Posted("MenuPageImage").Single();
+            Assert.Equal(new[] { "a", "b" }, saved.MenusToDisplayOn);
+            Assert.Equal(new[] { 2, 3 }, saved.MenuPageToDisplayOn);
+            Assert.Equal("https://s3.example/selnoniamenupageimages/i9.png", saved.ImageUrl);
+        }
+
+        [Fact]
+        public void WebsitePage_AddressNamesTheVenueAndPageAndANewPageIsStamped()
+        {
+            var viewModel = new DesignWebsitePageViewModel(_dashboard, _mediator);
+            _mediator.NotifyColleagues("selectwebitepage", new WebSite { Id = "w1", SiteName = "Tap List" });
+            viewModel.CopyUrlCommand.Execute(null);
+            Assert.Equal("https://fbpage.selnonia.example/?companyID=c1&locationID=l1&templateID=w1", ClipboardHelper.Text);
+
+            _mediator.NotifyColleagues("selectwebitepage", new WebSite { SiteName = "(New Site Page)" });
+            viewModel.SaveCommand.Execute(null);
+
+            var saved = (WebSite)_dashboard.Posted("WebSite").Single();
+            Assert.Equal("Sam", saved.AddedBy);
             Assert.Equal("Sam", saved.UpdatedBy);
         }
     }

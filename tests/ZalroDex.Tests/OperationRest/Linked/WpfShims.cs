@@ -173,6 +173,15 @@ namespace ZalroDex.Operation.Utilities
     public class S3FileUpload
     {
         public List<string> GetBucketFileList(string bucket) => new List<string>();
+
+        public string UploadFile(string fileName, string bucketName, string objectId) => "https://s3.example/" + bucketName + "/" + objectId;
+    }
+
+    public static class ClipboardHelper
+    {
+        public static string Text;
+
+        public static void CopyToClipboard(string text, string html) => Text = text;
     }
 }
 
@@ -200,6 +209,12 @@ namespace ZalroDex.Operation.Controls
     {
         public System.Collections.ObjectModel.ObservableCollection<ZalroDex.Common.Models.EventPricingTemplate> EventPricingTemplates { get; set; }
         public ZalroDex.Common.Models.EventPricingTemplate SelectedTemplate { get; set; }
+    }
+
+    public class UploadImageControl : System.Windows.ShimWindow
+    {
+        public bool AnyImage { get; set; }
+        public System.Windows.Controls.TextBox imageFileName { get; } = new System.Windows.Controls.TextBox();
     }
 
     public class MenuDesignNameWindow : System.Windows.ShimWindow
