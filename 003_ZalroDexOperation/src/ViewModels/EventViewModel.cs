@@ -37,6 +37,8 @@ namespace ZalroDex.Operation.ViewModels
         private readonly CurrentLocalState _currentLocalState;
         private Event _currentEvent;
         private ObservableCollection<CheckboxSelection> _weekdayList;
+        private ObservableCollection<EventLog> _eventInstances;
+        private EventLog _currentEventInstance;
         private bool _closeWindow;
 
         [ImportingConstructor]
@@ -55,6 +57,7 @@ namespace ZalroDex.Operation.ViewModels
             WeekdayUncheckedCommand = new DelegateCommand<CheckboxSelection>(WeekdayUnchecked);
             AssociatedBeveragesCommand = new DelegateCommand(AssociatedBeverages);
             UsePricingTemplateCommand = new DelegateCommand(UsePricingTemplate);
+            EventInstanceCommand = new DelegateCommand(EditEventInstance);
         }
 
         public DelegateCommand SaveCommand { get; set; }
@@ -64,6 +67,7 @@ namespace ZalroDex.Operation.ViewModels
         public DelegateCommand<CheckboxSelection> WeekdayUncheckedCommand { get; set; }
         public DelegateCommand AssociatedBeveragesCommand { get; set; }
         public DelegateCommand UsePricingTemplateCommand { get; set; }
+        public DelegateCommand EventInstanceCommand { get; set; }
 
         public Event CurrentEvent
         {
@@ -82,6 +86,29 @@ namespace ZalroDex.Operation.ViewModels
             {
                 _weekdayList = value;
                 OnPropertyChanged(() => WeekdayList);
+            }
+        }
+
+        /// <summary>
+        /// The event's upcoming dates, as the venue's menus will show them.
+        /// </summary>
+        public ObservableCollection<EventLog> EventInstances
+        {
+            get { return _eventInstances; }
+            set
+            {
+                _eventInstances = value;
+                OnPropertyChanged(() => EventInstances);
+            }
+        }
+
+        public EventLog CurrentEventInstance
+        {
+            get { return _currentEventInstance; }
+            set
+            {
+                _currentEventInstance = value;
+                OnPropertyChanged(() => CurrentEventInstance);
             }
         }
 
@@ -106,6 +133,48 @@ namespace ZalroDex.Operation.ViewModels
             WeekdayList = new ObservableCollection<CheckboxSelection>(
                 new[] { "Monday", "Tuesday", "Wednesday", "Thursday", "Friday", "Saturday", "Sunday" }
                     .Select(day => new CheckboxSelection { Value = day, Selected = thisEvent.OnDays.Contains(day) }));
+            GetEventInstances();
+        }
+
+        /// <summary>
+        /// A saved event's dates are the upcoming entries of the venue's menus that belong to it.
+        /// </summary>
+        private void GetEventInstances()
+        {
+            EventInstances = new ObservableCollection<EventLog>();
+            if (string.IsNullOrEmpty(CurrentEvent.Id)) return;
+            var storeLocation = _currentLocalState.StoreLocation;
+            try
+            {
+                _dashboardService.CallDashboardGetMethod($"StoreMenuSettings/{storeLocation.CompanyId}/{storeLocation.LocationId}", typeof(IEnumerable<MenuSettings>),
+                    o =>
+                    {
+                        foreach (var menu in (IEnumerable<MenuSettings>)o ?? new List<MenuSettings>())
+                        {
+                            _dashboardService.CallDashboardGetMethod($"EventLogForMenu/{menu.Id}/upcoming", typeof(IEnumerable<EventLog>),
+                                logs => AddEventInstances((IEnumerable<EventLog>)logs ?? new List<EventLog>()));
+                        }
+                    });
+            }
+            catch (Exception ex)
+            {
+                Log.Error("Error Getting Event Dates", ex);
+            }
+        }
+
+        private void AddEventInstances(IEnumerable<EventLog> eventLogs)
+        {
+            var eventId = CurrentEvent.Id;
+            var instances = EventInstances.Concat(eventLogs.Where(el => el.Event?.Id == eventId && EventInstances.All(ei => ei.Id != el.Id)));
+            EventInstances = new ObservableCollection<EventLog>(instances.OrderBy(ei => ei.GoActiveDate));
+        }
+
+        private void EditEventInstance()
+        {
+            if (CurrentEventInstance == null) return;
+            var eventInstanceWindow = new EventInstanceWindow();
+            _mediator.NotifyColleagues("selecteventinstance", CurrentEventInstance);
+            eventInstanceWindow.ShowDialog();
         }
 
         private void WeekdayChecked(CheckboxSelection weekdayCheckbox)

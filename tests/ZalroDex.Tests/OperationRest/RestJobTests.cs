@@ -383,5 +383,22 @@ namespace ZalroDex.Tests.OperationRest
             Assert.Equal("Sam", saved.AddedBy);
             Assert.Equal("Sam", saved.UpdatedBy);
         }
+
+        [Fact]
+        public void Event_DatesAreTheMenusUpcomingEntriesOfThisEventAndOneOpensForEditing()
+        {
+            var happyHour = new Event { Id = "e1", EventName = "Happy Hour" };
+            EventLog Log(string id, string eventId, int day) => new EventLog { Id = id, Event = new Event { Id = eventId }, GoActiveDate = new DateTime(2030, 1, day, 16, 0, 0) };
+            _dashboard.Answers["StoreMenuSettings/c1/l1"] = new List<MenuSettings> { new MenuSettings { Id = "m1" }, new MenuSettings { Id = "m2" } };
+            _dashboard.Answers["EventLogForMenu/m1/upcoming"] = new List<EventLog> { Log("x9", "e2", 1), Log("l2", "e1", 9) };
+            _dashboard.Answers["EventLogForMenu/m2/upcoming"] = new List<EventLog> { Log("l2", "e1", 9), Log("l1", "e1", 2) };
+            var viewModel = new EventViewModel(_dashboard, _mediator);
+            _mediator.NotifyColleagues("selectevent", happyHour);
+
+            Assert.Equal(new[] { "l1", "l2" }, viewModel.EventInstances.Select(ei => ei.Id));
+            viewModel.CurrentEventInstance = viewModel.EventInstances[1];
+            viewModel.EventInstanceCommand.Execute(null);
+            Assert.Equal("l2", _listener.EventInstance.Id);
+        }
     }
 }

@@ -67,6 +67,11 @@ namespace ZalroDex.Tests.OperationRest
 
         [MediatorMessageSink("updatepricingformula", ParameterType = typeof(string))]
         public void PricingFormulaUpdated(string formula) => UpdatedPricingFormula = formula;
+
+        public EventLog EventInstance;
+
+        [MediatorMessageSink("selecteventinstance", ParameterType = typeof(EventLog))]
+        public void EventInstanceSent(EventLog eventInstance) => EventInstance = eventInstance;
     }
 
     public static class RestSession

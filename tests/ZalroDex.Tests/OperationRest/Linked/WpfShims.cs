@@ -241,6 +241,10 @@ namespace ZalroDex.Operation.Views
     {
     }
 
+    public class EventInstanceWindow : System.Windows.ShimWindow
+    {
+    }
+
     public class SendNoticeWindow : System.Windows.ShimWindow
     {
     }
