@@ -84,7 +84,7 @@ namespace ZalroDex.MenuElementViewModels
                 // shows the greeting.
                 if ( Countdown.TotalSeconds > 0 )
                 {
-                    return Countdown.Seconds + " second to New Year";
+                    return "1 second to New Year";
                 }
                 return "Happy New Year!";
             }
