@@ -106,6 +106,14 @@ namespace ZalroDex.MenuElementViewModels
                 MenuType = _menuSettings.MenuType;
                 _currentLocalState.CurrentMenuType = MenuType;
 
+                // A master menu turns between the draft and the bottle items.
+                if (MenuType == "Master" && _menuSettings.MenuTypeChangeFrequency > 0)
+                {
+                    Observable.Timer(TimeSpan.FromSeconds(0), TimeSpan.FromSeconds(_menuSettings.MenuTypeChangeFrequency))
+                        .ObserveOn(SynchronizationContext.Current)
+                        .Subscribe(ChangeMenuType);
+                }
+
                 // These timers observe on the context that is current during construction, so
                 // their handlers run on the UI thread when the view model is built there.
                 var maintTimer = Observable.Timer(TimeSpan.FromSeconds(0), TimeSpan.FromSeconds(5));
