@@ -1,18 +1,13 @@
 using System;
-using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.ComponentModel.Composition;
-using System.IO;
 using System.Linq;
-using System.Windows;
 using log4net;
-using log4net.Config;
 using WPF.MVVMFramework.Common;
 using WPF.MVVMFramework.Services.CommonServices;
 using WPF.MVVMFramework.Services.Contracts;
 using WPF.MVVMFramework.ViewModelLocator;
 using ZalroDex.Common.Models;
-using ZalroDex.Operation.LocalState;
 using ZalroDex.Services.ServiceInterfaces;
 using ZalroDex.Common.Models.CustomBeverageModels;
 using ZalroDex.Operation.Views;
@@ -25,119 +20,46 @@ namespace ZalroDex.Operation.ViewModels.CustomBeverageViewModels
     /// producer's other beverages ("selectbeveragelist") keep new names unique.
     /// </summary>
     [ExportViewModel("CustomBeverageViewModel")]
-    public class CustomBeverageViewModel : NotifyPropertyChangedBase
+    public class CustomBeverageViewModel : BeverageEditorViewModel<CustomBeverage>
     {
         private static readonly ILog Log = LogManager.GetLogger(typeof(CustomBeverageViewModel));
 
-        private readonly IDashboardService _dashboardService;
-        private readonly IMediator _mediator;
-        private readonly CurrentLocalState _currentLocalState;
-        private List<Beverage> _producerBeverages;
-        private CustomBeverage _customBeverage;
         private CustomBeverageDescriptionWindow _descriptionWindow;
-        private bool _closeWindow;
-        private bool _canSave;
 
         [ImportingConstructor]
         public CustomBeverageViewModel(IDashboardService dashboardService, IMediator mediator)
+            : base(dashboardService, mediator, "CustomBeverage", "Custom Beverage")
         {
-            XmlConfigurator.Configure(new FileInfo("ZalroDex.Operation.exe.log4net"));
-
-            _dashboardService = dashboardService;
-            _dashboardService.IsAdminMode = true;
-            _mediator = mediator;
-            _mediator.Register(this);
-            _currentLocalState = CurrentLocalState.GetCurrentLocalState();
-
-            SaveCommand = new DelegateCommand(SaveCustomBeverage);
             EditCustomDescriptionCommand = new DelegateCommand(EditCustomDescription);
         }
 
-        public DelegateCommand SaveCommand { get; set; }
-
         public CustomBeverage CustomBeverage
         {
-            get { return _customBeverage; }
-            set
-            {
-                _customBeverage = value;
-                OnPropertyChanged(() => CustomBeverage);
-            }
+            get { return Edited; }
+            set { Edited = value; }
         }
 
-        public bool CloseWindow
+        protected override string Name
         {
-            get { return _closeWindow; }
-            set
-            {
-                _closeWindow = value;
-                OnPropertyChanged(() => CloseWindow);
-            }
-        }
-
-        public bool CanSave
-        {
-            get { return _canSave; }
-            set
-            {
-                _canSave = value;
-                OnPropertyChanged(() => CanSave);
-            }
+            get { return CustomBeverage.CustomBeverageName; }
+            set { CustomBeverage.CustomBeverageName = value; }
         }
 
         [MediatorMessageSink("selectbeverageproducerCustom", ParameterType = typeof(CustomBeverageProducer))]
         public void GotoProducer(CustomBeverageProducer producer)
         {
-            CustomBeverage = new CustomBeverage
+            Open(new CustomBeverage
             {
                 CompanyId = producer.Id,
                 CompanyName = producer.CompanyName,
-                BeverageType = "Custom",
-                AddedBy = _currentLocalState.CurrentUser.DisplayName,
-                AddedById = _currentLocalState.CurrentUser.Id,
-                DateAdded = DateTime.Now
-            };
-            CanSave = true;
-        }
-
-        [MediatorMessageSink("selectbeveragelist", ParameterType = typeof(List<Beverage>))]
-        public void SetProducerBeverages(List<Beverage> producerBeverages)
-        {
-            _producerBeverages = producerBeverages;
+                BeverageType = "Custom"
+            });
         }
 
         [MediatorMessageSink("selectbeverageCustom", ParameterType = typeof(CustomBeverage))]
         public void GotoCustomBeverage(CustomBeverage beverage)
         {
-            CustomBeverage = beverage;
-            CanSave = true;
-        }
-
-        private void SaveCustomBeverage()
-        {
-            if (string.IsNullOrWhiteSpace(CustomBeverage.CustomBeverageName))
-            {
-                MessageBox.Show("A Custom Beverage must have a name", "Custom Beverage", MessageBoxButton.OK, MessageBoxImage.Exclamation);
-            }
-            else if (string.IsNullOrEmpty(CustomBeverage.Id) && _producerBeverages != null &&
-                     _producerBeverages.Any(b => b.BeverageName != null && b.BeverageName.ToLowerInvariant() == CustomBeverage.CustomBeverageName.ToLowerInvariant().Trim()))
-            {
-                MessageBox.Show("A Custom Beverage with that name already exists", "Custom Beverage", MessageBoxButton.OK, MessageBoxImage.Exclamation);
-            }
-            else
-            {
-                CustomBeverage.CustomBeverageName = CustomBeverage.CustomBeverageName.Trim();
-                CustomBeverage.UpdatedBy = _currentLocalState.CurrentUser.DisplayName;
-                CustomBeverage.UpdatedById = _currentLocalState.CurrentUser.Id;
-                CustomBeverage.DateUpdated = DateTime.Now;
-
-                _dashboardService.CallDashboardPostMethodSync("CustomBeverage", CustomBeverage);
-                OnPropertyChanged(() => CustomBeverage);
-                _mediator.NotifyColleagues("updatebeverage", CustomBeverage);
-
-                CloseWindow = true;
-                CloseWindow = false;
-            }
+            Edit(beverage);
         }
 
         public DelegateCommand EditCustomDescriptionCommand { get; set; }
