@@ -1,18 +1,9 @@
-using System;
-using System.Collections.Generic;
-using System.Collections.ObjectModel;
 using System.ComponentModel.Composition;
-using System.IO;
-using System.Linq;
-using System.Windows;
 using log4net;
-using log4net.Config;
 using WPF.MVVMFramework.Common;
 using WPF.MVVMFramework.Services.CommonServices;
 using WPF.MVVMFramework.Services.Contracts;
 using WPF.MVVMFramework.ViewModelLocator;
-using ZalroDex.Common.Models;
-using ZalroDex.Operation.LocalState;
 using ZalroDex.Services.ServiceInterfaces;
 using ZalroDex.Common.Models.SakeModels;
 
@@ -24,93 +15,35 @@ namespace ZalroDex.Operation.ViewModels.SakeViewModels
     /// "selectbeverageproducerlist". A save is announced through "updatebeverageproducer".
     /// </summary>
     [ExportViewModel("KuraViewModel")]
-    public class KuraViewModel : NotifyPropertyChangedBase
+    public class KuraViewModel : ProducerEditorViewModel<Kura>
     {
         private static readonly ILog Log = LogManager.GetLogger(typeof(KuraViewModel));
 
-        private readonly IDashboardService _dashboardService;
-        private readonly IMediator _mediator;
-        private readonly CurrentLocalState _currentLocalState;
-        private List<BeverageProducer> _producers;
-        private Kura _kura;
-        private bool _canSave;
-
         [ImportingConstructor]
         public KuraViewModel(IDashboardService dashboardService, IMediator mediator)
+            : base(dashboardService, mediator, "Kura", "Kura")
         {
-            XmlConfigurator.Configure(new FileInfo("ZalroDex.Operation.exe.log4net"));
-
-            _dashboardService = dashboardService;
-            _dashboardService.IsAdminMode = true;
-            _mediator = mediator;
-            _mediator.Register(this);
-            _currentLocalState = CurrentLocalState.GetCurrentLocalState();
-
-            SaveKuraCommand = new DelegateCommand(SaveKura);
+            SaveKuraCommand = new DelegateCommand(Save);
         }
 
         public DelegateCommand SaveKuraCommand { get; set; }
 
         public Kura Kura
         {
-            get { return _kura; }
-            set
-            {
-                _kura = value;
-                OnPropertyChanged(() => Kura);
-            }
+            get { return Edited; }
+            set { Edited = value; }
         }
 
-        public bool CanSave
+        protected override string Name
         {
-            get { return _canSave; }
-            set
-            {
-                _canSave = value;
-                OnPropertyChanged(() => CanSave);
-            }
+            get { return Kura.KuraName; }
+            set { Kura.KuraName = value; }
         }
 
         [MediatorMessageSink("selectbeverageproducerSake", ParameterType = typeof(Kura))]
         public void GotoKura(Kura producer)
         {
-            Kura = producer;
-            CanSave = true;
-        }
-
-        [MediatorMessageSink("selectbeverageproducerlist", ParameterType = typeof(List<BeverageProducer>))]
-        public void SetKuraList(List<BeverageProducer> beverageProducers)
-        {
-            _producers = beverageProducers;
-        }
-
-        public void SaveKura()
-        {
-            if (_producers == null) return;
-
-            if (string.IsNullOrEmpty(Kura.Id) && !string.IsNullOrWhiteSpace(Kura.KuraName) &&
-                _producers.Any(p => p.ProducerName != null && p.ProducerName.ToLowerInvariant() == Kura.KuraName.ToLowerInvariant().Trim()))
-            {
-                MessageBox.Show("A Kura with that name already exists", "Kura", MessageBoxButton.OK, MessageBoxImage.Exclamation);
-                return;
-            }
-
-            if (!string.IsNullOrWhiteSpace(Kura.KuraName))
-            {
-                CanSave = false;
-
-                if (!string.IsNullOrEmpty(Kura.TwitterName) && !Kura.TwitterName.StartsWith("@"))
-                    Kura.TwitterName = "@" + Kura.TwitterName;
-
-                Kura.KuraName = Kura.KuraName.Trim();
-                Kura.UpdatedBy = _currentLocalState.CurrentUser.DisplayName;
-                Kura.UpdatedById = _currentLocalState.CurrentUser.Id;
-                Kura.DateUpdated = DateTime.Now;
-
-                _dashboardService.CallDashboardPostMethodSync("Kura", Kura);
-                OnPropertyChanged(() => Kura);
-                _mediator.NotifyColleagues("updatebeverageproducer", Kura);
-            }
+            Edit(producer);
         }
     }
 }
