@@ -197,6 +197,13 @@ namespace ZalroDex.Tests.App001
             }
         }
 
+        [Fact]
+        public void InstanceCountIncludesThisProcess()
+        {
+            // The start takes a screen slot by this count: 1 when no other copy runs.
+            Assert.True(MultiInstance.GetInstanceCount() >= 1);
+        }
+
         private static string SourceFolder([CallerFilePath] string path = "")
         {
             return Path.GetFullPath(Path.Combine(Path.GetDirectoryName(path), "..", "..", "..", "001_ZalroDex", "src"));
