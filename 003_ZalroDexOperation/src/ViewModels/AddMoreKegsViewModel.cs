@@ -1,13 +1,8 @@
 using System;
 using System.ComponentModel.Composition;
-using System.IO;
-using System.Windows;
-using System.Windows.Input;
 using ZalroDex.Common.Models;
-using ZalroDex.Operation.LocalState;
 using ZalroDex.Services.ServiceInterfaces;
 using log4net;
-using log4net.Config;
 using WPF.MVVMFramework.Common;
 using WPF.MVVMFramework.Services.CommonServices;
 using WPF.MVVMFramework.Services.Contracts;
@@ -20,26 +15,17 @@ namespace ZalroDex.Operation.ViewModels
     /// "selectmenuitem" message; OK posts NumberToAdd copies of it as new queue entries.
     /// </summary>
     [ExportViewModel("AddMoreKegsViewModel")]
-    public class AddMoreKegsViewModel : NotifyPropertyChangedBase
+    public class AddMoreKegsViewModel : BarScreenViewModel
     {
         private static readonly ILog Log = LogManager.GetLogger(typeof(AddMoreKegsViewModel));
 
-        private readonly IDashboardService _dashboardService;
-        private readonly IMediator _mediator;
-        private readonly CurrentLocalState _currentLocalState;
         private int _numberToAdd;
         private MenuItem _menuItem;
-        private bool _closeWindow;
 
         [ImportingConstructor]
         public AddMoreKegsViewModel(IDashboardService dashboardService, IMediator mediator)
+            : base(dashboardService, mediator)
         {
-            XmlConfigurator.Configure(new FileInfo("ZalroDex.Operation.exe.log4net"));
-            _dashboardService = dashboardService;
-            _mediator = mediator;
-            _mediator.Register(this);
-            _currentLocalState = CurrentLocalState.GetCurrentLocalState();
-
             NumberToAdd = 1;
             OKCommand = new DelegateCommand(AddKegs);
         }
@@ -66,16 +52,6 @@ namespace ZalroDex.Operation.ViewModels
             }
         }
 
-        public bool CloseWindow
-        {
-            get { return _closeWindow; }
-            set
-            {
-                _closeWindow = value;
-                OnPropertyChanged(() => CloseWindow);
-            }
-        }
-
         [MediatorMessageSink("selectmenuitem", ParameterType = typeof(MenuItem))]
         public void GotoMenuItem(MenuItem menuItem)
         {
@@ -95,23 +71,9 @@ namespace ZalroDex.Operation.ViewModels
             var id = MenuItem.Id;
             var productId = MenuItem.MenuItemProductDetail.Id;
             var datePutOn = MenuItem.DatePutOn;
-            try
+            Run("Adding Kegs to On Deck", () =>
             {
-                Mouse.OverrideCursor = Cursors.Wait;
-                _dashboardService.CallDashboardPostMethod("ActivityHistory", new ActivityEntry
-                {
-                    CompanyId = _currentLocalState.StoreLocation.CompanyId,
-                    CompanyName = _currentLocalState.StoreLocation.CompanyName,
-                    LocationId = _currentLocalState.StoreLocation.LocationId,
-                    LocationName = _currentLocalState.StoreLocation.StoreName,
-                    ProgramUsed = "Operations",
-                    ActivityDateTime = DateTime.UtcNow,
-                    PerformedBy = _currentLocalState.CurrentUser.DisplayName,
-                    PerformedById = _currentLocalState.CurrentUser.Id,
-                    NewItem = MenuItem.MenuItemProductDetail.FullBeverageName,
-                    NewItemProductId = MenuItem.MenuItemProductDetail.Id,
-                    Action = string.Format("Add {0} {1} To On Deck", NumberToAdd, "Keg" + ((NumberToAdd > 1) ? "s" : ""))
-                });
+                PostActivity(MenuItem.MenuItemProductDetail, string.Format("Add {0} {1} To On Deck", NumberToAdd, "Keg" + ((NumberToAdd > 1) ? "s" : "")));
 
                 // Each copy is the queued keg posted as a new record: no Id and a product id of its own.
                 for (var i = 0; i < NumberToAdd; i++)
@@ -121,25 +83,14 @@ namespace ZalroDex.Operation.ViewModels
                     MenuItem.DatePutOn = DateTime.UtcNow;
                     _dashboardService.CallDashboardPostMethodSync("MenuItem", MenuItem);
                 }
-
-                CloseWindow = true;
-                CloseWindow = false;
-            }
-            catch (Exception ex)
-            {
-                Log.Error("Error Adding Kegs to On Deck", ex);
-                MessageBox.Show("Error Adding Kegs to On Deck: " + ex.Message, "Error", MessageBoxButton.OK, MessageBoxImage.Hand);
-            }
-            finally
+            }, () =>
             {
                 MenuItem.Id = id;
                 MenuItem.MenuItemProductDetail.Id = productId;
                 MenuItem.DatePutOn = datePutOn;
-                Mouse.OverrideCursor = null;
-            }
+            });
 
-            _currentLocalState.TapQueueInitalized = false;
-            _mediator.NotifyColleagues("updatetapstatus", true);
+            TapsChanged();
         }
     }
 }

@@ -1,12 +1,9 @@
 using System;
 using System.ComponentModel.Composition;
-using System.IO;
 using System.Windows;
 using ZalroDex.Common.Models;
-using ZalroDex.Operation.LocalState;
 using ZalroDex.Services.ServiceInterfaces;
 using log4net;
-using log4net.Config;
 using WPF.MVVMFramework.Common;
 using WPF.MVVMFramework.Services.CommonServices;
 using WPF.MVVMFramework.Services.Contracts;
@@ -19,25 +16,16 @@ namespace ZalroDex.Operation.ViewModels
     /// which the menus count down ("Closing in N Minutes").
     /// </summary>
     [ExportViewModel("CloseBarViewModel")]
-    public class CloseBarViewModel : NotifyPropertyChangedBase
+    public class CloseBarViewModel : BarScreenViewModel
     {
         private static readonly ILog Log = LogManager.GetLogger(typeof(CloseBarViewModel));
 
-        private readonly IDashboardService _dashboardService;
-        private readonly IMediator _mediator;
-        private readonly CurrentLocalState _currentLocalState;
         private int _minutesToClose;
-        private bool _closeWindow;
 
         [ImportingConstructor]
         public CloseBarViewModel(IDashboardService dashboardService, IMediator mediator)
+            : base(dashboardService, mediator)
         {
-            XmlConfigurator.Configure(new FileInfo("ZalroDex.Operation.exe.log4net"));
-            _dashboardService = dashboardService;
-            _mediator = mediator;
-            _mediator.Register(this);
-            _currentLocalState = CurrentLocalState.GetCurrentLocalState();
-
             MinutesToClose = 30;
             OKCommand = new DelegateCommand(CloseBar);
         }
@@ -51,16 +39,6 @@ namespace ZalroDex.Operation.ViewModels
             {
                 _minutesToClose = value;
                 OnPropertyChanged(() => MinutesToClose);
-            }
-        }
-
-        public bool CloseWindow
-        {
-            get { return _closeWindow; }
-            set
-            {
-                _closeWindow = value;
-                OnPropertyChanged(() => CloseWindow);
             }
         }
 

@@ -1,15 +1,9 @@
-using System;
 using System.Collections.ObjectModel;
 using System.ComponentModel.Composition;
-using System.IO;
 using System.Linq;
-using System.Windows;
-using System.Windows.Input;
 using ZalroDex.Common.Models;
-using ZalroDex.Operation.LocalState;
 using ZalroDex.Services.ServiceInterfaces;
 using log4net;
-using log4net.Config;
 using WPF.MVVMFramework.Common;
 using WPF.MVVMFramework.Services.CommonServices;
 using WPF.MVVMFramework.Services.Contracts;
@@ -22,26 +16,17 @@ namespace ZalroDex.Operation.ViewModels
     /// Moves a bottle supply from the bottle queue onto the bottle display.
     /// </summary>
     [ExportViewModel("PutBottleOnViewModel")]
-    public class PutBottleOnViewModel : NotifyPropertyChangedBase
+    public class PutBottleOnViewModel : BarScreenViewModel
     {
         private static readonly ILog Log = LogManager.GetLogger(typeof(PutBottleOnViewModel));
 
-        private readonly IDashboardService _dashboardService;
-        private readonly IMediator _mediator;
-        private readonly CurrentLocalState _currentLocalState;
         private ObservableCollection<MenuItem> _beveragesInBottleQueue;
         private MenuItem _selectedBottle;
-        private bool _closeWindow;
 
         [ImportingConstructor]
         public PutBottleOnViewModel(IDashboardService dashboardService, IMediator mediator)
+            : base(dashboardService, mediator)
         {
-            XmlConfigurator.Configure(new FileInfo("ZalroDex.Operation.exe.log4net"));
-            _dashboardService = dashboardService;
-            _mediator = mediator;
-            _mediator.Register(this);
-            _currentLocalState = CurrentLocalState.GetCurrentLocalState();
-
             BeveragesInBottleQueue = new ObservableCollection<MenuItem>(_currentLocalState.BeveragesInBottleQueue ?? Enumerable.Empty<MenuItem>());
             PutBottleOnCommand = new DelegateCommand(PutBottleOn);
         }
@@ -68,16 +53,6 @@ namespace ZalroDex.Operation.ViewModels
             }
         }
 
-        public bool CloseWindow
-        {
-            get { return _closeWindow; }
-            set
-            {
-                _closeWindow = value;
-                OnPropertyChanged(() => CloseWindow);
-            }
-        }
-
         private void PutBottleOn()
         {
             if (SelectedBottle == null)
@@ -85,55 +60,14 @@ namespace ZalroDex.Operation.ViewModels
                 return;
             }
 
-            try
+            Run("Putting Bottle On", () =>
             {
-                Mouse.OverrideCursor = Cursors.Wait;
-                SelectedBottle.MenuItemDisplayDetail = new MenuItemDisplayDetail
-                {
-                    ItemType = "BottleDisplay",
-                    DisplayName = "Bottles",
-                    CompanyId = _currentLocalState.StoreLocation.CompanyId,
-                    CompanyName = _currentLocalState.StoreLocation.CompanyName,
-                    LocationId = _currentLocalState.StoreLocation.LocationId,
-                    LocationName = _currentLocalState.StoreLocation.StoreName
-                };
-                SelectedBottle.DatePutOn = DateTime.UtcNow;
-                SelectedBottle.PutOnBy = _currentLocalState.CurrentUser.DisplayName;
-                SelectedBottle.PutOnById = _currentLocalState.CurrentUser.Id;
-                SelectedBottle.LastUpdate = DateTime.UtcNow;
-                SelectedBottle.Active = true;
-                _dashboardService.CallDashboardPostMethodSync("MenuItem", SelectedBottle);
+                SelectedBottle.MenuItemDisplayDetail = StoreDisplay("BottleDisplay", "Bottles");
+                PutOn(SelectedBottle);
+                PostActivity(SelectedBottle.MenuItemProductDetail, "Put Bottle On");
+            });
 
-                _dashboardService.CallDashboardPostMethod("ActivityHistory", new ActivityEntry
-                {
-                    CompanyId = _currentLocalState.StoreLocation.CompanyId,
-                    CompanyName = _currentLocalState.StoreLocation.CompanyName,
-                    LocationId = _currentLocalState.StoreLocation.LocationId,
-                    LocationName = _currentLocalState.StoreLocation.StoreName,
-                    ProgramUsed = "Operations",
-                    ActivityDateTime = DateTime.UtcNow,
-                    PerformedBy = _currentLocalState.CurrentUser.DisplayName,
-                    PerformedById = _currentLocalState.CurrentUser.Id,
-                    NewItem = SelectedBottle.MenuItemProductDetail.FullBeverageName,
-                    NewItemProductId = SelectedBottle.MenuItemProductDetail.Id,
-                    Action = "Put Bottle On"
-                });
-
-                CloseWindow = true;
-                CloseWindow = false;
-            }
-            catch (Exception ex)
-            {
-                Log.Error("Error Putting Bottle On", ex);
-                MessageBox.Show("Error Putting Bottle On: " + ex.Message, "Error", MessageBoxButton.OK, MessageBoxImage.Hand);
-            }
-            finally
-            {
-                Mouse.OverrideCursor = null;
-            }
-
-            _currentLocalState.BottleQueueInitalized = false;
-            _mediator.NotifyColleagues("updatebottlestatus", true);
+            BottlesChanged();
         }
     }
 }

@@ -4,14 +4,11 @@ using System.ComponentModel.Composition;
 using System.IO;
 using System.Linq;
 using System.Windows;
-using System.Windows.Input;
 using Newtonsoft.Json;
 using ZalroDex.Common.Models;
 using ZalroDex.Operation.Controls;
-using ZalroDex.Operation.LocalState;
 using ZalroDex.Services.ServiceInterfaces;
 using log4net;
-using log4net.Config;
 using WPF.MVVMFramework.Common;
 using WPF.MVVMFramework.Services.CommonServices;
 using WPF.MVVMFramework.Services.Contracts;
@@ -25,28 +22,19 @@ namespace ZalroDex.Operation.ViewModels
     /// off first. A tap row sent with "selectmenuitem" preselects its tap.
     /// </summary>
     [ExportViewModel("PutKegOnViewModel")]
-    public class PutKegOnViewModel : NotifyPropertyChangedBase
+    public class PutKegOnViewModel : BarScreenViewModel
     {
         private static readonly ILog Log = LogManager.GetLogger(typeof(PutKegOnViewModel));
 
-        private readonly IDashboardService _dashboardService;
-        private readonly IMediator _mediator;
-        private readonly CurrentLocalState _currentLocalState;
         private ObservableCollection<Tap> _taps;
         private ObservableCollection<MenuItem> _beveragesInKegQueue;
         private Tap _selectedTap;
         private MenuItem _selectedKeg;
-        private bool _closeWindow;
 
         [ImportingConstructor]
         public PutKegOnViewModel(IDashboardService dashboardService, IMediator mediator)
+            : base(dashboardService, mediator)
         {
-            XmlConfigurator.Configure(new FileInfo("ZalroDex.Operation.exe.log4net"));
-            _dashboardService = dashboardService;
-            _mediator = mediator;
-            _mediator.Register(this);
-            _currentLocalState = CurrentLocalState.GetCurrentLocalState();
-
             Taps = new ObservableCollection<Tap>((_currentLocalState.Taps ?? Enumerable.Empty<Tap>()).Where(t => !t.NotInUse).OrderBy(t => t.DisplayOrder));
             BeveragesInKegQueue = new ObservableCollection<MenuItem>(_currentLocalState.BeveragesInKegQueue ?? Enumerable.Empty<MenuItem>());
             PutKegOnCommand = new DelegateCommand(PutKegOn);
@@ -94,16 +82,6 @@ namespace ZalroDex.Operation.ViewModels
             }
         }
 
-        public bool CloseWindow
-        {
-            get { return _closeWindow; }
-            set
-            {
-                _closeWindow = value;
-                OnPropertyChanged(() => CloseWindow);
-            }
-        }
-
         [MediatorMessageSink("selectmenuitem", ParameterType = typeof(MenuItem))]
         public void GotoMenuItem(MenuItem menuItem)
         {
@@ -127,56 +105,19 @@ namespace ZalroDex.Operation.ViewModels
                 new PullOfKegReminderWindow().ShowDialog();
             }
 
-            try
+            Run("Putting Keg On", () =>
             {
-                Mouse.OverrideCursor = Cursors.Wait;
                 if (kegOnTap != null)
                 {
-                    kegOnTap.DatePulledOff = DateTime.UtcNow;
-                    kegOnTap.PulledOffBy = _currentLocalState.CurrentUser.DisplayName;
-                    kegOnTap.PulledOffById = _currentLocalState.CurrentUser.Id;
-                    kegOnTap.Active = false;
-                    _dashboardService.CallDashboardPostMethodSync("MenuItem", kegOnTap);
+                    PullOff(kegOnTap);
                 }
 
                 SelectedKeg.MenuItemDisplayDetail = SelectedTap;
-                SelectedKeg.DatePutOn = DateTime.UtcNow;
-                SelectedKeg.PutOnBy = _currentLocalState.CurrentUser.DisplayName;
-                SelectedKeg.PutOnById = _currentLocalState.CurrentUser.Id;
-                SelectedKeg.LastUpdate = DateTime.UtcNow;
-                SelectedKeg.Active = true;
-                _dashboardService.CallDashboardPostMethodSync("MenuItem", SelectedKeg);
+                PutOn(SelectedKeg);
+                PostActivity(SelectedKeg.MenuItemProductDetail, "Put On " + SelectedTap.DisplayName);
+            });
 
-                _dashboardService.CallDashboardPostMethod("ActivityHistory", new ActivityEntry
-                {
-                    CompanyId = _currentLocalState.StoreLocation.CompanyId,
-                    CompanyName = _currentLocalState.StoreLocation.CompanyName,
-                    LocationId = _currentLocalState.StoreLocation.LocationId,
-                    LocationName = _currentLocalState.StoreLocation.StoreName,
-                    ProgramUsed = "Operations",
-                    ActivityDateTime = DateTime.UtcNow,
-                    PerformedBy = _currentLocalState.CurrentUser.DisplayName,
-                    PerformedById = _currentLocalState.CurrentUser.Id,
-                    NewItem = SelectedKeg.MenuItemProductDetail.FullBeverageName,
-                    NewItemProductId = SelectedKeg.MenuItemProductDetail.Id,
-                    Action = "Put On " + SelectedTap.DisplayName
-                });
-
-                CloseWindow = true;
-                CloseWindow = false;
-            }
-            catch (Exception ex)
-            {
-                Log.Error("Error Putting Keg On", ex);
-                MessageBox.Show("Error Putting Keg On: " + ex.Message, "Error", MessageBoxButton.OK, MessageBoxImage.Hand);
-            }
-            finally
-            {
-                Mouse.OverrideCursor = null;
-            }
-
-            _currentLocalState.TapQueueInitalized = false;
-            _mediator.NotifyColleagues("updatetapstatus", true);
+            TapsChanged();
         }
 
         /// <summary>

@@ -1,13 +1,7 @@
-using System;
 using System.ComponentModel.Composition;
-using System.IO;
-using System.Windows;
-using System.Windows.Input;
 using ZalroDex.Common.Models;
-using ZalroDex.Operation.LocalState;
 using ZalroDex.Services.ServiceInterfaces;
 using log4net;
-using log4net.Config;
 using WPF.MVVMFramework.Common;
 using WPF.MVVMFramework.Services.CommonServices;
 using WPF.MVVMFramework.Services.Contracts;
@@ -21,25 +15,16 @@ namespace ZalroDex.Operation.ViewModels
     /// through the "selectmenuitem" message.
     /// </summary>
     [ExportViewModel("RemoveBottleViewModel")]
-    public class RemoveBottleViewModel : NotifyPropertyChangedBase
+    public class RemoveBottleViewModel : BarScreenViewModel
     {
         private static readonly ILog Log = LogManager.GetLogger(typeof(RemoveBottleViewModel));
 
-        private readonly IDashboardService _dashboardService;
-        private readonly IMediator _mediator;
-        private readonly CurrentLocalState _currentLocalState;
         private MenuItem _menuItem;
-        private bool _closeWindow;
 
         [ImportingConstructor]
         public RemoveBottleViewModel(IDashboardService dashboardService, IMediator mediator)
+            : base(dashboardService, mediator)
         {
-            XmlConfigurator.Configure(new FileInfo("ZalroDex.Operation.exe.log4net"));
-            _dashboardService = dashboardService;
-            _mediator = mediator;
-            _mediator.Register(this);
-            _currentLocalState = CurrentLocalState.GetCurrentLocalState();
-
             OKCommand = new DelegateCommand(RemoveBottle);
         }
 
@@ -52,16 +37,6 @@ namespace ZalroDex.Operation.ViewModels
             {
                 _menuItem = value;
                 OnPropertyChanged(() => MenuItem);
-            }
-        }
-
-        public bool CloseWindow
-        {
-            get { return _closeWindow; }
-            set
-            {
-                _closeWindow = value;
-                OnPropertyChanged(() => CloseWindow);
             }
         }
 
@@ -81,45 +56,13 @@ namespace ZalroDex.Operation.ViewModels
                 return;
             }
 
-            try
+            Run("Removing Bottle", () =>
             {
-                Mouse.OverrideCursor = Cursors.Wait;
-                MenuItem.DatePulledOff = DateTime.UtcNow;
-                MenuItem.PulledOffBy = _currentLocalState.CurrentUser.DisplayName;
-                MenuItem.PulledOffById = _currentLocalState.CurrentUser.Id;
-                MenuItem.Active = false;
-                _dashboardService.CallDashboardPostMethodSync("MenuItem", MenuItem);
+                PullOff(MenuItem);
+                PostActivity(MenuItem.MenuItemProductDetail, "Remove Bottle");
+            });
 
-                _dashboardService.CallDashboardPostMethod("ActivityHistory", new ActivityEntry
-                {
-                    CompanyId = _currentLocalState.StoreLocation.CompanyId,
-                    CompanyName = _currentLocalState.StoreLocation.CompanyName,
-                    LocationId = _currentLocalState.StoreLocation.LocationId,
-                    LocationName = _currentLocalState.StoreLocation.StoreName,
-                    ProgramUsed = "Operations",
-                    ActivityDateTime = DateTime.UtcNow,
-                    PerformedBy = _currentLocalState.CurrentUser.DisplayName,
-                    PerformedById = _currentLocalState.CurrentUser.Id,
-                    NewItem = MenuItem.MenuItemProductDetail.FullBeverageName,
-                    NewItemProductId = MenuItem.MenuItemProductDetail.Id,
-                    Action = "Remove Bottle"
-                });
-
-                CloseWindow = true;
-                CloseWindow = false;
-            }
-            catch (Exception ex)
-            {
-                Log.Error("Error Removing Bottle", ex);
-                MessageBox.Show("Error Removing Bottle: " + ex.Message, "Error", MessageBoxButton.OK, MessageBoxImage.Hand);
-            }
-            finally
-            {
-                Mouse.OverrideCursor = null;
-            }
-
-            _currentLocalState.BottleQueueInitalized = false;
-            _mediator.NotifyColleagues("updatebottlestatus", true);
+            BottlesChanged();
         }
     }
 }
