@@ -551,13 +551,15 @@ namespace ZalroDex.Operation.ViewModels
 
         public void NewBeverageProducer()
         {
+            // Types with no producer editor ("Custom", "Olive Oil", "Balsamic Vinegar") open nothing.
+            _beverageProducerWindow = EditWindowFactory.BeverageProducerEditWindow(SelectedBeverageType.BeverageType);
+            if (_beverageProducerWindow == null) return;
             // The new producer is stamped with the current user and time before it is handed to
             // the edit window.
             var beverageProducer = BeverageProducerFactory.BeverageProducer(SelectedBeverageType.BeverageType);
             beverageProducer.AddedBy = _currentLocalState.CurrentUser.DisplayName;
             beverageProducer.AddedById = _currentLocalState.CurrentUser.Id;
             beverageProducer.DateAdded = DateTime.Now;
-            _beverageProducerWindow = EditWindowFactory.BeverageProducerEditWindow(SelectedBeverageType.BeverageType);
             // This sends a copy of the current producer list. The list must already be loaded,
             // since ToList throws on null.
             _mediator.NotifyColleagues("selectbeverageproducerlist", _beverageProducers.ToList());
@@ -572,6 +574,7 @@ namespace ZalroDex.Operation.ViewModels
         public void EditBeverageProducer()
         {
             _beverageProducerWindow = EditWindowFactory.BeverageProducerEditWindow(SelectedBeverageType.BeverageType);
+            if (_beverageProducerWindow == null) return;
             _mediator.NotifyColleagues("selectbeverageproducerlist", _beverageProducers.ToList());
             // This can send null when no producer is selected.
             _mediator.NotifyColleagues("selectbeverageproducer" + SelectedBeverageType.BeverageType, SelectedBeverageProducer);
