@@ -1,7 +1,8 @@
 // Stand-in for the vendor's cartesian chart (Telerik.Windows.Controls.ChartView.RadCartesianChart and
 // its ChartSeriesProvider, series descriptors and ChartSelectionBehavior). Charts are renderers and
 // are not rebuilt: the chart keeps its series, axes, behaviors and provider, creates the provider's
-// series, and maps a point of its area to a (category, value) pair; it draws nothing.
+// series, maps a point of its area to a (category, value) pair and selects a clicked category's
+// points; it draws nothing.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -10,6 +11,8 @@ using System.Collections.Specialized;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Input;
+using System.Windows.Media;
 using System.Windows.Markup;
 using Telerik.Charting;
 
@@ -48,13 +51,20 @@ namespace Telerik.Windows.Controls.ChartView
     }
 
     /// <summary>
-    /// Point selection. Nothing is drawn to click on, so this stand-in never raises SelectionChanged.
+    /// Point selection: a click on the chart selects the points of the category under it.
     /// </summary>
     public class ChartSelectionBehavior : ChartBehavior
     {
-#pragma warning disable 67
+        private IList<DataPoint> _selectedPoints = new List<DataPoint>();
+
         public event EventHandler<ChartSelectionChangedEventArgs> SelectionChanged;
-#pragma warning restore 67
+
+        internal void Select(IList<DataPoint> points)
+        {
+            var removed = _selectedPoints;
+            _selectedPoints = points;
+            SelectionChanged?.Invoke(this, new ChartSelectionChangedEventArgs(points, removed));
+        }
     }
 
     public abstract class ChartSeriesDescriptor
@@ -212,6 +222,27 @@ namespace Telerik.Windows.Controls.ChartView
                     }
                 }
             }
+        }
+
+        /// <summary>
+        /// The chart's whole area takes clicks, though nothing is drawn on it.
+        /// </summary>
+        protected override HitTestResult HitTestCore(PointHitTestParameters hitTestParameters)
+        {
+            return new PointHitTestResult(this, hitTestParameters.HitPoint);
+        }
+
+        /// <summary>
+        /// A click selects, in each selection behavior, the points of the category under it.
+        /// </summary>
+        protected override void OnMouseLeftButtonUp(MouseButtonEventArgs e)
+        {
+            base.OnMouseLeftButtonUp(e);
+            var category = ConvertPointToData(e.GetPosition(this)).FirstValue;
+            if (category == null) return;
+            var points = Series.OfType<CategoricalSeries>().SelectMany(s => s.DataPoints)
+                .Where(p => Equals(p.Category, category)).Cast<DataPoint>().ToList();
+            foreach (var behavior in Behaviors.OfType<ChartSelectionBehavior>()) behavior.Select(points);
         }
 
         /// <summary>
