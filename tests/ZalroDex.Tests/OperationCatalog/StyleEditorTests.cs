@@ -28,7 +28,7 @@ namespace ZalroDex.Tests.OperationCatalog
         private static readonly CBDBeverageStyle Child = new CBDBeverageStyle { Id = "b", StyleName = "Child", ParentIds = new List<string> { "a" } };
         private static readonly CBDBeverageStyle Grandchild = new CBDBeverageStyle { Id = "c", StyleName = "Grandchild", ParentIds = new List<string> { "b" } };
 
-        private readonly Dashboard _dashboard;
+        private readonly CatalogDashboard _dashboard;
         private readonly Mediator _mediator = new Mediator();
         private readonly CBDBeverageStyleViewModel _editor;
 
@@ -39,9 +39,9 @@ namespace ZalroDex.Tests.OperationCatalog
             state.StoreLocation = new StoreLocation { DefaultCultureOverride = "fr-FR" };
             MessageBox.Shown.Clear();
 
-            var service = DispatchProxy.Create<IDashboardService, Dashboard>();
-            _dashboard = (Dashboard)(object)service;
-            _dashboard.Styles = new List<CBDBeverageStyle> { Grandchild, Root, Child };
+            var service = DispatchProxy.Create<IDashboardService, CatalogDashboard>();
+            _dashboard = (CatalogDashboard)(object)service;
+            _dashboard.Gets["CBDBeverageStyle"] = new List<CBDBeverageStyle> { Grandchild, Root, Child };
             _editor = new CBDBeverageStyleViewModel(service, _mediator);
         }
 
@@ -141,34 +141,5 @@ namespace ZalroDex.Tests.OperationCatalog
                 Updated = style;
             }
         }
-
-        /// <summary>
-        /// The dashboard service: GETs of "CBDBeverageStyle" answer with the styles, POSTs are kept.
-        /// </summary>
-        public class Dashboard : DispatchProxy
-        {
-            public List<CBDBeverageStyle> Styles;
-            public readonly List<Tuple<string, object>> Posts = new List<Tuple<string, object>>();
-
-            protected override object Invoke(MethodInfo targetMethod, object[] args)
-            {
-                switch (targetMethod.Name)
-                {
-                    case "CallDashboardGetMethod" when (string)args[0] == "CBDBeverageStyle":
-                        ((Action<object>)args[2])(Styles);
-                        return null;
-                    case "CallDashboardPostMethodSync":
-                        Posts.Add(Tuple.Create((string)args[0], args[1]));
-                        return true;
-                    default:
-                        throw new NotSupportedException(targetMethod.Name);
-                }
-            }
-        }
-    }
-
-    [CollectionDefinition("CatalogSession", DisableParallelization = true)]
-    public class CatalogSessionCollection
-    {
     }
 }

@@ -1,0 +1,84 @@
+using System.Collections.Generic;
+using System.Reflection;
+using System.Windows;
+using WPF.MVVMFramework.Services.CommonServices;
+using Xunit;
+using ZalroDex.Common.Models;
+using ZalroDex.Common.Models.WineModels;
+using ZalroDex.Operation.LocalState;
+using ZalroDex.Operation.ViewModels.WineViewModels;
+using ZalroDex.Services.ServiceInterfaces;
+
+namespace ZalroDex.Tests.OperationCatalog
+{
+    /// <summary>
+    /// The save rules of the wine editor, the beverage editor that holds both the duplicate-name
+    /// check (one source, copied into each beverage and producer editor) and the varietal total.
+    /// </summary>
+    [Collection("CatalogSession")]
+    public class WineEditorTests
+    {
+        private readonly CatalogDashboard _dashboard;
+        private readonly Mediator _mediator = new Mediator();
+        private readonly WineViewModel _editor;
+
+        public WineEditorTests()
+        {
+            var state = CurrentLocalState.GetCurrentLocalState();
+            state.CurrentUser = new User { Id = "u1", DisplayName = "Sam" };
+            MessageBox.Shown.Clear();
+
+            var service = DispatchProxy.Create<IDashboardService, CatalogDashboard>();
+            _dashboard = (CatalogDashboard)(object)service;
+            _dashboard.Gets["GrapeVarietal"] = new List<GrapeVarietal>();
+            _dashboard.Gets["Winery"] = new List<Winery>();
+            _editor = new WineViewModel(service, _mediator);
+
+            // The winery's list holds one wine, and a new wine is opened under the winery.
+            _mediator.NotifyColleagues("selectbeveragelist", new List<Beverage> { new Wine { Id = "w1", WineName = "Old Vine" } });
+            _mediator.NotifyColleagues("selectbeverageproducerWine", new Winery { WineryName = "Estate" });
+        }
+
+        private void AddVarietal(string name, double percentage)
+        {
+            _editor.WineVarietal.Add(new VarietalMakeup { Varietal = name, Percentage = percentage });
+        }
+
+        [Fact]
+        public void SaveRefusesANewWineWhoseNameIsTakenWhateverItsCase()
+        {
+            AddVarietal("Syrah", 100);
+            _editor.Wine.WineName = " old VINE ";
+            _editor.SaveCommand.Execute(null);
+
+            Assert.Equal(new[] { "A Wine with that name already exists" }, MessageBox.Shown);
+            Assert.Empty(_dashboard.Posts);
+
+            _editor.Wine.WineName = "Young Vine";
+            _editor.SaveCommand.Execute(null);
+
+            Assert.Single(MessageBox.Shown);
+            Assert.Equal("Young Vine", ((Wine)Assert.Single(_dashboard.Posts).Item2).WineName);
+        }
+
+        [Fact]
+        public void SaveRefusesVarietalsThatDoNotAddUpTo100()
+        {
+            _editor.Wine.WineName = "Blend";
+            AddVarietal("Syrah", 60);
+            _editor.SaveCommand.Execute(null);
+            AddVarietal("Grenache", 50);
+            _editor.SaveCommand.Execute(null);
+
+            Assert.Equal(new[] { "A Wine's varietals must add up to 100%", "A Wine's varietals must add up to 100%" }, MessageBox.Shown);
+            Assert.Empty(_dashboard.Posts);
+
+            _editor.WineVarietal.RemoveAt(1);
+            AddVarietal("Grenache", 40);
+            _editor.SaveCommand.Execute(null);
+
+            Assert.Equal(2, MessageBox.Shown.Count);
+            Assert.Equal(new[] { 60.0, 40.0 }, ((Wine)Assert.Single(_dashboard.Posts).Item2).Varietal.ConvertAll(v => v.Percentage.Value));
+        }
+    }
+}
