@@ -82,6 +82,7 @@ namespace ZalroDex.Operation.ViewModels.CustomBeverageViewModels
             };
 
             _descriptionWindow = new CustomBeverageDescriptionWindow();
+            ((CustomBeverageDescriptionViewModel)_descriptionWindow.DataContext).BeverageName = CustomBeverage.CustomBeverageName;
             _mediator.NotifyColleagues("selectalternatelocation",
                 (_currentLocalState.StorageLocations ?? new ObservableCollection<StorageLocation>()).Select(s => s.StorageLocationName));
             _mediator.NotifyColleagues("selectcustombeveragedescription", customDescription);
