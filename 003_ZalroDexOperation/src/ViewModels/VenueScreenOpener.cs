@@ -8,8 +8,8 @@ namespace ZalroDex.Operation.ViewModels
     /// <summary>
     /// Opens the venue's settings screens from the main window (menus and their designs,
     /// schedules and page images, printed menus, website pages, events and their pricing templates,
-    /// multi items, notices, password, subscription): each window is built, then told to load its list
-    /// with the message its view model listens on, then shown.
+    /// multi items, notices, password, subscription, agent error log): each window is built, then told
+    /// to load its list with the message its view model listens on, then shown.
     /// </summary>
     public static class VenueScreenOpener
     {
@@ -54,6 +54,9 @@ namespace ZalroDex.Operation.ViewModels
                     break;
                 case "Subscription":
                     Show(new ManageSubscriptionWindow(), mediator, "selectsubscriptioninfo");
+                    break;
+                case "AgentErrorLog":
+                    Show(new AgentErrorLogWindow(), mediator, "getagenterrorlogs");
                     break;
             }
         }
