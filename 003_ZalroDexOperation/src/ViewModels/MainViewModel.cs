@@ -52,6 +52,7 @@ namespace ZalroDex.Operation.ViewModels
 
             SortGridCommand = new DelegateCommand<Tuple<string, string, string>>(SortGrid);
             WhatsNewCommand = new DelegateCommand(WhatsNew);
+            AboutCommand = new DelegateCommand(() => new AboutWindow().ShowDialog());
             LogOutCommand = new DelegateCommand(LogOut);
             ExitCommand = new DelegateCommand(Exit);
             EditBeverageCommand = new DelegateCommand(EditBeverage);
@@ -71,6 +72,7 @@ namespace ZalroDex.Operation.ViewModels
         /// </summary>
         public DelegateCommand<Tuple<string, string, string>> SortGridCommand { get; set; }
         public DelegateCommand WhatsNewCommand { get; set; }
+        public DelegateCommand AboutCommand { get; set; }
         public DelegateCommand LogOutCommand { get; set; }
         public DelegateCommand ExitCommand { get; set; }
         public DelegateCommand EditBeverageCommand { get; set; }
