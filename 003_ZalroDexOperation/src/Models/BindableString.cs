@@ -5,6 +5,13 @@ namespace ZalroDex.Operation.Models
     /// </summary>
     public class BindableString
     {
+        /// <summary>
+        /// A blank row, for grids where the user adds rows.
+        /// </summary>
+        public BindableString()
+        {
+        }
+
         public BindableString(string term)
         {
             Term = term;
