@@ -5,6 +5,7 @@ using WPF.MVVMFramework.Services.Contracts;
 using WPF.MVVMFramework.ViewModelLocator;
 using ZalroDex.Services.ServiceInterfaces;
 using ZalroDex.Common.Models.BeerModels;
+using ZalroDex.Operation.Views.BeerViews;
 
 namespace ZalroDex.Operation.ViewModels.BeerViewModels
 {
@@ -14,7 +15,7 @@ namespace ZalroDex.Operation.ViewModels.BeerViewModels
     /// producer's other beverages ("selectbeveragelist") keep new names unique.
     /// </summary>
     [ExportViewModel("BeerViewModel")]
-    public class BeerViewModel : StyledBeverageEditorViewModel<Beer, BeerStyle>
+    public class BeerViewModel : StyleChoiceBeverageEditorViewModel<Beer, BeerStyle, BeerStyleWindow>
     {
         private static readonly ILog Log = LogManager.GetLogger(typeof(BeerViewModel));
 
@@ -37,7 +38,11 @@ namespace ZalroDex.Operation.ViewModels.BeerViewModels
             set { Beer.BeerName = value; }
         }
 
-        protected override bool HasStyle => Beer.BeerStyle != null;
+        protected override BeerStyle BeverageStyle
+        {
+            get { return Beer.BeerStyle; }
+            set { Beer.BeerStyle = value; }
+        }
 
         [MediatorMessageSink("selectbeverageproducerBeer", ParameterType = typeof(Brewery))]
         public void GotoProducer(Brewery producer)
@@ -55,6 +60,12 @@ namespace ZalroDex.Operation.ViewModels.BeerViewModels
         public void GotoBeer(Beer beverage)
         {
             Edit(beverage);
+        }
+
+        [MediatorMessageSink("updatebeveragestyle", ParameterType = typeof(BeerStyle))]
+        public void StyleUpdated(BeerStyle style)
+        {
+            GetStyles(style);
         }
     }
 }

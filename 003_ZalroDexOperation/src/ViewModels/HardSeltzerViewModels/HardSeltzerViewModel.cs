@@ -5,6 +5,7 @@ using WPF.MVVMFramework.Services.Contracts;
 using WPF.MVVMFramework.ViewModelLocator;
 using ZalroDex.Services.ServiceInterfaces;
 using ZalroDex.Common.Models.HardSeltzerModels;
+using ZalroDex.Operation.Views.HardSeltzerViews;
 
 namespace ZalroDex.Operation.ViewModels.HardSeltzerViewModels
 {
@@ -14,7 +15,7 @@ namespace ZalroDex.Operation.ViewModels.HardSeltzerViewModels
     /// producer's other beverages ("selectbeveragelist") keep new names unique.
     /// </summary>
     [ExportViewModel("HardSeltzerViewModel")]
-    public class HardSeltzerViewModel : StyledBeverageEditorViewModel<HardSeltzer, HardSeltzerStyle>
+    public class HardSeltzerViewModel : StyleChoiceBeverageEditorViewModel<HardSeltzer, HardSeltzerStyle, HardSeltzerStyleWindow>
     {
         private static readonly ILog Log = LogManager.GetLogger(typeof(HardSeltzerViewModel));
 
@@ -37,7 +38,11 @@ namespace ZalroDex.Operation.ViewModels.HardSeltzerViewModels
             set { HardSeltzer.HardSeltzerName = value; }
         }
 
-        protected override bool HasStyle => HardSeltzer.HardSeltzerStyle != null;
+        protected override HardSeltzerStyle BeverageStyle
+        {
+            get { return HardSeltzer.HardSeltzerStyle; }
+            set { HardSeltzer.HardSeltzerStyle = value; }
+        }
 
         [MediatorMessageSink("selectbeverageproducerHard Seltzer", ParameterType = typeof(HardSeltzerMaker))]
         public void GotoProducer(HardSeltzerMaker producer)
@@ -55,6 +60,12 @@ namespace ZalroDex.Operation.ViewModels.HardSeltzerViewModels
         public void GotoHardSeltzer(HardSeltzer beverage)
         {
             Edit(beverage);
+        }
+
+        [MediatorMessageSink("updatebeveragestyle", ParameterType = typeof(HardSeltzerStyle))]
+        public void StyleUpdated(HardSeltzerStyle style)
+        {
+            GetStyles(style);
         }
     }
 }
