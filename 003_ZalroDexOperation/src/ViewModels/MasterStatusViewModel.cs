@@ -71,7 +71,8 @@ namespace ZalroDex.Operation.ViewModels
             
             GoLocationCommand = new DelegateCommand(GoLocation);
             SearchCommand = new DelegateCommand(Search);
-            LogOutCommand = new DelegateCommand(LogOut);
+            // Back to the sign-in window; "logout" closes this window and the venue windows opened from it.
+            LogOutCommand = new DelegateCommand(() => { new LoginWindow().Show(); _mediator.NotifyColleagues("logout"); });
             RegionReportsCommand = new DelegateCommand(RegionReports);
             ManageReportRegionsCommand = new DelegateCommand(ManageReportRegions);
             ExitMenuCommand = new DelegateCommand(ExitMenu);
