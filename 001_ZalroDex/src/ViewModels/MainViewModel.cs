@@ -684,8 +684,9 @@ namespace ZalroDex.ViewModels
             try
             {
                 // Opening the stream is enough to prove that the site is reachable; the body is
-                // never read.
-                using (var stream = wclient.OpenRead("https://server.selnonia.example/"))
+                // never read. A run pointed at another dashboard server checks that server.
+                var address = ZalroDex.Services.Services.DashboardService.ServerAddress;
+                using (var stream = wclient.OpenRead(string.IsNullOrEmpty(address) ? "https://server.selnonia.example/" : address))
                 {
                 }
 
