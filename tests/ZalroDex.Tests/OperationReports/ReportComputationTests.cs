@@ -123,7 +123,8 @@ namespace ZalroDex.Tests.OperationReports
                     new ItemSale { DateSold = Sold(7, 17, 50), Price = 7, Voided = true },
                     new ItemSale { DateSold = Sold(14, 17, 20), Price = 6 },     // the next Monday
                     new ItemSale { DateSold = Sold(7, 20, 5), Price = 4 },
-                    new ItemSale { DateSold = Sold(8, 17, 0), Price = 3 }        // Tuesday
+                    new ItemSale { DateSold = Sold(8, 17, 0), Price = 3 },       // Tuesday
+                    new ItemSale { DateSold = Sold(14, 15, 0), Price = 2 }       // an earlier hour seen last
                 }
             };
             var state = CurrentLocalState.GetCurrentLocalState();
@@ -139,6 +140,7 @@ namespace ZalroDex.Tests.OperationReports
             Assert.Equal(5.5, fivePm.Sales, 6);      // (5 + 6) over two Mondays; the voided sale adds nothing
             Assert.Equal(1.5, fivePm.Count, 6);      // but is counted
             Assert.Equal(4, report.MonSalesReportItems.Single(i => i.Hour == 20).Sales, 6);
+            Assert.Equal(new[] { 15, 17, 20 }, report.MonSalesReportItems.Select(i => i.Hour));
             Assert.Equal(3, Assert.Single(report.TueSalesReportItems).Sales, 6);
             Assert.Empty(report.SunSalesReportItems);
             Assert.False(report.GeneratingReport);

@@ -220,8 +220,8 @@ namespace ZalroDex.Operation.ViewModels.RegionalReports
             // Groups by local weekday and local hour, then averages over only the distinct local
             // dates that had a sale in that hour. Example: if 5PM on two of three Mondays had
             // sales totalling 60, Sales is 60 / 2 = 30, not 20. Voided sales add 0 to Sales but
-            // still count toward Count. Groups keep the order in which they first appear in sales,
-            // not hour order.
+            // still count toward Count. Each weekday's hours are in hour order, as the chart's
+            // categories are.
             var itemSales = sales.GroupBy(s => new {s.DateSold.ToLocalTime().Date.DayOfWeek, s.DateSold.ToLocalTime().Hour})
                 .Select(days => new SalesTimeReportItem
                 {
@@ -230,7 +230,7 @@ namespace ZalroDex.Operation.ViewModels.RegionalReports
                     HourLabel = new DateTime(2000, 1, 1, days.Key.Hour, 0, 0).ToString("htt"),
                     Sales = days.Sum(d => d.Voided ? 0d : d.Price) / days.Select(d => d.DateSold.ToLocalTime().Date).Distinct().Count(),
                     Count = (double)days.Count() / days.Select(d => d.DateSold.ToLocalTime().Date).Distinct().Count()
-                }).ToList();
+                }).OrderBy(si => si.Hour).ToList();
 
             // Each weekday series is replaced with a new collection, so the setter's change
             // notification reaches bindings. Days with no sales get an empty collection.
