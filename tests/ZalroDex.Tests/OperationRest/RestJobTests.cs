@@ -343,6 +343,20 @@ namespace ZalroDex.Tests.OperationRest
         }
 
         [Fact]
+        public void AgentErrorLog_ListsTheVenuesErrorsNewestFirst()
+        {
+            var older = new AgentErrorLog { ErrorDateTime = new DateTime(2026, 3, 1) };
+            var newer = new AgentErrorLog { ErrorDateTime = new DateTime(2026, 3, 2) };
+            _dashboard.Answers["AgentErrors/c1/l1"] = new List<AgentErrorLog> { older, newer };
+            var viewModel = new AgentErrorLogViewModel(_dashboard, _mediator);
+
+            _mediator.NotifyColleagues("getagenterrorlogs");
+
+            Assert.Equal(new[] { newer, older }, viewModel.AgentErrorLogs);
+            Assert.False(viewModel.IsLoadingLogs);
+        }
+
+        [Fact]
         public void MenuPageImage_KeepsEachMenusPageAndUploadsUnderItsId()
         {
             _dashboard.Answers["StoreMenuSettings/c1/l1"] = new List<MenuSettings>
