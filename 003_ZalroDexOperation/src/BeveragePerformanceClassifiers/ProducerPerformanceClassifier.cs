@@ -40,9 +40,9 @@ namespace ZalroDex.Operation.BeveragePerformanceClassifiers
 
         public IEnumerable<MenuItem> GetSelectedProducts(String selectionCriteria)
         {
-            // Compares the selection with FullProducerList on the kegs kept by the last
-            // ClassifyProducts call. The result is lazy.
-            return _products.Where(p => p.MenuItemProductDetail.FullProducerList == selectionCriteria);
+            // Compares the selection with the producer's name, as the rows are named, on the kegs
+            // kept by the last ClassifyProducts call. The result is lazy.
+            return _products.Where(p => p.MenuItemProductDetail.Beverage.BeverageProducer.ProducerName == selectionCriteria);
         }
 
         public void SetBeverageTypeList(IEnumerable<String> beverageTypes)

@@ -60,6 +60,20 @@ namespace ZalroDex.Tests.OperationReports
         }
 
         [Fact]
+        public void AProducerRowDrillsDownToAllItsKegsCollaborationsIncluded()
+        {
+            var north = new Brewery { Id = "n", ProducerName = "North" };
+            var collaboration = Keg("Joint IPA", new Beer { BeverageProducer = north }, "Beer", "Draft", 60, 60);
+            collaboration.MenuItemProductDetail.FullProducerList = "North/South";
+            var products = new[] { collaboration, Keg("Pils", new Beer { BeverageProducer = north }, "Beer", "Draft", 60, 60) };
+            var classifier = new ProducerPerformanceClassifier();
+            classifier.SetBeverageTypeList(new[] { "Beer" });
+
+            Assert.Equal(new[] { "North" }, Rows(classifier.ClassifyProducts(products, null, null)));
+            Assert.Equal(2, classifier.GetSelectedProducts("North").Count());
+        }
+
+        [Fact]
         public void GroupingClassifiersKeyRowsByTheirOwnField()
         {
             var products = new[]
