@@ -21,6 +21,7 @@
 //   ProducerUser) by CompanyId (ProducerId), UserName and Password, without its Password, or null.
 // - GET ChangePassword2/{new}: Authorization is UrlEncode(Base64("companyId|userName|oldPassword"));
 //   a matching User gets the new password; the answer is true or false.
+// - GET / answers 200 with an empty body (the menu display's connection check).
 // - A request that accepts gzip gets a gzip answer. Anything else answers 404, a body that is not
 //   JSON 400, any other failure 500.
 using System;
@@ -133,6 +134,11 @@ namespace DashboardServer
             if (segments.Count > 0 && segments[0] == "DashboardServer")
             {
                 segments.RemoveAt(0);
+            }
+            if (segments.Count == 0)
+            {
+                // The site itself: the menu display opens it to check that the server is reachable.
+                return null;
             }
             if (segments.Count < 3 || (segments[0] != "v3" && segments[0] != "v4") || !Apis.Contains(segments[1]))
             {
