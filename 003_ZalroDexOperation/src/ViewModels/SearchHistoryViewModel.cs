@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.ComponentModel.Composition;
 using System.Linq;
 using System.Web;
+using Newtonsoft.Json;
 using ZalroDex.Operation.LocalState;
 using WPF.MVVMFramework.Common;
 using WPF.MVVMFramework.ViewModelLocator;
@@ -181,10 +182,10 @@ namespace ZalroDex.Operation.ViewModels
                 // Only tap and queued-keg items can be queued again; other types do nothing.
                 if (new List<string> { "Tap", "KegQueue" }.Contains(SelectedMenuItem.MenuItemDisplayDetail.ItemType))
                 {
-                    // The Keg object is the selected result's own instance, so resetting its id
-                    // and counters changes the search result too. The cast throws if the product
-                    // detail is not a Keg.
-                    Keg k = (Keg)SelectedMenuItem.MenuItemProductDetail;
+                    // A copy of the selected result, so resetting its id and counters leaves the
+                    // search result as it was. The cast throws if the product detail is not a Keg.
+                    var copy = JsonConvert.DeserializeObject<MenuItem>(JsonConvert.SerializeObject(SelectedMenuItem));
+                    Keg k = (Keg)copy.MenuItemProductDetail;
                     k.Id = Guid.NewGuid();
                     k.ProductFinished = false;
                     k.OuncesConsumed = 0;
@@ -197,12 +198,10 @@ namespace ZalroDex.Operation.ViewModels
                     k.SamplesPoured = 0;
 
 
-                    // The display detail is shared with the selected result, not copied, so
-                    // changing ItemType below also changes the result's type.
                     MenuItem mi = new MenuItem
                     {
                         MenuItemProductDetail = k,
-                        MenuItemDisplayDetail = SelectedMenuItem.MenuItemDisplayDetail,
+                        MenuItemDisplayDetail = copy.MenuItemDisplayDetail,
                         Active = true,
                         DatePutOn = DateTime.UtcNow,
                         PutOnById = _currentLocalState.CurrentUser.Id,
@@ -255,10 +254,9 @@ namespace ZalroDex.Operation.ViewModels
                     if (!o.OrderItems.Any(oi => oi.MenuItemProductDetail.Beverage.Id == SelectedMenuItem.MenuItemProductDetail.Beverage.Id
                     && oi.MenuItemProductDetail is Keg))
                     {
-                        // This is the selected result's own Keg object, so the resets below also
-                        // change the search result. The cast throws if the product detail is not a
-                        // Keg.
-                        Keg k = (Keg)SelectedMenuItem.MenuItemProductDetail;
+                        // A copy of the selected result's Keg, so the resets below leave the search
+                        // result as it was. The cast throws if the product detail is not a Keg.
+                        Keg k = (Keg)JsonConvert.DeserializeObject<MenuItem>(JsonConvert.SerializeObject(SelectedMenuItem)).MenuItemProductDetail;
                         k.Id = Guid.NewGuid();
                         k.ProductFinished = false;
                         k.OuncesConsumed = 0;
