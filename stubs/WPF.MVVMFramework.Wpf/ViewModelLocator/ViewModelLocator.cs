@@ -3,6 +3,8 @@
 using System;
 using System.ComponentModel;
 using System.Windows;
+using WPF.MVVMFramework.Services.CommonServices;
+using WPF.MVVMFramework.Services.Contracts;
 
 namespace WPF.MVVMFramework.ViewModelLocator
 {
@@ -52,7 +54,13 @@ namespace WPF.MVVMFramework.ViewModelLocator
             _composingView = view;
             try
             {
-                view.DataContext = ViewModelRepository.GetViewModel(name);
+                var viewModel = ViewModelRepository.GetViewModel(name);
+                view.DataContext = viewModel;
+                var window = view as Window;
+                if (window != null)
+                {
+                    window.Closed += (sender, args) => (ViewModelRepository.GetService<IMediator>() as Mediator)?.Unregister(viewModel);
+                }
             }
             finally
             {

@@ -67,6 +67,18 @@ namespace WPF.MVVMFramework.Services.CommonServices
             }
         }
 
+        /// <summary>
+        /// Stops delivering to target: the view locator calls it when the window of a view model closes,
+        /// so that a closed window's view model no longer answers (and posts) until it is collected.
+        /// </summary>
+        public void Unregister(object target)
+        {
+            lock (_lock)
+            {
+                _sinks.RemoveAll(s => ReferenceEquals(s.Target.Target, target) || !s.Target.IsAlive);
+            }
+        }
+
         public void NotifyColleagues(string message)
         {
             Notify(message, null, null);
