@@ -347,6 +347,7 @@ namespace ZalroDex.Operation.ViewModels.CiderViewModels
             Cider = new Cider
             {
                 Cidery = cidery,
+                BeverageProducer = cidery, BeverageProducerId = cidery.Id, BeverageType = "Cider",
                 Attributes = new List<string>(),
                 AddedBy = _currentLocalState.CurrentUser.DisplayName,
                 AddedById = _currentLocalState.CurrentUser.Id,

@@ -523,6 +523,7 @@ namespace ZalroDex.Operation.ViewModels.CoffeeViewModels
       Coffee = new Coffee
       {
         CoffeeProducer = CoffeeProducer,
+        BeverageProducer = CoffeeProducer, BeverageProducerId = CoffeeProducer.Id, BeverageType = "Coffee",
         AddedBy = _currentLocalState.CurrentUser.DisplayName,
         AddedById = _currentLocalState.CurrentUser.Id,
         DateAdded = DateTime.Now

@@ -310,7 +310,7 @@ namespace ZalroDex.Operation.ViewModels.KombuchaViewModels
             KombuchaMaker = kombuchaMaker;
             // A new kombucha starts with an empty attribute list and the current user as the one
             // who added it.
-            var brb = new Kombucha{KombuchaMaker = KombuchaMaker, Attributes = new List<string>()};
+            var brb = new Kombucha{KombuchaMaker = KombuchaMaker, BeverageProducer = KombuchaMaker, BeverageProducerId = KombuchaMaker.Id, BeverageType = "Kombucha", Attributes = new List<string>()};
             brb.AddedBy = _currentLocalState.CurrentUser.DisplayName;
             brb.AddedById = _currentLocalState.CurrentUser.Id;
             brb.DateAdded = DateTime.Now;

@@ -314,7 +314,7 @@ namespace ZalroDex.Operation.ViewModels.MeadViewModels
             Meadery = meadery;
             // A new mead starts with an empty attribute list, and it records the current user and
             // time as its creator.
-            var mead = new Mead() { Meadery = Meadery, Attributes = new List<string>() };
+            var mead = new Mead() { Meadery = Meadery, BeverageProducer = Meadery, BeverageProducerId = Meadery.Id, BeverageType = "Mead", Attributes = new List<string>() };
             mead.AddedBy = _currentLocalState.CurrentUser.DisplayName;
             mead.AddedById = _currentLocalState.CurrentUser.Id;
             mead.DateAdded = DateTime.Now;

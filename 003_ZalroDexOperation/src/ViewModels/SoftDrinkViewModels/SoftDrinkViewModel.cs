@@ -330,7 +330,7 @@ namespace ZalroDex.Operation.ViewModels.SoftDrinkViewModels
             SoftDrinkMaker = softDrinkMaker;
             // A new drink starts with an empty attribute list and records the current user and the
             // local time as its creator.
-            var sd = new SoftDrink { SoftDrinkMaker = SoftDrinkMaker, Attributes = new List<string>() };
+            var sd = new SoftDrink { SoftDrinkMaker = SoftDrinkMaker, BeverageProducer = SoftDrinkMaker, BeverageProducerId = SoftDrinkMaker.Id, BeverageType = "Soft Drink", Attributes = new List<string>() };
             sd.AddedBy = _currentLocalState.CurrentUser.DisplayName;
             sd.AddedById = _currentLocalState.CurrentUser.Id;
             sd.DateAdded = DateTime.Now;

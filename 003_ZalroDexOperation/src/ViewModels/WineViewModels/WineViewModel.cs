@@ -302,7 +302,7 @@ namespace ZalroDex.Operation.ViewModels.WineViewModels
             if (Wine != null) return;
             Winery = winery;
             // A new wine takes its location fields from the winery it is created under.
-            var wine = new Wine() {Winery = Winery, Country = Winery.Country, CountryId = Winery.CountryId,
+            var wine = new Wine() {Winery = Winery, BeverageProducer = Winery, BeverageProducerId = Winery.Id, BeverageType = "Wine", Country = Winery.Country, CountryId = Winery.CountryId,
                 Region = Winery.Region, RegionId = Winery.RegionId, Subregion = Winery.Subregion,
                     SubregionId = Winery.SubregionId, Appellation = Winery.Appellation, AppellationId = Winery.AppellationId};
             wine.AddedBy = _currentLocalState.CurrentUser.DisplayName;
