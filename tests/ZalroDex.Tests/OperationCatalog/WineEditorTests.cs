@@ -36,7 +36,7 @@ namespace ZalroDex.Tests.OperationCatalog
 
             // The winery's list holds one wine, and a new wine is opened under the winery.
             _mediator.NotifyColleagues("selectbeveragelist", new List<Beverage> { new Wine { Id = "w1", WineName = "Old Vine" } });
-            _mediator.NotifyColleagues("selectbeverageproducerWine", new Winery { WineryName = "Estate" });
+            _mediator.NotifyColleagues("selectbeverageproducerWine", new Winery { Id = "e1", WineryName = "Estate" });
         }
 
         private void AddVarietal(string name, double percentage)
@@ -58,7 +58,10 @@ namespace ZalroDex.Tests.OperationCatalog
             _editor.SaveCommand.Execute(null);
 
             Assert.Single(MessageBox.Shown);
-            Assert.Equal("Young Vine", ((Wine)Assert.Single(_dashboard.Posts).Item2).WineName);
+            var saved = (Wine)Assert.Single(_dashboard.Posts).Item2;
+            Assert.Equal("Young Vine", saved.WineName);
+            // A new wine carries its producer and type, so it is found again under both.
+            Assert.Equal(("e1", "Wine"), (saved.BeverageProducerId, saved.BeverageType));
         }
 
         [Fact]
