@@ -167,6 +167,12 @@ public partial class LevelAccuracyReportingViewModel : NotifyPropertyChangedBase
     {
         try
         {
+            // The venue's schedules, loaded here unless the scheduled reports list has loaded them.
+            if (_currentLocalState.ReportSchedules == null)
+            {
+                _dashboardService.CallDashboardGetMethodSync($"ReportSchedule/{_companyId}/{_locationId}", typeof(IEnumerable<ReportSchedule>),
+                    o => _currentLocalState.ReportSchedules = new ObservableCollection<ReportSchedule>((IEnumerable<ReportSchedule>)o));
+            }
             var selectReportScheduleWindow = new SelectReportScheduleWindow();
             selectReportScheduleWindow.ReportSchedules = _currentLocalState.ReportSchedules;
             if (selectReportScheduleWindow.ShowDialog() == true)
