@@ -136,7 +136,7 @@ namespace ZalroDex.Operation.Utilities
       return new[] { state.CurrentKegs, state.BeveragesInKegQueue, state.CurrentBottles, state.BeveragesInBottleQueue }
         .Where(items => items != null)
         .SelectMany(items => items)
-        .Select(item => item.MenuItemProductDetail?.Beverage)
+        .Select(item => item.MenuItemProductDetail.Beverage)
         .Where(b => b != null && b.BeverageProducerId == producerId)
         .Distinct()
         .ToList();

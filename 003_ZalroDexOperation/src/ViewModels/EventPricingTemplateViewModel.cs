@@ -96,7 +96,7 @@ namespace ZalroDex.Operation.ViewModels
             var beverageListWindow = new BeverageListWindow();
             beverageListWindow.ShowDialog();
             // Only a keg can be tried: the formula reads keg fields.
-            if (beverageListWindow.DialogResult == true && beverageListWindow.SelectedMenuItem?.MenuItemProductDetail is Keg keg)
+            if (beverageListWindow.DialogResult == true && beverageListWindow.SelectedMenuItem.MenuItemProductDetail is Keg keg)
             {
 
                 if (string.IsNullOrEmpty(CurrentEventPricingTemplate.EventPricingFormula))

@@ -299,7 +299,7 @@ namespace ZalroDex.Operation.ViewModels.Reports
         private void SetProductDetails()
         {
             // A row's Classifier is the local short date its product was put on.
-            SelectedProducts = new ObservableCollection<MenuItem>((Products ?? Enumerable.Empty<MenuItem>()).Where(p => p.DatePutOn.ToLocalTime().ToShortDateString() == SelectedItemName));
+            SelectedProducts = new ObservableCollection<MenuItem>(Products.Where(p => p.DatePutOn.ToLocalTime().ToShortDateString() == SelectedItemName));
         }
     }
 }
