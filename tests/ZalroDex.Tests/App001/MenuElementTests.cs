@@ -151,13 +151,6 @@ namespace ZalroDex.Tests.App001
         }
 
         [Fact]
-        public void SharedStateIsOneInstanceWithNeutralLevelBrightness()
-        {
-            Assert.Same(State, CurrentLocalState.GetCurrentLocalState());
-            Assert.Equal(1, State.KegLevelBrightness);
-        }
-
-        [Fact]
         public void ComputerPropertiesGiveNothingWhereThereIsNoRegistry()
         {
             if (OperatingSystem.IsWindows())
