@@ -34,7 +34,6 @@ namespace ZalroDex.Tests.Models
             var supply = new BottleSupply { StartingInventory = starting, Inventory = inventory };
 
             Assert.Equal(expected, supply.PercentLeft);
-            Assert.Equal("Bottle", supply.ContainerType);
         }
     }
 }

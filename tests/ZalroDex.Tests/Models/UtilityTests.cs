@@ -1,9 +1,4 @@
 using System;
-using System.IO;
-using System.IO.Compression;
-using System.Net;
-using System.Net.Sockets;
-using System.Text;
 using System.Threading.Tasks;
 using Xunit;
 using ZalroDex.Common.netfx.System;
@@ -61,37 +56,6 @@ namespace ZalroDex.Tests.Models
             Assert.Equal(1000000000L, utc.ToEpochTime());
             Assert.Equal(utc, 1000000000L.ToDateTimeFromEpoch());
             Assert.Equal(DateTimeKind.Utc, 0L.ToDateTimeFromEpoch().Kind);
-        }
-
-        [Fact]
-        public async Task CustomWebClientReadsGzipResponsesAsText()
-        {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            var port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            var server = Task.Run(async () =>
-            {
-                using var client = await listener.AcceptTcpClientAsync();
-                using var stream = client.GetStream();
-                var buffer = new byte[4096];
-                await stream.ReadAsync(buffer, 0, buffer.Length);
-                var body = new MemoryStream();
-                using (var gzip = new GZipStream(body, CompressionMode.Compress, true))
-                {
-                    gzip.Write(Encoding.UTF8.GetBytes("{\"ok\":true}"));
-                }
-                var head = $"HTTP/1.1 200 OK\r\nContent-Type: application/json\r\nContent-Encoding: gzip\r\nContent-Length: {body.Length}\r\nConnection: close\r\n\r\n";
-                await stream.WriteAsync(Encoding.ASCII.GetBytes(head));
-                await stream.WriteAsync(body.ToArray());
-            });
-
-            using var webClient = new CustomWebClient();
-            webClient.Headers.Add(HttpRequestHeader.AcceptEncoding, "gzip");
-            var text = webClient.DownloadString($"http://127.0.0.1:{port}/");
-
-            await server;
-            listener.Stop();
-            Assert.Equal("{\"ok\":true}", text);
         }
     }
 

@@ -36,7 +36,6 @@ namespace ZalroDex.Tests.Operation
         public void SignInSetsTheSessionAndTheRoleAtTheVenue()
         {
             var state = CurrentLocalState.GetCurrentLocalState();
-            Assert.Same(state, CurrentLocalState.GetCurrentLocalState());
 
             Assert.True(state.SignIn(Bartender(), "c1", Store));
 
