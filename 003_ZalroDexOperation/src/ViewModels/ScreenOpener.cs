@@ -97,7 +97,7 @@ namespace ZalroDex.Operation.ViewModels
         /// Sends the window's message (with its argument, if any) after the window and its view
         /// model exist, then shows it.
         /// </summary>
-        private static void Show(Window window, IMediator mediator, string message, object argument)
+        internal static void Show(Window window, IMediator mediator, string message, object argument)
         {
             if (argument != null)
             {

@@ -1,4 +1,3 @@
-using System.Windows;
 using ZalroDex.Common.Models;
 using ZalroDex.Operation.Views;
 using WPF.MVVMFramework.Services.Contracts;
@@ -21,28 +20,28 @@ namespace ZalroDex.Operation.ViewModels
                     new SettingsWindow().ShowDialog();
                     break;
                 case "MenuDesigns":
-                    Show(new ManageMenuDesignsWindow(), mediator, "getmenudesignlist");
+                    ScreenOpener.Show(new ManageMenuDesignsWindow(), mediator, "getmenudesignlist", null);
                     break;
                 case "MenuDesignSchedules":
-                    Show(new MenuDesignScheduleListWindow(), mediator, "getmenudesignschedulelist");
+                    ScreenOpener.Show(new MenuDesignScheduleListWindow(), mediator, "getmenudesignschedulelist", null);
                     break;
                 case "MenuPageImages":
-                    Show(new MenuPageImagesListWindow(), mediator, "getmenupageimagelist");
+                    ScreenOpener.Show(new MenuPageImagesListWindow(), mediator, "getmenupageimagelist", null);
                     break;
                 case "PrintMenu":
-                    Show(new PrintMenuWindow(), mediator, "getprintedmenulist");
+                    ScreenOpener.Show(new PrintMenuWindow(), mediator, "getprintedmenulist", null);
                     break;
                 case "Website":
-                    Show(new ManageWebsiteWindow(), mediator, "getwebsitepagelist");
+                    ScreenOpener.Show(new ManageWebsiteWindow(), mediator, "getwebsitepagelist", null);
                     break;
                 case "Events":
                     new EventsListWindow().ShowDialog();
                     break;
                 case "EventPricingTemplates":
-                    Show(new EventPricingTemplatesListWindow(), mediator, "geteventpricingtemplatelist");
+                    ScreenOpener.Show(new EventPricingTemplatesListWindow(), mediator, "geteventpricingtemplatelist", null);
                     break;
                 case "MultiItems":
-                    Show(new MultiItemListWindow(), mediator, "getmultiitemlist");
+                    ScreenOpener.Show(new MultiItemListWindow(), mediator, "getmultiitemlist", null);
                     break;
                 case "Notices":
                     var importantNoticesWindow = new ImportantNoticesWindow();
@@ -53,18 +52,12 @@ namespace ZalroDex.Operation.ViewModels
                     new ChangePasswordWindow().ShowDialog();
                     break;
                 case "Subscription":
-                    Show(new ManageSubscriptionWindow(), mediator, "selectsubscriptioninfo");
+                    ScreenOpener.Show(new ManageSubscriptionWindow(), mediator, "selectsubscriptioninfo", null);
                     break;
                 case "AgentErrorLog":
-                    Show(new AgentErrorLogWindow(), mediator, "getagenterrorlogs");
+                    ScreenOpener.Show(new AgentErrorLogWindow(), mediator, "getagenterrorlogs", null);
                     break;
             }
-        }
-
-        private static void Show(Window window, IMediator mediator, string message)
-        {
-            mediator.NotifyColleagues(message);
-            window.ShowDialog();
         }
     }
 }
