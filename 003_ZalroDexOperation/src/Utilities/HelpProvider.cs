@@ -7,7 +7,7 @@ namespace ZalroDex.Operation.Utilities
   public class HelpProvider
   {
     public static readonly DependencyProperty HelpTopicProperty =
-      DependencyProperty.RegisterAttached("HelpString", typeof(string), typeof(HelpProvider));
+      DependencyProperty.RegisterAttached("HelpTopic", typeof(string), typeof(HelpProvider));
 
     static HelpProvider()
     {
@@ -18,7 +18,7 @@ namespace ZalroDex.Operation.Utilities
     }
 
     ///<summary>
-    /// Getter for our HelpString attached DP.
+    /// Getter for our HelpTopic attached DP.
     ///</summary>
     public static string GetHelpTopic(DependencyObject obj)
     {
@@ -26,7 +26,7 @@ namespace ZalroDex.Operation.Utilities
     }
 
     ///<summary>
-    /// Setter for our HelpString attached DP.
+    /// Setter for our HelpTopic attached DP.
     ///</summary>
     public static void SetHelpTopic(DependencyObject obj, string value)
     {

@@ -38,6 +38,7 @@ namespace ZalroDex.Operation.ViewModels
         private string _beverageLocation;
         private string _beverageName;
         private string _beverageStyle;
+        private string _wineType;
         private double _abv;
         private string _beverageCategory;
         private double _kegSize;
@@ -160,6 +161,19 @@ namespace ZalroDex.Operation.ViewModels
                 _beverageStyle = value;
                 OnPropertyChanged(() => BeverageStyle);
                 CalculateMargins();
+            }
+        }
+
+        /// <summary>
+        /// The wine's type (as Wine.Type), given to the script as wineType for wine.
+        /// </summary>
+        public string WineType
+        {
+            get { return _wineType; }
+            set
+            {
+                _wineType = value;
+                OnPropertyChanged(() => WineType);
             }
         }
 
@@ -427,7 +441,7 @@ namespace ZalroDex.Operation.ViewModels
                     // wineType is only defined for wine; for other types it is absent in the
                     // script.
                     if (SelectedBeverageType != null && SelectedBeverageType.BeverageType == "Wine")
-                        engine.SetValue("wineType", SelectedBeverageType.BeverageType);
+                        engine.SetValue("wineType", WineType ?? "");
 
                     engine.Execute(_pricingFormula);
 

@@ -431,7 +431,7 @@ namespace ZalroDex.Operation.ViewModels
             CurrentEvent.AssociatedMenuItemBeverageIds = _associatedBeverages;
 
             // Bottle ids are checked only against CurrentBottles, not the keg queue.
-            beveragesToRemove = _associatedBottles.Where(ab => CurrentBottles.All(ck => ck.MenuItemProductDetail.Beverage.Id != ab)).ToList();
+            beveragesToRemove = _associatedBottles.Where(ab => CurrentBottles == null || CurrentBottles.All(ck => ck.MenuItemProductDetail.Beverage.Id != ab)).ToList();
             foreach (var bv in beveragesToRemove)
             {
                 _associatedBottles.Remove(bv);

@@ -105,8 +105,8 @@ namespace ZalroDex.Operation.ViewModels
             _storeName = _currentLocalState.StoreLocation.StoreName;
             _storeTimeZone = _currentLocalState.StoreLocation.TimeZone;
 
-            _dashboardService.CallDashboardGetMethod(string.Format("EventPricingTemplates/{0}/{1}",
-                        _companyId, _locationId), typeof(IEnumerable<EventPricingTemplate>), o => SetEventPricingTemplates((IEnumerable<EventPricingTemplate>)o), "");
+            _dashboardService.CallDashboardGetMethodSync(string.Format("EventPricingTemplates/{0}/{1}",
+                        _companyId, _locationId), typeof(IEnumerable<EventPricingTemplate>), o => SetEventPricingTemplates((IEnumerable<EventPricingTemplate>)o));
         }
 
         /// <summary>
@@ -139,9 +139,8 @@ namespace ZalroDex.Operation.ViewModels
 
             if (result == true)
             {
-                // The lookup below searches whatever EventPricingTemplates holds when this
-                // returns. SingleOrDefault gives null when nothing matches and throws if two
-                // entries share the Id.
+                // The list is reloaded before the lookup. SingleOrDefault gives null when nothing
+                // matches and throws if two entries share the Id.
                 GetEventPricingTemplates();
                 CurrentEventPricingTemplate =
                         EventPricingTemplates.SingleOrDefault(e => e.Id == eventPricingTemplateWindow.NewEventPricingTemplate.EntityId);

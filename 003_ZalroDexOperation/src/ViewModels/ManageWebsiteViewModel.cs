@@ -119,8 +119,8 @@ namespace ZalroDex.Operation.ViewModels
 			_storeTimeZone = _currentLocalState.StoreLocation.TimeZone;
 
 			// Only pages for the current company and location are requested.
-			_dashboardService.CallDashboardGetMethod($"Website/{_companyId}/{_locationId}", typeof(IEnumerable<WebSite>),
-				o => SetWebsitePages((IEnumerable<WebSite>)o), "");
+			_dashboardService.CallDashboardGetMethodSync($"Website/{_companyId}/{_locationId}", typeof(IEnumerable<WebSite>),
+				o => SetWebsitePages((IEnumerable<WebSite>)o));
 		}
 		#endregion
 

@@ -132,7 +132,7 @@ namespace ZalroDex.Operation.ViewModels
 
 
 			// For example, company "c1" and location "l2" give "PrintedMenu/c1/l2".
-			_dashboardService.CallDashboardGetMethod($"PrintedMenu/{_companyId}/{_locationId}", typeof(IEnumerable<PrintedMenu>), o => SetPrintedMenus((dynamic)o));
+			_dashboardService.CallDashboardGetMethodSync($"PrintedMenu/{_companyId}/{_locationId}", typeof(IEnumerable<PrintedMenu>), o => SetPrintedMenus((dynamic)o));
 		}
 
 		#endregion

@@ -64,14 +64,16 @@ namespace ZalroDex.Tests.OperationRest
         }
 
         [Fact]
-        public void PricingFormula_CasePricesAndTheirOptionsCostTheCasePricePerOunce()
+        public void PricingFormula_CasePricesAndTheirOptionsCostTheCasePricePerOunceAndWineGetsItsType()
         {
             var viewModel = new EvaluatePricingFormulaViewModel(_mediator);
             _mediator.NotifyColleagues("usepricingformulatype", "Bottles");
             _mediator.NotifyColleagues("usepricingformula",
                 "var perBottle = casePrice / nbrPerCase;\n" +
-                "var prices = JSON.stringify([{ DisplayName: 'Bottle', DisplaySize: 12, Price: perBottle * 3 }]);\n" +
+                "var prices = JSON.stringify([{ DisplayName: 'Bottle', DisplaySize: 12, Price: perBottle * (wineType === 'Red' ? 3 : 2) }]);\n" +
                 "var optionalPrices = JSON.stringify([[{ DisplayName: 'Bucket', DisplaySize: 12, Price: perBottle * 10 }]]);");
+            viewModel.SelectedBeverageType = viewModel.SupportedBeverageTypes.Single(t => t.BeverageType == "Wine");
+            viewModel.WineType = "Red";
             viewModel.CasePrice = 24;
             viewModel.NbrPerCase = 12;
 
