@@ -8,12 +8,12 @@
 //   segment after the prefix. seed.json beside this assembly fills the groups at start:
 //   { "Type": [ {document}, ... ], ... }.
 // - POST Type: the body is stored under Type, replacing the document with the same "Id" (a body without
-//   an Id gets a new Guid). A body that is not an object (e.g. the list of MenuDesignScheduleLog) is
+//   an Id gets a new Guid) and keeping its stored "Password" when the body has none. A body that is not an object (e.g. the list of MenuDesignScheduleLog) is
 //   accepted and not kept. The answer is the stored document.
 // - GET Type/v1/v2/...: the documents of Type of which every value v equals, ignoring case, some
 //   top-level property value. Type falls back to its singular (Events -> Event, Breweries -> Brewery)
 //   when nothing is stored under the name itself. The answer is the list of matches, except for the
-//   types in SingleDocumentTypes, which answer the first match or null.
+//   types in SingleDocumentTypes, which answer the first match or null. No answer holds a "Password".
 // - DELETE Type/{id}: removes the document of Type with that Id; 404 when there is none.
 // - GET AuthenticateUser2: the Authorization value is UrlEncode(Base64(UTF8(
 //   "companyId|userName|password|version|epoch|os"))); GET AuthenticateUser (producer sign-in) sends
@@ -186,9 +186,9 @@ namespace DashboardServer
             var matches = Group(name).Where(d => values.All(v => d.Any(p => string.Equals(Text(p.Value), v, StringComparison.OrdinalIgnoreCase)))).ToList();
             if (SingleDocumentTypes.Contains(type))
             {
-                return matches.Count > 0 ? matches[0].ToJsonString() : "null";
+                return matches.Count > 0 ? WithoutPassword(matches[0]).ToJsonString() : "null";
             }
-            return new JsonArray(matches.Select(d => d.DeepClone()).ToArray()).ToJsonString();
+            return new JsonArray(matches.Select(WithoutPassword).ToArray()).ToJsonString();
         }
 
         private string Store(string type, JsonNode body)
@@ -203,6 +203,11 @@ namespace DashboardServer
                 document["Id"] = id = Guid.NewGuid().ToString();
             }
             var group = Group(type);
+            var password = group.FirstOrDefault(d => Text(d["Id"]) == id)?["Password"];
+            if (password != null && !document.ContainsKey("Password"))
+            {
+                document["Password"] = password.DeepClone();
+            }
             group.RemoveAll(d => Text(d["Id"]) == id);
             group.Add(document);
             return document.ToJsonString();
@@ -216,9 +221,14 @@ namespace DashboardServer
             {
                 return "null";
             }
-            var answer = user.DeepClone().AsObject();
+            return WithoutPassword(user).ToJsonString();
+        }
+
+        private static JsonObject WithoutPassword(JsonObject document)
+        {
+            var answer = document.DeepClone().AsObject();
             answer.Remove("Password");
-            return answer.ToJsonString();
+            return answer;
         }
 
         private bool ChangePassword(string credentials, string newPassword)

@@ -24,8 +24,9 @@ namespace ZalroDex.Operation.ViewModels
 {
     /// <summary>
     /// The venue's settings: its menus (each opens in the menu editor), its pricing formulas (tried
-    /// in the formula evaluator, their variables edited in the formula editor), its multi items and
-    /// the Spotify sign-in. Storage locations and taps are shown as the main window loaded them.
+    /// in the formula evaluator, their variables edited in the formula editor, saved with the venue),
+    /// its multi items, the company's users (each opens in the user editor) and the Spotify sign-in.
+    /// Storage locations and taps are shown as the main window loaded them.
     /// </summary>
     [ExportViewModel("SettingsViewModel")]
     public class SettingsViewModel : NotifyPropertyChangedBase
@@ -38,6 +39,8 @@ namespace ZalroDex.Operation.ViewModels
         private StoreLocation _storeLocation;
         private ObservableCollection<MenuSettings> _menus;
         private MenuSettings _currentMenu;
+        private ObservableCollection<User> _users;
+        private User _selectedUser;
         private bool _editingKegFormula;
 
         [ImportingConstructor]
@@ -58,7 +61,10 @@ namespace ZalroDex.Operation.ViewModels
             EditKegFormulaCommand = new DelegateCommand(() => EditFormula(true, StoreLocation.PricingFormula));
             EditBottleFormulaCommand = new DelegateCommand(() => EditFormula(false, StoreLocation.BottlePricingFormula));
             SpotifyAuthorizationCommand = new DelegateCommand(SpotifyAuthorization);
+            EditUserCommand = new DelegateCommand(EditUser);
+            SaveCommand = new DelegateCommand(SaveSettings);
             GetMenus();
+            GetUsers();
         }
 
         public DelegateCommand EditMenuCommand { get; set; }
@@ -68,6 +74,8 @@ namespace ZalroDex.Operation.ViewModels
         public DelegateCommand EditKegFormulaCommand { get; set; }
         public DelegateCommand EditBottleFormulaCommand { get; set; }
         public DelegateCommand SpotifyAuthorizationCommand { get; set; }
+        public DelegateCommand EditUserCommand { get; set; }
+        public DelegateCommand SaveCommand { get; set; }
 
         /// <summary>
         /// The venue; the formula boxes edit its PricingFormula and BottlePricingFormula.
@@ -99,6 +107,26 @@ namespace ZalroDex.Operation.ViewModels
             {
                 _currentMenu = value;
                 OnPropertyChanged(() => CurrentMenu);
+            }
+        }
+
+        public ObservableCollection<User> Users
+        {
+            get { return _users; }
+            set
+            {
+                _users = value;
+                OnPropertyChanged(() => Users);
+            }
+        }
+
+        public User SelectedUser
+        {
+            get { return _selectedUser; }
+            set
+            {
+                _selectedUser = value;
+                OnPropertyChanged(() => SelectedUser);
             }
         }
 
@@ -139,6 +167,36 @@ namespace ZalroDex.Operation.ViewModels
             catch (Exception ex)
             {
                 Log.Error("Error Getting Menus", ex);
+            }
+        }
+
+        private void GetUsers()
+        {
+            _dashboardService.CallDashboardGetMethodSync(string.Format("Users/{0}", StoreLocation.CompanyId), typeof(IEnumerable<User>),
+                o => Users = new ObservableCollection<User>(((IEnumerable<User>)o ?? new List<User>()).OrderBy(u => u.DisplayName)));
+        }
+
+        private void EditUser()
+        {
+            if (SelectedUser == null) return;
+            var userWindow = new UserWindow();
+            _mediator.NotifyColleagues("selectuser", SelectedUser);
+            if (userWindow.ShowDialog() == true)
+            {
+                GetUsers();
+                SelectedUser = Users.SingleOrDefault(u => u.Id == userWindow.NewUser.EntityId);
+            }
+        }
+
+        /// <summary>
+        /// The venue with its pricing formulas as edited here.
+        /// </summary>
+        private void SaveSettings()
+        {
+            if (!_dashboardService.CallDashboardPostMethodSync("StoreLocation", StoreLocation))
+            {
+                Log.Error("Error Saving Settings", _dashboardService.CurrentException);
+                MessageBox.Show("Error Saving Settings", "Settings", MessageBoxButton.OK, MessageBoxImage.Hand);
             }
         }
 

@@ -24,5 +24,12 @@ namespace ZalroDex.Operation.Views
             // Marked handled so the event is not routed further.
             e.Handled = true;
         }
+
+        private void CloseWindowTextChanged(object sender, System.Windows.Controls.TextChangedEventArgs e)
+        {
+            // Setting DialogResult closes the dialog; the settings window reloads its users on true.
+            if (txtCloseWindow.Text == "True" && !DialogResult.HasValue)
+                DialogResult = true;
+        }
     }
 }

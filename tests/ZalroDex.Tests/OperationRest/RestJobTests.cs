@@ -21,6 +21,7 @@ using ClipboardHelper = rest::ZalroDex.Operation.Utilities.ClipboardHelper;
 using SelectEventPricingTemplateWindow = rest::ZalroDex.Operation.Controls.SelectEventPricingTemplateWindow;
 using ShimWindow = rest::System.Windows.ShimWindow;
 using UploadImageControl = rest::ZalroDex.Operation.Controls.UploadImageControl;
+using UserWindow = rest::ZalroDex.Operation.Views.UserWindow;
 
 namespace ZalroDex.Tests.OperationRest
 {
@@ -274,6 +275,57 @@ namespace ZalroDex.Tests.OperationRest
             Assert.Equal(new[] { "c1", "sam", "old", "new1" }, _dashboard.PasswordChanges.Last());
             Assert.Equal(2, _dashboard.PasswordChanges.Count);
             Assert.Equal(1, closes);
+        }
+
+        [Fact]
+        public void Settings_AFormulaEditedInTheEditorIsSavedWithTheVenue()
+        {
+            _dashboard.Answers["StoreMenuSettings/c1/l1"] = new List<MenuSettings>();
+            _dashboard.Answers["Users/c1"] = new List<User>();
+            var settings = new SettingsViewModel(_dashboard, _mediator, null);
+            settings.StoreLocation.PricingFormula = "var markup = 3;\nvar surfacedVariables = 'markup,Markup,number';";
+            var editor = new UserEditPricingFormulaViewModel(_mediator);
+            ShimWindow.Answer = w =>
+            {
+                editor.SurfacedVariables.Single().Value = 4;
+                editor.SaveCommand.Execute(null);
+                return true;
+            };
+
+            settings.EditKegFormulaCommand.Execute(null);
+            settings.SaveCommand.Execute(null);
+
+            var venue = (StoreLocation)_dashboard.Posted("StoreLocation").Single();
+            Assert.StartsWith("var markup = 4;", venue.PricingFormula);
+            Assert.Null(venue.BottlePricingFormula);
+        }
+
+        [Fact]
+        public void User_PermissionsTickedAreSavedInTheUsersRoleAtThisVenue()
+        {
+            var user = new User { Id = "u2", UserName = "kim", UserRoles = new List<UserRole> { new UserRole { LocationId = "l9", CanPrintMenu = true } } };
+            _dashboard.Answers["StoreMenuSettings/c1/l1"] = new List<MenuSettings>();
+            _dashboard.Answers["Users/c1"] = new List<User> { user };
+            var settings = new SettingsViewModel(_dashboard, _mediator, null);
+            var editor = new UserViewModel(_dashboard, _mediator);
+            ShimWindow.Answer = w =>
+            {
+                editor.Permissions.Single(p => p.Value == "CanPrintMenu").Selected = true;
+                editor.SaveCommand.Execute(null);
+                ((UserWindow)w).NewUser.EntityId = editor.User.Id;
+                return true;
+            };
+
+            settings.SelectedUser = settings.Users.Single();
+            settings.EditUserCommand.Execute(null);
+
+            var saved = (User)_dashboard.Posted("User").Single();
+            var role = saved.UserRoles.Single(r => r.LocationId == "l1");
+            Assert.True(role.CanPrintMenu);
+            Assert.False(role.CanManageUsers);
+            Assert.Equal("Sam", role.AddedBy);
+            Assert.Equal(2, saved.UserRoles.Count);
+            Assert.Same(user, settings.SelectedUser);
         }
 
         [Fact]

@@ -221,6 +221,18 @@ namespace ZalroDex.Operation.Controls
     {
         public System.Windows.Controls.TextBox menuDesignName { get; } = new System.Windows.Controls.TextBox();
     }
+
+    public class SpotifyAuthorizationWindow : System.Windows.ShimWindow
+    {
+        public SpotifyAuthorizationWindow(Uri authorizationUri)
+        {
+        }
+    }
+
+    public class SelectedEntityControl
+    {
+        public string EntityId { get; set; }
+    }
 }
 
 namespace ZalroDex.Operation.Views
@@ -247,6 +259,27 @@ namespace ZalroDex.Operation.Views
 
     public class SendNoticeWindow : System.Windows.ShimWindow
     {
+    }
+
+    public class MenuWindow : System.Windows.ShimWindow
+    {
+    }
+
+    public class MultiItemListWindow : System.Windows.ShimWindow
+    {
+    }
+
+    public class EvaluatePricingFormulaWindow : System.Windows.ShimWindow
+    {
+    }
+
+    public class UserEditPricingFormulaWindow : System.Windows.ShimWindow
+    {
+    }
+
+    public class UserWindow : System.Windows.ShimWindow
+    {
+        public ZalroDex.Operation.Controls.SelectedEntityControl NewUser { get; } = new ZalroDex.Operation.Controls.SelectedEntityControl();
     }
 
     public class BeverageListWindow : System.Windows.ShimWindow
