@@ -177,6 +177,8 @@ namespace ZalroDex.Operation.ViewModels
                     return;
                 }
 
+                OfferUpdate();
+
                 // As in MasterStatusViewModel.GoLocation, the window is built (and its view model
                 // registered) before the message is sent.
                 if (_currentLocalState.ManagesSeveralVenues)
@@ -201,6 +203,24 @@ namespace ZalroDex.Operation.ViewModels
                 Log.Error("Error Opening Location", ex);
                 MessageBox.Show("Error Opening Location", "ZalroDex Operations", MessageBoxButton.OK, MessageBoxImage.Hand);
             }
+        }
+
+        /// <summary>
+        /// When the server's release of this program is newer than the one running, the update
+        /// window offers its download.
+        /// </summary>
+        private void OfferUpdate()
+        {
+            var version = (Assembly.GetEntryAssembly() ?? Assembly.GetExecutingAssembly()).GetName().Version;
+            _dashboardService.CallDashboardGetMethodSync("DashboardApplication/ZalroDex Operations", typeof(DashboardApplication), o =>
+            {
+                var application = o as DashboardApplication;
+                Version currentVersion;
+                if (application != null && Version.TryParse(application.CurrentVersion, out currentVersion) && currentVersion > version)
+                {
+                    new UpdateWindow { DownloadUri = application.LinkToVersion }.ShowDialog();
+                }
+            });
         }
 
         private void Cancel()
