@@ -17,7 +17,7 @@ namespace ZalroDex.Operation.Controls
         {
             // The file path is resolved against the current working directory, and log4net is
             // reconfigured every time a selector is created.
-            XmlConfigurator.Configure(new FileInfo("ZalroDex.exe.log4net"));
+            XmlConfigurator.Configure(new FileInfo("ZalroDex.Operation.exe.log4net"));
         }
         
         public DataTemplate MarginTemplate { get; set; }
