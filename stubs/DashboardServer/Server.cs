@@ -44,7 +44,7 @@ namespace DashboardServer
         private static readonly string[] Apis = { "Dashboard", "DashboardAdmin", "ProducerAdmin", "SystemAdmin" };
         private static readonly HashSet<string> SingleDocumentTypes = new HashSet<string>(StringComparer.OrdinalIgnoreCase)
         {
-            "MenuSettings", "StoreLocation", "StoreLocationLogs", "SpotifyNowPlaying", "AppRefresh", "Event", "Agent", "DashboardApplication"
+            "MenuSettings", "StoreLocation", "StoreLocationLogs", "SpotifyNowPlaying", "AppRefresh", "Event", "Agent"
         };
 
         private readonly Dictionary<string, List<JsonObject>> _documents = new Dictionary<string, List<JsonObject>>(StringComparer.OrdinalIgnoreCase);

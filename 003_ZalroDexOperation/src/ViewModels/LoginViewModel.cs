@@ -206,19 +206,17 @@ namespace ZalroDex.Operation.ViewModels
         }
 
         /// <summary>
-        /// When the server's release of this program is newer than the one running, the update
-        /// window offers its download.
+        /// As the menu display's update check: the server answers the download link of a newer
+        /// release of this program, or nothing.
         /// </summary>
         private void OfferUpdate()
         {
-            var version = (Assembly.GetEntryAssembly() ?? Assembly.GetExecutingAssembly()).GetName().Version;
-            _dashboardService.CallDashboardGetMethodSync("DashboardApplication/ZalroDex Operations", typeof(DashboardApplication), o =>
+            var version = (Assembly.GetEntryAssembly() ?? Assembly.GetExecutingAssembly()).GetName().Version.ToString();
+            _dashboardService.CallDashboardGetMethodSync($"ApplicationUpdate/Operations/{version.Replace(".", "-")}", typeof(string), u =>
             {
-                var application = o as DashboardApplication;
-                Version currentVersion;
-                if (application != null && Version.TryParse(application.CurrentVersion, out currentVersion) && currentVersion > version)
+                if (!string.IsNullOrEmpty((string)u))
                 {
-                    new UpdateWindow { DownloadUri = application.LinkToVersion }.ShowDialog();
+                    new UpdateWindow { DownloadUri = (string)u }.ShowDialog();
                 }
             });
         }
