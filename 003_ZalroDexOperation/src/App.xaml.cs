@@ -1,4 +1,8 @@
 using System.IO;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Controls.Primitives;
+using System.Windows.Input;
 
 namespace ZalroDex.Operation
 {
@@ -15,6 +19,11 @@ namespace ZalroDex.Operation
         {
             string dir = Directory.GetParent(System.Reflection.Assembly.GetExecutingAssembly().Location).FullName;
             Directory.SetCurrentDirectory(dir);
+
+            // Enter on a window's default button leaves the focus in the text box being typed in;
+            // its text reaches the view model before the button's command runs, as on a click.
+            EventManager.RegisterClassHandler(typeof(Button), ButtonBase.ClickEvent, new RoutedEventHandler((sender, e) =>
+                (Keyboard.FocusedElement as TextBox)?.GetBindingExpression(TextBox.TextProperty)?.UpdateSource()));
         }
     }
 }

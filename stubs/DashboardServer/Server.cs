@@ -21,6 +21,8 @@
 //   ProducerUser) by CompanyId (ProducerId), UserName and Password, without its Password, or null.
 // - GET ChangePassword2/{new}: Authorization is UrlEncode(Base64("companyId|userName|oldPassword"));
 //   a matching User gets the new password; the answer is true or false.
+// - GET MenuItem/Event/{eventId}: the event's vote tally { beverageId: count } from the stored Vote
+//   documents ({ "EventId", "BeverageId" }).
 // - GET / answers 200 with an empty body (the menu display's connection check).
 // - A request that accepts gzip gets a gzip answer. Anything else answers 404, a body that is not
 //   JSON 400, any other failure 500.
@@ -156,6 +158,8 @@ namespace DashboardServer
                     return SignIn("ProducerUser", "ProducerId", authorization);
                 case "GET" when type == "ChangePassword2" && values.Count == 1:
                     return ChangePassword(FromBase64(authorization), values[0]) ? "true" : "false";
+                case "GET" when type == "MenuItem" && values.FirstOrDefault() == "Event":
+                    return VoteTally(values.Skip(1).FirstOrDefault());
                 case "GET":
                     return Find(type, values);
                 case "POST":
@@ -211,6 +215,16 @@ namespace DashboardServer
             group.RemoveAll(d => Text(d["Id"]) == id);
             group.Add(document);
             return document.ToJsonString();
+        }
+
+        private string VoteTally(string eventId)
+        {
+            var tally = new JsonObject();
+            foreach (var votes in Group("Vote").Where(v => Text(v["EventId"]) == (eventId ?? "")).GroupBy(v => Text(v["BeverageId"])))
+            {
+                tally[votes.Key] = votes.Count();
+            }
+            return tally.ToJsonString();
         }
 
         private string SignIn(string type, string ownerProperty, string credentials)

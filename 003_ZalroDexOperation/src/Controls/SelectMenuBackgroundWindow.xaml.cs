@@ -62,7 +62,8 @@ namespace ZalroDex.Operation.Controls
 
         private void OKButton_OnClick(object sender, RoutedEventArgs e)
         {
-            DialogResult = true;
+            if (SelectedBackground != null)
+                DialogResult = true;
         }
     }
 }

@@ -63,7 +63,8 @@ namespace ZalroDex.Operation.Controls
 
         private void OKButton_OnClick(object sender, RoutedEventArgs e)
         {
-            DialogResult = true;
+            if (SelectedTemplate != null)
+                DialogResult = true;
         }
     }
 }

@@ -9,7 +9,8 @@ namespace ZalroDex.Operation.Controls
     /// </summary>
     public partial class SpotifyAuthorizationWindow : Window
     {
-        private const string RedirectUrl = "https://callback.example";
+        // The redirect address that SpotifyService.GetAuthorizationUri gives Spotify.
+        private const string RedirectUrl = "https://server.tapapp.example";
         private readonly Uri _spotifyUri;
 
         public SpotifyAuthorizationWindow(Uri spotifyUri)

@@ -99,7 +99,9 @@ namespace ZalroDex.Operation.ViewModels
 
             try
             {
-                _dashboardService.ChangePassword(_currentLocalState.CurrentCompanyId, _currentLocalState.CurrentUser.UserName, OldPassword, NewPassword,
+                // The user's own company: an admin's CurrentCompanyId follows the company picked in the
+                // venue list.
+                _dashboardService.ChangePassword(_currentLocalState.CurrentUser.CompanyId, _currentLocalState.CurrentUser.UserName, OldPassword, NewPassword,
                     o => PasswordChanged(o as bool? == true));
             }
             catch (Exception ex)

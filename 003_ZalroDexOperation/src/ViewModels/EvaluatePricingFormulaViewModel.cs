@@ -308,7 +308,7 @@ namespace ZalroDex.Operation.ViewModels
                 // no options.
                 var index = ItemPrices.IndexOf(CurrentItemPrice);
 
-                PriceOptionsAvailable = index >= 0 && _optionalPrices != null && _optionalPrices.Count >= 0 &&
+                PriceOptionsAvailable = index >= 0 && _optionalPrices != null && (_optionalPrices.Count > index || !string.IsNullOrEmpty(CurrentItemPrice.Id)) &&
                                         (!string.IsNullOrEmpty(CurrentItemPrice.Id)
                                             ? _optionalPrices.SelectMany(op => op).Where(op => op.Id == CurrentItemPrice.Id).ToList()
                                             : _optionalPrices[index]).Any();
@@ -528,6 +528,11 @@ namespace ZalroDex.Operation.ViewModels
             CurrentItemPrice.Deactivated = itemPrice.Deactivated;
             CurrentItemPrice.Quantity = itemPrice.Quantity;
             CurrentItemPrice.FractionalQuantity = itemPrice.FractionalQuantity;
+
+            // Replacing the row with itself redraws it in the grid; the selection is kept.
+            var selectedPrice = CurrentItemPrice;
+            ItemPrices[ItemPrices.IndexOf(selectedPrice)] = selectedPrice;
+            CurrentItemPrice = selectedPrice;
         }
 
         #endregion

@@ -228,6 +228,8 @@ namespace ZalroDex.Operation.ViewModels
             if (thisEventPricingTemplate != null)
             {
                 CurrentEventPricingTemplate.Id = thisEventPricingTemplate.Id;
+                // The window hands the new Id to the list, which selects the saved template.
+                OnPropertyChanged(() => CurrentEventPricingTemplate);
             }
         }
         #endregion

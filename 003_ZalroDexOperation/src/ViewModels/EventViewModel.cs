@@ -239,7 +239,16 @@ namespace ZalroDex.Operation.ViewModels
                 CurrentEvent.NoEndDate = CurrentEvent.RecurrenceRange == "NoEndDate";
                 CurrentEvent.LastUpdated = DateTime.Now;
                 CurrentEvent.UpdatedByName = _currentLocalState.CurrentUser.DisplayName;
-                _dashboardService.CallDashboardPostMethodSync("Event", CurrentEvent);
+                // The strings are what Event.GetRecurringEventDates parses, as the menu design
+                // schedule's are.
+                CurrentEvent.EventStartDateString = CurrentEvent.EventStartDate.ToString("yyyy-MM-dd");
+                CurrentEvent.EventStartTimeString = CurrentEvent.EventStartTime.ToShortTimeString();
+                CurrentEvent.EventStopDateString = CurrentEvent.EventStopDate.ToString("yyyy-MM-dd");
+                CurrentEvent.EventStopTimeString = CurrentEvent.EventStopTime.ToShortTimeString();
+                if (!_dashboardService.CallDashboardPostMethodSync("Event", CurrentEvent))
+                {
+                    throw _dashboardService.CurrentException;
+                }
                 CloseWindow = true;
                 CloseWindow = false;
             }

@@ -33,6 +33,7 @@ namespace ZalroDex.Operation.ViewModels
         private ObservableCollection<Event> _events;
         private ObservableCollection<Event> _previousEvents;
         private Event _currentEvent;
+        private Event _currentPreviousEvent;
 
         [ImportingConstructor]
         public EventsListViewModel(IDashboardService dashboardService, IMediator mediator)
@@ -76,6 +77,10 @@ namespace ZalroDex.Operation.ViewModels
             }
         }
 
+        /// <summary>
+        /// The row picked in the current list; picking one in either list clears the other's, so
+        /// Edit opens the one last picked.
+        /// </summary>
         public Event CurrentEvent
         {
             get { return _currentEvent; }
@@ -83,6 +88,18 @@ namespace ZalroDex.Operation.ViewModels
             {
                 _currentEvent = value;
                 OnPropertyChanged(() => CurrentEvent);
+                if (value != null) CurrentPreviousEvent = null;
+            }
+        }
+
+        public Event CurrentPreviousEvent
+        {
+            get { return _currentPreviousEvent; }
+            set
+            {
+                _currentPreviousEvent = value;
+                OnPropertyChanged(() => CurrentPreviousEvent);
+                if (value != null) CurrentEvent = null;
             }
         }
 
@@ -119,9 +136,10 @@ namespace ZalroDex.Operation.ViewModels
 
         private void EditEvent()
         {
-            if (CurrentEvent != null)
+            var thisEvent = CurrentEvent ?? CurrentPreviousEvent;
+            if (thisEvent != null)
             {
-                OpenEvent(CurrentEvent);
+                OpenEvent(thisEvent);
             }
         }
 

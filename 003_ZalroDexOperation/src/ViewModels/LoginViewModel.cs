@@ -177,8 +177,6 @@ namespace ZalroDex.Operation.ViewModels
                     return;
                 }
 
-                OfferUpdate();
-
                 // As in MasterStatusViewModel.GoLocation, the window is built (and its view model
                 // registered) before the message is sent.
                 if (_currentLocalState.ManagesSeveralVenues)
@@ -197,6 +195,8 @@ namespace ZalroDex.Operation.ViewModels
                 }
 
                 CloseWindow = true;
+                // Last, so that the program's shutdown for a download closes the opened windows.
+                OfferUpdate();
             }
             catch (Exception ex)
             {

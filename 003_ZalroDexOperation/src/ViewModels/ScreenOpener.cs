@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Windows;
 using Newtonsoft.Json;
 using ZalroDex.Common.Models;
@@ -121,7 +122,7 @@ namespace ZalroDex.Operation.ViewModels
 
         /// <summary>
         /// A new queue entry of the selected keg or bottle: a copy of its product (same beverage,
-        /// container and prices) with nothing poured yet, not yet saved.
+        /// container and prices) with nothing poured yet, in the same storage place, not yet saved.
         /// </summary>
         private static MenuItem NewQueueItem(MenuItem selected, string itemType)
         {
@@ -144,7 +145,11 @@ namespace ZalroDex.Operation.ViewModels
             return new MenuItem
             {
                 MenuItemProductDetail = product,
-                MenuItemDisplayDetail = new MenuItemDisplayDetail { ItemType = itemType },
+                MenuItemDisplayDetail = new MenuItemDisplayDetail
+                {
+                    ItemType = itemType,
+                    StorageLocation = selected.MenuItemDisplayDetail?.StorageLocation ?? state.StorageLocations?.FirstOrDefault()
+                },
                 Active = true,
                 DatePutOn = DateTime.UtcNow,
                 PutOnBy = state.CurrentUser.DisplayName,

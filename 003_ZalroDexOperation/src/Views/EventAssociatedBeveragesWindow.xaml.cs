@@ -56,17 +56,18 @@ public partial class EventAssociatedBeveragesWindow
             }
 
 
-            if (e.OldSortingState == SortingState.Ascending || e.OldSortingState == SortingState.Descending)
-            {
-                {
-                    e.NewSortingState = SortingState.None;
-                    items = SortAscendingByColumnUniqueName(e.Column.UniqueName, items);
-                }
-            }
-            else if (e.OldSortingState == SortingState.None)
+            // As in PutKegOnWindow, the header shows the order the rows are put in.
+            if (e.OldSortingState == SortingState.None || e.OldSortingState == SortingState.Descending)
             {
                 {
                     e.NewSortingState = SortingState.Ascending;
+                    items = SortAscendingByColumnUniqueName(e.Column.UniqueName, items);
+                }
+            }
+            else if (e.OldSortingState == SortingState.Ascending)
+            {
+                {
+                    e.NewSortingState = SortingState.Descending;
                     items = SortDescendingByColumnUniqueName(e.Column.UniqueName, items);
                 }
             }

@@ -29,6 +29,12 @@ namespace ZalroDex.Operation.Views
 
             var checkedRange = recurrenceRange.Text;
             SetRangeEnabled(checkedRange);
+
+            // The saved pattern and range show as the checked radios.
+            foreach (var radio in new[] { rbDaily, rbWeekly, rbMonthly, rbYearly, rbLunar })
+                radio.IsChecked = (string)radio.Content == checkedPattern;
+            foreach (var radio in new[] { rbNoEndDate, rbEndAfter, rbEndBy })
+                radio.IsChecked = (string)radio.Tag == checkedRange;
         }
 
         private void RecurrencePattern_OnChecked(object sender, RoutedEventArgs e)

@@ -80,12 +80,36 @@ namespace ZalroDex.Tests.OperationRest
 
             viewModel.CalculatePricingCommand.Execute(null);
             viewModel.CurrentItemPrice = viewModel.ItemPrices.Single();
-            viewModel.PriceOptionsCommand.Execute(null);
-
             Assert.Equal(6, viewModel.ItemPrices.Single().Price);
             Assert.Equal(24.0 / (12 * 12), viewModel.ItemPrices.Single().CostOz, 6);
             Assert.True(viewModel.PriceOptionsAvailable);
+
+            var options = new OptionalPricesViewModel(_mediator);
+            viewModel.PriceOptionsCommand.Execute(null);
             Assert.Equal(24.0 / (12 * 12), _listener.OptionalPrices.Single().CostOz, 6);
+            options.CurrentItemPrice = options.OptionalPricesForPour.Single();
+            options.SelectOptionalPriceCommand.Execute(null);
+
+            Assert.Equal("Bucket", viewModel.ItemPrices.Single().DisplayName);
+            Assert.Equal(20, viewModel.ItemPrices.Single().Price);
+            Assert.Same(viewModel.ItemPrices.Single(), viewModel.CurrentItemPrice);
+        }
+
+        [Fact]
+        public void PricingFormula_APriceBeyondTheOptionListsHasNoOptions()
+        {
+            var viewModel = new EvaluatePricingFormulaViewModel(_mediator);
+            _mediator.NotifyColleagues("usepricingformulatype", "Bottles");
+            _mediator.NotifyColleagues("usepricingformula",
+                "var prices = JSON.stringify([{ DisplayName: 'Bottle', DisplaySize: 12, Price: 6 }, { DisplayName: 'Two', DisplaySize: 24, Price: 11 }]);\n" +
+                "var optionalPrices = JSON.stringify([[{ DisplayName: 'Bucket', DisplaySize: 12, Price: 20 }]]);");
+            viewModel.CasePrice = 24;
+            viewModel.NbrPerCase = 12;
+            viewModel.CalculatePricingCommand.Execute(null);
+
+            viewModel.CurrentItemPrice = viewModel.ItemPrices.Last();
+
+            Assert.False(viewModel.PriceOptionsAvailable);
         }
 
         [Fact]
@@ -352,7 +376,7 @@ namespace ZalroDex.Tests.OperationRest
         }
 
         [Fact]
-        public void Event_TakesItsPricingFromATemplateAndIsSavedWithItsRecurrence()
+        public void Event_TakesItsPricingFromATemplateAndIsSavedWithItsRecurrenceAndTimes()
         {
             _dashboard.Answers["EventPricingTemplates/c1/l1"] = new List<EventPricingTemplate>
             {
@@ -365,7 +389,10 @@ namespace ZalroDex.Tests.OperationRest
                 return true;
             };
             var viewModel = new EventViewModel(_dashboard, _mediator);
-            _mediator.NotifyColleagues("selectevent", new Event { EventName = "Happy Hour", IsHappyHour = true });
+            _mediator.NotifyColleagues("selectevent", new Event
+            {
+                EventName = "Happy Hour", IsHappyHour = true, EventStartDate = new DateTime(2030, 1, 4), EventStartTime = DateTime.Today.AddHours(17)
+            });
 
             viewModel.UsePricingTemplateCommand.Execute(null);
             viewModel.RecurrencePatternCommand.Execute("Weekly");
@@ -380,6 +407,8 @@ namespace ZalroDex.Tests.OperationRest
             Assert.Equal(new[] { "Friday" }, saved.OnDays);
             Assert.True(saved.NoEndDate);
             Assert.Equal("Sam", saved.UpdatedByName);
+            Assert.Equal("2030-01-04", saved.EventStartDateString);
+            Assert.Equal(17, DateTime.Parse(saved.EventStartTimeString).Hour);
         }
 
         [Fact]

@@ -84,7 +84,7 @@ namespace ZalroDex.Tests.OperationRest
             var state = CurrentLocalState.GetCurrentLocalState();
             state.CurrentUser = new User
             {
-                Id = "u1", UserName = "sam", DisplayName = "Sam",
+                Id = "u1", CompanyId = "c1", UserName = "sam", DisplayName = "Sam",
                 UserRoles = new List<UserRole> { new UserRole { LocationId = "l1", CanDesignPrintMenus = true, CanReadPrivateNotices = true } }
             };
             state.CurrentCompanyId = "c1";
