@@ -4,6 +4,7 @@ using System.ComponentModel.Composition;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using ZalroDex.Operation.LocalState;
 using ZalroDex.Operation.Utilities;
 using ZalroDex.Services.ServiceInterfaces;
@@ -118,9 +119,8 @@ namespace ZalroDex.Operation.ViewModels
             foreach (var surfacedVariable in SurfacedVariables)
             {
                 var variableName = surfacedVariable.VariableName;
-                // The match is by prefix, and only the first matching line is used. A name that
-                // prefixes another name also matches that other variable's line if it comes first.
-                var formulaLineObj = formulaBlocks.FirstOrDefault(l => l.StartsWith("var " + variableName));
+                // The line declaring this very name; only the first such line is used.
+                var formulaLineObj = formulaBlocks.FirstOrDefault(l => Regex.IsMatch(l, "^var " + Regex.Escape(variableName) + @"\b"));
 
                 if (!string.IsNullOrEmpty(formulaLineObj))
                 {

@@ -117,12 +117,12 @@ namespace ZalroDex.Tests.OperationRest
         {
             var viewModel = new UserEditPricingFormulaViewModel(_mediator);
             _mediator.NotifyColleagues("usepricingformula",
-                "var markup = 3;\nvar surfacedVariables = 'markup,Markup,number';\nvar prices = JSON.stringify([]);");
+                "var markupBottle = 4;\nvar markup = 3;\nvar surfacedVariables = 'markup,Markup,number';\nvar prices = JSON.stringify([]);");
 
             viewModel.SurfacedVariables.Single().Value = 2.5;
             viewModel.SaveCommand.Execute(null);
 
-            Assert.Equal("var markup = 2.5;\r\nvar surfacedVariables = 'markup,Markup,number';\r\nvar prices = JSON.stringify([]);\r\n",
+            Assert.Equal("var markupBottle = 4;\r\nvar markup = 2.5;\r\nvar surfacedVariables = 'markup,Markup,number';\r\nvar prices = JSON.stringify([]);\r\n",
                 _listener.UpdatedPricingFormula);
         }
 
