@@ -8,12 +8,14 @@
 //   segment after the prefix. seed.json beside this assembly fills the groups at start:
 //   { "Type": [ {document}, ... ], ... }.
 // - POST Type: the body is stored under Type, replacing the document with the same "Id" (a body without
-//   an Id gets a new Guid) and keeping its stored "Password" when the body has none. A body that is not an object (e.g. the list of MenuDesignScheduleLog) is
-//   accepted and not kept. The answer is the stored document.
+//   an Id gets a new Guid) and keeping its stored "Password" when the body has none. A body that is
+//   not an object (e.g. the list of MenuDesignScheduleLog) is accepted and not kept. The answer is the
+//   stored document.
 // - GET Type/v1/v2/...: the documents of Type of which every value v equals, ignoring case, some
 //   top-level property value. Type falls back to its singular (Events -> Event, Breweries -> Brewery)
 //   when nothing is stored under the name itself. The answer is the list of matches, except for the
-//   types in SingleDocumentTypes, which answer the first match or null. No answer holds a "Password".
+//   types in SingleDocumentTypes, which answer the first match or null.
+// - No answer holds a "Password".
 // - DELETE Type/{id}: removes the document of Type with that Id; 404 when there is none.
 // - GET AuthenticateUser2: the Authorization value is UrlEncode(Base64(UTF8(
 //   "companyId|userName|password|version|epoch|os"))); GET AuthenticateUser (producer sign-in) sends
@@ -214,7 +216,7 @@ namespace DashboardServer
             }
             group.RemoveAll(d => Text(d["Id"]) == id);
             group.Add(document);
-            return document.ToJsonString();
+            return WithoutPassword(document).ToJsonString();
         }
 
         private string VoteTally(string eventId)
