@@ -65,12 +65,12 @@ namespace ZalroDex.MenuElementViewModels
             // Every element's parameters go to every view model of the type; each one keeps the
             // first, which its own element sends right after creating it.
             if (_adChangeSubscription != null) return;
-            var parms = parameters.Split(',');
+            var parms = parameters?.Split(',');
 
             IObservable<long> adChangeTicker = Observable.Timer(TimeSpan.FromSeconds(0), TimeSpan.FromSeconds(5));
             // This polls every 5 seconds, starting at once, and always asks for page 1. Polling
             // stops at the first match, so images loaded after startup still show. The parameters
-            // are split but not used, and a null string throws here.
+            // (null on a page-image element) are split but not used.
             _adChangeSubscription = adChangeTicker.ObserveOn(SynchronizationContext.Current).Subscribe(i => UpdateMenuPageImage(1));
         }
 
