@@ -70,6 +70,7 @@ namespace ZalroDex.Operation.ViewModels.WineViewModels
 
             StartDate = DateTime.Now;
             EndDate = DateTime.Now;
+            TimePeriod = ReportTimePeriods.TheMonth;
 
             // SetCiderStyles is the callback that fills _ciderStyleList. Until it has run, the
             // tree is empty and the report and drill-down methods have no style list to read.
