@@ -235,8 +235,8 @@ namespace ZalroDex.Operation.ViewModels
         private void BeverageHistory()
         {
             var rw = new BeverageHistoryReportWindow();
-            // The history report reads the beverage of the keg it is sent.
-            _mediator.NotifyColleagues("selectbeverageforreport", new Keg { Beverage = BottleSupply.Beverage });
+            // The history report reads the beverage and the full name of the keg it is sent.
+            _mediator.NotifyColleagues("selectbeverageforreport", new Keg { Beverage = BottleSupply.Beverage, FullBeverageName = BottleSupply.FullBeverageName });
             // Modal: blocks this screen until the report window closes.
             rw.ShowDialog();
         }
