@@ -52,6 +52,7 @@ namespace ZalroDex.Operation.ViewModels.CustomBeverageViewModels
             {
                 CompanyId = producer.Id,
                 CompanyName = producer.CompanyName,
+                BeverageProducerId = producer.Id,
                 BeverageType = "Custom"
             });
         }
