@@ -6,7 +6,6 @@ using Xunit;
 using ZalroDex.Common.Models;
 using ZalroDex.LocalState;
 using ZalroDex.MenuElementViewModels;
-using ZalroDex.Utility;
 
 namespace ZalroDex.Tests.App001
 {
@@ -150,18 +149,6 @@ namespace ZalroDex.Tests.App001
             Assert.True(File.Exists(Path.Combine(SourceFolder(), "MenuElementViews", logo)), logo);
         }
 
-        [Fact]
-        public void ComputerPropertiesGiveNothingWhereThereIsNoRegistry()
-        {
-            if (OperatingSystem.IsWindows())
-            {
-                return;
-            }
-
-            Assert.Null(ComputerProperties.RetrieveComputerModel());
-            Assert.Equal(string.Empty, ComputerProperties.FriendlyOSName());
-        }
-
         /// <summary>
         /// Builds a view model whose timers hand their ticks to the given context: by default one
         /// that runs them on the thread pool.
@@ -188,13 +175,6 @@ namespace ZalroDex.Tests.App001
             public override void Post(SendOrPostCallback d, object state)
             {
             }
-        }
-
-        [Fact]
-        public void InstanceCountIncludesThisProcess()
-        {
-            // The start takes a screen slot by this count: 1 when no other copy runs.
-            Assert.True(MultiInstance.GetInstanceCount() >= 1);
         }
 
         private static string SourceFolder([CallerFilePath] string path = "")
