@@ -31,7 +31,7 @@ namespace ZalroDex.Operation.ViewModels
 
         protected override void AddToQueue()
         {
-            MenuItem.MenuItemDisplayDetail = StoreDisplay("BottleQueue", "Bottle Queue");
+            MenuItem.MenuItemDisplayDetail = StoreDisplay("BottleQueue", "Bottle Queue", MenuItem.MenuItemDisplayDetail?.StorageLocation);
             _dashboardService.CallDashboardPostMethodSync("MenuItem", MenuItem);
             PostActivity(BottleSupply, "Add Bottle To Queue");
         }

@@ -50,7 +50,7 @@ namespace ZalroDex.Operation.ViewModels
 
         protected override void AddToQueue()
         {
-            MenuItem.MenuItemDisplayDetail = StoreDisplay("KegQueue", "On Deck");
+            MenuItem.MenuItemDisplayDetail = StoreDisplay("KegQueue", "On Deck", MenuItem.MenuItemDisplayDetail?.StorageLocation);
             // Each keg is its own record with a product id of its own.
             for (var i = 0; i < Math.Max(1, NumberOfKegs); i++)
             {

@@ -317,73 +317,10 @@ namespace ZalroDex.Operation.ViewModels
 
         private void GetBeverageProducers(bool updateBeverageProducer)
         {
-            // SelectedBeverageType must be non-null. A type not listed here starts no fetch, so
-            // BeverageProducers stays null.
-            switch (SelectedBeverageType.BeverageType)
-            {
-                case "Beer":
-                    // Each call passes a callback that receives the fetched object. It is cast to
-                    // the concrete producer list and passed on as IEnumerable<BeverageProducer>
-                    // through interface covariance.
-                    _dashboardService.CallDashboardGetMethod("Breweries", typeof(IEnumerable<Brewery>)
-                        , (o => SetBeverageProducers((IEnumerable<Brewery>)o, updateBeverageProducer)));
-                    break;
-                case "Cider":
-                    _dashboardService.CallDashboardGetMethod("Cidery", typeof(IEnumerable<Cidery>)
-                        , (o => SetBeverageProducers((IEnumerable<Cidery>)o, updateBeverageProducer)));
-                    _selectedBeverage = new Cider();
-                    break;
-                case "Mead":
-                    _dashboardService.CallDashboardGetMethod("Meadery", typeof(IEnumerable<Meadery>)
-                        , (o => SetBeverageProducers((IEnumerable<Meadery>)o, updateBeverageProducer)));
-                    _selectedBeverage = new Mead();
-                    break;
-                case "Hard Seltzer":
-                    _dashboardService.CallDashboardGetMethod("HardSeltzerMaker", typeof(IEnumerable<HardSeltzerMaker>)
-                        , (o => SetBeverageProducers((IEnumerable<HardSeltzerMaker>)o, updateBeverageProducer)));
-                    _selectedBeverage = new Mead();
-                    break;
-                case "Soft Drink":
-                    _dashboardService.CallDashboardGetMethod("SoftDrinkMaker", typeof(IEnumerable<SoftDrinkMaker>)
-                        , (o => SetBeverageProducers((IEnumerable<SoftDrinkMaker>)o, updateBeverageProducer)));
-                    _selectedBeverage = new SoftDrink();
-                    break;
-                case "CBD Beverage":
-                    _dashboardService.CallDashboardGetMethod("CBDBeverageMaker", typeof(IEnumerable<CBDBeverageMaker>)
-                        , (o => SetBeverageProducers((IEnumerable<CBDBeverageMaker>)o, updateBeverageProducer)));
-                    _selectedBeverage = new SoftDrink();
-                    break;
-                case "Wine":
-                    _dashboardService.CallDashboardGetMethod("Winery", typeof(IEnumerable<Winery>)
-                        , (o => SetBeverageProducers((IEnumerable<Winery>)o, updateBeverageProducer)));
-                    _selectedBeverage = new Wine();
-                    break;
-                case "Kombucha":
-                    _dashboardService.CallDashboardGetMethod("KombuchaMaker", typeof(IEnumerable<KombuchaMaker>)
-                        , (o => SetBeverageProducers((IEnumerable<KombuchaMaker>)o, updateBeverageProducer)));
-                    _selectedBeverage = new Kombucha();
-                    break;
-                case "Sake":
-                    _dashboardService.CallDashboardGetMethod("Kura", typeof(IEnumerable<Kura>)
-                        , (o => SetBeverageProducers((IEnumerable<Kura>)o, updateBeverageProducer)));
-                    _selectedBeverage = new Sake();
-                    break;
-                case "Coffee":
-                    _dashboardService.CallDashboardGetMethod("CoffeeProducer", typeof(IEnumerable<CoffeeModels.CoffeeProducer>)
-                        , (o => SetBeverageProducers((IEnumerable<CoffeeModels.CoffeeProducer>)o, updateBeverageProducer)));
-                    _selectedBeverage = new Coffee();
-                    break;
-                case "Olive Oil":
-                    _dashboardService.CallDashboardGetMethod("OliveOilMaker", typeof(IEnumerable<OliveOilMaker>)
-                        , (o => SetBeverageProducers((IEnumerable<OliveOilMaker>)o, updateBeverageProducer)));
-                    _selectedBeverage = new OliveOil();
-                    break;
-                case "Balsamic Vinegar":
-                    _dashboardService.CallDashboardGetMethod("BalsamicVinegarMaker", typeof(IEnumerable<BalsamicVinegarMaker>)
-                        , (o => SetBeverageProducers((IEnumerable<BalsamicVinegarMaker>)o, updateBeverageProducer)));
-                    _selectedBeverage = new BalsamicVinegar();
-                    break;
-            }
+            // SelectedBeverageType must be non-null. A type with no producer list starts no fetch,
+            // so BeverageProducers stays null.
+            BeverageProducerFactory.GetBeverageProducers(_dashboardService, SelectedBeverageType.BeverageType,
+                beverageProducers => SetBeverageProducers(beverageProducers, updateBeverageProducer));
         }
 
         private void SetBeverageProducers(IEnumerable<BeverageProducer> beverageProducers, bool updateBeverageProducer)

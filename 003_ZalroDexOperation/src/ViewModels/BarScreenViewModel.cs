@@ -72,9 +72,10 @@ namespace ZalroDex.Operation.ViewModels
         }
 
         /// <summary>
-        /// The store's place of the given type and name, for a menu item's display detail.
+        /// The store's place of the given type and name, for a menu item's display detail, in the
+        /// given storage place, if any.
         /// </summary>
-        protected MenuItemDisplayDetail StoreDisplay(string itemType, string displayName)
+        protected MenuItemDisplayDetail StoreDisplay(string itemType, string displayName, StorageLocation storageLocation = null)
         {
             return new MenuItemDisplayDetail
             {
@@ -83,7 +84,8 @@ namespace ZalroDex.Operation.ViewModels
                 CompanyId = _currentLocalState.StoreLocation.CompanyId,
                 CompanyName = _currentLocalState.StoreLocation.CompanyName,
                 LocationId = _currentLocalState.StoreLocation.LocationId,
-                LocationName = _currentLocalState.StoreLocation.StoreName
+                LocationName = _currentLocalState.StoreLocation.StoreName,
+                StorageLocation = storageLocation
             };
         }
 

@@ -30,12 +30,12 @@ namespace ZalroDex.Operation.ViewModels
                     new PutBottleOnWindow().ShowDialog();
                     break;
                 case "AddKegToQueue":
-                    if (Require(detail is Keg, "a keg"))
-                        Show(new AddKegToQueueWindow(), mediator, "selectmenuitem", NewQueueItem(selected, "KegQueue"));
+                    if (selected == null || Require(detail is Keg, "a keg"))
+                        Show(new AddKegToQueueWindow(), mediator, "selectmenuitem", NewQueueItem(selected, new Keg(), "KegQueue"));
                     break;
                 case "AddBottleToQueue":
-                    if (Require(detail is BottleSupply, "a bottle"))
-                        Show(new AddBottleToQueueWindow(), mediator, "selectmenuitem", NewQueueItem(selected, "BottleQueue"));
+                    if (selected == null || Require(detail is BottleSupply, "a bottle"))
+                        Show(new AddBottleToQueueWindow(), mediator, "selectmenuitem", NewQueueItem(selected, new BottleSupply(), "BottleQueue"));
                     break;
                 case "KegDetail":
                     if (Require(detail is Keg, "a keg"))
@@ -123,11 +123,13 @@ namespace ZalroDex.Operation.ViewModels
         /// <summary>
         /// A new queue entry of the selected keg or bottle: a copy of its product (same beverage,
         /// container and prices) with nothing poured yet, in the same storage place, not yet saved.
+        /// With no row selected it starts from the given empty product, in the venue's first
+        /// storage place.
         /// </summary>
-        private static MenuItem NewQueueItem(MenuItem selected, string itemType)
+        private static MenuItem NewQueueItem(MenuItem selected, MenuItemProductDetail emptyProduct, string itemType)
         {
             var settings = new JsonSerializerSettings { TypeNameHandling = TypeNameHandling.All };
-            var product = (MenuItemProductDetail)JsonConvert.DeserializeObject(JsonConvert.SerializeObject(selected.MenuItemProductDetail, settings), settings);
+            var product = (MenuItemProductDetail)JsonConvert.DeserializeObject(JsonConvert.SerializeObject(selected?.MenuItemProductDetail ?? emptyProduct, settings), settings);
             product.Id = Guid.NewGuid();
             if (product is Keg keg)
             {
@@ -148,7 +150,7 @@ namespace ZalroDex.Operation.ViewModels
                 MenuItemDisplayDetail = new MenuItemDisplayDetail
                 {
                     ItemType = itemType,
-                    StorageLocation = selected.MenuItemDisplayDetail?.StorageLocation ?? state.StorageLocations?.FirstOrDefault()
+                    StorageLocation = selected?.MenuItemDisplayDetail?.StorageLocation ?? state.StorageLocations?.FirstOrDefault()
                 },
                 Active = true,
                 DatePutOn = DateTime.UtcNow,

@@ -264,3 +264,83 @@ namespace Telerik.Windows.Controls
         public bool Cancel { get; set; }
     }
 }
+
+namespace System.Windows
+{
+    /// <summary>
+    /// The windows that EditWindowFactory opens are dialogs as well.
+    /// </summary>
+    public class Window : ZalroDex.Operation.Views.ShimDialog
+    {
+    }
+}
+
+namespace ZalroDex.Operation.Controls
+{
+    public class KegSizeChartWindow : System.Windows.Window { }
+}
+
+namespace ZalroDex.Operation.Views.BeerViews
+{
+    public class BreweryWindow : System.Windows.Window { }
+    public class BeerWindow : System.Windows.Window { }
+}
+
+namespace ZalroDex.Operation.Views.CiderViews
+{
+    public class CideryWindow : System.Windows.Window { }
+    public class CiderWindow : System.Windows.Window { }
+}
+
+namespace ZalroDex.Operation.Views.KombuchaViews
+{
+    public class KombuchaMakerWindow : System.Windows.Window { }
+    public class KombuchaWindow : System.Windows.Window { }
+}
+
+namespace ZalroDex.Operation.Views.HardSeltzerViews
+{
+    public class HardSeltzerMakerWindow : System.Windows.Window { }
+    public class HardSeltzerWindow : System.Windows.Window { }
+}
+
+namespace ZalroDex.Operation.Views.MeadViews
+{
+    public class MeaderyWindow : System.Windows.Window { }
+    public class MeadWindow : System.Windows.Window { }
+}
+
+namespace ZalroDex.Operation.Views.SoftDrinkViews
+{
+    public class SoftDrinkMakerWindow : System.Windows.Window { }
+    public class SoftDrinkWindow : System.Windows.Window { }
+}
+
+namespace ZalroDex.Operation.Views.CBDBeverageViews
+{
+    public class CBDBeverageMakerWindow : System.Windows.Window { }
+    public class CBDBeverageWindow : System.Windows.Window { }
+}
+
+namespace ZalroDex.Operation.Views.WineViews
+{
+    public class WineryWindow : System.Windows.Window { }
+    public class WineWindow : System.Windows.Window { }
+}
+
+namespace ZalroDex.Operation.Views.SakeViews
+{
+    public class KuraWindow : System.Windows.Window { }
+    public class SakeWindow : System.Windows.Window { }
+}
+
+namespace ZalroDex.Operation.Views.CoffeeViews
+{
+    public class CoffeeProducerWindow : System.Windows.Window { }
+    public class CoffeeWindow : System.Windows.Window { }
+}
+
+namespace ZalroDex.Operation.Views.CustomBeverageViews
+{
+    public class CustomBeverageWindow : System.Windows.Window { }
+}
