@@ -177,10 +177,15 @@ namespace ZalroDex.Operation.ViewModels
             _mediator.NotifyColleagues("selectstore", storeLocation);
         }
 
+        /// <summary>
+        /// The kegs on tap and the venue's taps (their pressure and temperature) load again; the
+        /// keg queue too when a screen marked it stale.
+        /// </summary>
         [MediatorMessageSink("updatetapstatus", ParameterType = typeof(bool))]
         public void UpdateTapStatus(bool update)
         {
             LoadTaps();
+            LoadVenueTaps();
             if (!_currentLocalState.TapQueueInitalized)
             {
                 LoadKegQueue();
@@ -298,8 +303,7 @@ namespace ZalroDex.Operation.ViewModels
         {
             try
             {
-                _dashboardService.CallDashboardGetMethod(StorePath("MenuDisplayItems") + "/Tap", typeof(IEnumerable<Tap>),
-                    o => _currentLocalState.Taps = (IEnumerable<Tap>)o);
+                LoadVenueTaps();
                 _dashboardService.CallDashboardGetMethod(string.Format("BeverageCategories/{0}", _storeLocation.CompanyId), typeof(IEnumerable<BeverageCategory>),
                     o => _currentLocalState.BeverageCategories = (IEnumerable<BeverageCategory>)o);
                 _dashboardService.CallDashboardGetMethod(StorePath("StorageLocations"), typeof(IEnumerable<StorageLocation>),
@@ -311,6 +315,15 @@ namespace ZalroDex.Operation.ViewModels
             {
                 Log.Error("Error Loading Taps and Categories", ex);
             }
+        }
+
+        /// <summary>
+        /// The venue's taps, with the pressure and temperature each is set to.
+        /// </summary>
+        private void LoadVenueTaps()
+        {
+            _dashboardService.CallDashboardGetMethod(StorePath("MenuDisplayItems") + "/Tap", typeof(IEnumerable<Tap>),
+                o => _currentLocalState.Taps = (IEnumerable<Tap>)o);
         }
 
         /// <summary>

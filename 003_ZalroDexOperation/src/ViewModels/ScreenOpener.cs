@@ -51,7 +51,12 @@ namespace ZalroDex.Operation.ViewModels
                     break;
                 case "MultipleKeg":
                     if (Require(inKegQueue && detail.Beverage != null, "a keg on deck"))
+                    {
                         Show(new MultipleKegView(), mediator, "selectmultikeg", detail.Beverage.Id);
+                        // Kegs removed there leave the taps and on-deck queue to load again.
+                        CurrentLocalState.GetCurrentLocalState().TapQueueInitalized = false;
+                        mediator.NotifyColleagues("updatetapstatus", true);
+                    }
                     break;
                 case "IdealTapPressure":
                     if (Require(selected?.MenuItemDisplayDetail is Tap && detail?.Beverage != null, "a keg on tap"))
@@ -81,6 +86,8 @@ namespace ZalroDex.Operation.ViewModels
                     break;
                 case "Distributors":
                     Show(new AvailableDistributorsWindow(), mediator, "selectdistributorlist", null);
+                    // The venue's distributors load again for the other screens' distributor boxes.
+                    mediator.NotifyColleagues("getcurrentorders");
                     break;
                 case "MyDistributors":
                     new MyDistributorsWindow().ShowDialog();
