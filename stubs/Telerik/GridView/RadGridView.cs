@@ -1,7 +1,8 @@
 // Stand-in for the Telerik data grid (Telerik.Windows.Controls.RadGridView): a WPF DataGrid that keeps
 // its own Columns collection of GridViewColumn (synced into DataGrid.Columns), raises Sorting with
-// GridViewSortingEventArgs and honours Cancel, raises SelectionChanged and ColumnReordered with the
-// Telerik argument types, generates GridViewRow rows and exports the visible columns to CSV or PDF.
+// GridViewSortingEventArgs and honours Cancel once the column has the new sort state, raises
+// SelectionChanged and ColumnReordered with the Telerik argument types, generates GridViewRow rows
+// and exports the visible columns to CSV or PDF.
 using System;
 using System.Collections.ObjectModel;
 using System.Collections.Specialized;
@@ -129,8 +130,8 @@ namespace Telerik.Windows.Controls
         }
 
         /// <summary>
-        /// Raises <see cref="Sorting"/> and, unless cancelled, sorts by the column in the state the
-        /// handlers left (None removes the sort). Clicks cycle None, Ascending, Descending.
+        /// Raises <see cref="Sorting"/>, gives the column the state the handlers left and, unless
+        /// cancelled, sorts by it (None removes the sort). Clicks cycle None, Ascending, Descending.
         /// </summary>
         protected override void OnSorting(DataGridSortingEventArgs eventArgs)
         {
@@ -147,11 +148,13 @@ namespace Telerik.Windows.Controls
                 : oldState == SortingState.Ascending ? SortingState.Descending : SortingState.None;
             var args = new GridViewSortingEventArgs(this, column, oldState, newState);
             Sorting?.Invoke(this, args);
+            // The column takes the state the handlers left even when they cancel, as the vendor's
+            // grid does: a handler that sorts the items itself cancels and cycles the state this way.
+            column.SortingState = args.NewSortingState;
             if (args.Cancel) return;
 
             foreach (var other in base.Columns.Where(c => c != column))
                 other.SortDirection = null;
-            column.SortingState = args.NewSortingState;
 
             var path = string.IsNullOrEmpty(column.SortMemberPath) ? column.UniqueName : column.SortMemberPath;
             using (Items.DeferRefresh())
