@@ -37,7 +37,8 @@ namespace ZalroDex.Operation.Views
         {
             if (e.Key == Key.F2)
             {
-                VisualStateManager.GoToState(mainGrid, "FirstRun", false);
+                // The states stand on the grid itself, not in a control template.
+                VisualStateManager.GoToElementState(mainGrid, "FirstRun", false);
                 // The switch is done by hand: sign-in fields are collapsed and first-run fields
                 // shown.
                 lblUserName.Visibility = Visibility.Collapsed;
