@@ -95,8 +95,8 @@ namespace ZalroDex.Operation.ViewModels
         public DelegateCommand<string> OpenVenueScreenCommand { get; set; }
 
         /// <summary>
-        /// The row last selected in any of the grids; its beverage is the one the beverage
-        /// editor opens.
+        /// The row selected in the grid last selected in or focused; its beverage is the one the
+        /// beverage editor opens.
         /// </summary>
         public MenuItem SelectedMenuItem { get; set; }
 

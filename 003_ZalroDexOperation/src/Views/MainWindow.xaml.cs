@@ -179,6 +179,15 @@ namespace ZalroDex.Operation.Views
             return SortingState.Descending;
         }
 
+        /// <summary>
+        /// The four grids share the view model's SelectedMenuItem: the grid that gets focus makes
+        /// its own selected row the selection, so clicking a row still highlighted there counts.
+        /// </summary>
+        private void Grids_OnGotFocus(object sender, RoutedEventArgs e)
+        {
+            ((MainViewModel)DataContext).SelectedMenuItem = ((RadGridView)sender).SelectedItem as MenuItem;
+        }
+
         private void RadGrid_OnUnloaded(object sender, RoutedEventArgs e)
         {
             try
