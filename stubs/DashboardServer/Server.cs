@@ -3,18 +3,48 @@
 //
 // Rules:
 // - A path is [/DashboardServer]/v3|v4/{Dashboard|DashboardAdmin|ProducerAdmin|SystemAdmin}/Type/value/...;
-//   every prefix answers alike. Each segment is URL-decoded ('+' is a space); a query string is ignored.
+//   every prefix answers alike. Each segment is URL-decoded ('+' is a space); of the query string only
+//   searchCriteria is read.
 // - Documents are JSON objects kept as sent (their "$type" names included), grouped by Type, the first
 //   segment after the prefix. seed.json beside this assembly fills the groups at start:
-//   { "Type": [ {document}, ... ], ... }.
+//   { "Type": [ {document}, ... ], ... }. A document may hold more than the client's model (an ItemSale
+//   its CompanyId, LocationId, ItemType and MenuItemProductId).
 // - POST Type: the body is stored under Type, replacing the document with the same "Id" (a body without
-//   an Id gets a new Guid) and keeping its stored "Password" when the body has none. A body that is
-//   not an object (e.g. the list of MenuDesignScheduleLog) is accepted and not kept. The answer is the
-//   stored document.
-// - GET Type/v1/v2/...: the documents of Type of which every value v equals, ignoring case, some
-//   top-level property value. Type falls back to its singular (Events -> Event, Breweries -> Brewery)
-//   when nothing is stored under the name itself. The answer is the list of matches, except for the
-//   types in SingleDocumentTypes, which answer the first match or null.
+//   an Id gets a new Guid) and keeping the stored properties that the body lacks ("Password" among
+//   them). A producer's ProducerName becomes its typed name (CideryName, BreweryName, ...) when the
+//   body has one. An InventoryAdjustment adds its AdjustmentAmount to the Inventory of the product of
+//   the MenuItem named by its MenuItemId. A body that is not an object (e.g. the list of
+//   MenuDesignScheduleLog) is accepted and not kept. The answer is the stored document.
+// - GET Type/v1/v2/...: the documents of Type of which every value v equals, ignoring case, a top-level
+//   property value, or a key or value of a top-level object property (an object value stands for its
+//   Id). When the last two of three or more values are a range (epoch seconds or yyyy-MM-dd), they
+//   select the documents with a top-level date inside it, and the others match as before. A
+//   searchCriteria keeps the documents with a text that contains it, ignoring case. Type falls back to
+//   its singular (Events -> Event, Breweries -> Brewery) when nothing is stored under the name itself.
+//   The answer is the list of matches, except for the types in SingleDocumentTypes, which answer the
+//   last match or null. An Event is answered with IsCurrent: true until the day of its EventStopDate,
+//   or when it recurs its EndByDate (recurring without one, always).
+// - Reads under another name (StoredAs): StoreMenuSettings the MenuSetting documents; MenuTemplates,
+//   PrintedMenuTemplates and WebsiteTemplates those of MenuSetting, PrintedMenu and Website with
+//   IsTemplate; MenuDisplayItems Tap; MenuItemAnalytics, Products (beverage id as a value) and Search
+//   MenuItem; FindStoreLocation StoreLocation; RegionKegLevelAccuracy/{regionId} the KegLevelAccuracy
+//   documents of the region's IncludedLocations; CheckForIssues the StoreLocations with a HasIssue.
+// - MenuItems/{c}/{l}/{type} lists only Active items; MenuItemsToReturn/{c}/{l} the venue's items
+//   taken off (not Active) whose keg shell is not ShellReturnedToDistributor. Distributor and
+//   FindStoreLocation do not match their path values (a distributor has no venue; the store search
+//   looks through every venue).
+// - Reads by menu id answer from the menu's venue (its MenuSetting's CompanyId and LocationId):
+//   MenuPageImagesForMenu, AdImageLogForMenu and MenuDisplayAssets/{menuId} the venue's documents;
+//   EventLogForMenu/{menuId}/upcoming|current the EventLog entries of the venue's Events that go
+//   active later, or are active now; MenuItemsForMenu/{menuId}/True the venue's Active items, /False
+//   the items saved since the menu last asked; MenuItemsForMenu/{menuId}/{type}/{showEmpty} the Active
+//   items of that type and, with showEmpty True, an item with no product for each tap in use that holds
+//   none. AppRefresh/Menu/{menuId} answers a NeedsRefreshList: whether the venue's items (MenuItem,
+//   Tap), events (Event, EventLog, MenuPageImage) or ads (AdImage, AdImageLog) were saved since the
+//   menu last asked, and the NeedsLayoutRefresh flag of its MenuSetting, which the answer clears.
+// - Text reads answer a JSON string or null: WhatsNew the Text of the last WhatsNew document;
+//   ApplicationUpdate/{program}/{version} the Text (a download link) of the newest ApplicationUpdate
+//   document of that Program whose Version is above the asked one ('-' or '.' between numbers).
 // - No answer holds a "Password".
 // - DELETE Type/{id}: removes the document of Type with that Id; 404 when there is none.
 // - GET AuthenticateUser2: the Authorization value is UrlEncode(Base64(UTF8(
@@ -30,6 +60,7 @@
 //   JSON 400, any other failure 500.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
@@ -48,10 +79,22 @@ namespace DashboardServer
         private static readonly string[] Apis = { "Dashboard", "DashboardAdmin", "ProducerAdmin", "SystemAdmin" };
         private static readonly HashSet<string> SingleDocumentTypes = new HashSet<string>(StringComparer.OrdinalIgnoreCase)
         {
-            "MenuSettings", "StoreLocation", "StoreLocationLogs", "SpotifyNowPlaying", "AppRefresh", "Event", "Agent"
+            "MenuSettings", "StoreLocation", "StoreLocationLogs", "SpotifyNowPlaying", "Event", "Agent"
+        };
+        private static readonly Dictionary<string, string> StoredAs = new Dictionary<string, string>
+        {
+            { "StoreMenuSettings", "MenuSetting" }, { "MenuTemplates", "MenuSetting" }, { "PrintedMenuTemplates", "PrintedMenu" },
+            { "WebsiteTemplates", "Website" }, { "MenuDisplayItems", "Tap" }, { "MenuItemsToReturn", "MenuItem" },
+            { "MenuItemAnalytics", "MenuItem" }, { "Products", "MenuItem" }, { "Search", "MenuItem" },
+            { "FindStoreLocation", "StoreLocation" }, { "CheckForIssues", "StoreLocation" }, { "EventLogForMenu", "EventLog" },
+            { "MenuPageImagesForMenu", "MenuPageImage" }, { "AdImageLogForMenu", "AdImageLog" },
+            { "MenuDisplayAssets", "MenuDisplayAsset" }, { "RegionKegLevelAccuracy", "KegLevelAccuracy" }
         };
 
         private readonly Dictionary<string, List<JsonObject>> _documents = new Dictionary<string, List<JsonObject>>(StringComparer.OrdinalIgnoreCase);
+        private readonly Dictionary<JsonObject, long> _savedAt = new Dictionary<JsonObject, long>(ReferenceEqualityComparer.Instance);
+        private readonly Dictionary<string, long> _asked = new Dictionary<string, long>();
+        private long _saves;
         private HttpListener _listener;
 
         /// <summary>
@@ -163,7 +206,7 @@ namespace DashboardServer
                 case "GET" when type == "MenuItem" && values.FirstOrDefault() == "Event":
                     return VoteTally(values.Skip(1).FirstOrDefault());
                 case "GET":
-                    return Find(type, values);
+                    return Find(type, values, request.QueryString["searchCriteria"]);
                 case "POST":
                     string body;
                     using (var reader = new StreamReader(request.InputStream, Encoding.UTF8))
@@ -182,19 +225,205 @@ namespace DashboardServer
             return null;
         }
 
-        private string Find(string type, List<string> values)
+        private string Find(string type, List<string> values, string search)
         {
-            var name = type;
+            var range = Range(values);
+            if (range != null)
+            {
+                values = values.Take(values.Count - 2).ToList();
+            }
+            var name = StoredAs.TryGetValue(type, out var stored) ? stored : type;
             if (!_documents.ContainsKey(name))
             {
                 name = name.EndsWith("ies") ? name.Substring(0, name.Length - 3) + "y" : name.TrimEnd('s');
             }
-            var matches = Group(name).Where(d => values.All(v => d.Any(p => string.Equals(Text(p.Value), v, StringComparison.OrdinalIgnoreCase)))).ToList();
+            IEnumerable<JsonObject> matches;
+            switch (type)
+            {
+                case "AppRefresh":
+                    return Refresh(values.LastOrDefault());
+                case "WhatsNew":
+                    return TextOf(Group(type).LastOrDefault());
+                case "ApplicationUpdate":
+                    return TextOf(Matching(type, values.Take(1).ToList()).Where(d => Release(Text(d["Version"])) > Release(values.LastOrDefault()))
+                        .OrderBy(d => Release(Text(d["Version"]))).LastOrDefault());
+                case "MenuItems":
+                    matches = Matching(name, values).Where(Active);
+                    break;
+                case "MenuItemsToReturn":
+                    matches = Matching(name, values).Where(d => !Active(d) && Text(d["MenuItemProductDetail"]?["ShellReturnedToDistributor"]) == "false");
+                    break;
+                case "MenuItemsForMenu":
+                    matches = MenuItemsForMenu(values);
+                    break;
+                case "EventLogForMenu":
+                    var now = DateTimeOffset.Now;
+                    matches = EventLogs(MenuVenue(values[0])).Where(d => values.LastOrDefault() == "upcoming"
+                        ? Date(d["GoActiveDate"]) > now
+                        : Date(d["GoActiveDate"]) <= now && Date(d["GoInactiveDate"]) > now);
+                    break;
+                case "MenuPageImagesForMenu":
+                case "AdImageLogForMenu":
+                case "MenuDisplayAssets":
+                    matches = Matching(name, MenuVenue(values.FirstOrDefault()));
+                    break;
+                case "RegionKegLevelAccuracy":
+                    var region = Group("ReportRegion").LastOrDefault(r => Text(r["Id"]) == values.FirstOrDefault());
+                    var locations = Items(region?["IncludedLocations"]).Select(Text).ToList();
+                    matches = Group(name).Where(d => Values(d).Any(locations.Contains));
+                    break;
+                case "Distributor":
+                case "FindStoreLocation":
+                    // A distributor has no venue; a store search looks through every venue.
+                    matches = Group(name);
+                    break;
+                case "MenuTemplates":
+                case "PrintedMenuTemplates":
+                case "WebsiteTemplates":
+                    matches = Group(name).Where(d => Text(d["IsTemplate"]) == "true");
+                    break;
+                case "CheckForIssues":
+                    matches = Group(name).Where(d => (Text(d["HasIssue"]) ?? "0") != "0");
+                    break;
+                default:
+                    matches = Matching(name, values);
+                    break;
+            }
+            if (range != null)
+            {
+                matches = matches.Where(d => d.Any(p => Date(p.Value) >= range.Item1 && Date(p.Value) <= range.Item2));
+            }
+            if (search != null)
+            {
+                matches = matches.Where(d => Mentions(d, search));
+            }
+            var answers = matches.Select(d => Answer(name, d)).ToList();
             if (SingleDocumentTypes.Contains(type))
             {
-                return matches.Count > 0 ? WithoutPassword(matches[0]).ToJsonString() : "null";
+                return answers.LastOrDefault()?.ToJsonString() ?? "null";
             }
-            return new JsonArray(matches.Select(WithoutPassword).ToArray()).ToJsonString();
+            return new JsonArray(answers.ToArray()).ToJsonString();
+        }
+
+        /// <summary>
+        /// The documents of type of which every value is one of their Values (none for no values list).
+        /// </summary>
+        private IEnumerable<JsonObject> Matching(string type, List<string> values)
+        {
+            if (values == null)
+            {
+                return Enumerable.Empty<JsonObject>();
+            }
+            return Group(type).Where(d => values.All(v => Values(d).Contains(v, StringComparer.OrdinalIgnoreCase)));
+        }
+
+        /// <summary>
+        /// What a path value can match: each top-level value of the document, and each key and value
+        /// of a top-level object, where an object value stands for its Id.
+        /// </summary>
+        private static IEnumerable<string> Values(JsonObject document)
+        {
+            foreach (var property in document)
+            {
+                yield return Text(property.Value);
+                if (property.Value is JsonObject inner)
+                {
+                    foreach (var member in inner)
+                    {
+                        yield return member.Key;
+                        yield return Text(member.Value is JsonObject value ? value["Id"] : member.Value);
+                    }
+                }
+            }
+        }
+
+        /// <summary>
+        /// The company and location ids of the menu (its MenuSetting), or null.
+        /// </summary>
+        private List<string> MenuVenue(string menuId)
+        {
+            var menu = Menu(menuId);
+            return menu == null ? null : new List<string> { Text(menu["CompanyId"]), Text(menu["LocationId"]) };
+        }
+
+        private JsonObject Menu(string menuId)
+        {
+            return Group("MenuSetting").LastOrDefault(m => Text(m["Id"]) == menuId);
+        }
+
+        /// <summary>
+        /// MenuItemsForMenu/{menuId}/{all}: True answers the venue's active items, False those saved since
+        /// the menu last asked. MenuItemsForMenu/{menuId}/{type}/{showEmpty}: the active items of that
+        /// type, and with showEmpty an item without product for each tap in use that holds none.
+        /// </summary>
+        private IEnumerable<JsonObject> MenuItemsForMenu(List<string> values)
+        {
+            var venue = MenuVenue(values[0]);
+            if (values.Count == 2)
+            {
+                var since = Asked("MenuItemsForMenu/" + values[0]);
+                return Matching("MenuItem", venue).Where(d => values[1] == "True" ? Active(d) : SavedSince(d, since));
+            }
+            var slot = venue?.Append(values[1]).ToList();
+            var items = Matching("MenuItem", slot).Where(Active).ToList();
+            if (values.LastOrDefault() == "True")
+            {
+                items.AddRange(Matching("Tap", slot)
+                    .Where(tap => Text(tap["NotInUse"]) != "true" && items.All(i => Text(i["MenuItemDisplayDetail"]?["Id"]) != Text(tap["Id"])))
+                    .Select(tap => new JsonObject { ["Id"] = Text(tap["Id"]), ["MenuItemDisplayDetail"] = tap.DeepClone(), ["Active"] = true }));
+            }
+            return items;
+        }
+
+        /// <summary>
+        /// The stored EventLog entries of the venue's events.
+        /// </summary>
+        private IEnumerable<JsonObject> EventLogs(List<string> venue)
+        {
+            var events = Matching("Event", venue).Select(e => Text(e["Id"])).ToList();
+            return Group("EventLog").Where(d => events.Contains(Text(d["Event"]?["Id"])));
+        }
+
+        /// <summary>
+        /// AppRefresh/Menu/{menuId}: which of the venue's items, events (page images load with them)
+        /// and ads were saved since the menu last asked, and the layout flag of the menu's MenuSetting,
+        /// which the answer clears.
+        /// </summary>
+        private string Refresh(string menuId)
+        {
+            var venue = MenuVenue(menuId);
+            var since = Asked("AppRefresh/" + menuId);
+            bool Saved(params string[] types) => types.Any(t => (t == "EventLog" ? EventLogs(venue) : Matching(t, venue)).Any(d => SavedSince(d, since)));
+            var items = Saved("MenuItem", "Tap");
+            var menu = Menu(menuId);
+            var layout = Text(menu?["NeedsLayoutRefresh"]) == "true";
+            if (layout)
+            {
+                menu["NeedsLayoutRefresh"] = false;
+            }
+            return new JsonObject
+            {
+                ["NeedsLayoutRefresh"] = layout,
+                ["NeedsCurrentItemsRefresh"] = items,
+                ["NeedsUpcomingItemsRefresh"] = items,
+                ["NeedsEventRefresh"] = Saved("Event", "EventLog", "MenuPageImage"),
+                ["NeedsAdImageRefresh"] = Saved("AdImage", "AdImageLog")
+            }.ToJsonString();
+        }
+
+        /// <summary>
+        /// The save count when key last asked (0 the first time); from now on it is the current one.
+        /// </summary>
+        private long Asked(string key)
+        {
+            _asked.TryGetValue(key, out var since);
+            _asked[key] = _saves;
+            return since;
+        }
+
+        private bool SavedSince(JsonObject document, long since)
+        {
+            return _savedAt.TryGetValue(document, out var saved) && saved > since;
         }
 
         private string Store(string type, JsonNode body)
@@ -209,13 +438,28 @@ namespace DashboardServer
                 document["Id"] = id = Guid.NewGuid().ToString();
             }
             var group = Group(type);
-            var password = group.FirstOrDefault(d => Text(d["Id"]) == id)?["Password"];
-            if (password != null && !document.ContainsKey("Password"))
+            var stored = group.FirstOrDefault(d => Text(d["Id"]) == id);
+            if (stored != null)
             {
-                document["Password"] = password.DeepClone();
+                foreach (var property in stored.Where(p => !document.ContainsKey(p.Key)).ToList())
+                {
+                    document[property.Key] = property.Value?.DeepClone();
+                }
+            }
+            var typedName = Text(document[type + "Name"]);
+            if (document.ContainsKey("ProducerName") && !string.IsNullOrEmpty(typedName))
+            {
+                document["ProducerName"] = typedName;
             }
             group.RemoveAll(d => Text(d["Id"]) == id);
             group.Add(document);
+            _savedAt[document] = ++_saves;
+            var item = type == "InventoryAdjustment" ? Group("MenuItem").FirstOrDefault(d => Text(d["Id"]) == Text(document["MenuItemId"])) : null;
+            if (item?["MenuItemProductDetail"] is JsonObject product)
+            {
+                product["Inventory"] = ((double?)product["Inventory"] ?? 0) + ((double?)document["AdjustmentAmount"] ?? 0);
+                _savedAt[item] = ++_saves;
+            }
             return WithoutPassword(document).ToJsonString();
         }
 
@@ -238,6 +482,99 @@ namespace DashboardServer
                 return "null";
             }
             return WithoutPassword(user).ToJsonString();
+        }
+
+        /// <summary>
+        /// The last two of three or more path values as a date range (epoch seconds or yyyy-MM-dd), or null.
+        /// </summary>
+        private static Tuple<DateTimeOffset, DateTimeOffset> Range(List<string> values)
+        {
+            var ends = values.Skip(values.Count - 2).Select(v => long.TryParse(v, out var seconds) ? DateTimeOffset.FromUnixTimeSeconds(seconds)
+                : DateTime.TryParseExact(v, "yyyy-MM-dd", CultureInfo.InvariantCulture, DateTimeStyles.None, out var day) ? new DateTimeOffset(day) : (DateTimeOffset?)null).ToList();
+            return values.Count >= 3 && ends.All(e => e != null) ? Tuple.Create(ends[0].Value, ends[1].Value) : null;
+        }
+
+        /// <summary>
+        /// A date as JSON.NET writes it (no offset: local), or null.
+        /// </summary>
+        private static DateTimeOffset? Date(JsonNode node)
+        {
+            var text = node is JsonValue value && value.TryGetValue(out string s) ? s : "";
+            return text.Length >= 10 && text[4] == '-' && DateTimeOffset.TryParse(text, CultureInfo.InvariantCulture, DateTimeStyles.AssumeLocal, out var date)
+                ? date : (DateTimeOffset?)null;
+        }
+
+        private static bool Active(JsonObject document)
+        {
+            return Text(document["Active"]) == "true";
+        }
+
+        /// <summary>
+        /// A release number written with '.' or '-' ("1-2-0-0").
+        /// </summary>
+        private static Version Release(string version)
+        {
+            return Version.TryParse((version ?? "").Replace('-', '.'), out var release) ? release : new Version();
+        }
+
+        /// <summary>
+        /// The document's Text as a JSON string, or null.
+        /// </summary>
+        private static string TextOf(JsonObject document)
+        {
+            return document?["Text"]?.ToJsonString() ?? "null";
+        }
+
+        /// <summary>
+        /// The elements of a list, kept as sent ({ "$values": [...] }) or plain.
+        /// </summary>
+        private static IEnumerable<JsonNode> Items(JsonNode list)
+        {
+            return (list is JsonObject wrapped ? wrapped["$values"] : list) as JsonArray ?? new JsonArray();
+        }
+
+        /// <summary>
+        /// Whether a text of the document (its "$type" names aside) contains text, ignoring case.
+        /// </summary>
+        private static bool Mentions(JsonNode node, string text)
+        {
+            switch (node)
+            {
+                case JsonObject document:
+                    return document.Any(p => p.Key != "$type" && Mentions(p.Value, text));
+                case JsonArray list:
+                    return list.Any(i => Mentions(i, text));
+                default:
+                    return Text(node)?.IndexOf(text, StringComparison.OrdinalIgnoreCase) >= 0;
+            }
+        }
+
+        /// <summary>
+        /// The answer for a stored document: without its password; an Event with IsCurrent.
+        /// </summary>
+        private static JsonObject Answer(string type, JsonObject document)
+        {
+            var answer = WithoutPassword(document);
+            if (type == "Event")
+            {
+                answer["IsCurrent"] = IsCurrent(answer);
+            }
+            return answer;
+        }
+
+        /// <summary>
+        /// An event is current until the day it stops: its EventStopDate, or when it recurs its
+        /// EndByDate (recurring to no date or for a number of times, it stays current).
+        /// </summary>
+        private static bool IsCurrent(JsonObject document)
+        {
+            var recurring = Text(document["Recurring"]) == "true";
+            if (recurring && Text(document["RecurrenceRange"]) != "EndByDate")
+            {
+                return true;
+            }
+            var end = Date(document[recurring ? "EndByDate" : "EventStopDate"]);
+            return end != null && end.Value.LocalDateTime.Date >= DateTime.Today;
         }
 
         private static JsonObject WithoutPassword(JsonObject document)
