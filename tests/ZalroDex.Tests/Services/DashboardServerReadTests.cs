@@ -16,26 +16,9 @@ namespace ZalroDex.Tests.Services
     /// through DashboardService's POST), read back by the screen's route and result type.
     /// </summary>
     [Collection("Services")]
-    public class DashboardServerReadTests : IDisposable
+    public class DashboardServerReadTests : StandInServerTests
     {
         private const string MenuId = "650000000000000000000001";
-
-        private readonly DashboardServer.Server _server = new DashboardServer.Server();
-        private readonly DashboardService _service;
-
-        public DashboardServerReadTests()
-        {
-            var port = LocalListener.FreePort();
-            _server.Start(port);
-            DashboardService.ServerAddress = $"http://127.0.0.1:{port}/";
-            _service = new DashboardService();
-        }
-
-        public void Dispose()
-        {
-            _server.Stop();
-            DashboardService.ServerAddress = null;
-        }
 
         /// <summary>
         /// A read in the callback form most 003 screens use.

@@ -15,25 +15,8 @@ namespace ZalroDex.Tests.Services
     /// manager/tapHouse1 and the producer user brewer/mashTun1), or against a LocalListener.
     /// </summary>
     [Collection("Services")]
-    public class DashboardServiceTests : IDisposable
+    public class DashboardServiceTests : StandInServerTests
     {
-        private readonly DashboardServer.Server _server = new DashboardServer.Server();
-        private readonly DashboardService _service;
-
-        public DashboardServiceTests()
-        {
-            var port = LocalListener.FreePort();
-            _server.Start(port);
-            DashboardService.ServerAddress = $"http://127.0.0.1:{port}/";
-            _service = new DashboardService();
-        }
-
-        public void Dispose()
-        {
-            _server.Stop();
-            DashboardService.ServerAddress = null;
-        }
-
         private static Task<object> Answer(Action<Action<object>> call)
         {
             var answer = new TaskCompletionSource<object>(TaskCreationOptions.RunContinuationsAsynchronously);

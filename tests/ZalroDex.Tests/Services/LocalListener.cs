@@ -20,6 +20,29 @@ namespace ZalroDex.Tests.Services
     }
 
     /// <summary>
+    /// A DashboardService pointed at stubs/DashboardServer, started for each test on a free port.
+    /// </summary>
+    public abstract class StandInServerTests : IDisposable
+    {
+        private readonly DashboardServer.Server _server = new DashboardServer.Server();
+        protected readonly ZalroDex.Services.Services.DashboardService _service;
+
+        protected StandInServerTests()
+        {
+            var port = LocalListener.FreePort();
+            _server.Start(port);
+            ZalroDex.Services.Services.DashboardService.ServerAddress = $"http://127.0.0.1:{port}/";
+            _service = new ZalroDex.Services.Services.DashboardService();
+        }
+
+        public void Dispose()
+        {
+            _server.Stop();
+            ZalroDex.Services.Services.DashboardService.ServerAddress = null;
+        }
+    }
+
+    /// <summary>
     /// A request as a LocalListener received it.
     /// </summary>
     public record Request(string Method, string Url, NameValueCollection Headers, string Body);
