@@ -12,7 +12,9 @@
 // - POST Type: the body is stored under Type, replacing the document with the same "Id" (a body without
 //   an Id gets a new Guid) and keeping the stored properties that the body lacks ("Password" among
 //   them). A producer's ProducerName becomes its typed name (CideryName, BreweryName, ...) when the
-//   body has one. An InventoryAdjustment adds its AdjustmentAmount to the Inventory of the product of
+//   body has one. A product (MenuItemProductDetail) without its names gets them from its Beverage:
+//   FullBeverageName and BeverageNameWithVintage (with its Year when set) from BeverageName,
+//   FullProducerList, FullStyleName and OverrideableFullStyleName. An InventoryAdjustment adds its AdjustmentAmount to the Inventory of the product of
 //   the MenuItem named by its MenuItemId. A body that is not an object (e.g. the list of
 //   MenuDesignScheduleLog) is accepted and not kept. The answer is the stored document.
 // - GET Type/v1/v2/...: the documents of Type of which every value v equals, ignoring case, a top-level
@@ -451,6 +453,16 @@ namespace DashboardServer
             {
                 document["ProducerName"] = typedName;
             }
+            if (document["MenuItemProductDetail"] is JsonObject detail && detail["Beverage"] is JsonObject beverage)
+            {
+                var name = Text(beverage["BeverageName"]);
+                var year = (int?)detail["Year"] ?? 0;
+                Fill(detail, "FullBeverageName", name);
+                Fill(detail, "BeverageNameWithVintage", year > 0 ? $"{name} {year}" : name);
+                Fill(detail, "FullProducerList", Text(beverage["FullProducerList"]));
+                Fill(detail, "FullStyleName", Text(beverage["FullStyleName"]));
+                Fill(detail, "OverrideableFullStyleName", Text(beverage["FullStyleName"]));
+            }
             group.RemoveAll(d => Text(d["Id"]) == id);
             group.Add(document);
             _savedAt[document] = ++_saves;
@@ -461,6 +473,17 @@ namespace DashboardServer
                 _savedAt[item] = ++_saves;
             }
             return WithoutPassword(document).ToJsonString();
+        }
+
+        /// <summary>
+        /// Sets the property to value where it is missing or empty.
+        /// </summary>
+        private static void Fill(JsonObject document, string property, string value)
+        {
+            if (string.IsNullOrEmpty(Text(document[property])))
+            {
+                document[property] = value;
+            }
         }
 
         private string VoteTally(string eventId)

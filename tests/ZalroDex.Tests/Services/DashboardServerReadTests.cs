@@ -45,7 +45,7 @@ namespace ZalroDex.Tests.Services
             return new MenuItem
             {
                 MenuItemDisplayDetail = Display(itemType),
-                MenuItemProductDetail = new Keg { Id = Guid.NewGuid(), FullBeverageName = beverageName, Beverage = new Beer { Id = beverageName, BeerName = beverageName, BeverageProducer = new Brewery { Id = "brewery1", BreweryName = "Example Brewing" } } },
+                MenuItemProductDetail = new Keg { Id = Guid.NewGuid(), FullBeverageName = beverageName, Beverage = new Beer { Id = beverageName, BeerName = beverageName, BeverageProducer = new Brewery { Id = "brewery1", BreweryName = "Example Brewing", ProducerName = "Example Brewing" } } },
                 Active = active,
                 DatePutOn = DateTime.UtcNow,
                 LastUpdate = DateTime.UtcNow
@@ -170,14 +170,18 @@ namespace ZalroDex.Tests.Services
         }
 
         [Fact]
-        public async Task The_backend_computes_current_events_inventory_adjustments_and_producer_names()
+        public async Task The_backend_computes_current_events_inventory_adjustments_producer_and_product_names()
         {
             Post("Event", NewEvent("location1", DateTime.Today));
             Post("Event", NewEvent("location1", DateTime.Today.AddDays(-1)));
             Post("InventoryAdjustment", new InventoryAdjustment { CompanyId = "company1", LocationId = "location1", MenuItemId = "menuItem3", AdjustmentAmount = 6 });
             Post("Cidery", new Cidery { CideryName = "Orchard Co" });
             Post("Cidery", new Cidery { CideryName = "Hillside Cider" });
+            var queued = Keg("KegQueue", "Porter");
+            queued.MenuItemProductDetail.FullBeverageName = null;
+            Post("MenuItem", queued);
 
+            var queue = await Get<IEnumerable<MenuItem>>("MenuItems/company1/location1/KegQueue");
             var events = await Get<IEnumerable<Event>>("Events/company1/location1");
             var bottles = await Get<IEnumerable<MenuItem>>("MenuItems/company1/location1/BottleDisplay");
             var cideries = await Get<IEnumerable<Cidery>>("Cidery");
@@ -185,6 +189,8 @@ namespace ZalroDex.Tests.Services
             Assert.Equal(new[] { true, false }, events.Select(e => e.IsCurrent));
             Assert.Equal(24, ((BottleSupply)Assert.Single(bottles).MenuItemProductDetail).Inventory);
             Assert.Equal(new[] { "Orchard Co", "Hillside Cider" }, cideries.Select(c => c.ProducerName));
+            var porter = queue.Single(i => i.MenuItemProductDetail.Beverage.Id == "Porter").MenuItemProductDetail;
+            Assert.Equal(new[] { "Porter", "Porter", "Example Brewing" }, new[] { porter.FullBeverageName, porter.BeverageNameWithVintage, porter.FullProducerList });
         }
 
         [Fact]
