@@ -1,6 +1,5 @@
 using System.Threading;
 using System.Windows;
-using System.Windows.Data;
 using ZalroDex.Common.Models;
 using ZalroDex.Operation.Models;
 using ZalroDex.Operation.ViewModels;
@@ -15,13 +14,6 @@ namespace ZalroDex.Operation.Views.RegionalReports
     {
         private readonly string _currencySymbol;        
 
-        /// <summary>
-        /// The view model's measure. Telerik's ValueBinding is not a bindable property, so the
-        /// chart's series is handed the measure's property each time it changes.
-        /// </summary>
-        public static readonly DependencyProperty ReportModeProperty = DependencyProperty.Register(
-            "ReportMode", typeof(string), typeof(BeveragePerformanceReportWindow), new PropertyMetadata(null, OnReportModeChanged));
-
         public BeveragePerformanceReportWindow()
         {
             // Read once from the constructing thread's culture; later culture changes are not
@@ -29,12 +21,6 @@ namespace ZalroDex.Operation.Views.RegionalReports
             _currencySymbol = Thread.CurrentThread.CurrentCulture.NumberFormat.CurrencySymbol;
 
             InitializeComponent();
-            SetBinding(ReportModeProperty, new Binding("ReportMode"));
-        }
-
-        private static void OnReportModeChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
-        {
-            ((CategoricalSeries)((BeveragePerformanceReportWindow)d).RadChart.Series[0]).ValueBinding = new PropertyNameDataPointBinding((string)e.NewValue);
         }
 
         private void ChartSeries_OnDataBindingComplete(object sender, System.EventArgs e)

@@ -3,7 +3,6 @@ namespace ZalroDex.Operation.Views.Reports
     using System;
     using System.Threading;
     using System.Windows;
-    using System.Windows.Data;
 
     using ZalroDex.Operation.Models;
 
@@ -15,22 +14,6 @@ namespace ZalroDex.Operation.Views.Reports
 
         private readonly string _currencySymbol;
         #endregion Instance Variables
-
-        /// <summary>
-        /// The measure the view model shows (ReportYValue). Telerik's ValueBinding is not a
-        /// bindable property, so the chart's series is handed the measure's property each time it
-        /// changes; a sort by date before any measure is chosen (null) keeps the chart's measure.
-        /// </summary>
-        public static readonly DependencyProperty ReportYValueProperty = DependencyProperty.Register(
-            "ReportYValue", typeof(string), typeof(BeverageHistoryReportWindow), new PropertyMetadata(null, OnReportYValueChanged));
-
-        private static void OnReportYValueChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
-        {
-            if (e.NewValue != null)
-            {
-                ((CategoricalSeries)((BeverageHistoryReportWindow)d).RadChart.Series[0]).ValueBinding = new PropertyNameDataPointBinding((string)e.NewValue);
-            }
-        }
   
         #region Initialization
 
@@ -40,7 +23,6 @@ namespace ZalroDex.Operation.Views.Reports
             // culture changes.
             this._currencySymbol = Thread.CurrentThread.CurrentCulture.NumberFormat.CurrencySymbol;
             this.InitializeComponent();
-            this.SetBinding(ReportYValueProperty, new Binding("ReportYValue"));
         }
 
         #endregion Initialization

@@ -7,7 +7,6 @@ namespace ZalroDex.Operation.Views.Reports
     using System;
     using System.Threading;
     using System.Windows;
-    using System.Windows.Data;
 
     using Telerik.Windows.Controls.ChartView;
 
@@ -17,18 +16,6 @@ namespace ZalroDex.Operation.Views.Reports
 
         private readonly string _currencySymbol;
         #endregion Instance Variables
-
-        /// <summary>
-        /// The view model's measure. Telerik's ValueBinding is not a bindable property, so the
-        /// chart's series is handed the measure's property each time it changes.
-        /// </summary>
-        public static readonly DependencyProperty ReportModeProperty = DependencyProperty.Register(
-            "ReportMode", typeof(string), typeof(BeveragePerformanceReportWindow), new PropertyMetadata(null, OnReportModeChanged));
-
-        private static void OnReportModeChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
-        {
-            ((CategoricalSeries)((BeveragePerformanceReportWindow)d).RadChart.Series[0]).ValueBinding = new PropertyNameDataPointBinding((string)e.NewValue);
-        }
 
         #region Event Handlers
 
@@ -73,7 +60,6 @@ namespace ZalroDex.Operation.Views.Reports
             // The symbol is taken from the culture of the thread creating the window.
             this._currencySymbol = Thread.CurrentThread.CurrentCulture.NumberFormat.CurrencySymbol;
             this.InitializeComponent();
-            this.SetBinding(ReportModeProperty, new Binding("ReportMode"));
         }
         #endregion Initialization
     }
