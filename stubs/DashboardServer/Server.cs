@@ -15,7 +15,10 @@
 //   body has one. A product (MenuItemProductDetail) without its names gets them from its Beverage:
 //   FullBeverageName and BeverageNameWithVintage (with its Year when set) from BeverageName,
 //   FullProducerList, FullStyleName and OverrideableFullStyleName. An InventoryAdjustment adds its AdjustmentAmount to the Inventory of the product of
-//   the MenuItem named by its MenuItemId. A body that is not an object (e.g. the list of
+//   the MenuItem named by its MenuItemId. An Event replaces its EventLog entries with one for each
+//   date of the shared model's Event.GetRecurringEventDates (the venue's StoreHours), inactive at the
+//   event's stop time (or closing) after it, the next day when that is not later. A MenuStatus sets
+//   the LastPhoneHome of the MenuSetting with its Id. A body that is not an object (e.g. the list of
 //   MenuDesignScheduleLog) is accepted and not kept. The answer is the stored document.
 // - GET Type/v1/v2/...: the documents of Type of which every value v equals, ignoring case, a top-level
 //   property value, or a key or value of a top-level object property (an object value stands for its
@@ -38,7 +41,7 @@
 // - Reads by menu id answer from the menu's venue (its MenuSetting's CompanyId and LocationId):
 //   MenuPageImagesForMenu, AdImageLogForMenu and MenuDisplayAssets/{menuId} the venue's documents;
 //   EventLogForMenu/{menuId}/upcoming|current the EventLog entries of the venue's Events that go
-//   active later, or are active now; MenuItemsForMenu/{menuId}/True the venue's Active items, /False
+//   active later, or are active now (answered with Activated: true, as the backend marks them); MenuItemsForMenu/{menuId}/True the venue's Active items, /False
 //   the items saved since the menu last asked; MenuItemsForMenu/{menuId}/{type}/{showEmpty} the Active
 //   items of that type and, with showEmpty True, an item with no product for each tap in use that holds
 //   none. AppRefresh/Menu/{menuId} answers a NeedsRefreshList: whether the venue's items (MenuItem,
@@ -70,6 +73,8 @@ using System.Net;
 using System.Text;
 using System.Text.Json.Nodes;
 using System.Threading.Tasks;
+using Newtonsoft.Json;
+using ZalroDex.Common.Models;
 
 namespace DashboardServer
 {
@@ -260,9 +265,14 @@ namespace DashboardServer
                     break;
                 case "EventLogForMenu":
                     var now = DateTimeOffset.Now;
-                    matches = EventLogs(MenuVenue(values[0])).Where(d => values.LastOrDefault() == "upcoming"
+                    var upcoming = values.LastOrDefault() == "upcoming";
+                    matches = EventLogs(MenuVenue(values[0])).Where(d => upcoming
                         ? Date(d["GoActiveDate"]) > now
-                        : Date(d["GoActiveDate"]) <= now && Date(d["GoInactiveDate"]) > now);
+                        : Date(d["GoActiveDate"]) <= now && Date(d["GoInactiveDate"]) > now).ToList();
+                    foreach (var current in upcoming ? Enumerable.Empty<JsonObject>() : matches)
+                    {
+                        current["Activated"] = true;
+                    }
                     break;
                 case "MenuPageImagesForMenu":
                 case "AdImageLogForMenu":
@@ -463,9 +473,24 @@ namespace DashboardServer
                 Fill(detail, "FullStyleName", Text(beverage["FullStyleName"]));
                 Fill(detail, "OverrideableFullStyleName", Text(beverage["FullStyleName"]));
             }
+            var logs = type == "Event" ? EventDates(document) : new List<JsonObject>();
             group.RemoveAll(d => Text(d["Id"]) == id);
             group.Add(document);
             _savedAt[document] = ++_saves;
+            if (type == "Event")
+            {
+                Group("EventLog").RemoveAll(d => Text(d["Event"]?["Id"]) == id);
+                foreach (var log in logs)
+                {
+                    Group("EventLog").Add(log);
+                    _savedAt[log] = ++_saves;
+                }
+            }
+            var menu = type == "MenuStatus" ? Menu(id) : null;
+            if (menu != null)
+            {
+                menu["LastPhoneHome"] = document["LastPhoneHome"]?.DeepClone();
+            }
             var item = type == "InventoryAdjustment" ? Group("MenuItem").FirstOrDefault(d => Text(d["Id"]) == Text(document["MenuItemId"])) : null;
             if (item?["MenuItemProductDetail"] is JsonObject product)
             {
@@ -473,6 +498,35 @@ namespace DashboardServer
                 _savedAt[item] = ++_saves;
             }
             return WithoutPassword(document).ToJsonString();
+        }
+
+        /// <summary>
+        /// An EventLog entry for each date the shared model gives the event with its venue's hours:
+        /// active at that date, inactive at the event's stop time (or closing) after it.
+        /// </summary>
+        private List<JsonObject> EventDates(JsonObject document)
+        {
+            var theEvent = JsonConvert.DeserializeObject<Event>(document.ToJsonString());
+            var venue = Group("StoreLocation").LastOrDefault(l => theEvent.Locations?.ContainsKey(Text(l["LocationId"]) ?? "") == true);
+            var hours = venue?["StoreHours"] == null ? null : JsonConvert.DeserializeObject<List<StoreHours>>(venue["StoreHours"].ToJsonString());
+            var logs = new List<JsonObject>();
+            foreach (var date in theEvent.GetRecurringEventDates(hours))
+            {
+                var day = hours?[((int)date.ToLocalTime().DayOfWeek + 6) % 7];
+                var start = DateTime.Parse(theEvent.UseOpeningForStartTime ? day.TimeOpen : theEvent.EventStartTimeString).TimeOfDay;
+                var length = DateTime.Parse(theEvent.UseClosingForStopTime ? day.TimeClose : theEvent.EventStopTimeString).TimeOfDay - start;
+                logs.Add(new JsonObject
+                {
+                    ["Id"] = Guid.NewGuid().ToString(),
+                    ["Event"] = document.DeepClone(),
+                    ["EventInstanceName"] = theEvent.EventName,
+                    ["GoActiveDate"] = date.ToString("o"),
+                    ["GoInactiveDate"] = date.Add(length > TimeSpan.Zero ? length : length.Add(TimeSpan.FromDays(1))).ToString("o"),
+                    ["BeverageListIsExclusionary"] = theEvent.BeverageListIsExclusionary,
+                    ["AssociatedMenuItemBeverageIds"] = document["AssociatedMenuItemBeverageIds"]?.DeepClone()
+                });
+            }
+            return logs;
         }
 
         /// <summary>

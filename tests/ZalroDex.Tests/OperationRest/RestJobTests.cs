@@ -9,11 +9,13 @@ using Xunit;
 using ZalroDex.Common.Models;
 using ZalroDex.Common.Models.BeerModels;
 using ZalroDex.Common.Models.Reporting;
+using ZalroDex.Tests.Services;
 using rest::ZalroDex.Operation.ViewModels;
 using rest::ZalroDex.Operation.Views;
 using rest::ZalroDex.Operation.Views.Reports;
 using FrameworkElement = rest::System.Windows.FrameworkElement;
 using MessageBox = rest::System.Windows.MessageBox;
+using IDashboardService = rest::ZalroDex.Services.ServiceInterfaces.IDashboardService;
 using ObjectDataSource = rest::Telerik.Reporting.ObjectDataSource;
 using PictureBox = rest::Telerik.Reporting.PictureBox;
 using RoutedEventArgs = rest::System.Windows.RoutedEventArgs;
@@ -484,18 +486,36 @@ namespace ZalroDex.Tests.OperationRest
         [Fact]
         public void Event_DatesAreTheMenusUpcomingEntriesOfThisEventAndOneOpensForEditing()
         {
-            var happyHour = new Event { Id = "e1", EventName = "Happy Hour" };
-            EventLog Log(string id, string eventId, int day) => new EventLog { Id = id, Event = new Event { Id = eventId }, GoActiveDate = new DateTime(2030, 1, day, 16, 0, 0) };
-            _dashboard.Answers["StoreMenuSettings/c1/l1"] = new List<MenuSettings> { new MenuSettings { Id = "m1" }, new MenuSettings { Id = "m2" } };
-            _dashboard.Answers["EventLogForMenu/m1/upcoming"] = new List<EventLog> { Log("x9", "e2", 1), Log("l2", "e1", 9) };
-            _dashboard.Answers["EventLogForMenu/m2/upcoming"] = new List<EventLog> { Log("l2", "e1", 9), Log("l1", "e1", 2) };
-            var viewModel = new EventViewModel(_dashboard, _mediator);
-            _mediator.NotifyColleagues("selectevent", happyHour);
+            var store = RestSession.SignIn().StoreLocation;
+            store.CompanyId = "company1";
+            store.LocationId = "location1";
+            using var standIn = new StandInServer();
+            var dashboard = standIn.As<IDashboardService>();
+            // A second menu at the venue lists the same dates.
+            standIn.Service.CallDashboardPostMethodSync("MenuSetting", new MenuSettings { CompanyId = "company1", LocationId = "location1", MenuName = "Patio" });
+            var tomorrow = DateTime.Today.AddDays(1);
+            var editor = new EventViewModel(dashboard, _mediator);
+            _mediator.NotifyColleagues("selectevent", new Event
+            {
+                EventName = "Trivia", CompanyId = "company1", Locations = new Dictionary<string, string> { { "location1", "Downtown" } },
+                EventStartDate = tomorrow, EventStartTime = tomorrow.AddHours(19), EventStopDate = tomorrow, EventStopTime = tomorrow.AddHours(21),
+                Recurring = true, RecurrencePattern = "Daily", RecurrenceRange = "EndByDate", EndByDate = tomorrow.AddDays(2)
+            });
+            MessageBox.Shown.Clear();
+            editor.SaveCommand.Execute(null);
+            Assert.True(MessageBox.Shown.Count == 0, string.Join("|", MessageBox.Shown));
 
-            Assert.Equal(new[] { "l1", "l2" }, viewModel.EventInstances.Select(ei => ei.Id));
+            List<Event> events = null;
+            standIn.Service.CallDashboardGetMethodSync("Events/company1/location1", typeof(List<Event>), o => events = (List<Event>)o);
+            var viewModel = new EventViewModel(dashboard, _mediator);
+            _mediator.NotifyColleagues("selectevent", events.Single());
+
+            LocalListener.Eventually(() => viewModel.EventInstances.Count == 3).Wait();
+            Assert.Equal(new[] { 0, 1, 2 }.Select(d => tomorrow.AddDays(d).AddHours(19)), viewModel.EventInstances.Select(ei => ei.GoActiveDate.ToLocalTime()));
+            Assert.All(viewModel.EventInstances, ei => Assert.Equal(TimeSpan.FromHours(2), ei.GoInactiveDate - ei.GoActiveDate));
             viewModel.CurrentEventInstance = viewModel.EventInstances[1];
             viewModel.EventInstanceCommand.Execute(null);
-            Assert.Equal("l2", _listener.EventInstance.Id);
+            Assert.Equal(viewModel.EventInstances[1].Id, _listener.EventInstance.Id);
         }
     }
 }

@@ -13,14 +13,13 @@ namespace ZalroDex.Tests.OperationScreens
 {
     /// <summary>
     /// A dashboard that answers GETs from a table (by the method's first path segment) at once,
-    /// and records posts and deletes.
+    /// and records posts.
     /// </summary>
     public class RecordingDashboard : IDashboardService
     {
         public readonly Dictionary<string, object> Answers = new Dictionary<string, object>();
         public readonly List<string> Gets = new List<string>();
         public readonly List<Tuple<string, object>> Posts = new List<Tuple<string, object>>();
-        public readonly List<string> Deletes = new List<string>();
 
         public bool IsAdminMode { get; set; }
         public bool IsProducerAdminMode { get; set; }
@@ -48,13 +47,11 @@ namespace ZalroDex.Tests.OperationScreens
             return true;
         }
 
-        public void CallDashboardDeleteMethod(string methodString) => Deletes.Add(methodString);
-
-        public bool CallDashboardDeleteMethodSync(string methodString, object objectToSend)
+        public void CallDashboardDeleteMethod(string methodString)
         {
-            Deletes.Add(methodString);
-            return true;
         }
+
+        public bool CallDashboardDeleteMethodSync(string methodString, object objectToSend) => true;
 
         public List<object> Posted(string method) => Posts.Where(p => p.Item1 == method).Select(p => p.Item2).ToList();
     }

@@ -15,8 +15,21 @@ namespace ZalroDex.Tests.Services
     /// manager/tapHouse1 and the producer user brewer/mashTun1), or against a LocalListener.
     /// </summary>
     [Collection("Services")]
-    public class DashboardServiceTests : StandInServerTests
+    public class DashboardServiceTests : IDisposable
     {
+        private readonly StandInServer _standIn = new StandInServer();
+        private readonly DashboardService _service;
+
+        public DashboardServiceTests()
+        {
+            _service = _standIn.Service;
+        }
+
+        public void Dispose()
+        {
+            _standIn.Dispose();
+        }
+
         private static Task<object> Answer(Action<Action<object>> call)
         {
             var answer = new TaskCompletionSource<object>(TaskCreationOptions.RunContinuationsAsynchronously);

@@ -5,14 +5,19 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Text;
 using System.Threading.Tasks;
 using Xunit;
+using ZalroDex.Services.Services;
+
+// The tests that point DashboardService's static address at a server of their own run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace ZalroDex.Tests.Services
 {
     /// <summary>
-    /// The service tests share static addresses, so they run one at a time.
+    /// The service tests share static addresses.
     /// </summary>
     [CollectionDefinition("Services", DisableParallelization = true)]
     public class ServicesCollection
@@ -20,25 +25,54 @@ namespace ZalroDex.Tests.Services
     }
 
     /// <summary>
-    /// A DashboardService pointed at stubs/DashboardServer, started for each test on a free port.
+    /// stubs/DashboardServer on a free port, and a DashboardService pointed at it.
     /// </summary>
-    public abstract class StandInServerTests : IDisposable
+    public sealed class StandInServer : IDisposable
     {
         private readonly DashboardServer.Server _server = new DashboardServer.Server();
-        protected readonly ZalroDex.Services.Services.DashboardService _service;
 
-        protected StandInServerTests()
+        public StandInServer()
         {
             var port = LocalListener.FreePort();
             _server.Start(port);
-            ZalroDex.Services.Services.DashboardService.ServerAddress = $"http://127.0.0.1:{port}/";
-            _service = new ZalroDex.Services.Services.DashboardService();
+            DashboardService.ServerAddress = $"http://127.0.0.1:{port}/";
+            Service = new DashboardService();
+        }
+
+        public DashboardService Service { get; }
+
+        /// <summary>
+        /// The service as a linked screen's own copy of IDashboardService, each call handed on to it.
+        /// </summary>
+        public T As<T>() where T : class
+        {
+            var proxy = DispatchProxy.Create<T, Forwarder>();
+            ((Forwarder)(object)proxy).Target = Service;
+            return proxy;
         }
 
         public void Dispose()
         {
             _server.Stop();
-            ZalroDex.Services.Services.DashboardService.ServerAddress = null;
+            DashboardService.ServerAddress = null;
+        }
+
+        public class Forwarder : DispatchProxy
+        {
+            public DashboardService Target;
+
+            protected override object Invoke(MethodInfo targetMethod, object[] args)
+            {
+                var method = typeof(DashboardService).GetMethod(targetMethod.Name, targetMethod.GetParameters().Select(p => p.ParameterType).ToArray());
+                try
+                {
+                    return method.Invoke(Target, args);
+                }
+                catch (TargetInvocationException e)
+                {
+                    throw e.InnerException;
+                }
+            }
         }
     }
 
