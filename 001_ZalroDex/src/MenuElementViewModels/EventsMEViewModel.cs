@@ -134,7 +134,7 @@ namespace ZalroDex.MenuElementViewModels
                     var message = new EventMessage
                     {
                         EventName = eventLog.Event.EventName,
-                        StartDateTime = eventLog.GoActiveDate,
+                        StartDateTime = eventLog.GoActiveDate.ToLocalTime(),
                         EventImageUrl = eventLog.Event.EventImageUrl,
                         HideStartTime = eventLog.Event.StartIsAllDay,
                     };

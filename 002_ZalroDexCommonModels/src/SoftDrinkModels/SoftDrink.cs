@@ -57,11 +57,8 @@ namespace ZalroDex.Common.Models.SoftDrinkModels
         [BsonIgnore]
         public override string ExpandedStyleName => (StyleVariationPrefix + " ").TrimStart(new char[]{}) + $"{(SoftDrinkStyle != null ? SoftDrinkStyle.CultureAwareStyleName : "")} {StyleVariation}".Trim();
         
-        /// <summary>
-        /// Throws if SoftDrinkStyle is null, unlike FullStyleName, which checks for it.
-        /// </summary>
         [BsonIgnore]
-        public override int StyleColor => SoftDrinkStyle.Color;
+        public override int StyleColor => SoftDrinkStyle != null ? SoftDrinkStyle.Color : 0;
 
         [BsonIgnore]
         public override string CultureAwareBeverageName

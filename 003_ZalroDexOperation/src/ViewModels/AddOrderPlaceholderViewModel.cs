@@ -450,7 +450,15 @@ namespace ZalroDex.Operation.ViewModels
                     break;
             }
 
+            // The beverage's names read BeverageProducer, which the editors' new beverages carry
+            // beside their type's own producer property.
+            if (_selectedBeverage != null)
+            {
+                _selectedBeverage.BeverageProducer = SelectedBeverageProducer ?? BeverageProducerFactory.BeverageProducer(SelectedBeverageType.BeverageType);
+            }
             OrderItemPlaceholder.Beverage = _selectedBeverage;
+            // The order's Item column shows the placeholder under this name.
+            OrderItemPlaceholder.FullBeverageName = OrderItemPlaceholder.Description;
 
             // The placeholder is stamped with the calendar year at the moment of saving.
             OrderItemPlaceholder.Year = DateTime.Now.Year;

@@ -159,7 +159,7 @@ namespace ZalroDex.Operation.ViewModels
                     };
 
                     // The local count is increased only after both posts return without throwing.
-                    _dashboardService.CallDashboardPostMethod("InventoryAdjustment", inventoryAdjustment);
+                    _dashboardService.CallDashboardPostMethodSync("InventoryAdjustment", inventoryAdjustment);
 
                     ((BottleSupply)MenuItem.MenuItemProductDetail).Inventory += NumberToAdd;
                 }

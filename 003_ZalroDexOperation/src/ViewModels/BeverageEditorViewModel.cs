@@ -157,6 +157,8 @@ namespace ZalroDex.Operation.ViewModels
                 Edited.UpdatedById = _currentLocalState.CurrentUser.Id;
                 Edited.DateUpdated = DateTime.Now;
 
+                // A new beverage gets its Id, in the backend's form, before it is posted, so the program knows it.
+                if (string.IsNullOrEmpty(Edited.Id)) Edited.Id = MongoDB.Bson.ObjectId.GenerateNewId().ToString();
                 _dashboardService.CallDashboardPostMethodSync(_propertyName, Edited);
                 OnPropertyChanged(_propertyName);
                 _mediator.NotifyColleagues("updatebeverage", Edited);

@@ -185,7 +185,10 @@ namespace ZalroDex.Operation.ViewModels
                 {
                     Order.OrderStatus = newStatus;
                 }
-                _dashboardService.CallDashboardPostMethodSync("DistributorOrder", Order);
+                if (!_dashboardService.CallDashboardPostMethodSync("DistributorOrder", Order))
+                {
+                    throw _dashboardService.CurrentException;
+                }
                 _mediator.NotifyColleagues("getcurrentorders");
                 CloseWindow = true;
                 CloseWindow = false;

@@ -133,7 +133,7 @@ namespace ZalroDex.Operation.ViewModels
                         bev.PulledOffById = _currentLocalState.CurrentUser.Id;
                         bev.Active = false;
                         ((Keg)bev.MenuItemProductDetail).Returned = KegReturned;
-                        _dashboardService.CallDashboardPostMethod("MenuItem", bev);
+                        _dashboardService.CallDashboardPostMethodSync("MenuItem", bev);
                     }
 
                     var tapMenuItem = _currentLocalState.BeveragesInKegQueue.FirstOrDefault(b => b.MenuItemProductDetail.Beverage.Id == MenuItem.MenuItemProductDetail.Beverage.Id);

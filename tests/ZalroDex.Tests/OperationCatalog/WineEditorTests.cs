@@ -60,8 +60,10 @@ namespace ZalroDex.Tests.OperationCatalog
             Assert.Single(MessageBox.Shown);
             var saved = (Wine)Assert.Single(_dashboard.Posts).Item2;
             Assert.Equal("Young Vine", saved.WineName);
-            // A new wine carries its producer and type, so it is found again under both.
+            // A new wine carries its producer and type, so it is found again under both, and the
+            // Id it is saved under, in the backend's form.
             Assert.Equal(("e1", "Wine"), (saved.BeverageProducerId, saved.BeverageType));
+            Assert.Matches("^[0-9a-f]{24}$", saved.Id);
         }
 
         [Fact]

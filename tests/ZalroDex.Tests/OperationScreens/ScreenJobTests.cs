@@ -7,12 +7,14 @@ using WPF.MVVMFramework.Services.CommonServices;
 using Xunit;
 using ZalroDex.Common.Models;
 using ZalroDex.Common.Models.BeerModels;
+using ZalroDex.Tests.Services;
 using screens::ZalroDex.Operation.ViewModels;
 using screens::ZalroDex.Operation.Views;
 using screens::Telerik.Windows.Controls;
 using MessageBox = screens::System.Windows.MessageBox;
 using MessageBoxResult = screens::System.Windows.MessageBoxResult;
 using CheckboxSelection = screens::ZalroDex.Operation.Models.CheckboxSelection;
+using IDashboardService = screens::ZalroDex.Services.ServiceInterfaces.IDashboardService;
 
 namespace ZalroDex.Tests.OperationScreens
 {
@@ -277,40 +279,56 @@ namespace ZalroDex.Tests.OperationScreens
         [Fact]
         public void OrderDetailTotalsItemsTakesPlaceholdersAndSavesTheOrder()
         {
-            Session.SignIn();
+            var state = Session.SignIn();
+            state.StoreLocation = new StoreLocation
+            {
+                CompanyId = "company1", LocationId = "location1",
+                SupportedBeverageTypes = new[] { "Beer", "Soft Drink" }.Select(t => new SupportedBeverageType { BeverageType = t, InBottles = true }).ToList()
+            };
+            using var standIn = new StandInServer();
+            var dashboard = standIn.As<IDashboardService>();
             var keg = new OrderItem { OrderItemId = Guid.NewGuid(), MenuItemProductDetail = new Keg(), QuantityOrdered = 2, Price = 100, Deposit = 30 };
             var credit = new OrderItem { OrderItemId = Guid.NewGuid(), MenuItemProductDetail = new KegDeposit(), QuantityOrdered = 1, Price = 30, IsCredit = true };
             var order = new Order { Id = "o1", OrderStatus = "Pending", OrderItems = new List<OrderItem> { keg, credit } };
-            var viewModel = new OrderDetailViewModel(_dashboard, _mediator);
+            var viewModel = new OrderDetailViewModel(dashboard, _mediator);
+            var placeholder = new AddOrderPlaceholderViewModel(_mediator, dashboard);
 
             _mediator.NotifyColleagues("selectorder", order);
             Assert.Equal(230, viewModel.OrderTotal);
 
-            // The placeholder window gets a new item and answers with it priced.
-            ShimDialog.User = w =>
+            // A placeholder of each type the window offers: the seeded brewery picked for the
+            // beer, no producer for the soft drink.
+            foreach (var type in placeholder.SupportedBeverageTypes)
             {
-                var placeholder = (OrderItem)_listener.Arguments.Last();
-                placeholder.Price = 12;
-                _mediator.NotifyColleagues("updateorderitem", placeholder);
-                return true;
-            };
-            viewModel.AddPlaceholderCommand.Execute(null);
+                ShimDialog.User = w =>
+                {
+                    placeholder.SelectedBeverageType = type;
+                    LocalListener.Eventually(() => placeholder.BeverageProducers != null).Wait();
+                    placeholder.SelectedBeverageProducer = placeholder.BeverageProducers.FirstOrDefault();
+                    placeholder.OrderItemPlaceholder.Description = "Mystery " + type.BeverageType;
+                    placeholder.OrderItemPlaceholder.Price = 12;
+                    placeholder.SaveCommand.Execute(null);
+                    return true;
+                };
+                viewModel.AddPlaceholderCommand.Execute(null);
+            }
             Assert.IsType<AddOrderPlaceholderWindow>(ShimDialog.Opened.Last());
-            Assert.Equal(3, viewModel.OrderItems.Count);
-            Assert.IsType<OrderItemPlaceholder>(viewModel.OrderItems[2].MenuItemProductDetail);
-            Assert.Equal(242, viewModel.OrderTotal);
+            Assert.Equal(4, viewModel.OrderItems.Count);
+            Assert.Equal(254, viewModel.OrderTotal);
 
             // Edited again, the same placeholder is replaced, not added.
             viewModel.EditOrderItemCommand.Execute(null);
-            Assert.Equal(3, viewModel.OrderItems.Count);
+            Assert.Equal(4, viewModel.OrderItems.Count);
 
             viewModel.CurrentOrderItem = credit;
             viewModel.RemoveOrderItemCommand.Execute(null);
             viewModel.ReceiveOrderCommand.Execute(null);
 
-            var saved = (Order)_dashboard.Posted("DistributorOrder").Single();
+            List<Order> stored = null;
+            standIn.Service.CallDashboardGetMethodSync("DistributorOrder/o1", typeof(List<Order>), o => stored = (List<Order>)o);
+            var saved = Assert.Single(stored);
             Assert.Equal("Received", saved.OrderStatus);
-            Assert.Equal(2, saved.OrderItems.Count);
+            Assert.Equal(new[] { null, "Mystery Beer", "Mystery Soft Drink" }, saved.OrderItems.Select(i => i.MenuItemProductDetail.FullBeverageName));
             Assert.Contains("getcurrentorders", _listener.Heard);
             Assert.True(viewModel.CloseWindow == false);
         }

@@ -483,6 +483,8 @@ namespace ZalroDex.Operation.ViewModels.CiderViewModels
 
                     // The post is synchronous. A failure is only logged, and the notification and
                     // close below still run.
+                    // A new beverage gets its Id, in the backend's form, before it is posted, so the program knows it.
+                    if (string.IsNullOrEmpty(Cider.Id)) Cider.Id = MongoDB.Bson.ObjectId.GenerateNewId().ToString();
                     _dashboardService.CallDashboardPostMethodSync("Cider", Cider);
                     OnPropertyChanged(() => Cider);
                 }

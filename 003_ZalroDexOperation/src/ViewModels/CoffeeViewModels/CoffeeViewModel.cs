@@ -756,6 +756,8 @@ namespace ZalroDex.Operation.ViewModels.CoffeeViewModels
         Coffee.UpdatedBy = _currentLocalState.CurrentUser.DisplayName;
         Coffee.UpdatedById = _currentLocalState.CurrentUser.Id;
         Coffee.DateUpdated = DateTime.Now;
+        // A new coffee gets its Id, in the backend's form, before it is posted, so the program knows it.
+        if( String.IsNullOrEmpty( Coffee.Id ) ) Coffee.Id = MongoDB.Bson.ObjectId.GenerateNewId().ToString();
         _dashboardService.CallDashboardPostMethodSync(
           "Coffee", Coffee );
         OnPropertyChanged( () => Coffee );

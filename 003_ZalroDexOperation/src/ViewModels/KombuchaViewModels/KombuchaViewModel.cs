@@ -432,6 +432,8 @@ namespace ZalroDex.Operation.ViewModels.KombuchaViewModels
                     Kombucha.DateUpdated = DateTime.Now;
                     // The post is synchronous, so "updatebeverage" below goes out only after the
                     // save call returns.
+                    // A new beverage gets its Id, in the backend's form, before it is posted, so the program knows it.
+                    if (string.IsNullOrEmpty(Kombucha.Id)) Kombucha.Id = MongoDB.Bson.ObjectId.GenerateNewId().ToString();
                     _dashboardService.CallDashboardPostMethodSync("Kombucha", Kombucha);
                     OnPropertyChanged(() => Kombucha);
 

@@ -446,6 +446,8 @@ namespace ZalroDex.Operation.ViewModels.MeadViewModels
                     Mead.DateUpdated = DateTime.Now;
                     // The post is synchronous, so listeners notified below receive the mead only
                     // after it has been sent.
+                    // A new beverage gets its Id, in the backend's form, before it is posted, so the program knows it.
+                    if (string.IsNullOrEmpty(Mead.Id)) Mead.Id = MongoDB.Bson.ObjectId.GenerateNewId().ToString();
                     _dashboardService.CallDashboardPostMethodSync("Mead", Mead);
                     OnPropertyChanged(() => Mead);
                     _mediator.NotifyColleagues("updatebeverage", Mead);

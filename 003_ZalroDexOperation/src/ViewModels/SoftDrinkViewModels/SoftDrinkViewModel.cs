@@ -457,6 +457,8 @@ namespace ZalroDex.Operation.ViewModels.SoftDrinkViewModels
 
                 // This post is synchronous, so the notifications below see the record as it was
                 // posted.
+                // A new beverage gets its Id, in the backend's form, before it is posted, so the program knows it.
+                if (string.IsNullOrEmpty(SoftDrink.Id)) SoftDrink.Id = MongoDB.Bson.ObjectId.GenerateNewId().ToString();
                 _dashboardService.CallDashboardPostMethodSync("SoftDrink", SoftDrink);
 
                 OnPropertyChanged(() => SoftDrink);

@@ -467,6 +467,8 @@ namespace ZalroDex.Operation.ViewModels.WineViewModels
                 Wine.DateUpdated = DateTime.Now;
                 // The post is synchronous, so the notification and close below happen only after
                 // it returns.
+                // A new beverage gets its Id, in the backend's form, before it is posted, so the program knows it.
+                if (string.IsNullOrEmpty(Wine.Id)) Wine.Id = MongoDB.Bson.ObjectId.GenerateNewId().ToString();
                 _dashboardService.CallDashboardPostMethodSync("Wine", Wine);
                 OnPropertyChanged(() => Wine);
                 // Lets other views refresh with the saved wine.

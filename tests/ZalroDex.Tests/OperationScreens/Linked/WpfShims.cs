@@ -272,6 +272,11 @@ namespace System.Windows
     /// </summary>
     public class Window : ZalroDex.Operation.Views.ShimDialog
     {
+        public bool IsVisible => false;
+
+        public void Close()
+        {
+        }
     }
 }
 
