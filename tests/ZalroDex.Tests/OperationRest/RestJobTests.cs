@@ -484,7 +484,7 @@ namespace ZalroDex.Tests.OperationRest
         }
 
         [Fact]
-        public void Event_DatesAreTheMenusUpcomingEntriesOfThisEventAndOneOpensForEditing()
+        public async System.Threading.Tasks.Task Event_DatesAreTheMenusUpcomingEntriesOfThisEventAndOneOpensForEditing()
         {
             var store = RestSession.SignIn().StoreLocation;
             store.CompanyId = "company1";
@@ -510,7 +510,7 @@ namespace ZalroDex.Tests.OperationRest
             var viewModel = new EventViewModel(dashboard, _mediator);
             _mediator.NotifyColleagues("selectevent", events.Single());
 
-            LocalListener.Eventually(() => viewModel.EventInstances.Count == 3).Wait();
+            await LocalListener.Eventually(() => viewModel.EventInstances.Count == 3);
             Assert.Equal(new[] { 0, 1, 2 }.Select(d => tomorrow.AddDays(d).AddHours(19)), viewModel.EventInstances.Select(ei => ei.GoActiveDate.ToLocalTime()));
             Assert.All(viewModel.EventInstances, ei => Assert.Equal(TimeSpan.FromHours(2), ei.GoInactiveDate - ei.GoActiveDate));
             viewModel.CurrentEventInstance = viewModel.EventInstances[1];
