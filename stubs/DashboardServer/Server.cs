@@ -41,8 +41,9 @@
 // - Reads by menu id answer from the menu's venue (its MenuSetting's CompanyId and LocationId):
 //   MenuPageImagesForMenu, AdImageLogForMenu and MenuDisplayAssets/{menuId} the venue's documents;
 //   EventLogForMenu/{menuId}/upcoming|current the EventLog entries of the venue's Events that go
-//   active later, or are active now (answered with Activated: true, as the backend marks them); MenuItemsForMenu/{menuId}/True the venue's Active items, /False
-//   the items saved since the menu last asked; MenuItemsForMenu/{menuId}/{type}/{showEmpty} the Active
+//   active later, or are active now (answered with Activated: true, as the backend marks them);
+//   MenuItemsForMenu/{menuId}/True the venue's Active items, /False the items saved since the menu
+//   last asked; MenuItemsForMenu/{menuId}/{type}/{showEmpty} the Active
 //   items of that type and, with showEmpty True, an item with no product for each tap in use that holds
 //   none. AppRefresh/Menu/{menuId} answers a NeedsRefreshList: whether the venue's items (MenuItem,
 //   Tap), events (Event, EventLog, MenuPageImage) or ads (AdImage, AdImageLog) were saved since the
