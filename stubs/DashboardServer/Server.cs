@@ -270,9 +270,12 @@ namespace DashboardServer
                     matches = EventLogs(MenuVenue(values[0])).Where(d => upcoming
                         ? Date(d["GoActiveDate"]) > now
                         : Date(d["GoActiveDate"]) <= now && Date(d["GoInactiveDate"]) > now).ToList();
-                    foreach (var current in upcoming ? Enumerable.Empty<JsonObject>() : matches)
+                    if (!upcoming)
                     {
-                        current["Activated"] = true;
+                        foreach (var current in matches)
+                        {
+                            current["Activated"] = true;
+                        }
                     }
                     break;
                 case "MenuPageImagesForMenu":
