@@ -2,6 +2,7 @@ using System;
 using ZalroDex.Utility;
 using System.IO;
 using System.Net;
+using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media.Imaging;
@@ -75,7 +76,7 @@ namespace ZalroDex.Controls
                         bucket = uri.Segments[1].Replace("/", "");
                         fileName = uri.Segments[2];
 
-                        DateTime? imageLastModified = _s3FileDownload.ImageLastModified(bucket, fileName);
+                        DateTime? imageLastModified = await Task.Run(() => _s3FileDownload.ImageLastModified(bucket, fileName));
                         // The cached file's creation time stands for when it was downloaded; a
                         // null last-modified keeps the cached copy.
                         if (imageLastModified != null && imageLastModified > File.GetCreationTimeUtc(localFile))
