@@ -4,6 +4,7 @@ using System.IO;
 using System.Reactive.Linq;
 using System.Threading;
 using ZalroDex.LocalState;
+using ZalroDex.Utility;
 using WPF.MVVMFramework.Common;
 using WPF.MVVMFramework.Services.CommonServices;
 using WPF.MVVMFramework.Services.Contracts;
@@ -36,9 +37,10 @@ namespace ZalroDex.MenuElementViewModels
             var period = Observable.Timer( // convert subscription to observable sequence
                 TimeSpan.FromSeconds(0), // don't delay
                 TimeSpan.FromMilliseconds(500)); // sample every half second   
+            // Hold this instance weakly so the timer ends once the view model is no longer in use.
             period
                 .ObserveOn(SynchronizationContext.Current)
-                .Subscribe(i => UpdateCountdown());
+                .SubscribeWeakly(this, (viewModel, i) => viewModel.UpdateCountdown());
         }
 
         public bool ShowCountdown
