@@ -4,6 +4,7 @@ using System.IO;
 using System.Reactive.Linq;
 using System.Threading;
 using ZalroDex.LocalState;
+using ZalroDex.Utility;
 using WPF.MVVMFramework.Common;
 using WPF.MVVMFramework.Services.CommonServices;
 using WPF.MVVMFramework.Services.Contracts;
@@ -39,10 +40,12 @@ namespace ZalroDex.MenuElementViewModels
                 TimeSpan.FromSeconds(0), // don't delay
                 TimeSpan.FromSeconds(5)); // sample every x seconds   
             // ObserveOn the constructing thread's context keeps property change notifications on
-            // the UI thread; this needs construction on that thread.
+            // the UI thread; this needs construction on that thread. The timer holds this view
+            // model only weakly, so an instance no longer in use can be collected and its polling
+            // then stops.
             period
                 .ObserveOn(SynchronizationContext.Current)
-                .Subscribe(i => UpdatePageStatus());
+                .SubscribeWeakly(this, (viewModel, i) => viewModel.UpdatePageStatus());
         }
 
         public bool MultiplePages
