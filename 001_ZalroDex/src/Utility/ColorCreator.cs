@@ -66,9 +66,9 @@ namespace ZalroDex.Utility
 
             var hsl = RgbToHsl(first, second, third);
             double h = hsl.Item1, s = hsl.Item2; var l = hsl.Item3;
-            // RgbToHsl returns l between 0 and 1, so subtracting 95 always clamps to 0. As a
-            // result, the darker colour is always black.
-            l = Math.Max(l - 95, 0);    // Decrease lumens by 95
+            // RgbToHsl returns l between 0 and 1, so the 95 is scaled from the 0 to 255 range
+            // before it is subtracted.
+            l = Math.Max(l - 95 / 255.0, 0);    // Decrease lumens by 95
             var rgb = HslToRgb(h, s, l);
             first = rgb.Item1;
             second = rgb.Item2;
