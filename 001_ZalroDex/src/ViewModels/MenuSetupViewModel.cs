@@ -183,28 +183,34 @@ namespace ZalroDex.ViewModels
                     // and 3.
                     if (File.Exists(configFileName))
                     {
-                        TextReader textReader = new StreamReader(configFileName);
-                        using (textReader)
+                        try
                         {
-                            // Reads the same InstallInfo type MainViewModel writes, so a change to
-                            // that class changes the file format both classes read.
-                            XmlSerializer deserializer = new XmlSerializer(typeof(MainViewModel.InstallInfo));
-                            var installInfo = (MainViewModel.InstallInfo)deserializer.Deserialize(textReader);
-                            MenuSetup menuSetup = new MenuSetup()
+                            TextReader textReader = new StreamReader(configFileName);
+                            using (textReader)
                             {
-                                MenuNumber = i,
-                                MenuId = installInfo.MenuId
-                            };
+                                // Reads the same InstallInfo type MainViewModel writes, so a change to
+                                // that class changes the file format both classes read.
+                                XmlSerializer deserializer = new XmlSerializer(typeof(MainViewModel.InstallInfo));
+                                var installInfo = (MainViewModel.InstallInfo)deserializer.Deserialize(textReader);
+                                MenuSetup menuSetup = new MenuSetup()
+                                {
+                                    MenuNumber = i,
+                                    MenuId = installInfo.MenuId
+                                };
 
-                            this.MenuSetups.Add(menuSetup);
+                                this.MenuSetups.Add(menuSetup);
+                            }
+                        }
+                        catch (Exception ex)
+                        {
+                            // An unreadable file is skipped, so the valid slots after it are still listed.
+                            Log.Error("Error getting menu configuration file", ex);
                         }
                     }
                 }
             }
             catch (Exception ex)
             {
-                // One unreadable file aborts the loop, so slots after it are not listed even if
-                // their files are valid.
                 Log.Error("Error getting menu configuration file", ex);
             }
         }
@@ -217,6 +223,12 @@ namespace ZalroDex.ViewModels
             // Uses the same folder as MainViewModel; the two must stay in sync or the written
             // files will not be found at startup.
             string configDirName = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), @"SelnoNia\ZalroDex");
+
+            // With no menu list read, nothing is deleted.
+            if (this.MenuSetups == null)
+            {
+                return;
+            }
 
             // Delete all of the current menu settings
             for (int i = 1; i < 10; i ++)
