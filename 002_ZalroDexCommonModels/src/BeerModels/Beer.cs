@@ -169,7 +169,7 @@ namespace ZalroDex.Common.Models.BeerModels
         public override string ExpandedStyleName =>
             (StyleVariationPrefix + " ").TrimStart() +
             (BeerStyle != null ? BeerStyle.CultureAwareStyleName : "") +
-            (" " + StyleVariation).Trim();
+            (" " + StyleVariation).TrimEnd();
 
         /// <summary>
         /// With no style set, the color falls back to 0.
