@@ -107,21 +107,21 @@ namespace ZalroDex.Common.Models.CBDBeverageModels
             return CBDBeverageName;
         }
         [BsonIgnore]
-        public override string FullProducerList => CBDBeverageMaker.CultureAwareBeverageProducerName + CollaboratorList;
+        public override string FullProducerList => BeverageProducer.CultureAwareBeverageProducerName + CollaboratorList;
         public override string SpecifiedCultureFullProducerList(string cultureName)
         {
-            return CBDBeverageMaker.SpecifiedCultureAwareBeverageProducerName(cultureName) + SpecifiedCultureCollaboratorList(cultureName);
+            return BeverageProducer.SpecifiedCultureAwareBeverageProducerName(cultureName) + SpecifiedCultureCollaboratorList(cultureName);
         }
         [BsonIgnore]
         public override string ResolvedLogoImageUrl { get
             { return !string.IsNullOrEmpty(LogoImageUrl) ? LogoImageUrl : BeverageProducer.LogoImageUrl; } }
 
         [BsonIgnore]
-        public override string FullStyleName { get => (StyleVariationPrefix + " ").TrimStart() + (CBDBeverageStyle != null ? CBDBeverageStyle.CultureAwareStyleName : "") + (" " + StyleVariation).Trim(); }
+        public override string FullStyleName { get => (StyleVariationPrefix + " ").TrimStart() + (CBDBeverageStyle != null ? CBDBeverageStyle.CultureAwareStyleName : "") + (" " + StyleVariation).TrimEnd(); }
 
         //CBDBeverage overwrite
         [BsonIgnore]
-        public override string ExpandedStyleName { get => (StyleVariationPrefix + " ").TrimStart() + (CBDBeverageStyle != null ? CBDBeverageStyle.CultureAwareStyleName : "") + (" " + StyleVariation).Trim(); }
+        public override string ExpandedStyleName { get => (StyleVariationPrefix + " ").TrimStart() + (CBDBeverageStyle != null ? CBDBeverageStyle.CultureAwareStyleName : "") + (" " + StyleVariation).TrimEnd(); }
 
         [BsonIgnore]
         public override int StyleColor { get => CBDBeverageStyle != null ? CBDBeverageStyle.Color : 0; }
