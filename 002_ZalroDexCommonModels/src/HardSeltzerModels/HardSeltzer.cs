@@ -30,10 +30,6 @@ namespace ZalroDex.Common.Models.HardSeltzerModels
             get { return HardSeltzerName; }
         }
 
-        /// <summary>
-        /// Still read by FullProducerList and SpecifiedCultureFullProducerList, so removing it
-        /// breaks both.
-        /// </summary>
         [Obsolete]
         public HardSeltzerMaker HardSeltzerMaker { get; set; }
 
@@ -119,7 +115,6 @@ namespace ZalroDex.Common.Models.HardSeltzerModels
         {
             get
             {
-                // Uses BeverageProducer, while FullProducerList uses HardSeltzerMaker.
                 return this.BeverageProducer.CultureAwareBeverageProducerName + CollaboratorList;
             }
         }
@@ -158,14 +153,13 @@ namespace ZalroDex.Common.Models.HardSeltzerModels
         {
             get
             {
-                // Throws when HardSeltzerMaker is null.
-                return this.HardSeltzerMaker.CultureAwareBeverageProducerName + CollaboratorList;
+                return this.BeverageProducer.CultureAwareBeverageProducerName + CollaboratorList;
             }
         }
 
         public override string SpecifiedCultureFullProducerList (string cultureName)
         {
-            return this.HardSeltzerMaker.SpecifiedCultureAwareBeverageProducerName(cultureName) + SpecifiedCultureCollaboratorList(cultureName);
+            return this.BeverageProducer.SpecifiedCultureAwareBeverageProducerName(cultureName) + SpecifiedCultureCollaboratorList(cultureName);
         }
 
         [BsonIgnore]
