@@ -140,8 +140,8 @@ namespace ZalroDex.Common.Models
 					bool hasMonthDay = MonthDay != null;
 					if ( hasMonthDay )
 					{
-						// Throws when MonthDay exceeds the month's length, e.g. 31 in April.
-						nextDate = new DateTime(nextDate.Year, nextDate.Month, (int)MonthDay);
+						// Clamped to the month's length, e.g. 31 in April gives the 30th.
+						nextDate = new DateTime(nextDate.Year, nextDate.Month, Math.Min((int)MonthDay, DateTime.DaysInMonth(nextDate.Year, nextDate.Month)));
 					}
 					else
 					{
@@ -255,9 +255,9 @@ namespace ZalroDex.Common.Models
 					bool hasMonthDay = MonthDay != null;
 					if ( hasMonthDay )
 					{
-						// Also throws for a day the month lacks, e.g. 29 February in a non-leap
+						// Also clamped for a day the month lacks, e.g. 29 February in a non-leap
 						// year.
-						nextDate = new DateTime(nextDate.Year, nextDate.Month, (int)MonthDay);
+						nextDate = new DateTime(nextDate.Year, nextDate.Month, Math.Min((int)MonthDay, DateTime.DaysInMonth(nextDate.Year, nextDate.Month)));
 					}
 					else
 					{
@@ -326,7 +326,7 @@ namespace ZalroDex.Common.Models
 		{
 			var menuDesignDates = new List<DateTime>();
 
-			// Stays null when neither NoEndDate nor EndByDate is set, so only the first date can
+			// Stays null when neither NoEndDate nor EndAfterOccurrences is set, so only the first date can
 			// be produced unless RecurrenceRange is EndByDate.
 			int? numberOfOccurrences = null;
 			if ( NoEndDate )
@@ -335,7 +335,7 @@ namespace ZalroDex.Common.Models
 				// intra-day times count toward this cap.
 				numberOfOccurrences = 14;
 			}
-			else if ( EndByDate != null )
+			else if ( EndAfterOccurrences != null )
 			{
 				numberOfOccurrences = EndAfterOccurrences;
 			}
