@@ -103,14 +103,13 @@ namespace ZalroDex.Common.Models.OliveOilModels
         #endregion
 
         /// <summary>
-        /// Uses the obsolete OliveOilMaker property, not BeverageProducer; it throws if that
-        /// property is null.
+        /// Uses the current BeverageProducer property, not the obsolete OliveOilMaker.
         /// </summary>
-        public override string FullProducerList => this.OliveOilMaker.CultureAwareBeverageProducerName + CollaboratorList;
+        public override string FullProducerList => this.BeverageProducer.CultureAwareBeverageProducerName + CollaboratorList;
 
         public override string SpecifiedCultureFullProducerList(string cultureName)
         {
-            return this.OliveOilMaker.SpecifiedCultureAwareBeverageProducerName(cultureName) +
+            return this.BeverageProducer.SpecifiedCultureAwareBeverageProducerName(cultureName) +
                    SpecifiedCultureCollaboratorList(cultureName);
         }
 
