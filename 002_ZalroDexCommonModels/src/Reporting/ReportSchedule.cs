@@ -134,7 +134,7 @@ namespace ZalroDex.Common.Models.Reporting
                             if (currentDate > DateTime.Now.Date || foundDate) nextDate = nextDate.StartOfMonth().AddMonths(MonthlyFrequency ?? 1);
 
                             if (UseDayofMonth)
-                                nextDate = new DateTime(nextDate.Year, nextDate.Month, MonthDay ?? 1);
+                                nextDate = new DateTime(nextDate.Year, nextDate.Month, Math.Min(MonthDay ?? 1, DateTime.DaysInMonth(nextDate.Year, nextDate.Month)));
                             else
                             {
                                 int iWeekIndex = 1;
@@ -193,7 +193,7 @@ namespace ZalroDex.Common.Models.Reporting
                             if (currentDate > DateTime.Now.Date || foundDate) nextDate = nextDate.StartOfMonth().AddYears(YearlyFrequency ?? 1);
 
                             if (UseDayofYear)
-                                nextDate = new DateTime(nextDate.Year, nextDate.Month, MonthDay.Value);
+                                nextDate = new DateTime(nextDate.Year, nextDate.Month, Math.Min(MonthDay ?? 1, DateTime.DaysInMonth(nextDate.Year, nextDate.Month)));
                             else
                             {
                                 int iWeekIndex = 1;
