@@ -106,10 +106,9 @@ namespace ZalroDex.Common.Models.SakeModels
         }
 
         /// <summary>
-        /// Reads the obsolete Kura property, unlike FullKuraList which uses BeverageProducer; it
-        /// throws if Kura is null.
+        /// Uses BeverageProducer like FullKuraList, not the obsolete Kura property.
         /// </summary>
-        public override string FullProducerList => this.Kura.CultureAwareBeverageProducerName + CollaboratorList;
+        public override string FullProducerList => this.BeverageProducer.CultureAwareBeverageProducerName + CollaboratorList;
 
         [BsonIgnore]
         public override int StyleColor => this.SakeStyle?.Color ?? 0;
@@ -124,7 +123,7 @@ namespace ZalroDex.Common.Models.SakeModels
 
         public override string SpecifiedCultureFullProducerList(string cultureName)
         {
-            return this.Kura.SpecifiedCultureAwareBeverageProducerName(cultureName) +
+            return this.BeverageProducer.SpecifiedCultureAwareBeverageProducerName(cultureName) +
                    SpecifiedCultureCollaboratorList(cultureName);
         }
         #endregion
