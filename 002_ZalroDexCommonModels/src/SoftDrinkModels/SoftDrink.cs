@@ -19,10 +19,6 @@ namespace ZalroDex.Common.Models.SoftDrinkModels
         }
 
         public override string BeverageName => SoftDrinkName;
-        /// <summary>
-        /// Marked obsolete, yet FullProducerList and SpecifiedCultureFullProducerList still read it
-        /// and throw when it is null.
-        /// </summary>
         [Obsolete]
         public SoftDrinkMaker SoftDrinkMaker { get; set; }
         public string SoftDrinkName { get; set; }
@@ -81,11 +77,11 @@ namespace ZalroDex.Common.Models.SoftDrinkModels
             return cultureName != "en-US" && CultureSpecificSoftDrinkNames != null && CultureSpecificSoftDrinkNames.ContainsKey(cultureName) ? CultureSpecificSoftDrinkNames[cultureName] : SoftDrinkName;
         }
 
-        public override string FullProducerList => SoftDrinkMaker.CultureAwareBeverageProducerName + CollaboratorList;
+        public override string FullProducerList => BeverageProducer.CultureAwareBeverageProducerName + CollaboratorList;
 
         public override string SpecifiedCultureFullProducerList(string cultureName)
         {
-            return SoftDrinkMaker.SpecifiedCultureAwareBeverageProducerName(cultureName) + SpecifiedCultureCollaboratorList(cultureName);
+            return BeverageProducer.SpecifiedCultureAwareBeverageProducerName(cultureName) + SpecifiedCultureCollaboratorList(cultureName);
         }
 
         public override bool Equals(object obj)
