@@ -67,7 +67,7 @@ namespace ZalroDex.Operation.BeveragePerformanceClassifiers
 
             // Throws if the keg's beverage is not a Beer.
             BeerStyle styleToCheck = ((Beer)keg.Beverage).BeerStyle;
-            if (styleToCheck.Id == beerStyle.Id)
+            if (styleToCheck != null && styleToCheck.Id == beerStyle.Id)
                 kegIsInStyle = true;
             else
             {
