@@ -85,9 +85,9 @@ namespace ZalroDex.Operation.BeveragePerformanceClassifiers
         private bool KegIsInStyle(Keg keg, CBDBeverageStyle CBDBeverageStyle)
         {
             bool isIn = false;
-            CBDBeverageStyle styleToCheck = ((CBDBeverage)keg.Beverage).CBDBeverageStyle;
+            CBDBeverageStyle styleToCheck = ((CBDBeverage)keg.Beverage)?.CBDBeverageStyle;
             
-            if (styleToCheck.Id == CBDBeverageStyle.Id)
+            if (styleToCheck != null && styleToCheck.Id == CBDBeverageStyle.Id)
                 isIn = true;
             else
             {
