@@ -71,8 +71,8 @@ namespace ZalroDex.Operation.BeveragePerformanceClassifiers
             bool kegIsInStyle = false;
 
             // Throws if the keg's beverage is not a Cider.
-            CiderStyle styleToCheck = ((Cider)keg.Beverage).CiderStyle;
-            if(styleToCheck.Id == ciderStyle.Id)
+            CiderStyle styleToCheck = ((Cider)keg.Beverage)?.CiderStyle;
+            if(styleToCheck != null && styleToCheck.Id == ciderStyle.Id)
                 kegIsInStyle = true;
             else
             {
