@@ -29,6 +29,8 @@ namespace ZalroDex.Operation.BeveragePerformanceClassifiers
                 _products = new List<MenuItem>(products.Where(p =>
                     p.MenuItemProductDetail.BeverageType == "Coffee" &&
                     (string.IsNullOrEmpty(beverageCategory) || (p.MenuItemProductDetail.BeverageCategory == _selectedCategory)) &&
+                    ((Keg)p.MenuItemProductDetail).Beverage != null &&
+                    ((Coffee)((Keg)p.MenuItemProductDetail).Beverage).CoffeeStyle != null &&
                     KegIsInStyle((Keg)p.MenuItemProductDetail, coffeeStyle)));
             }
             else
