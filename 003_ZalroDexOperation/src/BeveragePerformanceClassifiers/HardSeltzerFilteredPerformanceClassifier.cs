@@ -84,7 +84,9 @@ namespace ZalroDex.Operation.BeveragePerformanceClassifiers
         private bool KegIsInStyle(Keg keg, HardSeltzerStyle HardSeltzerStyle)
         {
             bool isIn = false;
-            HardSeltzerStyle styleToCheck = ((HardSeltzer)keg.Beverage).HardSeltzerStyle;
+            HardSeltzerStyle styleToCheck = ((HardSeltzer)keg.Beverage)?.HardSeltzerStyle;
+            if (styleToCheck == null)
+                return isIn;
             
             if (styleToCheck.Id == HardSeltzerStyle.Id)
                 isIn = true;
