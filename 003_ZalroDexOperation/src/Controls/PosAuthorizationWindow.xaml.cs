@@ -13,7 +13,7 @@ namespace ZalroDex.Operation.Controls
     public partial class PosAuthorizationWindow : Window
     {
         /// <summary>
-        /// This has no scheme, so the Clover, Revel, Square, Rezku and QuickBooks checks match it
+        /// This has no scheme, so the Clover and QuickBooks checks match it
         /// anywhere in the URL.
         /// </summary>
         private const string RedirectUrl = "callback.example";
@@ -35,8 +35,6 @@ namespace ZalroDex.Operation.Controls
 
                 InitializeAsync();
 
-                browser.Source = posUri;
-
             }
             catch (Exception ex)
             {
@@ -54,6 +52,7 @@ namespace ZalroDex.Operation.Controls
             @"SelnoNia\Operations\WebViewData");
             var environment = await CoreWebView2Environment.CreateAsync(null, configDirName);
             await browser.EnsureCoreWebView2Async(environment);
+            browser.Source = _posUri;
         }
 
         private void Browser_NavigationCompleted(object sender, CoreWebView2NavigationCompletedEventArgs e)
@@ -78,7 +77,7 @@ namespace ZalroDex.Operation.Controls
             }
             if(_posType == "Revel")
             {
-                if (url.Contains(RedirectUrl))
+                if (url.StartsWith(parsedUri.Scheme + Uri.SchemeDelimiter + RedirectUrl))
                 {
                     this.MerchantId = queryParams["merchant_id"];
                     this.Token = queryParams["access_token"];
@@ -89,7 +88,7 @@ namespace ZalroDex.Operation.Controls
             }
             if (_posType == "Square")
             {
-                if (url.Contains(RedirectUrl))
+                if (url.StartsWith(parsedUri.Scheme + Uri.SchemeDelimiter + RedirectUrl))
                 {
                     this.Token = queryParams["code"];
                     this.DialogResult = true;
@@ -100,7 +99,7 @@ namespace ZalroDex.Operation.Controls
 
             if (_posType == "Rezku")
             {
-                if (url.Contains(RedirectUrl))
+                if (url.StartsWith(parsedUri.Scheme + Uri.SchemeDelimiter + RedirectUrl))
                 {
                     this.Token = queryParams["code"];
                     this.DialogResult = true;
