@@ -40,12 +40,12 @@ namespace ZalroDex.Operation.Controls
             {
                 try
                 {
-                    // The indexer yields null when the redirect has no code parameter, so Code can
-                    // be null with DialogResult true.
+                    // The indexer yields null when the redirect has no code parameter, so DialogResult
+                    // is true only when a code is present.
                     this.Code =
                         System.Web.HttpUtility.ParseQueryString(parsedUri.Query)["code"];
 
-                    this.DialogResult = true;
+                    this.DialogResult = this.Code != null;
                 }
                 catch (Exception)
                 {
