@@ -43,7 +43,7 @@ namespace ZalroDex.Operation.Utilities
     {
       get
       {
-        var hue = (int)(_h * 60);
+        var hue = (int)(_h * 360);
         if (hue < 0)
           hue += 360;
         return hue;
@@ -157,6 +157,7 @@ namespace ZalroDex.Operation.Utilities
         {
           _h = 4f + (_r - _g) / (max - min);
         }
+        _h /= 6;
       }
     }
 
