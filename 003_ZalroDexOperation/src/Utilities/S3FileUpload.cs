@@ -51,8 +51,18 @@ namespace ZalroDex.Operation.Utilities
 
     public List<string> GetBucketFileList(string bucketName)
     {
-      var listObjectsResponse = _client.ListObjects(bucketName);
-      var objectList = listObjectsResponse.S3Objects;
+      var listObjectsRequest = new ListObjectsRequest { BucketName = bucketName };
+      var objectList = new List<S3Object>();
+      ListObjectsResponse listObjectsResponse;
+      do
+      {
+        listObjectsResponse = _client.ListObjects(listObjectsRequest);
+        objectList.AddRange(listObjectsResponse.S3Objects);
+        if (listObjectsResponse.S3Objects.Count == 0) break;
+        listObjectsRequest.Marker = string.IsNullOrEmpty(listObjectsResponse.NextMarker)
+          ? listObjectsResponse.S3Objects.Last().Key
+          : listObjectsResponse.NextMarker;
+      } while (listObjectsResponse.IsTruncated == true);
 
       return objectList.Where(s => s.Key.EndsWith(".png") || s.Key.EndsWith(".jpg")).Select(s3Object => s3Object.Key).ToList();
     }
