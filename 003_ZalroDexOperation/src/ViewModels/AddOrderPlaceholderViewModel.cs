@@ -90,6 +90,7 @@ namespace ZalroDex.Operation.ViewModels
             {
                 Years.Add(DateTime.Now.Year - i);
             }
+            Year = DateTime.Now.Year;
 
             // When the store location lists no supported types, the only option offered is bottled
             // beer.
@@ -360,6 +361,10 @@ namespace ZalroDex.Operation.ViewModels
 
         public void SavePlaceholder()
         {
+            if (SelectedBeverageType == null)
+            {
+                return;
+            }
             OrderItemPlaceholder.BeverageType = SelectedBeverageType.BeverageType;
             // A type not listed here leaves _selectedBeverage with whatever value it already held.
             switch (SelectedBeverageType.BeverageType)
@@ -460,8 +465,8 @@ namespace ZalroDex.Operation.ViewModels
             // The order's Item column shows the placeholder under this name.
             OrderItemPlaceholder.FullBeverageName = OrderItemPlaceholder.Description;
 
-            // The placeholder is stamped with the calendar year at the moment of saving.
-            OrderItemPlaceholder.Year = DateTime.Now.Year;
+            // The placeholder is stamped with the selected year.
+            OrderItemPlaceholder.Year = Year;
             // Without an order item from a "selectorderitem" message, the placeholder is updated
             // but nothing is sent and the window stays open.
             if (OrderItem != null)
@@ -496,6 +501,10 @@ namespace ZalroDex.Operation.ViewModels
 
         public void NewBeverageProducer()
         {
+            if (_beverageProducers == null)
+            {
+                return;
+            }
             // Types with no producer editor ("Custom", "Olive Oil", "Balsamic Vinegar") open nothing.
             _beverageProducerWindow = EditWindowFactory.BeverageProducerEditWindow(SelectedBeverageType.BeverageType);
             if (_beverageProducerWindow == null) return;
@@ -506,7 +515,7 @@ namespace ZalroDex.Operation.ViewModels
             beverageProducer.AddedById = _currentLocalState.CurrentUser.Id;
             beverageProducer.DateAdded = DateTime.Now;
             // This sends a copy of the current producer list. The list must already be loaded,
-            // since ToList throws on null.
+            // otherwise nothing is opened.
             _mediator.NotifyColleagues("selectbeverageproducerlist", _beverageProducers.ToList());
             // The message name is built from the type name, for example
             // "selectbeverageproducerHard Seltzer", spaces included.
@@ -518,6 +527,10 @@ namespace ZalroDex.Operation.ViewModels
 
         public void EditBeverageProducer()
         {
+            if (_beverageProducers == null)
+            {
+                return;
+            }
             _beverageProducerWindow = EditWindowFactory.BeverageProducerEditWindow(SelectedBeverageType.BeverageType);
             if (_beverageProducerWindow == null) return;
             _mediator.NotifyColleagues("selectbeverageproducerlist", _beverageProducers.ToList());
