@@ -42,6 +42,7 @@ namespace ZalroDex.Operation.ViewModels {
             var result = dialog.ShowDialog();
             if (result == true) {
                 Mouse.OverrideCursor = Cursors.Wait;
+                try {
 
                 string path = dialog.FileName;
                 ObservableCollection<MenuItem> menuItems = null;
@@ -82,12 +83,19 @@ namespace ZalroDex.Operation.ViewModels {
 
                 // CreateText replaces any existing file, which the overwrite prompt has already
                 // confirmed.
-                var sw = File.CreateText(path);
-                sw.Write(csv.ToString());
-                sw.Close();
+                using (var sw = File.CreateText(path)) {
+                    sw.Write(csv.ToString());
+                }
                 Mouse.OverrideCursor = null;
                 MessageBox.Show(DataToExport + " saved successfully to " + dialog.FileName,
                     "Export Menu Data", MessageBoxButton.OK, MessageBoxImage.Asterisk);
+                }
+                catch (Exception ex) {
+                    Mouse.OverrideCursor = null;
+                    Log.Error("Export of " + DataToExport + " failed", ex);
+                    MessageBox.Show("Export of " + DataToExport + " failed: " + ex.Message,
+                        "Export Menu Data", MessageBoxButton.OK, MessageBoxImage.Error);
+                }
             }
         }
     }
