@@ -175,6 +175,7 @@ namespace ZalroDex.Operation.ViewModels
             if (!string.IsNullOrEmpty(CurrentPrintedMenu.MenuDesignTemplate))
             {
                 string defnFilePath = "C:\\temp";
+                Directory.CreateDirectory(defnFilePath);
                 Directory.SetCurrentDirectory(defnFilePath);
                 TextWriter tw = new StreamWriter("PrintMenuReportDefinition.trdx");
                 using (tw) { tw.Write(CurrentPrintedMenu.MenuDesignTemplate); }
@@ -263,6 +264,7 @@ namespace ZalroDex.Operation.ViewModels
             catch (Exception ex)
             {
                 Log.Error( "Error Saving Printed Menu",ex);
+                closeWindow = false;
                 MessageBox.Show("Error Saving Printed Menu: " + ex.Message, "Error", MessageBoxButton.OK, MessageBoxImage.Hand);
             }
             finally
