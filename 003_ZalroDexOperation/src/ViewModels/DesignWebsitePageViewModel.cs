@@ -162,11 +162,12 @@ namespace ZalroDex.Operation.ViewModels
             {
                 Log.Error( "Error Saving Web Site Page",ex);
                 MessageBox.Show("Error Saving Web Site Page: " + ex.Message, "Error", MessageBoxButton.OK, MessageBoxImage.Hand);
+                closeWindow = false;
             }
             finally
             {
-                // Finally runs after a failed post as well, so the cursor is always restored. When
-                // closeWindow is true, the window is also signalled to close after an error.
+                // Finally runs after a failed post as well, so the cursor is always restored. The
+                // window is signalled to close only when closeWindow is still true after the post.
                 Mouse.OverrideCursor = null;
                 if (closeWindow)
                 {
