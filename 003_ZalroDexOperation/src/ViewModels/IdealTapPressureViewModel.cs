@@ -75,6 +75,7 @@ namespace ZalroDex.Operation.ViewModels
             // _solveFor is still null here, so these setters calculate nothing. The first
             // calculation runs when SolveFor is assigned at the end of the constructor.
             Temperature = 38.0;
+            FinalGravity = 1.015;
             Blend = 100.0;
             Pressure = 20.0;
 
@@ -354,6 +355,8 @@ namespace ZalroDex.Operation.ViewModels
 
             if(beverage.BeverageStyle.RecommendedCO2ContentHigh != null && ((double) beverage.BeverageStyle.RecommendedCO2ContentHigh) > 0.0)
                 _idealHighCo2Content = (double) beverage.BeverageStyle.RecommendedCO2ContentHigh;
+
+            InRange = (_co2Content >= _idealLowCo2Content) && (_co2Content <= _idealHighCo2Content);
         }
 
         private void SaveTapInfo()
@@ -362,6 +365,10 @@ namespace ZalroDex.Operation.ViewModels
             // does nothing.
             if (_currentTap != null && _currentMenuItem != null)
             {
+                var oldTemperature = _currentTap.Temperature;
+                var oldPsi = _currentTap.PSI;
+                var oldCo2Mix = _currentTap.CO2Mix;
+                var oldNitroMix = _currentTap.NitroMix;
                 _currentTap.Temperature = Temperature;
                 _currentTap.PSI = Pressure;
                 _currentTap.CO2Mix = Blend;
@@ -379,8 +386,14 @@ namespace ZalroDex.Operation.ViewModels
                 }
                 catch (Exception ex)
                 {
-                    // Failures are logged and not rethrown, so the user gets no message.
+                    // Failures are logged and not rethrown; the user is shown a message and the
+                    // local tap values are restored.
                     Log.Error("Error Saving Settings", ex);
+                    _currentTap.Temperature = oldTemperature;
+                    _currentTap.PSI = oldPsi;
+                    _currentTap.CO2Mix = oldCo2Mix;
+                    _currentTap.NitroMix = oldNitroMix;
+                    MessageBox.Show("Error Saving Settings: " + ex.Message, "Error", MessageBoxButton.OK, MessageBoxImage.Error);
                 }               
             }
         }
