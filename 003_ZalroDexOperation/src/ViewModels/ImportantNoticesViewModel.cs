@@ -214,6 +214,7 @@ namespace ZalroDex.Operation.ViewModels
         private void SetAgent(Agent agent)
         {
             Agent = agent;
+            IsAgentServerBasedDown = false;
             // A null agent adds no issue, but HasAppIssue is still recomputed below.
             if (agent != null && agent.LastPhoneHome.ToLocalTime() < DateTime.Now.AddMinutes(-5))
             {
