@@ -140,9 +140,9 @@ namespace ZalroDex.Operation.ViewModels.KombuchaViewModels
 
 			if (cultureSpecificNameWindow.ShowDialog() == true)
 			{
-				// Rows with an empty culture or value are discarded. Two rows with the same
-				// culture make ToDictionary throw.
-				KombuchaMaker.CultureSpecificKombuchaMakerNames = cultureSpecificNameWindow.CultureSpecificNames.Where(cs => !string.IsNullOrEmpty(cs.Culture) && !string.IsNullOrEmpty(cs.Value)).ToDictionary(cs => cs.Culture, cs => cs.Value);
+				// Rows with an empty culture or value are discarded. When two rows share a
+				// culture, the last one is kept.
+				KombuchaMaker.CultureSpecificKombuchaMakerNames = cultureSpecificNameWindow.CultureSpecificNames.Where(cs => !string.IsNullOrEmpty(cs.Culture) && !string.IsNullOrEmpty(cs.Value)).GroupBy(cs => cs.Culture).ToDictionary(g => g.Key, g => g.Last().Value);
 			}
 		}
 
