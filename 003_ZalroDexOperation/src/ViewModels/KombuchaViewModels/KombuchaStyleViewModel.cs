@@ -168,6 +168,11 @@ namespace ZalroDex.Operation.ViewModels.KombuchaViewModels
             foreach (var styleId in Style.ParentIds)
             {
                 var styleAcestorList = GetStyleAncestorList(styleId);
+                if (styleId == Style.Id || (Style.Id != null && styleAcestorList.Contains(Style.Id)))
+                {
+                    MessageBox.Show("A style cannot be its own parent or ancestor.", "Kombucha Styles", MessageBoxButton.OK, MessageBoxImage.Exclamation);
+                    return;
+                }
                 if(styleAcestorList.Any(pa => Style.ParentIds.Any(s => s == pa)))
                 {
                     MessageBox.Show("This style contains redundent parent styles", "Kombucha Styles", MessageBoxButton.OK, MessageBoxImage.Exclamation);
@@ -232,7 +237,7 @@ namespace ZalroDex.Operation.ViewModels.KombuchaViewModels
         {
             var parents = new List<string>();
             var style = Styles.FirstOrDefault(s => s.Id == styleId);
-            if (style != null)
+            if (style != null && style.Id != Style.Id)
             {
                 if (style.ParentIds != null)
                 {
