@@ -129,6 +129,11 @@ namespace ZalroDex.Operation.ViewModels
         {       
             if(MessageBox.Show("Are you sure you want to delete this Menu Design? ", "Delete Menu Design", MessageBoxButton.YesNo, MessageBoxImage.Exclamation) == MessageBoxResult.Yes)
             {
+                if (CurrentMenuDesign == null)
+                {
+                    return;
+                }
+
                 // A design without an Id has nothing to delete on the server. It is still removed
                 // from the list.
                 if (!string.IsNullOrEmpty(CurrentMenuDesign.Id))
