@@ -174,7 +174,7 @@ namespace ZalroDex.Operation.ViewModels
 
 		private void DeleteWebsitePage()
 		{
-			if (MessageBox.Show("Are you sure you want to delete this Web Site Page? ", "Delete Website Page", MessageBoxButton.YesNo, MessageBoxImage.Warning) == MessageBoxResult.Yes)
+			if (CurrentWebsitePage != null && MessageBox.Show("Are you sure you want to delete this Web Site Page? ", "Delete Website Page", MessageBoxButton.YesNo, MessageBoxImage.Warning) == MessageBoxResult.Yes)
 			{
 				// A page without an Id has never been saved, so it is only removed from the list.
 				if (!string.IsNullOrEmpty(CurrentWebsitePage.Id))
@@ -187,7 +187,7 @@ namespace ZalroDex.Operation.ViewModels
 		}
 		private void CopyWebsitePage()
 		{
-			if (!string.IsNullOrEmpty(CurrentWebsitePage.Id))
+			if (CurrentWebsitePage != null && !string.IsNullOrEmpty(CurrentWebsitePage.Id))
 			{
 				// This changes the selected object itself. The Id is cleared so the post carries
 				// no existing id, and "Menu" becomes "Menu (Copy)". Pages without an Id cannot be
