@@ -165,9 +165,9 @@ namespace ZalroDex.Operation.ViewModels.MeadViewModels
             var result = cw.ShowDialog();
             if (result == true)
             {
-                // Rows with an empty culture or value are discarded. Two rows with the same
-                // culture make ToDictionary throw.
-                Style.CultureSpecificStyleNames = cw.CultureSpecificNames.Where(cs => !string.IsNullOrEmpty(cs.Culture) && !string.IsNullOrEmpty(cs.Value)).ToDictionary(cs => cs.Culture, cs => cs.Value);
+                // Rows with an empty culture or value are discarded. When two rows share a
+                // culture, the last one is kept.
+                Style.CultureSpecificStyleNames = cw.CultureSpecificNames.Where(cs => !string.IsNullOrEmpty(cs.Culture) && !string.IsNullOrEmpty(cs.Value)).GroupBy(cs => cs.Culture).ToDictionary(g => g.Key, g => g.Last().Value);
             }
         }
 
@@ -194,6 +194,11 @@ namespace ZalroDex.Operation.ViewModels.MeadViewModels
             foreach (var parentId in Style.ParentIds)
             {
                 var ancestorList = GetStyleAncestorList(parentId);
+                if (parentId == Style.Id || ancestorList.Contains(Style.Id))
+                {
+                    MessageBox.Show("A style cannot be its own parent or ancestor.", "Mead Styles", MessageBoxButton.OK, MessageBoxImage.Exclamation);
+                    return;
+                }
                 // Rejects a parent that is already an ancestor of another chosen parent. For
                 // example, with parents A and B where B's own parent is A, A is redundant and the
                 // save stops.
@@ -272,7 +277,7 @@ namespace ZalroDex.Operation.ViewModels.MeadViewModels
 
             var style = Styles.FirstOrDefault(s => s.Id == styleId);
 
-            if (style != null && style.ParentIds != null)
+            if (style != null && style.Id != Style.Id && style.ParentIds != null)
             {
                 foreach (var pId in style.ParentIds)
                 {
