@@ -149,11 +149,11 @@ namespace ZalroDex.Operation.ViewModels.MeadViewModels
             // kept.
             if (res != null && res.Value)
             {
-                // Only rows with both a culture and a value are kept. Two rows with the same
-                // culture make ToDictionary throw.
+                // Only rows with both a culture and a value are kept. When two rows share a
+                // culture, the last one is kept.
                 this.Meadery.CultureSpecificMeaderyNames = window.CultureSpecificNames
                     .Where(cs => !string.IsNullOrEmpty(cs.Culture) && !string.IsNullOrEmpty(cs.Value))
-                    .ToDictionary(cs => cs.Culture, cs => cs.Value);
+                    .GroupBy(cs => cs.Culture).ToDictionary(g => g.Key, g => g.Last().Value);
             }
         }
         private void EditCultureSpecificLocation()
