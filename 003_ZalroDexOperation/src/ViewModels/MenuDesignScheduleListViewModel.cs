@@ -233,6 +233,7 @@ namespace ZalroDex.Operation.ViewModels
 
         private void DeleteMenuDesignSchedule()
         {
+            if (CurrentMenuDesignSchedule == null) return;
             if (MessageBox.Show("Are you sure you want to delete this Ad Image?", "Delete Ad Image", MessageBoxButton.YesNo, MessageBoxImage.Warning) == MessageBoxResult.Yes)
             {
                 // Only schedules with an Id are deleted through the service. The item leaves the
