@@ -485,6 +485,7 @@ namespace ZalroDex.Operation.ViewModels
             {
                 Log.Error("Error Saving MenuDesignSchedule", ex);
                 MessageBox.Show("Error Saving MenuDesignSchedule: " + ex.Message, "Error", MessageBoxButton.OK, MessageBoxImage.Error);
+                closeWindow = false;
             }
             finally
             {
