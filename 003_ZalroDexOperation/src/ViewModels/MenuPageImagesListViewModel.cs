@@ -233,7 +233,7 @@ namespace ZalroDex.Operation.ViewModels
       if (MessageBox.Show("Are you sure you want to delete this Ad Image?", "Delete Ad Image", MessageBoxButton.YesNo, MessageBoxImage.Warning) == MessageBoxResult.Yes)
       {
         // A record without an Id was never stored, so it is only removed from the local list.
-        if (!string.IsNullOrEmpty(CurrentMenuPageImage.Id))
+        if (!string.IsNullOrEmpty(CurrentMenuPageImage?.Id))
         {
           _dashboardService.CallDashboardDeleteMethod($"MenuPageImage/{CurrentMenuPageImage.Id}");
         }
