@@ -348,9 +348,11 @@ namespace ZalroDex.Operation.ViewModels
                     Mouse.OverrideCursor = null;
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
                 Mouse.OverrideCursor = null;
+                Log.Error("Saving the menu design failed.", ex);
+                System.Windows.MessageBox.Show("The menu design could not be saved.");
             }
         }
 
@@ -454,10 +456,13 @@ namespace ZalroDex.Operation.ViewModels
                     OnPropertyChanged(() => MenuSettings);
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                Mouse.OverrideCursor = null;
+                Log.Error("Loading or applying the menu design failed.", ex);
+                System.Windows.MessageBox.Show("The menu design could not be loaded or applied.");
             }
-            // Sits outside the try so the cursor is restored on success, cancel and any swallowed
+            // Sits outside the try so the cursor is restored on success, cancel and any caught
             // exception alike.
             Mouse.OverrideCursor = null;
         }
