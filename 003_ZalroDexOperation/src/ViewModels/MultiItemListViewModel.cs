@@ -206,7 +206,7 @@ namespace ZalroDex.Operation.ViewModels
 
     private void DeleteMultiItem()
     {
-        if (MessageBox.Show("Are you sure you want to delete this Multi Item?", "Delete Multi Item", MessageBoxButton.YesNo, MessageBoxImage.Exclamation) == MessageBoxResult.Yes)
+        if (CurrentMultiItem != null && MessageBox.Show("Are you sure you want to delete this Multi Item?", "Delete Multi Item", MessageBoxButton.YesNo, MessageBoxImage.Exclamation) == MessageBoxResult.Yes)
         {
             // An item that has no Id was never saved, so it is removed only from the screen.
             if (!string.IsNullOrEmpty(CurrentMultiItem.Id))
