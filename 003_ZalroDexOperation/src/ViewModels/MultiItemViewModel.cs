@@ -128,13 +128,14 @@ namespace ZalroDex.Operation.ViewModels
             {
                 Log.Error("Error Saving MultiItem", e);
                 MessageBox.Show("Error Saving MultiItem: " + e.Message, "Error", MessageBoxButton.OK, MessageBoxImage.Error);
+                closeWindow = false;
             }
             finally
             {
                 Mouse.OverrideCursor = null;
 
-                // Sits in finally, so the window is asked to close even after a failed save, once
-                // the error box is dismissed.
+                // A failed save clears closeWindow in the catch, so the window stays open with the
+                // user's edits.
                 if (closeWindow)
                 {
                     // Raised as true to trigger the close, then reset at once so the next dialog
