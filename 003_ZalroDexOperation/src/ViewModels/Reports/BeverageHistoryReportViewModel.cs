@@ -254,7 +254,13 @@ namespace ZalroDex.Operation.ViewModels.Reports
                                                             });
 
             // Each new load shows profit per hour sorted by value. ReportYValue follows this,
-            // while ReportMode and ReportSortOrder keep their previous values.
+            // while ReportMode keeps any mode already picked and ReportSortOrder keeps its
+            // previous value.
+            if (_reportMode == null)
+            {
+                _reportMode = "AverageProfitPerHour";
+                OnPropertyChanged(() => ReportMode);
+            }
             SetReportDisplayMode("AverageProfitPerHour", "value");
         }
 
