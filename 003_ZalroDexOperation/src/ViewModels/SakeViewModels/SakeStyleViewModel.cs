@@ -152,11 +152,12 @@ namespace ZalroDex.Operation.ViewModels.SakeViewModels
             // ShowDialog returns a nullable bool; null or false leaves the names unchanged.
             if (dialogResult != null && (bool)dialogResult)
             {
-                // Rows missing a culture or a value are discarded. Two rows with the same culture
-                // make ToDictionary throw.
+                // Rows missing a culture or a value are discarded. When two rows share a culture,
+                // the last one is kept.
                 Style.CultureSpecificStyleNames = cultureSpecificNameWindow.CultureSpecificNames.Where(
                     cs => !string.IsNullOrEmpty(cs.Culture) &&
-                          !string.IsNullOrEmpty(cs.Value)).ToDictionary(cs => cs.Culture, cs => cs.Value);
+                          !string.IsNullOrEmpty(cs.Value)).GroupBy(cs => cs.Culture)
+                    .ToDictionary(g => g.Key, g => g.Last().Value);
             }
         }
 
