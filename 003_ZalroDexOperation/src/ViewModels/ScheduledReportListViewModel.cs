@@ -217,7 +217,11 @@ namespace ZalroDex.Operation.ViewModels
                     "Delete Schedule Report", MessageBoxButton.YesNo, MessageBoxImage.Exclamation) ==
                 MessageBoxResult.Yes)
             {
-                // A schedule must be selected, since a null CurrentReportSchedule throws here.
+                // Nothing is deleted when no schedule is selected.
+                if (CurrentReportSchedule == null)
+                {
+                    return;
+                }
                 // Schedules without an Id are only removed from the local list.
                 if (!string.IsNullOrEmpty(CurrentReportSchedule.Id))
                 {
