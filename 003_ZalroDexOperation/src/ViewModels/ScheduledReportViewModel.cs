@@ -212,6 +212,7 @@ namespace ZalroDex.Operation.ViewModels
             catch (Exception ex)
             {
                 Log.Error("Error Saving ReportSchedule", ex);
+                closeWindow = false;
                 MessageBox.Show("Error Saving ReportSchedule: " + ex.Message, "Error", MessageBoxButton.OK,
                     MessageBoxImage.Hand);
             }
