@@ -251,8 +251,8 @@ namespace ZalroDex.Operation.ViewModels
                 {
                     // A beverage already on the order as a keg is not added again, and the deposit
                     // line is left unchanged. The order dialog still opens.
-                    if (!o.OrderItems.Any(oi => oi.MenuItemProductDetail.Beverage.Id == SelectedMenuItem.MenuItemProductDetail.Beverage.Id
-                    && oi.MenuItemProductDetail is Keg))
+                    if (!o.OrderItems.Any(oi => oi.MenuItemProductDetail is Keg
+                    && oi.MenuItemProductDetail.Beverage.Id == SelectedMenuItem.MenuItemProductDetail.Beverage.Id))
                     {
                         // A copy of the selected result's Keg, so the resets below leave the search
                         // result as it was. The cast throws if the product detail is not a Keg.
@@ -317,8 +317,8 @@ namespace ZalroDex.Operation.ViewModels
                 {
                     // A beverage already on the order as a bottle supply is not added again. The
                     // cast throws if the product detail is not a BottleSupply.
-                    if (!o.OrderItems.Any(oi => oi.MenuItemProductDetail.Beverage.Id == SelectedMenuItem.MenuItemProductDetail.Beverage.Id
-                    && oi.MenuItemProductDetail is BottleSupply))
+                    if (!o.OrderItems.Any(oi => oi.MenuItemProductDetail is BottleSupply
+                    && oi.MenuItemProductDetail.Beverage.Id == SelectedMenuItem.MenuItemProductDetail.Beverage.Id))
                     {
                         BottleSupply b = (BottleSupply)SelectedMenuItem.MenuItemProductDetail;
                         b.Id = Guid.NewGuid();
