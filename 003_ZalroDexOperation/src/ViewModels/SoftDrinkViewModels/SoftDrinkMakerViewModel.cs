@@ -197,7 +197,7 @@ namespace ZalroDex.Operation.ViewModels.SoftDrinkViewModels
 		private void ChangeLogo()
 		{
 			// The Id names the uploaded object, so an unsaved maker has nothing to key it on.
-			if (SoftDrinkMaker.Id == null)
+			if (string.IsNullOrEmpty(SoftDrinkMaker.Id))
 			{
 				MessageBox.Show("The Soft Drink Maker must be saved before a logo can be added", "Image Upload", MessageBoxButton.OK, MessageBoxImage.Warning);
 				return;
