@@ -343,7 +343,7 @@ namespace ZalroDex.Operation.ViewModels.WineViewModels
         {
             var childStylesForThisNode = new ObservableCollection<BeverageStyleTreeItem>();
             
-            var nextStyles = ciderStyles.Where(s => s.ParentIds.Contains(styleId)).OrderBy(s => s.StyleName);
+            var nextStyles = ciderStyles.Where(s => s.ParentIds != null && s.ParentIds.Contains(styleId)).OrderBy(s => s.StyleName);
             foreach (var style in nextStyles)
             {
                 var beverageStyle = new BeverageStyleTreeItem
