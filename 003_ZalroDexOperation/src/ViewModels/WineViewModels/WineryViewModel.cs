@@ -155,11 +155,11 @@ namespace ZalroDex.Operation.ViewModels.WineViewModels
             var nameWindow = new CultureSpecificNameWindow { DefaultName = Winery.WineryName.Trim(), CultureSpecificNames = names };
             if (nameWindow.ShowDialog() == true)
             {
-                // Rows with an empty culture or value are discarded. Two rows with the same
-                // culture make ToDictionary throw. Closing the dialog without OK leaves the stored
+                // Rows with an empty culture or value are discarded. When two rows share a
+                // culture, the later row's value is kept. Closing the dialog without OK leaves the stored
                 // names unchanged.
                 Winery.CultureSpecificWineryNames = nameWindow.CultureSpecificNames.Where(cs => !string.IsNullOrEmpty(cs.Culture) && !string.IsNullOrEmpty(cs.Value))
-                                            .ToDictionary(cs => cs.Culture, cs => cs.Value);
+                                            .GroupBy(cs => cs.Culture).ToDictionary(g => g.Key, g => g.Last().Value);
             }
         }
 
