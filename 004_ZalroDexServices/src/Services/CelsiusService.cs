@@ -59,6 +59,10 @@ namespace ZalroDex.Services.Services
 			var callback = ( Action< double > )e.UserState;
 			if (e.Error != null)
 			{
+				if ( _queuedSensorIds.Count > 0 )
+				{
+					StartTempCall();
+				}
 				return;
 			}
 
