@@ -136,9 +136,13 @@ namespace ZalroDex.Services.Services
                         }
                     }
                     AvailablePosts = PostInfo;
-                }, TaskContinuationOptions.OnlyOnRanToCompletion);
+                }, TaskContinuationOptions.OnlyOnRanToCompletion).Wait();
             }
             catch (FacebookOAuthException)
+            {
+
+            }
+            catch (AggregateException)
             {
 
             }
