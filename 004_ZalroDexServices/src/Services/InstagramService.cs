@@ -126,9 +126,9 @@ namespace ZalroDex.Services.Services
 
             foreach (var location in instagramData)
             {
-                // Only the first location's id is taken; each later location appends a comma, so
-                // three matches give "id,,".
-                instagramId = instagramId + ((string.IsNullOrEmpty(instagramId)) ? location["id"] : ",");
+                // Every location's id is taken; later ids are separated by a comma, so
+                // three matches give "id,id,id".
+                instagramId = instagramId + ((string.IsNullOrEmpty(instagramId)) ? "" : ",") + (string)location["id"];
             }
             return instagramId;
         }
