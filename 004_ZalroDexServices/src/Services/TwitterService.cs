@@ -44,21 +44,19 @@ namespace ZalroDex.Services.Services
 
             try
             {
-                // An async lambda in a Task makes RunSynchronously return at the first await, so
-                // authorization may still be running when the PIN is requested.
-                var beginAuthTask = new Task(async () => { await auth.BeginAuthorizeAsync(); });
-                beginAuthTask.RunSynchronously();
+                // Authorization is begun and waited on before the PIN is requested.
+                var beginAuthTask = Task.Run(() => auth.BeginAuthorizeAsync());
+                beginAuthTask.Wait();
                 var pinNumber = getPinFunction.Invoke();
                 if (!String.IsNullOrEmpty(pinNumber))
                 {
-                    var completeAuthTask = new Task(async () => { await auth.CompleteAuthorizeAsync(pinNumber); });
-                    completeAuthTask.RunSynchronously();
+                    var completeAuthTask = Task.Run(() => auth.CompleteAuthorizeAsync(pinNumber));
+                    completeAuthTask.Wait();
 
                     // This is how you access credentials after a successful auth.
                     var startTime = DateTime.Now;
                     string oauthToken;
-                    // Busy-waits up to 15 seconds for the token secret to appear, since the
-                    // completion task may not have finished.
+                    // Busy-waits up to 15 seconds for the token secret to appear.
                     while ((oauthToken = auth.CredentialStore.OAuthTokenSecret) == null && DateTime.Now < startTime.AddSeconds(15))
                     { }
 
