@@ -151,9 +151,9 @@ namespace ZalroDex.Common.Models
                         }
                         if (UseDayofMonth)
                         {
-                            // Throws when MonthDay is null or past the end of the month, e.g. 31
-                            // in April.
-                            displayDate = new DateTime(displayDate.Year, displayDate.Month, MonthDay.Value);
+                            // Throws when MonthDay is null. A day past the end of the month is
+                            // clamped, e.g. 31 in April gives the 30th.
+                            displayDate = new DateTime(displayDate.Year, displayDate.Month, Math.Min(MonthDay.Value, DateTime.DaysInMonth(displayDate.Year, displayDate.Month)));
                         }
                         else
                         {
@@ -255,9 +255,9 @@ namespace ZalroDex.Common.Models
                         }
                         if (UseDayofYear)
                         {
-                            // Throws when MonthDay is null or invalid for that month, e.g. 30 in
-                            // February.
-                            displayDate = new DateTime(displayDate.Year, displayDate.Month, MonthDay.Value);
+                            // Throws when MonthDay is null. A day the month lacks is clamped, e.g.
+                            // 30 in February gives the 28th or 29th.
+                            displayDate = new DateTime(displayDate.Year, displayDate.Month, Math.Min(MonthDay.Value, DateTime.DaysInMonth(displayDate.Year, displayDate.Month)));
                         }
                         else
                         {
@@ -322,11 +322,11 @@ namespace ZalroDex.Common.Models
         {
             var results = new List<DateTime>();
 
-            // With neither NoEndDate nor EndByDate set, repeatFor stays null and only the start
-            // date can be returned.
+            // With neither NoEndDate nor EndAfterOccurrences set, repeatFor stays null and only the
+            // start date can be returned.
             var repeatFor = (int?)null;
             if (NoEndDate) repeatFor = 14;
-            else if (EndByDate != null) repeatFor = EndAfterOccurrences;
+            else if (EndAfterOccurrences != null) repeatFor = EndAfterOccurrences;
 
             // Parse the start date string as a local date
             // This makes it easier to use the opening/closing time in the correct timezone

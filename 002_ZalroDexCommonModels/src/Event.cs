@@ -289,10 +289,9 @@ namespace ZalroDex.Common.Models
 
                         if (this.UseDayofMonth)
                         {
-                            // MonthDay must be set and must exist in the target month; for
-                            // example, MonthDay 31 in a 30-day month makes the DateTime
-                            // constructor throw.
-                            eventDate = new DateTime(eventDate.Year, eventDate.Month, this.MonthDay.Value);
+                            // MonthDay must be set. A day past the end of the target month is
+                            // clamped, e.g. MonthDay 31 in a 30-day month gives the 30th.
+                            eventDate = new DateTime(eventDate.Year, eventDate.Month, Math.Min(this.MonthDay.Value, DateTime.DaysInMonth(eventDate.Year, eventDate.Month)));
                         }
                         else
                         {
@@ -422,8 +421,8 @@ namespace ZalroDex.Common.Models
                         {
                             // This uses MonthDay, the same field the monthly pattern uses. A day
                             // that does not exist in that month, such as 29 February in a non-leap
-                            // year, makes the constructor throw.
-                            eventDate = new DateTime(eventDate.Year, eventDate.Month, this.MonthDay.Value);
+                            // year, is clamped to the month's last day.
+                            eventDate = new DateTime(eventDate.Year, eventDate.Month, Math.Min(this.MonthDay.Value, DateTime.DaysInMonth(eventDate.Year, eventDate.Month)));
                         }
                         else
                         {
@@ -500,8 +499,8 @@ namespace ZalroDex.Common.Models
             // toward it.
             if (this.NoEndDate)
                 maxLoops = this.LogFutureOccurencesToGenerate ?? 14;
-            else if (this.EndByDate != null)
-                maxLoops = this.EndAfterOccurrences ?? null;
+            else if (this.EndAfterOccurrences != null)
+                maxLoops = this.EndAfterOccurrences;
 
             // EventStartDateString must be parseable with the current culture, or Parse throws.
             DateTime currStartDate = DateTime.SpecifyKind(DateTime.Parse(this.EventStartDateString), DateTimeKind.Local); // Standard date of the event
