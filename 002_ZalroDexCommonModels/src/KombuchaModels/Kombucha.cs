@@ -75,7 +75,7 @@ namespace ZalroDex.Common.Models.KombuchaModels
         public override string ExpandedStyleName =>
             (StyleVariationPrefix + " ").TrimStart() +
             (KombuchaStyle != null ? KombuchaStyle.CultureAwareStyleName : "") +
-            (" " + StyleVariation).Trim();
+            (" " + StyleVariation).TrimEnd();
 
         /// <summary>
         /// With no style set, the color falls back to 0.
@@ -117,11 +117,11 @@ namespace ZalroDex.Common.Models.KombuchaModels
                     : CultureSpecificKombuchaNames[cultureName];
         }
 
-        public override string FullProducerList => KombuchaMaker.CultureAwareBeverageProducerName + CollaboratorList;
+        public override string FullProducerList => BeverageProducer.CultureAwareBeverageProducerName + CollaboratorList;
 
         public override string SpecifiedCultureFullProducerList(string cultureName)
         {
-            return KombuchaMaker.SpecifiedCultureAwareBeverageProducerName(cultureName) + SpecifiedCultureCollaboratorList(cultureName);
+            return BeverageProducer.SpecifiedCultureAwareBeverageProducerName(cultureName) + SpecifiedCultureCollaboratorList(cultureName);
         }
 
         /// <summary>

@@ -122,11 +122,11 @@ namespace ZalroDex.Common.Models.MeadModels
                     : CultureSpecificMeadNames[cultureName];
         }
 
-        public override string FullProducerList => Meadery.CultureAwareBeverageProducerName + CollaboratorList;
+        public override string FullProducerList => BeverageProducer.CultureAwareBeverageProducerName + CollaboratorList;
 
         public override string SpecifiedCultureFullProducerList(string cultureName)
         {
-            return Meadery.SpecifiedCultureAwareBeverageProducerName(cultureName) + SpecifiedCultureCollaboratorList(cultureName);
+            return BeverageProducer.SpecifiedCultureAwareBeverageProducerName(cultureName) + SpecifiedCultureCollaboratorList(cultureName);
         }
 
         /// <summary>
