@@ -178,6 +178,11 @@ namespace ZalroDex.Operation.ViewModels
                 MessageBox.Show("This style already exists.", _caption, MessageBoxButton.OK, MessageBoxImage.Warning);
                 return;
             }
+            if (Style.ParentIds.Any(parentId => parentId == Style.Id || GetStyleAncestorList(parentId).Contains(Style.Id)))
+            {
+                MessageBox.Show("A style cannot be its own parent or ancestor.", _caption, MessageBoxButton.OK, MessageBoxImage.Warning);
+                return;
+            }
             if (Style.ParentIds.Any(parentId => GetStyleAncestorList(parentId).Any(pa => Style.ParentIds.Contains(pa))))
             {
                 MessageBox.Show("This style contains redundant parent styles", _caption, MessageBoxButton.OK, MessageBoxImage.Warning);
@@ -203,7 +208,7 @@ namespace ZalroDex.Operation.ViewModels
         {
             var ancestors = new List<string>();
             var currentStyle = Styles.FirstOrDefault(s => s.Id == styleId);
-            if (currentStyle != null && currentStyle.ParentIds != null)
+            if (currentStyle != null && currentStyle.Id != Style.Id && currentStyle.ParentIds != null)
             {
                 foreach (string parentId in currentStyle.ParentIds)
                 {

@@ -187,6 +187,11 @@ namespace ZalroDex.Operation.ViewModels.CBDBeverageViewModels
             foreach (string parentId in Style.ParentIds)
             {
                 var ancestorStyleList = GetStyleAncestorList(parentId);
+                if (parentId == Style.Id || ancestorStyleList.Contains(Style.Id))
+                {
+                    MessageBox.Show("A style cannot be its own parent or ancestor.", "CBD Beverage Styles", MessageBoxButton.OK, MessageBoxImage.Warning);
+                    return;
+                }
                 // A parent is redundant when another chosen parent is already among its ancestors.
                 // With parents [A, B] where B's ancestors are [A], A is both direct and inherited,
                 // so the save stops.
@@ -259,7 +264,7 @@ namespace ZalroDex.Operation.ViewModels.CBDBeverageViewModels
         {
             List<string> retList = new List<string>();
             var currentStyle = Styles.FirstOrDefault(s => s.Id == styleId);
-            if (currentStyle != null && currentStyle.ParentIds != null)
+            if (currentStyle != null && currentStyle.Id != Style.Id && currentStyle.ParentIds != null)
             {
                 foreach (string parentId in currentStyle.ParentIds)
                 {

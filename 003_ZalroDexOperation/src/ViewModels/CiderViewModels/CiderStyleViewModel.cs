@@ -193,6 +193,11 @@ namespace ZalroDex.Operation.ViewModels.CiderViewModels
             foreach (string styleParent in Style.ParentIds)
             {
                 List<string> ansc = GetStyleAncestorList(styleParent);
+                if (styleParent == Style.Id || ansc.Contains(Style.Id))
+                {
+                    MessageBox.Show("A style cannot be its own parent or ancestor.", "Cider Styles", MessageBoxButton.OK, MessageBoxImage.Exclamation);
+                    return;
+                }
                 if (ansc.Any(pa => Style.ParentIds.Any(s => s == pa)))
                 {
                     MessageBox.Show("This style contains redundent parent styles", "Cider Styles",
@@ -253,7 +258,7 @@ namespace ZalroDex.Operation.ViewModels.CiderViewModels
             var ret = new List<string>();
 
             var curStyle = Styles.FirstOrDefault(s => s.Id == styleId);
-            if (curStyle != null && curStyle.ParentIds != null)
+            if (curStyle != null && curStyle.Id != Style.Id && curStyle.ParentIds != null)
             {
 
                 foreach (var pid in curStyle.ParentIds)

@@ -180,6 +180,11 @@ namespace ZalroDex.Operation.ViewModels.CoffeeViewModels
             foreach (var parentStyle in Style.ParentIds)
             {
                 var ancestorStyles = GetStyleAncestorList(parentStyle);
+                if (parentStyle == Style.Id || ancestorStyles.Contains(Style.Id))
+                {
+                    MessageBox.Show("A style cannot be its own parent or ancestor.", "Coffee Styles", MessageBoxButton.OK, MessageBoxImage.Warning);
+                    return;
+                }
                 if (ancestorStyles.Any(pa=>Style.ParentIds.Any(s=>s==pa)))
                 {
                     MessageBox.Show("This style contains redundent parent styles", "Coffee Styles", MessageBoxButton.OK, MessageBoxImage.Warning);   
@@ -233,7 +238,7 @@ namespace ZalroDex.Operation.ViewModels.CoffeeViewModels
             var ancestorStyles = new List<string>();
             // Get style from all Styles
             var CoffeeStyle = Styles.FirstOrDefault(s => s.Id == styleId);
-            if (CoffeeStyle?.ParentIds != null)
+            if (CoffeeStyle?.ParentIds != null && CoffeeStyle.Id != Style.Id)
             {
                 foreach (var parentStyle in CoffeeStyle.ParentIds)
                 {

@@ -185,6 +185,11 @@ namespace ZalroDex.Operation.ViewModels.SakeViewModels
                 foreach (var id in Style.ParentIds)
                 {
                     var ancestors = GetStyleAncestorList(id);
+                    if (id == Style.Id || ancestors.Contains(Style.Id))
+                    {
+                        MessageBox.Show("A style cannot be its own parent or ancestor.", "Sake Styles", MessageBoxButton.OK, MessageBoxImage.Exclamation);
+                        return;
+                    }
                     // A parent is redundant when it is also an ancestor of another listed parent.
                     // With parents A and B, where A is B's parent, B's ancestor list contains A
                     // and the save is refused.
@@ -262,7 +267,7 @@ namespace ZalroDex.Operation.ViewModels.SakeViewModels
             var ancestors = new List<string>();
 
             var style = Styles.FirstOrDefault(s => s.Id == styleId);
-            if (style?.ParentIds != null)
+            if (style?.ParentIds != null && style.Id != Style.Id)
             {
                 foreach (var parentId in style.ParentIds)
                 {

@@ -177,6 +177,11 @@ namespace ZalroDex.Operation.ViewModels.SoftDrinkViewModels
             foreach (var pt in Style.ParentIds)
             {
                 var ancestors = GetStyleAncestorList(pt);
+                if (pt == Style.Id || ancestors.Contains(Style.Id))
+                {
+                    MessageBox.Show("A style cannot be its own parent or ancestor.", "Soft Drink Styles", MessageBoxButton.OK, MessageBoxImage.Warning);
+                    return;
+                }
                 if (ancestors.Any(pa => Style.ParentIds.Any(s => s == pa)))
                 {
                     MessageBox.Show("This style contains redundent parent styles", "Soft Drink Styles", MessageBoxButton.OK, MessageBoxImage.Warning);
@@ -246,7 +251,7 @@ namespace ZalroDex.Operation.ViewModels.SoftDrinkViewModels
         {
             var output = new List<string>();
             var style = Styles.FirstOrDefault(s => s.Id == styleId);
-            if (style != null && style.ParentIds != null)
+            if (style != null && style.Id != Style.Id && style.ParentIds != null)
             {
                 foreach (var p in style.ParentIds)
                 {
