@@ -180,10 +180,10 @@ namespace ZalroDex.Operation.ViewModels.CBDBeverageViewModels
                       };
             if(win.ShowDialog() == true)
             {
-                // Only rows with both a culture and a value are kept. ToDictionary throws if two
-                // kept rows share a culture. Cancelling leaves the existing translations
+                // Only rows with both a culture and a value are kept, the last of two rows that
+                // share a culture. Cancelling leaves the existing translations
                 // untouched.
-                CBDBeverageMaker.CultureSpecificCBDBeverageMakerNames = win.CultureSpecificNames.Where(cs => !string.IsNullOrEmpty(cs.Culture) && !string.IsNullOrEmpty(cs.Value)).ToDictionary(cs => cs.Culture, cs => cs.Value);
+                CBDBeverageMaker.CultureSpecificCBDBeverageMakerNames = win.CultureSpecificNames.Where(cs => !string.IsNullOrEmpty(cs.Culture) && !string.IsNullOrEmpty(cs.Value)).GroupBy(cs => cs.Culture).ToDictionary(g => g.Key, g => g.Last().Value);
             }
         }
 
@@ -207,7 +207,7 @@ namespace ZalroDex.Operation.ViewModels.CBDBeverageViewModels
                       };
             if(win.ShowDialog() == true)
             {
-                CBDBeverageMaker.CultureSpecificLocationNames = win.CultureSpecificNames.Where(cs => !string.IsNullOrEmpty(cs.Culture) && !string.IsNullOrEmpty(cs.Value)).ToDictionary(cs => cs.Culture, cs => cs.Value);
+                CBDBeverageMaker.CultureSpecificLocationNames = win.CultureSpecificNames.Where(cs => !string.IsNullOrEmpty(cs.Culture) && !string.IsNullOrEmpty(cs.Value)).GroupBy(cs => cs.Culture).ToDictionary(g => g.Key, g => g.Last().Value);
             }
         }
 

@@ -156,11 +156,11 @@ namespace ZalroDex.Operation.ViewModels.CBDBeverageViewModels
             if (cultureSpecificNameWindow.ShowDialog() == true)
             {
                 // Only applied when the dialog is confirmed. Rows with an empty culture or value
-                // are discarded. ToDictionary throws if two rows share a culture.
+                // are discarded. Of two rows that share a culture, the last is kept.
                 Style.CultureSpecificStyleNames =
                     cultureSpecificNameWindow.CultureSpecificNames
                         .Where(cs => !String.IsNullOrEmpty(cs.Culture) && !String.IsNullOrEmpty(cs.Value))
-                        .ToDictionary(cs => cs.Culture, cs => cs.Value);
+                        .GroupBy(cs => cs.Culture).ToDictionary(g => g.Key, g => g.Last().Value);
             }
         }
         public void SaveStyle()

@@ -158,7 +158,7 @@ namespace ZalroDex.Operation.ViewModels.CiderViewModels
             {
                 Style.CultureSpecificStyleNames = cultureSpecificName.CultureSpecificNames
                         .Where(cs => !String.IsNullOrEmpty(cs.Culture) && !String.IsNullOrEmpty(cs.Value))
-                        .ToDictionary(cs=>cs.Culture, cs=>cs.Value);
+                        .GroupBy(cs=>cs.Culture).ToDictionary(g=>g.Key, g=>g.Last().Value);
             }
         }
 

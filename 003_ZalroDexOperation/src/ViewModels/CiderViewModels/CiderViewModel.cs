@@ -438,12 +438,12 @@ namespace ZalroDex.Operation.ViewModels.CiderViewModels
 
             if (nameWindow.ShowDialog() == true)
             {
-                // Rows with an empty culture or value are dropped. Two rows with the same culture
-                // make ToDictionary throw.
+                // Rows with an empty culture or value are dropped. Of two rows with the same
+                // culture, the last one is kept.
                 Cider.CultureSpecificCiderNames =
                     nameWindow.CultureSpecificNames
                         .Where(cs => !string.IsNullOrEmpty(cs.Culture) && !string.IsNullOrEmpty(cs.Value))
-                        .ToDictionary(cs => cs.Culture, cs => cs.Value);
+                        .GroupBy(cs => cs.Culture).ToDictionary(g => g.Key, g => g.Last().Value);
             }
         }
 

@@ -118,8 +118,8 @@ namespace ZalroDex.Operation.ViewModels.CiderViewModels
         /// <summary>
         /// Shows the per-culture names in a dialog. The store's default override culture gets a
         /// blank row when it has no entry yet. On OK, rows with an empty culture or value are
-        /// dropped, so an untouched blank row is not saved. Two rows with the same culture make
-        /// ToDictionary throw. Cancel leaves the names unchanged.
+        /// dropped, so an untouched blank row is not saved. Of two rows with the same culture,
+        /// the last one is kept. Cancel leaves the names unchanged.
         /// </summary>
         private void EditCultureSpecificName()
         {
@@ -151,7 +151,7 @@ namespace ZalroDex.Operation.ViewModels.CiderViewModels
             {
                 Cidery.CultureSpecificCideryNames = cultureSpecificCideryName.CultureSpecificNames
                         .Where(cs => !String.IsNullOrEmpty(cs.Culture) && !String.IsNullOrEmpty(cs.Value))
-                        .ToDictionary(cs=>cs.Culture, cs=>cs.Value);
+                        .GroupBy(cs=>cs.Culture).ToDictionary(g=>g.Key, g=>g.Last().Value);
             }
         }
 
@@ -188,7 +188,7 @@ namespace ZalroDex.Operation.ViewModels.CiderViewModels
             {
                 Cidery.CultureSpecificLocationNames = cultureSpecificCideryLocation.CultureSpecificNames
                         .Where(cs => !String.IsNullOrEmpty(cs.Culture) && !String.IsNullOrEmpty(cs.Value))
-                        .ToDictionary(cs=>cs.Culture, cs=>cs.Value);
+                        .GroupBy(cs=>cs.Culture).ToDictionary(g=>g.Key, g=>g.Last().Value);
             }
         }
 

@@ -130,7 +130,7 @@ namespace ZalroDex.Operation.ViewModels.CoffeeViewModels
             {
                 CoffeeProducer.CultureSpecificCoffeeProducerNames = cultureSpecificNameWindow.CultureSpecificNames
                     .Where(cs => !string.IsNullOrEmpty(cs.Culture) && !string.IsNullOrEmpty(cs.Value))
-                    .ToDictionary(cs => cs.Culture, cs => cs.Value);
+                    .GroupBy(cs => cs.Culture).ToDictionary(g => g.Key, g => g.Last().Value);
             }
         }
 

@@ -146,11 +146,11 @@ namespace ZalroDex.Operation.ViewModels.CoffeeViewModels
             // keeps the existing dictionary.
             if (cultureSpecificNameWindow.ShowDialog() == true)
             {
-                // Rows with an empty culture or an empty value are discarded. Each remaining
-                // culture must be unique, because a repeated culture makes ToDictionary throw.
+                // Rows with an empty culture or an empty value are discarded. Of a repeated
+                // culture, the last row is kept.
                 Style.CultureSpecificStyleNames = cultureSpecificNameWindow.CultureSpecificNames
                     .Where(cs => !string.IsNullOrEmpty(cs.Culture) && !string.IsNullOrEmpty(cs.Value))
-                    .ToDictionary(cs => cs.Culture, cs => cs.Value);
+                    .GroupBy(cs => cs.Culture).ToDictionary(g => g.Key, g => g.Last().Value);
             }
         }
         

@@ -666,14 +666,14 @@ namespace ZalroDex.Operation.ViewModels.CoffeeViewModels
       // If the dialog is cancelled, the existing names are kept unchanged.
       if( dialogResult.HasValue && dialogResult.Value )
       {
-        // Rows with an empty culture or an empty value are dropped. Two rows with the same culture
-        // make ToDictionary throw.
+        // Rows with an empty culture or an empty value are dropped. Of two rows with the same
+        // culture, the last one is kept.
         Coffee.CultureSpecificCoffeeNames =
           cntw.CultureSpecificNames.Where(
             cs =>
             !String.IsNullOrEmpty( cs.Culture ) &&
             !String.IsNullOrEmpty( cs.Value ) )
-              .ToDictionary( cs => cs.Culture, cs => cs.Value );
+              .GroupBy( cs => cs.Culture ).ToDictionary( g => g.Key, g => g.Last().Value );
       }
     }
 

@@ -171,7 +171,7 @@ namespace ZalroDex.Operation.ViewModels.KombuchaViewModels
 
 			if (cultureSpecificNameWindow.ShowDialog() == true)
 			{
-				KombuchaMaker.CultureSpecificLocationNames = cultureSpecificNameWindow.CultureSpecificNames.Where(cs => !string.IsNullOrEmpty(cs.Culture) && !string.IsNullOrEmpty(cs.Value)).ToDictionary(cs => cs.Culture, cs => cs.Value);
+				KombuchaMaker.CultureSpecificLocationNames = cultureSpecificNameWindow.CultureSpecificNames.Where(cs => !string.IsNullOrEmpty(cs.Culture) && !string.IsNullOrEmpty(cs.Value)).GroupBy(cs => cs.Culture).ToDictionary(g => g.Key, g => g.Last().Value);
 			}
 		}
 

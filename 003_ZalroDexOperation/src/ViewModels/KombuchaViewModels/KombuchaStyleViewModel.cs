@@ -141,7 +141,7 @@ namespace ZalroDex.Operation.ViewModels.KombuchaViewModels
 
             var result = editNameWindow.ShowDialog();
             if (result is true)
-                Style.CultureSpecificStyleNames = editNameWindow.CultureSpecificNames.Where(cs => !string.IsNullOrEmpty(cs.Culture) && !string.IsNullOrEmpty(cs.Value)).ToDictionary(cs => cs.Culture, cs => cs.Value);
+                Style.CultureSpecificStyleNames = editNameWindow.CultureSpecificNames.Where(cs => !string.IsNullOrEmpty(cs.Culture) && !string.IsNullOrEmpty(cs.Value)).GroupBy(cs => cs.Culture).ToDictionary(g => g.Key, g => g.Last().Value);
         }
 
         public void SaveStyle()

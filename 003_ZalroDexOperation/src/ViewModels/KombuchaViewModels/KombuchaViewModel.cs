@@ -392,11 +392,11 @@ namespace ZalroDex.Operation.ViewModels.KombuchaViewModels
                 { DefaultName = Kombucha.KombuchaName.Trim(), CultureSpecificNames = cultureSpecificValues };
             if (editCultureNameWindow.ShowDialog() == true)
             {
-                // Rows with an empty culture or value are dropped. ToDictionary throws if two rows
-                // share the same culture.
+                // Rows with an empty culture or value are dropped. Of two rows with the same
+                // culture, the last one is kept.
                 Kombucha.CultureSpecificKombuchaNames = editCultureNameWindow.CultureSpecificNames
                     .Where(cs => !string.IsNullOrEmpty(cs.Culture) && !string.IsNullOrEmpty(cs.Value))
-                    .ToDictionary(cs => cs.Culture, cs => cs.Value);
+                    .GroupBy(cs => cs.Culture).ToDictionary(g => g.Key, g => g.Last().Value);
             }
         }
 

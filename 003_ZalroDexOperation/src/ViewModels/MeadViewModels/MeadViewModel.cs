@@ -411,11 +411,11 @@ namespace ZalroDex.Operation.ViewModels.MeadViewModels
             if (dialog.ShowDialog() == true)
             {
                 // Rows with an empty culture or empty value are dropped, so an unfilled
-                // placeholder row is never saved. Two rows with the same culture make ToDictionary
-                // throw.
+                // placeholder row is never saved. Of two rows with the same culture, the last one
+                // is kept.
                 Mead.CultureSpecificMeadNames = dialog.CultureSpecificNames
                     .Where(cs => !string.IsNullOrEmpty(cs.Culture) && !string.IsNullOrEmpty(cs.Value))
-                    .ToDictionary(cs => cs.Culture, cs => cs.Value);
+                    .GroupBy(cs => cs.Culture).ToDictionary(g => g.Key, g => g.Last().Value);
             }
 		}
 

@@ -191,7 +191,7 @@ namespace ZalroDex.Operation.ViewModels.MeadViewModels
             {
                 this.Meadery.CultureSpecificLocationNames = window.CultureSpecificNames
                     .Where(cs => !string.IsNullOrEmpty(cs.Culture) && !string.IsNullOrEmpty(cs.Value))
-                    .ToDictionary(cs => cs.Culture, cs => cs.Value);
+                    .GroupBy(cs => cs.Culture).ToDictionary(g => g.Key, g => g.Last().Value);
             }
         }
         public void SaveMeadery()

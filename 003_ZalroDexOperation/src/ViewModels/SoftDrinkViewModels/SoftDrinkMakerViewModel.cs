@@ -130,12 +130,12 @@ namespace ZalroDex.Operation.ViewModels.SoftDrinkViewModels
 				CultureSpecificNames = cultureSpecificValues
 			};
 			var result = editCultureSpecificNames.ShowDialog();
-			// Rows with an empty culture or value are dropped, and two rows with the same culture
-			// make ToDictionary throw.
+			// Rows with an empty culture or value are dropped, and of two rows with the same
+			// culture the last one is kept.
 			if (result == true)
 				SoftDrinkMaker.CultureSpecificSoftDrinkMakerNames = editCultureSpecificNames.CultureSpecificNames
 					.Where(cs => !string.IsNullOrEmpty(cs.Culture) && !string.IsNullOrEmpty(cs.Value))
-					.ToDictionary(cs => cs.Culture, cs => cs.Value);
+					.GroupBy(cs => cs.Culture).ToDictionary(g => g.Key, g => g.Last().Value);
 		}
 
 		private void EditCultureSpecificLocation()
@@ -158,7 +158,7 @@ namespace ZalroDex.Operation.ViewModels.SoftDrinkViewModels
 			if (result == true)
 				SoftDrinkMaker.CultureSpecificLocationNames = editCultureSpecificLocations.CultureSpecificNames
 					.Where(cs => !string.IsNullOrEmpty(cs.Culture) && !string.IsNullOrEmpty(cs.Value))
-					.ToDictionary(cs => cs.Culture, cs => cs.Value);
+					.GroupBy(cs => cs.Culture).ToDictionary(g => g.Key, g => g.Last().Value);
 		}
 
 		public void SaveSoftDrinkMaker()

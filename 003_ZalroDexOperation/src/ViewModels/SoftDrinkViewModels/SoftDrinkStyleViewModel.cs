@@ -146,12 +146,12 @@ namespace ZalroDex.Operation.ViewModels.SoftDrinkViewModels
                 DefaultName = Style.StyleName,
                 CultureSpecificNames = cultureSpecificNames
             };
-            // Rows with an empty culture or value are dropped. Two rows with the same culture make
-            // ToDictionary throw.
+            // Rows with an empty culture or value are dropped. Of two rows with the same culture,
+            // the last one is kept.
             if (editCultureSpecificNameWindow.ShowDialog() == true)
                 Style.CultureSpecificStyleNames = editCultureSpecificNameWindow.CultureSpecificNames
                     .Where(cs => !string.IsNullOrEmpty(cs.Culture) && !string.IsNullOrEmpty(cs.Value))
-                    .ToDictionary(cs => cs.Culture, cs => cs.Value);
+                    .GroupBy(cs => cs.Culture).ToDictionary(g => g.Key, g => g.Last().Value);
         }
 
         public void SaveStyle()

@@ -419,9 +419,9 @@ namespace ZalroDex.Operation.ViewModels.SoftDrinkViewModels
             var result = culturalSpecificNamesWindow.ShowDialog();
             if (result == true)
             {
-                // Rows with an empty culture or value are dropped. ToDictionary throws if two rows
-                // share the same culture.
-                SoftDrink.CultureSpecificSoftDrinkNames = culturalSpecificNamesWindow.CultureSpecificNames.Where(cs => !string.IsNullOrEmpty(cs.Culture) && !string.IsNullOrEmpty(cs.Value)).ToDictionary(cs => cs.Culture, cs => cs.Value);
+                // Rows with an empty culture or value are dropped. Of two rows with the same
+                // culture, the last one is kept.
+                SoftDrink.CultureSpecificSoftDrinkNames = culturalSpecificNamesWindow.CultureSpecificNames.Where(cs => !string.IsNullOrEmpty(cs.Culture) && !string.IsNullOrEmpty(cs.Value)).GroupBy(cs => cs.Culture).ToDictionary(g => g.Key, g => g.Last().Value);
             }
         }
 

@@ -416,10 +416,10 @@ namespace ZalroDex.Operation.ViewModels.WineViewModels
             if (result == true)
             {
                 // Only rows with both a culture and a value are kept, so clearing a value removes
-                // that translation. A repeated culture makes ToDictionary throw.
+                // that translation. Of a repeated culture, the last row is kept.
                 Wine.CultureSpecificWineNames = dlg.CultureSpecificNames
                     .Where(cs => !String.IsNullOrEmpty(cs.Culture) && !String.IsNullOrEmpty(cs.Value))
-                    .ToDictionary(cs => cs.Culture, cs => cs.Value);
+                    .GroupBy(cs => cs.Culture).ToDictionary(g => g.Key, g => g.Last().Value);
 
             }
         }

@@ -180,7 +180,7 @@ namespace ZalroDex.Operation.ViewModels.WineViewModels
             if (nameWindow.ShowDialog() == true)
             {
                 Winery.CultureSpecificCountryNames = nameWindow.CultureSpecificNames.Where(cs => !string.IsNullOrEmpty(cs.Culture) && !string.IsNullOrEmpty(cs.Value))
-                                            .ToDictionary(cs => cs.Culture, cs => cs.Value);
+                                            .GroupBy(cs => cs.Culture).ToDictionary(g => g.Key, g => g.Last().Value);
             }
         }
 
@@ -201,7 +201,7 @@ namespace ZalroDex.Operation.ViewModels.WineViewModels
             if (nameWindow.ShowDialog() == true)
             {
                 Winery.CultureSpecificRegionNames = nameWindow.CultureSpecificNames.Where(cs => !string.IsNullOrEmpty(cs.Culture) && !string.IsNullOrEmpty(cs.Value))
-                                            .ToDictionary(cs => cs.Culture, cs => cs.Value);
+                                            .GroupBy(cs => cs.Culture).ToDictionary(g => g.Key, g => g.Last().Value);
             }
         }
 
@@ -222,7 +222,7 @@ namespace ZalroDex.Operation.ViewModels.WineViewModels
             if (nameWindow.ShowDialog() == true)
             {
                 Winery.CultureSpecificSubregionNames = nameWindow.CultureSpecificNames.Where(cs => !string.IsNullOrEmpty(cs.Culture) && !string.IsNullOrEmpty(cs.Value))
-                                            .ToDictionary(cs => cs.Culture, cs => cs.Value);
+                                            .GroupBy(cs => cs.Culture).ToDictionary(g => g.Key, g => g.Last().Value);
             }
         }
 
@@ -243,7 +243,7 @@ namespace ZalroDex.Operation.ViewModels.WineViewModels
             if (nameWindow.ShowDialog() == true)
             {
                 Winery.CultureSpecificAppelationNames = nameWindow.CultureSpecificNames.Where(cs => !string.IsNullOrEmpty(cs.Culture) && !string.IsNullOrEmpty(cs.Value))
-                                            .ToDictionary(cs => cs.Culture, cs => cs.Value);
+                                            .GroupBy(cs => cs.Culture).ToDictionary(g => g.Key, g => g.Last().Value);
             }
         }
 
