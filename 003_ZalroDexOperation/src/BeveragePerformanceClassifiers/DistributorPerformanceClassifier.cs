@@ -89,7 +89,7 @@ namespace ZalroDex.Operation.BeveragePerformanceClassifiers
 		private bool KegIsInStyle(Keg keg, BeverageStyle beerStyle)
 		{
 			bool result = false;
-			if (keg.Beverage.BeverageStyle.Id == beerStyle.Id)       // Does the product have the beer style to evaluate?
+			if (keg.Beverage.BeverageStyle != null && keg.Beverage.BeverageStyle.Id == beerStyle.Id)       // Does the product have the beer style to evaluate?
 				result = true;
 			else
 			{   // Check the style's ancestors

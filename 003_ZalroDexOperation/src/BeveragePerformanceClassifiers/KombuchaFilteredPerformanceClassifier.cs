@@ -80,7 +80,7 @@ namespace ZalroDex.Operation.BeveragePerformanceClassifiers
             bool kegInStyle = false;
             KombuchaStyle styleToCheck = (KombuchaStyle)((Kombucha)keg.Beverage).KombuchaStyle;
 
-            if (styleToCheck.Id == kombuchaStyle.Id)
+            if (styleToCheck != null && styleToCheck.Id == kombuchaStyle.Id)
                 kegInStyle = true;
             else
             {

@@ -90,7 +90,7 @@ namespace ZalroDex.Operation.BeveragePerformanceClassifiers
         {
             var bFound = false;
             SakeStyle styleToCheck = (SakeStyle)((Sake)keg.Beverage).SakeStyle;
-            if (((BeverageStyle)styleToCheck).Id == ((BeverageStyle)sakeStyle).Id)
+            if (styleToCheck != null && ((BeverageStyle)styleToCheck).Id == ((BeverageStyle)sakeStyle).Id)
                 bFound = true;
             else
             {
