@@ -207,6 +207,7 @@ namespace ZalroDex.Operation.ViewModels
             {
                 Log.Error("Error Saving Event Pricing Template", exception);
                 MessageBox.Show("Error Saving Event Pricing Template: " + exception.Message, "Error", MessageBoxButton.OK, MessageBoxImage.Error);
+                closeWindow = false;
             }
             finally
             {

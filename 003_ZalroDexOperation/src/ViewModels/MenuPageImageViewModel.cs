@@ -206,6 +206,7 @@ namespace ZalroDex.Operation.ViewModels
       {
         Log.Error("Error Saving MenuPageImage", ex);
         MessageBox.Show("Error Saving MenuPageImage: " + ex.Message, "Error", MessageBoxButton.OK, MessageBoxImage.Error);
+        closeWindow = false;
       }
       finally
       {
@@ -213,7 +214,7 @@ namespace ZalroDex.Operation.ViewModels
         if (closeWindow)
         {
           // Pulsed true then false so every save is seen as a change by the view and the flag is
-          // ready for the next one. This sits in finally, so it also fires after a failed save.
+          // ready for the next one. A failed save clears closeWindow, so the window stays open.
           CloseWindow = true;
           CloseWindow = false;
         }
