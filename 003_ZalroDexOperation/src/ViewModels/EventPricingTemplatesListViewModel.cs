@@ -169,7 +169,7 @@ namespace ZalroDex.Operation.ViewModels
         private void DeleteEventPricingTemplate()
         {
             // Declining the prompt leaves both the list and the server untouched.
-            if (MessageBox.Show("Are you sure you want to delete this event pricing template?", "Delete Event Pricing Template", MessageBoxButton.YesNo, MessageBoxImage.Question) == 
+            if (CurrentEventPricingTemplate != null && MessageBox.Show("Are you sure you want to delete this event pricing template?", "Delete Event Pricing Template", MessageBoxButton.YesNo, MessageBoxImage.Question) == 
                 MessageBoxResult.Yes)
             {
                 // A template with no Id was never saved, so it is removed only from the screen.

@@ -212,7 +212,7 @@ namespace ZalroDex.Operation.ViewModels
 
 		private void DeletePrintedMenu()
 		{
-			if (MessageBox.Show("Are you sure you want to delete this menu? ", "Delete PrintedMenu", MessageBoxButton.YesNo, MessageBoxImage.Exclamation) ==
+			if (CurrentPrintedMenu != null && MessageBox.Show("Are you sure you want to delete this menu? ", "Delete PrintedMenu", MessageBoxButton.YesNo, MessageBoxImage.Exclamation) ==
 			MessageBoxResult.Yes)
 			{
 				// A menu without an Id is removed only from the local list; no delete call is
@@ -232,7 +232,7 @@ namespace ZalroDex.Operation.ViewModels
 		/// </summary>
 		private void CopyPrintedMenu()
 		{
-			if (!string.IsNullOrEmpty(CurrentPrintedMenu.Id))
+			if (CurrentPrintedMenu != null && !string.IsNullOrEmpty(CurrentPrintedMenu.Id))
 			{
 				CurrentPrintedMenu.Id = null;
 				CurrentPrintedMenu.PrintedMenuName += " (Copy)";
