@@ -101,7 +101,7 @@ namespace ZalroDex.MenuElementViewModels
             if (_timeOff > 0 && !_currentLocalState.MenuSettings.TreatAdsAsPages)
             {
                 IObservable<long> adChangeTicker = Observable.Timer(TimeSpan.FromSeconds(0), TimeSpan.FromSeconds(_timeOff));
-                _adChangeSubscription = adChangeTicker.ObserveOn(SynchronizationContext.Current).Subscribe(i => UpdateAdImage());
+                _adChangeSubscription = adChangeTicker.ObserveOn(SynchronizationContext.Current).SubscribeWeakly(this, (viewModel, i) => viewModel.UpdateAdImage());
             }
             else
             {
@@ -169,7 +169,7 @@ namespace ZalroDex.MenuElementViewModels
                 if (!_currentLocalState.MenuSettings.TreatAdsAsPages || ShowAd)
                 {
                     IObservable<long> adChangeTicker = Observable.Interval(TimeSpan.FromSeconds(ShowAd ? defaultTimeOn : _timeOff));
-                    _adChangeSubscription = adChangeTicker.ObserveOn(SynchronizationContext.Current).Subscribe(i => UpdateAdImage());
+                    _adChangeSubscription = adChangeTicker.ObserveOn(SynchronizationContext.Current).SubscribeWeakly(this, (viewModel, i) => viewModel.UpdateAdImage());
                 }
 
                 // When ads act as pages, hiding the ad hands control back to the page rotation and

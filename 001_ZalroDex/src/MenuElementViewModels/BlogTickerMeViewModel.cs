@@ -6,6 +6,7 @@ using System.Threading;
 using System.Windows.Media;
 using ZalroDex.Controls;
 using ZalroDex.LocalState;
+using ZalroDex.Utility;
 using SimpleFeedReader;
 using WPF.MVVMFramework.Common;
 using WPF.MVVMFramework.Services.CommonServices;
@@ -101,7 +102,7 @@ namespace ZalroDex.MenuElementViewModels
                 // both timers keep firing.
                 _adChangeSubscription = period
                     .ObserveOn(SynchronizationContext.Current)
-                    .Subscribe(i => UpdateAdImage());
+                    .SubscribeWeakly(this, (viewModel, i) => viewModel.UpdateAdImage());
             }
             else
             {

@@ -9,6 +9,7 @@ using System.Windows.Controls;
 using ZalroDex.Common.Models;
 using ZalroDex.Controls;
 using ZalroDex.LocalState;
+using ZalroDex.Utility;
 using ZalroDex.Models;
 using log4net;
 using log4net.Config;
@@ -51,7 +52,7 @@ namespace ZalroDex.MenuElementViewModels
                 IObservable<long> eventQueryTicker = Observable.Timer(TimeSpan.FromSeconds(0), TimeSpan.FromSeconds(5));
                 // This subscription is never stored, so it stays alive for the whole life of the
                 // instance.
-                eventQueryTicker.ObserveOn(SynchronizationContext.Current).Subscribe(i => UpdateEvents());
+                eventQueryTicker.ObserveOn(SynchronizationContext.Current).SubscribeWeakly(this, (viewModel, i) => viewModel.UpdateEvents());
 
                 var frequency = _currentLocalState.MenuSettings.EventRotationFrequency;
                 // The rotation timer is only rebuilt when the frequency changes. Since Initialize
@@ -63,7 +64,7 @@ namespace ZalroDex.MenuElementViewModels
 
                     IObservable<long> itemRotateTicker = Observable.Timer(TimeSpan.FromSeconds(0), TimeSpan.FromSeconds(_itemRotateFrequency));
                     if (_itemRotatorSubscription != null) _itemRotatorSubscription.Dispose();
-                    _itemRotatorSubscription = itemRotateTicker.ObserveOn(SynchronizationContext.Current).Subscribe(i => RotateItem());
+                    _itemRotatorSubscription = itemRotateTicker.ObserveOn(SynchronizationContext.Current).SubscribeWeakly(this, (viewModel, i) => viewModel.RotateItem());
                 }
             }
             catch (Exception ex)

@@ -6,6 +6,7 @@ using System.IO;
 using System.Reactive.Linq;
 using System.Threading;
 using ZalroDex.LocalState;
+using ZalroDex.Utility;
 using WPF.MVVMFramework.Common;
 using WPF.MVVMFramework.ViewModelLocator;
 
@@ -40,7 +41,7 @@ namespace ZalroDex.MenuElementViewModels
             // Marshals ticks onto the captured context, normally the UI thread, so property
             // notifications reach bindings there; the subscription is never disposed and lives as
             // long as the timer.
-            timer.ObserveOn(SynchronizationContext.Current).Subscribe(i => UpdateLastCall());
+            timer.ObserveOn(SynchronizationContext.Current).SubscribeWeakly(this, (viewModel, i) => viewModel.UpdateLastCall());
         }
         #endregion
 

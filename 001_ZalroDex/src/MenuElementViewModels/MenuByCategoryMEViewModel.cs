@@ -14,6 +14,7 @@ using Microsoft.CSharp.RuntimeBinder;
 using System.IO;
 using ZalroDex.Common.Models;
 using ZalroDex.LocalState;
+using ZalroDex.Utility;
 using ZalroDex.Services.ServiceInterfaces;
 using WPF.MVVMFramework.Common;
 using WPF.MVVMFramework.Services.CommonServices;
@@ -105,7 +106,7 @@ namespace ZalroDex.MenuElementViewModels
                     _menuChangeSubscription?.Dispose();
                     _menuChangeSubscription = period
                         .ObserveOn(SynchronizationContext.Current)
-                        .Subscribe(ChangeMenuType);
+                        .SubscribeWeakly(this, (viewModel, i) => viewModel.ChangeMenuType(i));
                 }
             }
             else
@@ -126,7 +127,7 @@ namespace ZalroDex.MenuElementViewModels
                         _menuChangeSubscription?.Dispose();
                         _menuChangeSubscription = period
                             .ObserveOn(SynchronizationContext.Current)
-                            .Subscribe(ChangeMenuRangeCulture);
+                            .SubscribeWeakly(this, (viewModel, i) => viewModel.ChangeMenuRangeCulture(i));
                     }
                 }
 
@@ -138,7 +139,7 @@ namespace ZalroDex.MenuElementViewModels
                 TimeSpan.FromSeconds(5)); // sample every 5 seconds   
             period2
                 .ObserveOn(SynchronizationContext.Current)
-                .Subscribe(i => CheckBarOpenAndEventStatus());
+                .SubscribeWeakly(this, (viewModel, i) => viewModel.CheckBarOpenAndEventStatus());
         }
 
         

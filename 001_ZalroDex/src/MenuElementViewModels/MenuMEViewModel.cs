@@ -14,6 +14,7 @@ using ZalroDex.Common.Models;
 using ZalroDex.Common.Models.Awards;
 using ZalroDex.Common.Models.Certificates;
 using ZalroDex.LocalState;
+using ZalroDex.Utility;
 using ZalroDex.Services.ServiceInterfaces;
 using log4net;
 using log4net.Config;
@@ -111,7 +112,7 @@ namespace ZalroDex.MenuElementViewModels
                 {
                     Observable.Timer(TimeSpan.FromSeconds(0), TimeSpan.FromSeconds(_menuSettings.MenuTypeChangeFrequency))
                         .ObserveOn(SynchronizationContext.Current)
-                        .Subscribe(ChangeMenuType);
+                        .SubscribeWeakly(this, (viewModel, i) => viewModel.ChangeMenuType(i));
                 }
 
                 // These timers observe on the context that is current during construction, so
@@ -119,7 +120,7 @@ namespace ZalroDex.MenuElementViewModels
                 var maintTimer = Observable.Timer(TimeSpan.FromSeconds(0), TimeSpan.FromSeconds(5));
 
                 maintTimer.ObserveOn(SynchronizationContext.Current)
-                    .Subscribe(i => CheckBarOpenAndEventStatus());
+                    .SubscribeWeakly(this, (viewModel, i) => viewModel.CheckBarOpenAndEventStatus());
                 
                 if (rangeCultureChange)
                 {
@@ -131,7 +132,7 @@ namespace ZalroDex.MenuElementViewModels
                         _menuTypeChangeFrequency = newFrequency;
                         var rangeCultureTimer = Observable.Timer(TimeSpan.FromSeconds(0), TimeSpan.FromSeconds(_menuTypeChangeFrequency));
                         _menuChangeSubscription = rangeCultureTimer.ObserveOn(SynchronizationContext.Current)
-                            .Subscribe(ChangeMenuRangeCulture);
+                            .SubscribeWeakly(this, (viewModel, i) => viewModel.ChangeMenuRangeCulture(i));
                     }
                 }
 
@@ -140,7 +141,7 @@ namespace ZalroDex.MenuElementViewModels
                 var updateTimer = Observable.Timer(TimeSpan.FromSeconds(0), TimeSpan.FromSeconds(60));
 
                 updateTimer.ObserveOn(SynchronizationContext.Current)
-                    .Subscribe(i => UpdateTimeOnTap());
+                    .SubscribeWeakly(this, (viewModel, i) => viewModel.UpdateTimeOnTap());
             }
             catch (Exception ex)
             {
@@ -857,7 +858,7 @@ namespace ZalroDex.MenuElementViewModels
             _menuChangeSubscription?.Dispose();
             var rangeCultureTimer = Observable.Timer(TimeSpan.FromSeconds(0), TimeSpan.FromSeconds(_menuTypeChangeFrequency));
             _menuChangeSubscription = rangeCultureTimer.ObserveOn(SynchronizationContext.Current)
-                .Subscribe(ChangeMenuRangeCulture);
+                .SubscribeWeakly(this, (viewModel, i) => viewModel.ChangeMenuRangeCulture(i));
         }
 
         private void CheckBarOpenAndEventStatus()

@@ -4,6 +4,7 @@ using System.Reactive.Linq;
 using System.Threading;
 using ZalroDex.Controls;
 using ZalroDex.LocalState;
+using ZalroDex.Utility;
 using log4net;
 using log4net.Config;
 using System.IO;
@@ -71,7 +72,7 @@ namespace ZalroDex.MenuElementViewModels
             // This polls every 5 seconds, starting at once, and always asks for page 1. Polling
             // stops at the first match, so images loaded after startup still show. The parameters
             // (null on a page-image element) are split but not used.
-            _adChangeSubscription = adChangeTicker.ObserveOn(SynchronizationContext.Current).Subscribe(i => UpdateMenuPageImage(1));
+            _adChangeSubscription = adChangeTicker.ObserveOn(SynchronizationContext.Current).SubscribeWeakly(this, (viewModel, i) => viewModel.UpdateMenuPageImage(1));
         }
 
         /// <summary>

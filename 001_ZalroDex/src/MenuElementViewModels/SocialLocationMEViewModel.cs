@@ -8,6 +8,7 @@ using System.Threading;
 using System.Windows.Media.Animation;
 using ZalroDex.Common.Models;
 using ZalroDex.LocalState;
+using ZalroDex.Utility;
 using ZalroDex.Services.ServiceInterfaces;
 using log4net;
 using log4net.Config;
@@ -110,7 +111,7 @@ namespace ZalroDex.MenuElementViewModels
                 // Disposing any earlier subscription keeps repeated Initialize calls from stacking
                 // timers.
                 _socialLocationSubscription?.Dispose();
-                _socialLocationSubscription = timer.ObserveOn(SynchronizationContext.Current).Subscribe(i => UpdateSocialLocations());
+                _socialLocationSubscription = timer.ObserveOn(SynchronizationContext.Current).SubscribeWeakly(this, (viewModel, i) => viewModel.UpdateSocialLocations());
 
                 // Runs after the timer is started, so a null store location throws here and is
                 // logged without stopping the refresh.

@@ -124,7 +124,7 @@ namespace ZalroDex.MenuElementViewModels
 
                     IObservable<long> itemRotateTicker = Observable.Timer(TimeSpan.FromSeconds(0), TimeSpan.FromSeconds(_itemRotateFrequency));
                     if (_itemRotatorSubscription != null) _itemRotatorSubscription.Dispose();
-                    _itemRotatorSubscription = itemRotateTicker.ObserveOn(SynchronizationContext.Current).Subscribe(i => RotateItem());
+                    _itemRotatorSubscription = itemRotateTicker.ObserveOn(SynchronizationContext.Current).SubscribeWeakly(this, (viewModel, i) => viewModel.RotateItem());
                 }
             }
             catch (Exception ex)

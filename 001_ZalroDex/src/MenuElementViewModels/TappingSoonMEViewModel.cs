@@ -7,6 +7,7 @@ using System.Linq;
 using System.Reactive.Linq;
 using System.Threading;
 using ZalroDex.LocalState;
+using ZalroDex.Utility;
 using ZalroDex.Services.ServiceInterfaces;
 using log4net;
 using WPF.MVVMFramework.Common;
@@ -53,7 +54,7 @@ namespace ZalroDex.MenuElementViewModels
             // Marshals each tick onto the constructing thread's context so property changes reach
             // WPF bindings on the UI thread; if there is no current context, ObserveOn(null)
             // throws here.
-            timerObservable.ObserveOn(SynchronizationContext.Current).Subscribe(i => UpdateOnDeckMenuItems());
+            timerObservable.ObserveOn(SynchronizationContext.Current).SubscribeWeakly(this, (viewModel, i) => viewModel.UpdateOnDeckMenuItems());
         }
 
         public string Literal

@@ -71,7 +71,10 @@ namespace ZalroDex.Views
             // display changes. Interval ticks on a pool thread, so ObserveOn marshals them onto
             // the UI context captured here.
             var screenCheckTimer = Observable.Interval(TimeSpan.FromSeconds(60));
-            screenCheckTimer.ObserveOn(SynchronizationContext.Current).Subscribe(CheckScreens);
+            var screenCheck = screenCheckTimer.ObserveOn(SynchronizationContext.Current).Subscribe(CheckScreens);
+            // A window replaced on a menu reload is closed; its check ends then, so it and its menu
+            // elements can be collected.
+            this.Closed += (sender, args) => screenCheck.Dispose();
         }
 
         private void CheckScreens(long ticks)
