@@ -50,6 +50,26 @@ namespace ZalroDex.Tests.Models
         }
 
         [Theory]
+        [InlineData(typeof(CBDBeverage), typeof(CBDBeverageMaker))]
+        [InlineData(typeof(HardSeltzer), typeof(HardSeltzerMaker))]
+        [InlineData(typeof(Kombucha), typeof(KombuchaMaker))]
+        [InlineData(typeof(Mead), typeof(Meadery))]
+        [InlineData(typeof(OliveOil), typeof(OliveOilMaker))]
+        [InlineData(typeof(Sake), typeof(Kura))]
+        [InlineData(typeof(SoftDrink), typeof(SoftDrinkMaker))]
+        public void ProducerListNamesTheBeverageProducer(Type beverageType, Type producerType)
+        {
+            var beverage = (Beverage)Activator.CreateInstance(beverageType);
+            beverage.BeverageProducer = (BeverageProducer)Activator.CreateInstance(producerType);
+            beverage.BeverageProducer.ProducerName = "Hill";
+            // Some producers name themselves by their own property, e.g. Kura.KuraName.
+            producerType.GetProperty(producerType.Name + "Name")?.SetValue(beverage.BeverageProducer, "Hill");
+
+            Assert.Equal("Hill", InUiCulture("en-US", () => beverage.FullProducerList));
+            Assert.Equal("Hill", beverage.SpecifiedCultureFullProducerList("en-US"));
+        }
+
+        [Theory]
         [InlineData("en-US", "Hill Brewing")]
         [InlineData("fr-CA", "Brasserie Colline")]
         [InlineData("fr", "Hill Brewing")]

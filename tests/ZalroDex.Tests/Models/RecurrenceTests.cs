@@ -70,6 +70,25 @@ namespace ZalroDex.Tests.Models
         [InlineData("AdImage")]
         [InlineData("ReportSchedule")]
         [InlineData("MenuDesignSchedule")]
+        public void MonthlyDayPastTheMonthsEndFallsOnItsLastDay(string kind)
+        {
+            var shortMonth = Enumerable.Range(1, 12).Select(i => DateTime.Today.StartOfMonth().AddMonths(i))
+                .First(month => DateTime.DaysInMonth(month.Year, month.Month) < 31);
+            var next = Next(kind, s =>
+            {
+                s.RecurrencePattern = "Monthly";
+                s.MonthDay = 31;
+                if (!(s is MenuDesignSchedule)) s.UseDayofMonth = true;
+            });
+
+            Assert.Equal(shortMonth.AddMonths(1).AddDays(-1), next(shortMonth.AddDays(-1)).Date);
+        }
+
+        [Theory]
+        [InlineData("Event")]
+        [InlineData("AdImage")]
+        [InlineData("ReportSchedule")]
+        [InlineData("MenuDesignSchedule")]
         public void LastWeekdayOfMonthWalksBackFromMonthEnd(string kind)
         {
             var today = DateTime.Today;
@@ -161,6 +180,28 @@ namespace ZalroDex.Tests.Models
             // Start - 4 and start - 2 are past and dropped; today is the first kept date.
             var expected = Enumerable.Range(0, 14).Select(i => DateTime.Today.AddDays(2 * i).AddHours(18.5).ToUniversalTime());
             Assert.Equal(expected, dates);
+        }
+
+        [Theory]
+        [InlineData("Event")]
+        [InlineData("AdImage")]
+        [InlineData("MenuDesignSchedule")]
+        public void ScheduleEndingAfterThreeOccurrencesListsThree(string kind)
+        {
+            var startString = DateTime.Today.AddDays(1).ToString("d", CultureInfo.CurrentCulture);
+            dynamic schedule = kind == "Event" ? new Event { EventStartDateString = startString, EventStartTimeString = "18:30" }
+                : kind == "AdImage" ? new AdImage { AdImageStartDateString = startString, AdImageStartTimeString = "18:30" }
+                : (object)new MenuDesignSchedule { MenuDesignStartDateString = startString, MenuDesignStartTimeString = "18:30" };
+            schedule.RecurrencePattern = "Daily";
+            schedule.DailyFrequency = 1;
+            schedule.RecurrenceRange = "EndAfterNumberOccurences";
+            schedule.EndAfterOccurrences = 3;
+
+            List<DateTime> dates = kind == "Event" ? schedule.GetRecurringEventDates(NoStoreHours)
+                : kind == "AdImage" ? schedule.GetRecurringAdImageDates(NoStoreHours)
+                : schedule.GetRecurringMenuDesignDates(NoStoreHours);
+
+            Assert.Equal(Enumerable.Range(1, 3).Select(i => DateTime.Today.AddDays(i).AddHours(18.5).ToUniversalTime()), dates);
         }
     }
 }

@@ -87,11 +87,16 @@ namespace ZalroDex.Tests.OperationCatalog
             Open(new CBDBeverageStyle { StyleName = "Sparkling" }, "c", "a");
             _editor.SaveCommand.Execute(null);
 
+            // Root under its own grandchild would make a loop.
+            Open(new CBDBeverageStyle { Id = "a", StyleName = "Root" }, "c");
+            _editor.SaveCommand.Execute(null);
+
             Assert.Equal(new[]
             {
                 "A style must have at least one parent style.",
                 "This style already exists.",
-                "This style contains redundant parent styles"
+                "This style contains redundant parent styles",
+                "A style cannot be its own parent or ancestor."
             }, MessageBox.Shown);
             Assert.Empty(_dashboard.Posts);
 
@@ -113,13 +118,14 @@ namespace ZalroDex.Tests.OperationCatalog
                 shown = dialog;
                 dialog.CultureSpecificNames.Single(n => n.Culture == "fr-FR").Value = "Pétillant";
                 dialog.CultureSpecificNames.Add(new CultureSpecificValue { Culture = "it-IT", Value = "" });
+                dialog.CultureSpecificNames.Add(new CultureSpecificValue { Culture = "de-DE", Value = "Spritzig" });
                 return true;
             };
 
             _editor.EditCultureSpecificNameCommand.Execute(null);
 
             Assert.Equal("Sparkling", shown.DefaultName);
-            Assert.Equal(new Dictionary<string, string> { { "de-DE", "Prickelnd" }, { "fr-FR", "Pétillant" } }, style.CultureSpecificStyleNames);
+            Assert.Equal(new Dictionary<string, string> { { "de-DE", "Spritzig" }, { "fr-FR", "Pétillant" } }, style.CultureSpecificStyleNames);
 
             // Cancel leaves the names as they were.
             CultureSpecificNameWindow.User = dialog =>
