@@ -48,10 +48,10 @@ namespace ZalroDex.Common.Models.SoftDrinkModels
         /// space; prefix "Diet" with style "Cola" gives "Diet Cola".
         /// </summary>
         [BsonIgnore]
-        public override string FullStyleName => (StyleVariationPrefix + " ").TrimStart(new char[]{}) + $"{(SoftDrinkStyle != null ? SoftDrinkStyle.CultureAwareStyleName : "")} {StyleVariation}".Trim();
+        public override string FullStyleName => (StyleVariationPrefix + " ").TrimStart() + $"{(SoftDrinkStyle != null ? SoftDrinkStyle.CultureAwareStyleName : "")} {StyleVariation}".Trim();
 
         [BsonIgnore]
-        public override string ExpandedStyleName => (StyleVariationPrefix + " ").TrimStart(new char[]{}) + $"{(SoftDrinkStyle != null ? SoftDrinkStyle.CultureAwareStyleName : "")} {StyleVariation}".Trim();
+        public override string ExpandedStyleName => (StyleVariationPrefix + " ").TrimStart() + $"{(SoftDrinkStyle != null ? SoftDrinkStyle.CultureAwareStyleName : "")} {StyleVariation}".Trim();
         
         [BsonIgnore]
         public override int StyleColor => SoftDrinkStyle != null ? SoftDrinkStyle.Color : 0;

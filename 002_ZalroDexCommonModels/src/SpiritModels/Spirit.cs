@@ -201,10 +201,10 @@ namespace ZalroDex.Common.Models.SpiritModels
         /// trimmed to "", while "Aged" stays "Aged " so a space separates it from the style name.
         /// </summary>
         [BsonIgnore]
-        public override string FullStyleName => (this.StyleVariationPrefix + " ").TrimStart(new char[0]) + (this.SpiritStyle != null ? this.SpiritStyle.CultureAwareStyleName : "") + (" " + this.StyleVariation).TrimEnd();
+        public override string FullStyleName => (this.StyleVariationPrefix + " ").TrimStart() + (this.SpiritStyle != null ? this.SpiritStyle.CultureAwareStyleName : "") + (" " + this.StyleVariation).TrimEnd();
 
         [BsonIgnore]
-        public override string ExpandedStyleName => (this.StyleVariationPrefix + " ").TrimStart(new char[0]) + (this.SpiritStyle != null ? this.SpiritStyle.CultureAwareStyleName : "") + (" " + this.StyleVariation).TrimEnd();
+        public override string ExpandedStyleName => (this.StyleVariationPrefix + " ").TrimStart() + (this.SpiritStyle != null ? this.SpiritStyle.CultureAwareStyleName : "") + (" " + this.StyleVariation).TrimEnd();
 
         /// <summary>
         /// 0 when no style is set.
