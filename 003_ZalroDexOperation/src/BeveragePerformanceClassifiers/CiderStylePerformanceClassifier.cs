@@ -33,7 +33,7 @@ namespace ZalroDex.Operation.BeveragePerformanceClassifiers
             //Show at least the top level style, if it has ciders associated with it even if it is not a leaf style
             {
                 var styleProds = (from p in _products
-                                  where ((CiderStyle)((Cider)p.MenuItemProductDetail.Beverage).CiderStyle).Id == selectedCiderStyleId
+                                  where ((Cider)p.MenuItemProductDetail.Beverage).CiderStyle.Id == selectedCiderStyleId
                                   select p).ToList();
                 if (styleProds.Count > 0)
                 {
@@ -106,7 +106,7 @@ namespace ZalroDex.Operation.BeveragePerformanceClassifiers
             if ((_selectedStyle != null) && (selectionCriteria == _selectedStyle.BeverageStyleName))
             {
                 return _products.Where(p=>p.MenuItemProductDetail.Beverage!=null&&p.MenuItemProductDetail.BeverageType == "Cider" && 
-                      ((CiderStyle)((Cider)p.MenuItemProductDetail.Beverage).CiderStyle).Id == _selectedStyle.BeverageStyleId);
+                      ((Cider)p.MenuItemProductDetail.Beverage).CiderStyle.Id == _selectedStyle.BeverageStyleId);
             }
             CiderStyle detailCiderStyle = _ciderStyleList.FirstOrDefault(b => b.StyleName == selectionCriteria);
             return _products.Where(p => KegIsInStyle((Keg)p.MenuItemProductDetail, detailCiderStyle));
@@ -132,7 +132,7 @@ namespace ZalroDex.Operation.BeveragePerformanceClassifiers
         bool KegIsInStyle(Keg keg, CiderStyle ciderStyle)
          {
              bool beerInStyle = false;
-             CiderStyle styleToCheck = (CiderStyle)((Cider)keg.Beverage).CiderStyle;
+             CiderStyle styleToCheck = ((Cider)keg.Beverage).CiderStyle;
              if (styleToCheck.Id == ciderStyle.Id)
                  beerInStyle = true;
             else{ 
@@ -164,7 +164,7 @@ namespace ZalroDex.Operation.BeveragePerformanceClassifiers
             // A style with no parents ends the walk without being checked against the products.
             while ((ciderStyleToCheck != null)  && (ciderStyleToCheck.ParentIds.Count > 0))//CiderStyle is a root, stop checking
             {
-                bool styleIsInProducts = _products.Any(p => ((CiderStyle)((Cider)p.MenuItemProductDetail.Beverage).CiderStyle).Id == ciderStyleToCheck.Id);
+                bool styleIsInProducts = _products.Any(p => ((Cider)p.MenuItemProductDetail.Beverage).CiderStyle.Id == ciderStyleToCheck.Id);
                 if (styleIsInProducts)//The leaf style has been found
                 {
                     if (!isLeaf)

@@ -48,7 +48,7 @@ namespace ZalroDex.Operation.BeveragePerformanceClassifiers
                 // start by matching all items in the bar to the selected style
                 List<MenuItem> matchingItems =
                     _products.Where(
-                        p => ((CoffeeStyle)((Coffee)p.MenuItemProductDetail.Beverage).CoffeeStyle).Id == selectedCoffeeStyleId).ToList();
+                        p => ((Coffee)p.MenuItemProductDetail.Beverage).CoffeeStyle.Id == selectedCoffeeStyleId).ToList();
                 // Add report item if we have anything
                 if (matchingItems.Count > 0)
                 {
@@ -146,17 +146,17 @@ namespace ZalroDex.Operation.BeveragePerformanceClassifiers
         private bool KegIsInStyle(Keg keg, CoffeeStyle coffeeStyle)
         {
             var bFound = false;
-            CoffeeStyle styleToCheck = (CoffeeStyle)((Coffee)keg.Beverage).CoffeeStyle;
-            if (((BeverageStyle)styleToCheck).Id == ((BeverageStyle)coffeeStyle).Id)
+            CoffeeStyle styleToCheck = ((Coffee)keg.Beverage).CoffeeStyle;
+            if (styleToCheck.Id == coffeeStyle.Id)
                 bFound = true;
             else
             {
                 while (styleToCheck != null)
                 {
-                    styleToCheck = _coffeeStyleList.FirstOrDefault(bs => ((BeverageStyle)styleToCheck).ParentIds.Contains(((BeverageStyle)bs).Id));
+                    styleToCheck = _coffeeStyleList.FirstOrDefault(bs => styleToCheck.ParentIds.Contains(bs.Id));
                     if (styleToCheck != null)
                     {
-                        if (((BeverageStyle)coffeeStyle).Id == ((BeverageStyle)styleToCheck).Id)
+                        if (coffeeStyle.Id == styleToCheck.Id)
                         {
                             bFound = true;
                             break;
@@ -180,7 +180,7 @@ namespace ZalroDex.Operation.BeveragePerformanceClassifiers
             while (coffeeStyleToCheck != null && coffeeStyleToCheck.ParentIds.Count > 0) 
             {
                 // Reads _products, so the filter in ClassifyProducts must have run first.
-                var bInStyle = _products.Any(p => ((CoffeeStyle)((Coffee)p.MenuItemProductDetail.Beverage).CoffeeStyle).Id == coffeeStyleToCheck.Id);
+                var bInStyle = _products.Any(p => ((Coffee)p.MenuItemProductDetail.Beverage).CoffeeStyle.Id == coffeeStyleToCheck.Id);
                 if (bInStyle)
                 {
                     if (!bFound)

@@ -40,7 +40,7 @@ namespace ZalroDex.Operation.BeveragePerformanceClassifiers
             {
                 // Only products whose own style is the selected one. Descendant styles get their
                 // own rows below.
-                List<MenuItem> selectedStyleProducts = _products.Where(p => ((KombuchaStyle)((Kombucha)p.MenuItemProductDetail.Beverage).KombuchaStyle).Id == selectedKombuchaStyleId).ToList();
+                List<MenuItem> selectedStyleProducts = _products.Where(p => ((Kombucha)p.MenuItemProductDetail.Beverage).KombuchaStyle.Id == selectedKombuchaStyleId).ToList();
 
                 if (selectedStyleProducts.Count > 0)
                 {
@@ -103,7 +103,7 @@ namespace ZalroDex.Operation.BeveragePerformanceClassifiers
             {
                 // The selected-style row holds exact-style products only, so it is matched by name
                 // and filtered the same way.
-                return _products.Where(p => p.MenuItemProductDetail.Beverage != null && p.MenuItemProductDetail.BeverageType == "Kombucha" && ((KombuchaStyle)((Kombucha)p.MenuItemProductDetail.Beverage).KombuchaStyle).Id == _selectedStyle.BeverageStyleId);
+                return _products.Where(p => p.MenuItemProductDetail.Beverage != null && p.MenuItemProductDetail.BeverageType == "Kombucha" && ((Kombucha)p.MenuItemProductDetail.Beverage).KombuchaStyle.Id == _selectedStyle.BeverageStyleId);
             }
             else
             {
@@ -135,7 +135,7 @@ namespace ZalroDex.Operation.BeveragePerformanceClassifiers
         private bool KegIsInStyle(Keg keg, KombuchaStyle kombuchaStyle)
         {
             bool kegInStyle = false;
-            KombuchaStyle styleToCheck = (KombuchaStyle)((Kombucha)keg.Beverage).KombuchaStyle;
+            KombuchaStyle styleToCheck = ((Kombucha)keg.Beverage).KombuchaStyle;
 
             if (styleToCheck.Id == kombuchaStyle.Id)
                 kegInStyle = true;
@@ -167,7 +167,7 @@ namespace ZalroDex.Operation.BeveragePerformanceClassifiers
 
             while (kombuchaStyleToCheck != null && kombuchaStyleToCheck.ParentIds.Count > 0)
             {
-                bool styleHasItems = _products.Any(p => ((KombuchaStyle)((Kombucha)p.MenuItemProductDetail.Beverage).KombuchaStyle).Id == kombuchaStyleToCheck.Id);
+                bool styleHasItems = _products.Any(p => ((Kombucha)p.MenuItemProductDetail.Beverage).KombuchaStyle.Id == kombuchaStyleToCheck.Id);
                 if (styleHasItems)
                 {
                     if (!returnValue)

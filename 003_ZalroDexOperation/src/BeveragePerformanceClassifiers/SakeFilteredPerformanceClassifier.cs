@@ -89,17 +89,17 @@ namespace ZalroDex.Operation.BeveragePerformanceClassifiers
         private bool KegIsInStyle(Keg keg, SakeStyle sakeStyle)
         {
             var bFound = false;
-            SakeStyle styleToCheck = (SakeStyle)((Sake)keg.Beverage).SakeStyle;
-            if (styleToCheck != null && ((BeverageStyle)styleToCheck).Id == ((BeverageStyle)sakeStyle).Id)
+            SakeStyle styleToCheck = ((Sake)keg.Beverage).SakeStyle;
+            if (styleToCheck != null && styleToCheck.Id == sakeStyle.Id)
                 bFound = true;
             else
             {
                 while (styleToCheck != null)
                 {
-                    styleToCheck = _sakeStyleList.FirstOrDefault(bs => ((BeverageStyle)styleToCheck).ParentIds.Contains(((BeverageStyle)bs).Id));
+                    styleToCheck = _sakeStyleList.FirstOrDefault(bs => styleToCheck.ParentIds.Contains(bs.Id));
                     if (styleToCheck != null)
                     {
-                        if (((BeverageStyle)sakeStyle).Id == ((BeverageStyle)styleToCheck).Id)
+                        if (sakeStyle.Id == styleToCheck.Id)
                         {
                             bFound = true;
                             break;

@@ -130,7 +130,7 @@ namespace ZalroDex.Operation.BeveragePerformanceClassifiers
             var styleToCheck = ((Sake)keg.Beverage).SakeStyle;
 
             // i.e. 'Diablo' matches 'Diablo' ('Diablo' is the the style of the keg 'Diablo')
-            if (styleToCheck.Id == ((SakeStyle)sakeStyle).Id)
+            if (styleToCheck.Id == sakeStyle.Id)
             {
                 kegIsInStyle = true;
             }
@@ -142,7 +142,7 @@ namespace ZalroDex.Operation.BeveragePerformanceClassifiers
                     //gets the parent
                     var parentStyle = _sakeStyleList.FirstOrDefault(bs => styleToCheck.ParentIds.Contains(bs.Id)); 
 
-                    if (parentStyle is not null && sakeStyle.Id == ((SakeStyle)parentStyle).Id)
+                    if (parentStyle is not null && sakeStyle.Id == parentStyle.Id)
                     {
                         kegIsInStyle = true;
                         break;       
