@@ -100,9 +100,9 @@ namespace ZalroDex.Operation.Utilities
     {
       var tempA = _solidColorValue % Pow2X16;
       _r = (Math.Floor((double)(_solidColorValue / Pow2X16))) / 255;
-      var tempB = tempA % 256;
-      _g = (Math.Floor((double)tempA / 256)) / 255;
-      _b = ((tempB % 256) / 255.0);
+      var tempB = tempA % Pow2X8;
+      _g = (Math.Floor((double)tempA / Pow2X8)) / 255;
+      _b = ((tempB % Pow2X8) / 255.0);
     }
 
     /// <summary>
