@@ -17,13 +17,13 @@ namespace ZalroDex.Utility
         {
             // Reinterpreting as uint keeps the bit pattern, so negative ints still give a high
             // alpha byte instead of a negative quotient.
-            var input1 = (uint)input;
+            var unsignedInput = (uint)input;
             // Convert to Hexidecimal 65538 = 00 01 00 02
             // Take the remainder of 65538 / 16777216
             long remainder3;
             // Splits the 32-bit value into bytes from the top down: alpha, red, green, blue. For
             // example, 65538 (0x00010002) gives A=0, R=1, G=0, B=2.
-            var first = (byte)Math.DivRem(input1, (long)Math.Pow(2, 24), out remainder3);
+            var first = (byte)Math.DivRem(unsignedInput, (long)Math.Pow(2, 24), out remainder3);
             long remainder2;
             var second = (byte)Math.DivRem(remainder3, (long)Math.Pow(2, 16), out remainder2);
             long remainder1;

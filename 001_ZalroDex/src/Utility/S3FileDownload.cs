@@ -59,8 +59,8 @@ namespace ZalroDex.Utility
         public List<string> GetBucketFileList(string bucketName)
         {
             // A single call returns one page of at most 1,000 keys.
-            ListObjectsResponse objResponse1 = _client.ListObjects(bucketName);
-            List<S3Object> objectList = objResponse1.S3Objects;
+            ListObjectsResponse listObjectsResponse = _client.ListObjects(bucketName);
+            List<S3Object> objectList = listObjectsResponse.S3Objects;
 
             // The suffix match is case-sensitive, so keys ending in ".PNG" or ".jpeg" are
             // excluded.
