@@ -179,7 +179,7 @@ namespace ZalroDex.Tests.App001
 
         private static string SourceFolder([CallerFilePath] string path = "")
         {
-            return Path.GetFullPath(Path.Combine(Path.GetDirectoryName(path), "..", "..", "..", "001_ZalroDex", "src"));
+            return Path.GetFullPath(Path.Combine(Path.GetDirectoryName(path), "..", "..", "..", "ZalroDex", "src"));
         }
     }
 }
