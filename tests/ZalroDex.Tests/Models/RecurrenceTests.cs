@@ -27,6 +27,21 @@ namespace ZalroDex.Tests.Models
             }
         }
 
+        /// <summary>
+        /// The dates of a daily schedule of one of the three listing kinds, starting at 18:30 on
+        /// start, with the rest set by the caller.
+        /// </summary>
+        private static List<DateTime> DailyDates(string kind, DateTime start, Action<dynamic> set)
+        {
+            var startString = start.ToString("d", CultureInfo.CurrentCulture);
+            switch (kind)
+            {
+                case "Event": { var e = new Event { EventStartDateString = startString, EventStartTimeString = "18:30", RecurrencePattern = "Daily" }; set(e); return e.GetRecurringEventDates(NoStoreHours); }
+                case "AdImage": { var a = new AdImage { AdImageStartDateString = startString, AdImageStartTimeString = "18:30", RecurrencePattern = "Daily" }; set(a); return a.GetRecurringAdImageDates(NoStoreHours); }
+                default: { var m = new MenuDesignSchedule { MenuDesignStartDateString = startString, MenuDesignStartTimeString = "18:30", RecurrencePattern = "Daily" }; set(m); return m.GetRecurringMenuDesignDates(NoStoreHours); }
+            }
+        }
+
         private static DateTime SecondWeekday(int year, int month, DayOfWeek dayOfWeek)
         {
             var first = new DateTime(year, month, 1);
@@ -158,24 +173,11 @@ namespace ZalroDex.Tests.Models
         [InlineData("MenuDesignSchedule")]
         public void OpenEndedScheduleListsFourteenUpcomingDates(string kind)
         {
-            var start = DateTime.Today.AddDays(-4);
-            var startString = start.ToString("d", CultureInfo.CurrentCulture);
-            List<DateTime> dates;
-            switch (kind)
+            var dates = DailyDates(kind, DateTime.Today.AddDays(-4), s =>
             {
-                case "Event":
-                    dates = new Event { EventStartDateString = startString, EventStartTimeString = "18:30", RecurrencePattern = "Daily", DailyFrequency = 2, NoEndDate = true }
-                        .GetRecurringEventDates(NoStoreHours);
-                    break;
-                case "AdImage":
-                    dates = new AdImage { AdImageStartDateString = startString, AdImageStartTimeString = "18:30", RecurrencePattern = "Daily", DailyFrequency = 2, NoEndDate = true }
-                        .GetRecurringAdImageDates(NoStoreHours);
-                    break;
-                default:
-                    dates = new MenuDesignSchedule { MenuDesignStartDateString = startString, MenuDesignStartTimeString = "18:30", RecurrencePattern = "Daily", DailyFrequency = 2, NoEndDate = true }
-                        .GetRecurringMenuDesignDates(NoStoreHours);
-                    break;
-            }
+                s.DailyFrequency = 2;
+                s.NoEndDate = true;
+            });
 
             // Start - 4 and start - 2 are past and dropped; today is the first kept date.
             var expected = Enumerable.Range(0, 14).Select(i => DateTime.Today.AddDays(2 * i).AddHours(18.5).ToUniversalTime());
@@ -188,18 +190,12 @@ namespace ZalroDex.Tests.Models
         [InlineData("MenuDesignSchedule")]
         public void ScheduleEndingAfterThreeOccurrencesListsThree(string kind)
         {
-            var startString = DateTime.Today.AddDays(1).ToString("d", CultureInfo.CurrentCulture);
-            dynamic schedule = kind == "Event" ? new Event { EventStartDateString = startString, EventStartTimeString = "18:30" }
-                : kind == "AdImage" ? new AdImage { AdImageStartDateString = startString, AdImageStartTimeString = "18:30" }
-                : (object)new MenuDesignSchedule { MenuDesignStartDateString = startString, MenuDesignStartTimeString = "18:30" };
-            schedule.RecurrencePattern = "Daily";
-            schedule.DailyFrequency = 1;
-            schedule.RecurrenceRange = "EndAfterNumberOccurences";
-            schedule.EndAfterOccurrences = 3;
-
-            List<DateTime> dates = kind == "Event" ? schedule.GetRecurringEventDates(NoStoreHours)
-                : kind == "AdImage" ? schedule.GetRecurringAdImageDates(NoStoreHours)
-                : schedule.GetRecurringMenuDesignDates(NoStoreHours);
+            var dates = DailyDates(kind, DateTime.Today.AddDays(1), s =>
+            {
+                s.DailyFrequency = 1;
+                s.RecurrenceRange = "EndAfterNumberOccurences";
+                s.EndAfterOccurrences = 3;
+            });
 
             Assert.Equal(Enumerable.Range(1, 3).Select(i => DateTime.Today.AddDays(i).AddHours(18.5).ToUniversalTime()), dates);
         }
