@@ -177,6 +177,29 @@ namespace ZalroDex.Tests.App001
             }
         }
 
+        /// <summary>
+        /// A context that runs its posts one at a time, as the UI thread runs completed service
+        /// calls in the programs.
+        /// </summary>
+        internal class OneAtATimeContext : SynchronizationContext
+        {
+            private readonly object _gate = new object();
+
+            public override void Post(SendOrPostCallback d, object state)
+            {
+                ThreadPool.QueueUserWorkItem(_ =>
+                {
+                    lock (_gate)
+                    {
+                        // Calls made from a post report back here too, as on the UI thread.
+                        SetSynchronizationContext(this);
+                        d(state);
+                        SetSynchronizationContext(null);
+                    }
+                });
+            }
+        }
+
         private static string SourceFolder([CallerFilePath] string path = "")
         {
             return Path.GetFullPath(Path.Combine(Path.GetDirectoryName(path), "..", "..", "..", "ZalroDex", "src"));

@@ -9,6 +9,7 @@ using Xunit;
 using ZalroDex.Common.Models;
 using ZalroDex.Common.Models.BeerModels;
 using ZalroDex.Common.Models.Reporting;
+using ZalroDex.Tests.App001;
 using ZalroDex.Tests.Services;
 using rest::ZalroDex.Operation.ViewModels;
 using rest::ZalroDex.Operation.Views;
@@ -508,7 +509,10 @@ namespace ZalroDex.Tests.OperationRest
             List<Event> events = null;
             standIn.Service.CallDashboardGetMethodSync("Events/company1/location1", typeof(List<Event>), o => events = (List<Event>)o);
             var viewModel = new EventViewModel(dashboard, _mediator);
-            _mediator.NotifyColleagues("selectevent", events.Single());
+            // Each menu's dates arrive in their own completed call; the program runs those one at
+            // a time on its UI thread.
+            MenuElementTests.Build(() => { _mediator.NotifyColleagues("selectevent", events.Single()); return viewModel; },
+                new MenuElementTests.OneAtATimeContext());
 
             await LocalListener.Eventually(() => viewModel.EventInstances.Count == 3);
             Assert.Equal(new[] { 0, 1, 2 }.Select(d => tomorrow.AddDays(d).AddHours(19)), viewModel.EventInstances.Select(ei => ei.GoActiveDate.ToLocalTime()));
