@@ -98,26 +98,25 @@ namespace ZalroDex.Operation.ViewModels
                     // When DayEndsTime is earlier than DayStartsTime, the end moves to the next
                     // day so a trading day past midnight stays whole. With start 16:00 and end
                     // 02:00, Yesterday runs from yesterday 16:00 to today 02:00. The check
-                    // compares the full DateTime values, date part included, and every case
-                    // repeats it.
+                    // compares the times of day alone, and every case repeats it.
                     endDate = DateTime.Today.AddDays(-1)
-                        .AddSeconds(DayEndsTime.TimeOfDay.TotalSeconds).AddDays(DayEndsTime < DayStartsTime ? 1 : 0);
+                        .AddSeconds(DayEndsTime.TimeOfDay.TotalSeconds).AddDays(DayEndsTime.TimeOfDay < DayStartsTime.TimeOfDay ? 1 : 0);
                     break;
                 case ReportTimePeriods.TheWeek:
                     startDate = DateTime.Today.AddDays(-daysSinceMonday)
                         .AddSeconds(DayStartsTime.TimeOfDay.TotalSeconds);
                     endDate = DateTime.Today
-                        .AddSeconds(DayEndsTime.TimeOfDay.TotalSeconds).AddDays(DayEndsTime < DayStartsTime ? 1 : 0);
+                        .AddSeconds(DayEndsTime.TimeOfDay.TotalSeconds).AddDays(DayEndsTime.TimeOfDay < DayStartsTime.TimeOfDay ? 1 : 0);
                     break;
                 case ReportTimePeriods.TheMonth:
                     startDate = DateTime.Today.StartOfMonth().AddSeconds(DayStartsTime.TimeOfDay.TotalSeconds);
                     endDate = DateTime.Today
-                        .AddSeconds(DayEndsTime.TimeOfDay.TotalSeconds).AddDays(DayEndsTime < DayStartsTime ? 1 : 0);
+                        .AddSeconds(DayEndsTime.TimeOfDay.TotalSeconds).AddDays(DayEndsTime.TimeOfDay < DayStartsTime.TimeOfDay ? 1 : 0);
                     break;
                 case ReportTimePeriods.TheYear:
                     startDate = new DateTime(DateTime.Now.Year, 1, 1).AddSeconds(DayStartsTime.TimeOfDay.TotalSeconds);
                     endDate = DateTime.Today
-                        .AddSeconds(DayEndsTime.TimeOfDay.TotalSeconds).AddDays(DayEndsTime < DayStartsTime ? 1 : 0);
+                        .AddSeconds(DayEndsTime.TimeOfDay.TotalSeconds).AddDays(DayEndsTime.TimeOfDay < DayStartsTime.TimeOfDay ? 1 : 0);
                     break;
                 case ReportTimePeriods.LastWeek:
                     // Monday to Sunday of the previous week. On a Wednesday (daysSinceMonday = 2)
@@ -125,38 +124,38 @@ namespace ZalroDex.Operation.ViewModels
                     startDate = DateTime.Today.AddDays(-7 - daysSinceMonday)
                         .AddSeconds(DayStartsTime.TimeOfDay.TotalSeconds);
                     endDate = DateTime.Today.AddDays(-1 - daysSinceMonday)
-                        .AddSeconds(DayEndsTime.TimeOfDay.TotalSeconds).AddDays(DayEndsTime < DayStartsTime ? 1 : 0);
+                        .AddSeconds(DayEndsTime.TimeOfDay.TotalSeconds).AddDays(DayEndsTime.TimeOfDay < DayStartsTime.TimeOfDay ? 1 : 0);
                     break;
                 case ReportTimePeriods.LastMonth:
                     startDate = DateTime.Today.AddMonths(-1).StartOfMonth()
                         .AddSeconds(DayStartsTime.TimeOfDay.TotalSeconds);
                     endDate = DateTime.Today.AddMonths(-1).EndOfMonth()
-                        .AddSeconds(DayEndsTime.TimeOfDay.TotalSeconds).AddDays(DayEndsTime < DayStartsTime ? 1 : 0);
+                        .AddSeconds(DayEndsTime.TimeOfDay.TotalSeconds).AddDays(DayEndsTime.TimeOfDay < DayStartsTime.TimeOfDay ? 1 : 0);
                     break;
                 case ReportTimePeriods.LastYear:
                     startDate = new DateTime(DateTime.Now.Year - 1, 1, 1)
                         .AddSeconds(DayStartsTime.TimeOfDay.TotalSeconds);
                     endDate = new DateTime(DateTime.Now.Year - 1, 12, 31)
-                        .AddSeconds(DayEndsTime.TimeOfDay.TotalSeconds).AddDays(DayEndsTime < DayStartsTime ? 1 : 0);
+                        .AddSeconds(DayEndsTime.TimeOfDay.TotalSeconds).AddDays(DayEndsTime.TimeOfDay < DayStartsTime.TimeOfDay ? 1 : 0);
                     break;
                 case ReportTimePeriods.Forever:
                     // Forever starts at a fixed 1 January 2000, not at the first recorded data.
                     startDate = new DateTime(2000, 1, 1).AddSeconds(DayStartsTime.TimeOfDay.TotalSeconds);
                     endDate = DateTime.Today
-                        .AddSeconds(DayEndsTime.TimeOfDay.TotalSeconds).AddDays(DayEndsTime < DayStartsTime ? 1 : 0);
+                        .AddSeconds(DayEndsTime.TimeOfDay.TotalSeconds).AddDays(DayEndsTime.TimeOfDay < DayStartsTime.TimeOfDay ? 1 : 0);
                     break;
                 case ReportTimePeriods.Custom:
                     // Only the date part of StartDate and EndDate counts; their time of day is
                     // replaced by the day start and end times.
                     startDate = StartDate.Date.AddSeconds(DayStartsTime.TimeOfDay.TotalSeconds);
                     endDate = EndDate.Date
-                        .AddSeconds(DayEndsTime.TimeOfDay.TotalSeconds).AddDays(DayEndsTime < DayStartsTime ? 1 : 0);
+                        .AddSeconds(DayEndsTime.TimeOfDay.TotalSeconds).AddDays(DayEndsTime.TimeOfDay < DayStartsTime.TimeOfDay ? 1 : 0);
                     break;
                 // Any other period covers today only.
                 default:
                     startDate = DateTime.Today.AddSeconds(DayStartsTime.TimeOfDay.TotalSeconds);
                     endDate = DateTime.Today
-                        .AddSeconds(DayEndsTime.TimeOfDay.TotalSeconds).AddDays(DayEndsTime < DayStartsTime ? 1 : 0);
+                        .AddSeconds(DayEndsTime.TimeOfDay.TotalSeconds).AddDays(DayEndsTime.TimeOfDay < DayStartsTime.TimeOfDay ? 1 : 0);
                     break;
             }
 

@@ -280,53 +280,52 @@ namespace ZalroDex.Operation.ViewModels
                     // A business day whose end time is earlier than its start time runs past
                     // midnight, so the end moves to the following calendar day. With a start of
                     // 16:00 and an end of 02:00, yesterday's window runs from 16:00 yesterday to
-                    // 02:00 today. The comparison uses the whole DateTime values, not only
-                    // TimeOfDay.
-                    dateEnd = DateTime.Today.AddDays(-1).AddSeconds(DayEndsTime.TimeOfDay.TotalSeconds).AddDays(DayEndsTime < DayStartsTime ? 1 : 0);
+                    // 02:00 today. The comparison uses the times of day alone.
+                    dateEnd = DateTime.Today.AddDays(-1).AddSeconds(DayEndsTime.TimeOfDay.TotalSeconds).AddDays(DayEndsTime.TimeOfDay < DayStartsTime.TimeOfDay ? 1 : 0);
                     break;
                 case Common.Models.Reporting.ReportTimePeriods.TheWeek:
                     // This week runs from Monday up to today, so on a Monday it covers only today.
                     dateStart = DateTime.Today.AddDays(-daysSinceMonday).AddSeconds(DayStartsTime.TimeOfDay.TotalSeconds);
-                    dateEnd = DateTime.Today.AddSeconds(DayEndsTime.TimeOfDay.TotalSeconds).AddDays(DayEndsTime < DayStartsTime ? 1 : 0);
+                    dateEnd = DateTime.Today.AddSeconds(DayEndsTime.TimeOfDay.TotalSeconds).AddDays(DayEndsTime.TimeOfDay < DayStartsTime.TimeOfDay ? 1 : 0);
                     break;
                 case Common.Models.Reporting.ReportTimePeriods.TheMonth:
                     dateStart = DateTime.Today.StartOfMonth().AddSeconds(DayStartsTime.TimeOfDay.TotalSeconds);
-                    dateEnd = DateTime.Today.AddSeconds(DayEndsTime.TimeOfDay.TotalSeconds).AddDays(DayEndsTime < DayStartsTime ? 1 : 0);
+                    dateEnd = DateTime.Today.AddSeconds(DayEndsTime.TimeOfDay.TotalSeconds).AddDays(DayEndsTime.TimeOfDay < DayStartsTime.TimeOfDay ? 1 : 0);
                     break;
                 case Common.Models.Reporting.ReportTimePeriods.TheYear:
                     dateStart = new DateTime(DateTime.Now.Year, 1, 1).AddSeconds(DayStartsTime.TimeOfDay.TotalSeconds);
-                    dateEnd = DateTime.Today.AddSeconds(DayEndsTime.TimeOfDay.TotalSeconds).AddDays(DayEndsTime < DayStartsTime ? 1 : 0);
+                    dateEnd = DateTime.Today.AddSeconds(DayEndsTime.TimeOfDay.TotalSeconds).AddDays(DayEndsTime.TimeOfDay < DayStartsTime.TimeOfDay ? 1 : 0);
                     break;
                 case Common.Models.Reporting.ReportTimePeriods.LastWeek:
                     // Last week runs Monday to Sunday. On a Wednesday the start is 9 days back and
                     // the end is 3 days back.
                     dateStart = DateTime.Today.AddDays(-7 - daysSinceMonday).AddSeconds(DayStartsTime.TimeOfDay.TotalSeconds);
-                    dateEnd = DateTime.Today.AddDays(-1 - daysSinceMonday).AddSeconds(DayEndsTime.TimeOfDay.TotalSeconds).AddDays(DayEndsTime < DayStartsTime ? 1 : 0);
+                    dateEnd = DateTime.Today.AddDays(-1 - daysSinceMonday).AddSeconds(DayEndsTime.TimeOfDay.TotalSeconds).AddDays(DayEndsTime.TimeOfDay < DayStartsTime.TimeOfDay ? 1 : 0);
                     break;
                 case Common.Models.Reporting.ReportTimePeriods.LastMonth:
                     dateStart = DateTime.Today.AddMonths(-1).StartOfMonth().AddSeconds(DayStartsTime.TimeOfDay.TotalSeconds);
-                    dateEnd = DateTime.Today.AddMonths(-1).EndOfMonth().AddSeconds(DayEndsTime.TimeOfDay.TotalSeconds).AddDays(DayEndsTime < DayStartsTime ? 1 : 0);
+                    dateEnd = DateTime.Today.AddMonths(-1).EndOfMonth().AddSeconds(DayEndsTime.TimeOfDay.TotalSeconds).AddDays(DayEndsTime.TimeOfDay < DayStartsTime.TimeOfDay ? 1 : 0);
                     break;
                 case Common.Models.Reporting.ReportTimePeriods.LastYear:
                     dateStart = new DateTime(DateTime.Now.Year - 1, 1, 1).AddSeconds(DayStartsTime.TimeOfDay.TotalSeconds);
-                    dateEnd = new DateTime(DateTime.Now.Year - 1, 12, 31).AddSeconds(DayEndsTime.TimeOfDay.TotalSeconds).AddDays(DayEndsTime < DayStartsTime ? 1 : 0);
+                    dateEnd = new DateTime(DateTime.Now.Year - 1, 12, 31).AddSeconds(DayEndsTime.TimeOfDay.TotalSeconds).AddDays(DayEndsTime.TimeOfDay < DayStartsTime.TimeOfDay ? 1 : 0);
                     break;
                 case Common.Models.Reporting.ReportTimePeriods.Forever:
                     // "All time" starts at a fixed 1 January 2000, shifted to the business-day
                     // start time.
                     dateStart = new DateTime(2000, 1, 1).AddSeconds(DayStartsTime.TimeOfDay.TotalSeconds);
-                    dateEnd = DateTime.Today.AddSeconds(DayEndsTime.TimeOfDay.TotalSeconds).AddDays(DayEndsTime < DayStartsTime ? 1 : 0);
+                    dateEnd = DateTime.Today.AddSeconds(DayEndsTime.TimeOfDay.TotalSeconds).AddDays(DayEndsTime.TimeOfDay < DayStartsTime.TimeOfDay ? 1 : 0);
                     break;
                 case Common.Models.Reporting.ReportTimePeriods.Custom:
                     // Only the date part of StartDate and EndDate is used. The times always come
                     // from DayStartsTime and DayEndsTime.
                     dateStart = StartDate.Date.AddSeconds(DayStartsTime.TimeOfDay.TotalSeconds);
-                    dateEnd = EndDate.Date.AddSeconds(DayEndsTime.TimeOfDay.TotalSeconds).AddDays(DayEndsTime < DayStartsTime ? 1 : 0);
+                    dateEnd = EndDate.Date.AddSeconds(DayEndsTime.TimeOfDay.TotalSeconds).AddDays(DayEndsTime.TimeOfDay < DayStartsTime.TimeOfDay ? 1 : 0);
                     break;
                 // Any other period falls back to today's business-day window.
                 default:
                     dateStart = DateTime.Today.AddSeconds(DayStartsTime.TimeOfDay.TotalSeconds);
-                    dateEnd = DateTime.Today.AddSeconds(DayEndsTime.TimeOfDay.TotalSeconds).AddDays(DayEndsTime < DayStartsTime ? 1 : 0);
+                    dateEnd = DateTime.Today.AddSeconds(DayEndsTime.TimeOfDay.TotalSeconds).AddDays(DayEndsTime.TimeOfDay < DayStartsTime.TimeOfDay ? 1 : 0);
                     break;
             }
 

@@ -80,6 +80,11 @@ namespace ZalroDex.Tests.OperationReports
             selector.GetReportTimes();
             Assert.Equal(today.AddDays(-1), sink.Dates.Item2);
             Assert.Equal(today.AddSeconds(-1), sink.Dates.Item3);
+
+            // Only the times of day count, not the dates they were entered on.
+            selector.DayStartsTime = today.AddDays(1);
+            selector.GetReportTimes();
+            Assert.Equal(today.AddSeconds(-1), sink.Dates.Item3);
         }
 
         [Fact]
