@@ -66,7 +66,7 @@ namespace ZalroDex.Operation.BeveragePerformanceClassifiers
             bool kegIsInStyle = false;
 
             // Throws if the keg's beverage is not a Beer.
-            BeerStyle styleToCheck = ((Beer)keg.Beverage).BeerStyle;
+            BeerStyle styleToCheck = ((Beer)keg.Beverage)?.BeerStyle;
             if (styleToCheck != null && styleToCheck.Id == beerStyle.Id)
                 kegIsInStyle = true;
             else

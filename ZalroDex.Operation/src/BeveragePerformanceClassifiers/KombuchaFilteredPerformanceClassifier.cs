@@ -78,7 +78,7 @@ namespace ZalroDex.Operation.BeveragePerformanceClassifiers
         private bool KegIsInStyle(Keg keg, KombuchaStyle kombuchaStyle)
         {
             bool kegInStyle = false;
-            KombuchaStyle styleToCheck = ((Kombucha)keg.Beverage).KombuchaStyle;
+            KombuchaStyle styleToCheck = ((Kombucha)keg.Beverage)?.KombuchaStyle;
 
             if (styleToCheck != null && styleToCheck.Id == kombuchaStyle.Id)
                 kegInStyle = true;

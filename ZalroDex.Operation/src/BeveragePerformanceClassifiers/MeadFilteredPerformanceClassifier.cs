@@ -111,9 +111,9 @@ namespace ZalroDex.Operation.BeveragePerformanceClassifiers
 		private bool KegIsInStyle(Keg keg, MeadStyle meadStyle)
 		{
 			bool b				= false;
-			// Needs keg.Beverage to be a Mead; one with no style is in none. Only the first matching
+			// Needs keg.Beverage to be a Mead; one with no beverage or no style is in none. Only the first matching
 			// parent is followed, and parent links must not loop.
-			MeadStyle styleToCheck	= ((Mead)keg.Beverage).MeadStyle;
+			MeadStyle styleToCheck	= ((Mead)keg.Beverage)?.MeadStyle;
 		
 			if (styleToCheck != null && styleToCheck.Id == meadStyle.Id)
 			{

@@ -89,7 +89,7 @@ namespace ZalroDex.Operation.BeveragePerformanceClassifiers
         private bool KegIsInStyle(Keg keg, SakeStyle sakeStyle)
         {
             var bFound = false;
-            SakeStyle styleToCheck = ((Sake)keg.Beverage).SakeStyle;
+            SakeStyle styleToCheck = ((Sake)keg.Beverage)?.SakeStyle;
             if (styleToCheck != null && styleToCheck.Id == sakeStyle.Id)
                 bFound = true;
             else

@@ -5,6 +5,7 @@ using ZalroDex.Common.Models;
 using ZalroDex.Common.Models.BeerModels;
 using ZalroDex.Common.Models.CiderModels;
 using ZalroDex.Common.Models.CoffeeModels;
+using ZalroDex.Common.Models.MeadModels;
 using ZalroDex.Operation.BeveragePerformanceClassifiers;
 using ZalroDex.Operation.Models;
 
@@ -137,6 +138,13 @@ namespace ZalroDex.Tests.OperationReports
 
             Assert.Equal(new[] { "Short", "House" }, Rows(classifier.ClassifyProducts(products, null, "Hot")));
             Assert.Equal(new[] { "Short" }, Rows(classifier.ClassifyProducts(products, new BeverageStyleTreeItem { BeverageStyleId = "espresso" }, "Hot")));
+
+            // A keg of the type whose beverage is missing is in no style.
+            var melomel = new MeadStyle { Id = "melomel", StyleName = "Melomel" };
+            var meads = new MeadFilteredPerformanceClassifier();
+            meads.SetStyleList(new List<BeverageStyle> { melomel });
+            var meadKegs = new[] { Keg("Berry", new Mead { MeadStyle = melomel }, "Mead", null, 60, 60), Keg("Unknown", null, "Mead", null, 60, 60) };
+            Assert.Equal(new[] { "Berry" }, Rows(meads.ClassifyProducts(meadKegs, new BeverageStyleTreeItem { BeverageStyleId = "melomel" }, null)));
         }
 
         [Fact]
