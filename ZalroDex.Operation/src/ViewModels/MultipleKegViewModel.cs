@@ -148,6 +148,8 @@ namespace ZalroDex.Operation.ViewModels
 
         void RemoveFromQueue(string queueItemType)
         {
+            // Nothing is removed when no keg is selected.
+            if (CurrentKeg == null) return;
             var response = MessageBox.Show("Are you sure you want to remove this Keg from the Queue?", "Remove Keg", MessageBoxButton.YesNo, MessageBoxImage.Warning);
             if (response == MessageBoxResult.Yes)
             {

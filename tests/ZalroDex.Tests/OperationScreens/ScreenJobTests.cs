@@ -166,6 +166,25 @@ namespace ZalroDex.Tests.OperationScreens
         }
 
         [Fact]
+        public void RemovingAKegFromTheQueueDeletesTheSelectedOneAndNothingWithoutASelection()
+        {
+            var state = Session.SignIn();
+            var keg = new MenuItem { Id = "k1", DatePutOn = DateTime.Now, MenuItemProductDetail = new Keg { Beverage = new Beer { Id = "b1" } } };
+            state.AllBeveragesInKegQueue = new List<MenuItem> { keg };
+            var viewModel = new MultipleKegViewModel(_mediator, _dashboard);
+            _mediator.NotifyColleagues("selectmultikeg", "b1");
+
+            viewModel.RemoveFromQueueCommand.Execute("KegQueue");
+            Assert.Empty(_dashboard.Deletes);
+
+            viewModel.CurrentKeg = keg;
+            viewModel.RemoveFromQueueCommand.Execute("KegQueue");
+            Assert.Equal(new[] { "MenuItem/k1" }, _dashboard.Deletes);
+            Assert.Empty(viewModel.CurrentKegs);
+            Assert.False(viewModel.CurrentKegsBusy);
+        }
+
+        [Fact]
         public void KegQueueSortsCustomColumnsWithMissingValuesLast()
         {
             var big = new MenuItem { Id = "big", MenuItemProductDetail = new Keg { KegSize = 1984 } };

@@ -20,6 +20,7 @@ namespace ZalroDex.Tests.OperationScreens
         public readonly Dictionary<string, object> Answers = new Dictionary<string, object>();
         public readonly List<string> Gets = new List<string>();
         public readonly List<Tuple<string, object>> Posts = new List<Tuple<string, object>>();
+        public readonly List<string> Deletes = new List<string>();
 
         public bool IsAdminMode { get; set; }
         public bool IsProducerAdminMode { get; set; }
@@ -38,7 +39,7 @@ namespace ZalroDex.Tests.OperationScreens
         }
 
         public void CallDashboardGetMethodSync(string methodString, Type T, Action<object> callback) => CallDashboardGetMethod(methodString, T, callback);
-        public Task<object> DashboardGetMethodAsync(string methodString, Type T) => throw new NotSupportedException();
+        public Task<object> DashboardGetMethodAsync(string methodString, Type T) => Task.FromResult(Answers[methodString.Split('/')[0]]);
         public void CallDashboardPostMethod(string methodString, object objectToSend) => Posts.Add(Tuple.Create(methodString, objectToSend));
 
         public bool CallDashboardPostMethodSync(string methodString, object objectToSend)
@@ -49,6 +50,7 @@ namespace ZalroDex.Tests.OperationScreens
 
         public void CallDashboardDeleteMethod(string methodString)
         {
+            Deletes.Add(methodString);
         }
 
         public bool CallDashboardDeleteMethodSync(string methodString, object objectToSend) => true;

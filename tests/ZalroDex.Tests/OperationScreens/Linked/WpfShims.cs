@@ -110,6 +110,10 @@ namespace ZalroDex.Operation.Views
 
     public class AddOrderPlaceholderWindow : ShimDialog { }
 
+    public class AddKegToQueueWindow : ShimDialog { }
+
+    public class ScheduledReportWindow : ShimDialog { }
+
     /// <summary>
     /// The parts of PutKegOnWindow that its XAML would generate.
     /// </summary>
