@@ -157,8 +157,8 @@ namespace ZalroDex.Operation.ViewModels
                     NoEndDate = true
                 };
 
-                // The placeholder is posted before the dialog opens, so it stays stored even if
-                // the dialog is closed without saving.
+                // The placeholder is posted before the dialog opens; closing the dialog without
+                // saving deletes it again.
                 _dashboardService.CallDashboardPostMethodSync("ReportSchedule", newReportSchedule);
 
                 CurrentReportSchedule = newReportSchedule;
@@ -180,6 +180,11 @@ namespace ZalroDex.Operation.ViewModels
                 if (editWindow.ShowDialog() == true)
                 {
                     GetReportSchedules();
+                }
+                else if (CurrentReportSchedule != null)
+                {
+                    _dashboardService.CallDashboardDeleteMethod(string.Format("ReportSchedule/{0}", CurrentReportSchedule.Id));
+                    ReportSchedules.Remove(CurrentReportSchedule);
                 }
 
             }

@@ -7,6 +7,7 @@ using WPF.MVVMFramework.Services.CommonServices;
 using Xunit;
 using ZalroDex.Common.Models;
 using ZalroDex.Common.Models.BeerModels;
+using ZalroDex.Common.Models.Reporting;
 using ZalroDex.Tests.Services;
 using screens::ZalroDex.Operation.ViewModels;
 using screens::ZalroDex.Operation.Views;
@@ -182,6 +183,21 @@ namespace ZalroDex.Tests.OperationScreens
             Assert.Equal(new[] { "MenuItem/k1" }, _dashboard.Deletes);
             Assert.Empty(viewModel.CurrentKegs);
             Assert.False(viewModel.CurrentKegsBusy);
+        }
+
+        [Fact]
+        public void ANewReportScheduleClosedWithoutSavingIsDeletedAgain()
+        {
+            Session.SignIn();
+            var placeholder = new ReportSchedule { Id = "r9", ScheduleName = "(New Report Schedule)" };
+            _dashboard.Answers["ReportSchedule"] = new List<ReportSchedule> { placeholder };
+            var list = new ScheduledReportListViewModel(_dashboard, _mediator);
+
+            list.NewReportScheduleCommand.Execute(null);
+
+            Assert.Equal("(New Report Schedule)", ((ReportSchedule)_dashboard.Posted("ReportSchedule").Single()).ScheduleName);
+            Assert.Equal(new[] { "ReportSchedule/r9" }, _dashboard.Deletes);
+            Assert.Empty(list.ReportSchedules);
         }
 
         [Fact]
