@@ -334,23 +334,28 @@ namespace ZalroDex.MenuElementViewModels
                         string emptyTapsFileName = Path.Combine(_configDirName, "EmptyTaps.json");
                         SaveEmptyTaps(emptyTapsFileName);
 
+                        // The list is changed under the lock that the synchronized methods
+                        // below hold, so the UI timers never read it half changed.
                         if (_menuSettings.ShowEmptyTaps)
                         {
-                            foreach (var tap in taps.Where(t => t.NotInUse == false))
+                            lock (this)
                             {
-                                if (_menuItems != null &&
-                                    !_menuItems.Exists(
-                                        mi => mi.MenuItemDisplayDetail.Id == tap.Id))
+                                foreach (var tap in taps.Where(t => t.NotInUse == false))
                                 {
-                                    var menuItem = new MenuItem()
+                                    if (_menuItems != null &&
+                                        !_menuItems.Exists(
+                                            mi => mi.MenuItemDisplayDetail.Id == tap.Id))
                                     {
-                                        Id = "TempId" + tap.Id,
-                                        MenuItemDisplayDetail = tap,
-                                        Active = true,
-                                        DatePutOn = DateTime.MinValue
-                                    };
+                                        var menuItem = new MenuItem()
+                                        {
+                                            Id = "TempId" + tap.Id,
+                                            MenuItemDisplayDetail = tap,
+                                            Active = true,
+                                            DatePutOn = DateTime.MinValue
+                                        };
 
-                                    _menuItems.Add(menuItem);
+                                        _menuItems.Add(menuItem);
+                                    }
                                 }
                             }
                         }
@@ -393,6 +398,9 @@ namespace ZalroDex.MenuElementViewModels
             });
         }
 
+        // The merge on the worker thread, and the display and time updates on the UI timers,
+        // hold one lock, so none of them sees the list or the base times while another changes them.
+        [MethodImpl(MethodImplOptions.Synchronized)]
         private void MergeMenuItems(List<MenuItem> menuItems)
         {
             // This is an incremental merge of menu items
@@ -476,6 +484,7 @@ namespace ZalroDex.MenuElementViewModels
             }
         }
 
+        [MethodImpl(MethodImplOptions.Synchronized)]
         private void DisplayMenuItems()
         {
             bool isBottles = false;
@@ -880,6 +889,7 @@ namespace ZalroDex.MenuElementViewModels
             }
         }
 
+        [MethodImpl(MethodImplOptions.Synchronized)]
         private void UpdateTimeOnTap()
         {
             try
