@@ -84,6 +84,14 @@ namespace ZalroDex.Tests.OperationCatalog
 
             Assert.Equal(2, MessageBox.Shown.Count);
             Assert.Equal(new[] { 60.0, 40.0 }, ((Wine)Assert.Single(_dashboard.Posts).Item2).Varietal.ConvertAll(v => v.Percentage.Value));
+
+            // A percentage changed within its row counts, and a row without a varietal does not.
+            _editor.WineVarietal[1].Percentage = 50;
+            _editor.SaveCommand.Execute(null);
+            _editor.WineVarietal[1] = new VarietalMakeup { Percentage = 40 };
+            _editor.SaveCommand.Execute(null);
+            Assert.Equal(4, MessageBox.Shown.Count);
+            Assert.Single(_dashboard.Posts);
         }
     }
 }

@@ -582,8 +582,9 @@ namespace ZalroDex.Operation.ViewModels.CoffeeViewModels
     private void RecalculateVarietalTotal(
       object sender, System.Collections.Specialized.NotifyCollectionChangedEventArgs e )
     {
+      // Rows without a varietal are left out, as the save drops them.
       VarietalTotal = CoffeeVarietal != null
-        ? CoffeeVarietal.Sum( wv => wv.Percentage ?? 0 )
+        ? CoffeeVarietal.Where( wv => !String.IsNullOrEmpty( wv.Varietal ) ).Sum( wv => wv.Percentage ?? 0 )
         : 0;
     }
 
@@ -729,7 +730,9 @@ namespace ZalroDex.Operation.ViewModels.CoffeeViewModels
       }
 
       // The percentages must sum to exactly 100. Entries with no percentage count as 0, so 60 + 40
-      // passes and 60 + 40 + (blank) also passes.
+      // passes and 60 + 40 + (blank) also passes. Edits within a row do not update the total, so
+      // it is worked out again here.
+      RecalculateVarietalTotal( this, null );
       if( VarietalTotal != 100 )
       {
         MessageBox.Show(

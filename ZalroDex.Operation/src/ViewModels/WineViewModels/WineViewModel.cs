@@ -341,8 +341,8 @@ namespace ZalroDex.Operation.ViewModels.WineViewModels
         private void RecalculateVarietalTotal(object sender, System.Collections.Specialized.NotifyCollectionChangedEventArgs e)
         {
             // Percentages without a value count as 0, e.g. rows of 60, 40 and null give 100. A
-            // null collection gives 0.
-            VarietalTotal = WineVarietal == null ? 0 : WineVarietal.Sum(wv => wv.Percentage.GetValueOrDefault());
+            // null collection gives 0. Rows without a varietal are left out, as the save drops them.
+            VarietalTotal = WineVarietal == null ? 0 : WineVarietal.Where(wv => !string.IsNullOrEmpty(wv.Varietal)).Sum(wv => wv.Percentage.GetValueOrDefault());
          }
         private void GetWineries(bool updateWinery)
         {
@@ -444,7 +444,8 @@ namespace ZalroDex.Operation.ViewModels.WineViewModels
                 MessageBox.Show("A Wine must have a varietal specified", "Wine", MessageBoxButton.OK, MessageBoxImage.Warning);
                 return;
             }
-            else
+            // Edits within a row do not update the total, so it is worked out again here.
+            RecalculateVarietalTotal(this, null);
             if (VarietalTotal != 100.0)
             {
                 MessageBox.Show("A Wine's varietals must add up to 100%", "Wine", MessageBoxButton.OK, MessageBoxImage.Warning);
@@ -458,8 +459,7 @@ namespace ZalroDex.Operation.ViewModels.WineViewModels
             if (!string.IsNullOrWhiteSpace(Wine.WineName))
             {
                 Wine.WineName = Wine.WineName.Trim();
-                // Rows with no varietal name are dropped here, although their percentages were
-                // already counted in the validated total.
+                // Rows with no varietal name are dropped here; the validated total left them out.
                 Wine.Varietal = WineVarietal.Where(wv => !string.IsNullOrEmpty(wv.Varietal)).ToList();
                 Wine.Collaborators = CollaboratingWineries == null ? new List<BeverageProducer>() : CollaboratingWineries.ToList<BeverageProducer>();
                 Wine.UpdatedBy = _currentLocalState.CurrentUser.DisplayName;
