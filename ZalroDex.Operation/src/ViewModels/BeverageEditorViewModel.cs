@@ -159,7 +159,12 @@ namespace ZalroDex.Operation.ViewModels
 
                 // A new beverage gets its Id, in the backend's form, before it is posted, so the program knows it.
                 if (string.IsNullOrEmpty(Edited.Id)) Edited.Id = MongoDB.Bson.ObjectId.GenerateNewId().ToString();
-                _dashboardService.CallDashboardPostMethodSync(_propertyName, Edited);
+                // A failed save is shown, and the window stays open.
+                if (!_dashboardService.CallDashboardPostMethodSync(_propertyName, Edited))
+                {
+                    MessageBox.Show($"Error Saving {_caption}", _caption, MessageBoxButton.OK, MessageBoxImage.Error);
+                    return;
+                }
                 OnPropertyChanged(_propertyName);
                 _mediator.NotifyColleagues("updatebeverage", Edited);
 

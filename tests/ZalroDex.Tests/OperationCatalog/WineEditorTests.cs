@@ -55,9 +55,19 @@ namespace ZalroDex.Tests.OperationCatalog
             Assert.Empty(_dashboard.Posts);
 
             _editor.Wine.WineName = "Young Vine";
+            // A save the service refuses is shown, and the editor stays open.
+            var closed = false;
+            _editor.PropertyChanged += (s, e) => closed |= e.PropertyName == "CloseWindow" && _editor.CloseWindow;
+            _dashboard.Refuses = true;
+            _editor.SaveCommand.Execute(null);
+            Assert.Equal("Error Saving Wine", MessageBox.Shown[1]);
+            Assert.False(closed);
+
+            _dashboard.Refuses = false;
             _editor.SaveCommand.Execute(null);
 
-            Assert.Single(MessageBox.Shown);
+            Assert.True(closed);
+            Assert.Equal(2, MessageBox.Shown.Count);
             var saved = (Wine)Assert.Single(_dashboard.Posts).Item2;
             Assert.Equal("Young Vine", saved.WineName);
             // A new wine carries its producer and type, so it is found again under both, and the

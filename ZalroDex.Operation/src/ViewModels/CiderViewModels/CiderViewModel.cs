@@ -481,20 +481,25 @@ namespace ZalroDex.Operation.ViewModels.CiderViewModels
                     Cider.UpdatedById = _currentLocalState.CurrentUser.Id;
                     Cider.DateUpdated = DateTime.Now;
 
-                    // The post is synchronous. A failure is only logged, and the notification and
-                    // close below still run.
+                    // The post is synchronous.
                     // A new beverage gets its Id, in the backend's form, before it is posted, so the program knows it.
                     if (string.IsNullOrEmpty(Cider.Id)) Cider.Id = MongoDB.Bson.ObjectId.GenerateNewId().ToString();
-                    _dashboardService.CallDashboardPostMethodSync("Cider", Cider);
+                    // A failed save is shown, and the window stays open.
+                    if (!_dashboardService.CallDashboardPostMethodSync("Cider", Cider))
+                    {
+                        MessageBox.Show("Error Saving Cider", "Cider", MessageBoxButton.OK, MessageBoxImage.Error);
+                        return;
+                    }
                     OnPropertyChanged(() => Cider);
                 }
                 catch (Exception e)
                 {
                     Log.Error("Saving Ciderr", e);
+                    MessageBox.Show("Error Saving Cider", "Cider", MessageBoxButton.OK, MessageBoxImage.Error);
+                    return;
                 }
 
-                // Sent after the try/catch, so listeners are notified whether or not the save
-                // succeeded.
+                // Reached only when the save succeeded.
                 _mediator.NotifyColleagues("updatebeverage", Cider);
 
                 // Setting the flag true and then false raises two change notifications and leaves

@@ -761,8 +761,19 @@ namespace ZalroDex.Operation.ViewModels.CoffeeViewModels
         Coffee.DateUpdated = DateTime.Now;
         // A new coffee gets its Id, in the backend's form, before it is posted, so the program knows it.
         if( String.IsNullOrEmpty( Coffee.Id ) ) Coffee.Id = MongoDB.Bson.ObjectId.GenerateNewId().ToString();
-        _dashboardService.CallDashboardPostMethodSync(
-          "Coffee", Coffee );
+        // A failed save is shown, and the window stays open.
+        if( !_dashboardService.CallDashboardPostMethodSync(
+          "Coffee", Coffee ) )
+        {
+          MessageBox.Show(
+            "Error Saving Coffee",
+            "Coffee",
+            MessageBoxButton.OK,
+            MessageBoxImage.Error );
+
+          CoffeeVarietal.CollectionChanged += RecalculateVarietalTotal;
+          return;
+        }
         OnPropertyChanged( () => Coffee );
         // Other views learn of the saved coffee only through this message, so it is sent after the
         // synchronous post has returned.

@@ -434,7 +434,12 @@ namespace ZalroDex.Operation.ViewModels.KombuchaViewModels
                     // save call returns.
                     // A new beverage gets its Id, in the backend's form, before it is posted, so the program knows it.
                     if (string.IsNullOrEmpty(Kombucha.Id)) Kombucha.Id = MongoDB.Bson.ObjectId.GenerateNewId().ToString();
-                    _dashboardService.CallDashboardPostMethodSync("Kombucha", Kombucha);
+                    // A failed save is shown, and the window stays open.
+                    if (!_dashboardService.CallDashboardPostMethodSync("Kombucha", Kombucha))
+                    {
+                        MessageBox.Show("Error Saving Kombucha", "Kombucha", MessageBoxButton.OK, MessageBoxImage.Error);
+                        return;
+                    }
                     OnPropertyChanged(() => Kombucha);
 
                     _mediator.NotifyColleagues("updatebeverage", Kombucha);

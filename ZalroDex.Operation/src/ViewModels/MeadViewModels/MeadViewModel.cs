@@ -448,7 +448,12 @@ namespace ZalroDex.Operation.ViewModels.MeadViewModels
                     // after it has been sent.
                     // A new beverage gets its Id, in the backend's form, before it is posted, so the program knows it.
                     if (string.IsNullOrEmpty(Mead.Id)) Mead.Id = MongoDB.Bson.ObjectId.GenerateNewId().ToString();
-                    _dashboardService.CallDashboardPostMethodSync("Mead", Mead);
+                    // A failed save is shown, and the window stays open.
+                    if (!_dashboardService.CallDashboardPostMethodSync("Mead", Mead))
+                    {
+                        MessageBox.Show("Error Saving Mead", "Mead", MessageBoxButton.OK, MessageBoxImage.Error);
+                        return;
+                    }
                     OnPropertyChanged(() => Mead);
                     _mediator.NotifyColleagues("updatebeverage", Mead);
                     CloseWindow = true;

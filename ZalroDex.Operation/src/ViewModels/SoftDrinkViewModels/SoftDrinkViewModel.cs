@@ -459,7 +459,12 @@ namespace ZalroDex.Operation.ViewModels.SoftDrinkViewModels
                 // posted.
                 // A new beverage gets its Id, in the backend's form, before it is posted, so the program knows it.
                 if (string.IsNullOrEmpty(SoftDrink.Id)) SoftDrink.Id = MongoDB.Bson.ObjectId.GenerateNewId().ToString();
-                _dashboardService.CallDashboardPostMethodSync("SoftDrink", SoftDrink);
+                // A failed save is shown, and the window stays open.
+                if (!_dashboardService.CallDashboardPostMethodSync("SoftDrink", SoftDrink))
+                {
+                    MessageBox.Show("Error Saving Soft Drink", "Soft Drink", MessageBoxButton.OK, MessageBoxImage.Error);
+                    return;
+                }
 
                 OnPropertyChanged(() => SoftDrink);
                 // This broadcasts the change so other screens listening for "updatebeverage" can

@@ -469,7 +469,13 @@ namespace ZalroDex.Operation.ViewModels.WineViewModels
                 // it returns.
                 // A new beverage gets its Id, in the backend's form, before it is posted, so the program knows it.
                 if (string.IsNullOrEmpty(Wine.Id)) Wine.Id = MongoDB.Bson.ObjectId.GenerateNewId().ToString();
-                _dashboardService.CallDashboardPostMethodSync("Wine", Wine);
+                // A failed save is shown, and the window stays open.
+                if (!_dashboardService.CallDashboardPostMethodSync("Wine", Wine))
+                {
+                    MessageBox.Show("Error Saving Wine", "Wine", MessageBoxButton.OK, MessageBoxImage.Error);
+                    WineVarietal.CollectionChanged += RecalculateVarietalTotal;
+                    return;
+                }
                 OnPropertyChanged(() => Wine);
                 // Lets other views refresh with the saved wine.
                 _mediator.NotifyColleagues("updatebeverage", Wine);
