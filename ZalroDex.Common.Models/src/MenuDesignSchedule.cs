@@ -373,6 +373,24 @@ namespace ZalroDex.Common.Models
 			if ( menuDesignStart.Date >= System.DateTime.Today )
 			{
 				menuDesignDates.Add(menuDesignStart.ToUniversalTime());
+
+				// The first day gets its times within the day too, as each later day does below.
+				if ( MultipleDailyOccurrences )
+				{
+					var firstStopTime = DateTime.Parse(UseClosingForStopTime ? storeHours[((int)menuDesignStartDate.DayOfWeek + 6) % 7].TimeClose : MenuDesignStopTimeString);
+					var firstStopDate = (MenuDesignStopDate.Date > MenuDesignStartDate.Date || (MenuDesignStopDate.Date == MenuDesignStartDate.Date && firstStopTime < storeOrMenuStartTime))
+						? menuDesignStartDate.AddDays(1) : menuDesignStartDate;
+					var firstStopDateTime = new DateTime(firstStopDate.Year, firstStopDate.Month, firstStopDate.Day, firstStopTime.Hour, firstStopTime.Minute, 0, DateTimeKind.Local);
+					if ( menuDesignTimeZone != null )
+					{
+						firstStopDateTime = firstStopDateTime.Add(TimeZoneInfo.Local.GetUtcOffset(firstStopDateTime)).Subtract(menuDesignTimeZone.GetUtcOffset(menuDesignStartDate));
+					}
+
+					for ( var firstDayTime = menuDesignStart.AddMinutes(MinuteFrequency ?? 60); firstDayTime <= firstStopDateTime; firstDayTime = firstDayTime.AddMinutes(MinuteFrequency ?? 60) )
+					{
+						menuDesignDates.Add(firstDayTime.ToUniversalTime());
+					}
+				}
 			}
 
 			var menuDesignNextStartDate = menuDesignStart;

@@ -199,5 +199,23 @@ namespace ZalroDex.Tests.Models
 
             Assert.Equal(Enumerable.Range(1, 3).Select(i => DateTime.Today.AddDays(i).AddHours(18.5).ToUniversalTime()), dates);
         }
+
+        [Fact]
+        public void SeveralTimesADayListTheFirstDaysTimesAsEachLaterDays()
+        {
+            var start = DateTime.Today.AddDays(1);
+            var dates = DailyDates("MenuDesignSchedule", start, s =>
+            {
+                s.DailyFrequency = 1;
+                s.RecurrenceRange = "EndAfterNumberOccurences";
+                s.EndAfterOccurrences = 6;
+                s.MultipleDailyOccurrences = true;
+                s.MinuteFrequency = 30;
+                s.MenuDesignStopTimeString = "19:30";
+            });
+
+            var times = new[] { 18.5, 19, 19.5 };
+            Assert.Equal(new[] { 0, 1 }.SelectMany(day => times.Select(hours => start.AddDays(day).AddHours(hours).ToUniversalTime())), dates);
+        }
     }
 }
