@@ -484,11 +484,10 @@ namespace ZalroDex.Operation.ViewModels.CiderViewModels
                     // The post is synchronous.
                     // A new beverage gets its Id, in the backend's form, before it is posted, so the program knows it.
                     if (string.IsNullOrEmpty(Cider.Id)) Cider.Id = MongoDB.Bson.ObjectId.GenerateNewId().ToString();
-                    // A failed save is shown, and the window stays open.
+                    // A failed save goes to the catch below, which shows it and keeps the window open.
                     if (!_dashboardService.CallDashboardPostMethodSync("Cider", Cider))
                     {
-                        MessageBox.Show("Error Saving Cider", "Cider", MessageBoxButton.OK, MessageBoxImage.Error);
-                        return;
+                        throw _dashboardService.CurrentException;
                     }
                     OnPropertyChanged(() => Cider);
                 }
