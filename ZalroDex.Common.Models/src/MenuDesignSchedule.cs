@@ -110,9 +110,11 @@ namespace ZalroDex.Common.Models
 			}
 			else if ( RecurrencePattern == "Weekly" )
 			{
-				// Jumps over the skipped weeks then one day on, e.g. WeeklyFrequency 2 from a
-				// Monday gives the following Tuesday of next week (8 days).
-				nextDate = currentDate.AddDays((7 * (WeeklyFrequency - 1 ?? 0)) + 1);
+				// A listed day later in the same week (weeks start on Monday) comes next. After the
+				// week's last listed day, the skipped weeks are jumped then one day on, e.g.
+				// WeeklyFrequency 2 from a Monday gives the following Tuesday of next week (8 days).
+				var laterThisWeek = Enumerable.Range(1, 6 - ((int)currentDate.DayOfWeek + 6) % 7).Any(d => OnDays.Contains(currentDate.AddDays(d).DayOfWeek.ToString()));
+				nextDate = currentDate.AddDays(laterThisWeek ? 1 : (7 * (WeeklyFrequency - 1 ?? 0)) + 1);
 				// With OnDays empty the loop never runs, so the date stays at the jump result.
 				while ( !OnDays.Contains(nextDate.DayOfWeek.ToString()) && OnDays.Count > 0 )
 				{

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using MongoDB.Bson.Serialization.Attributes;
 using ZalroDex.Common.Utilities;
 using MongoDB.Bson.Serialization.IdGenerators;
@@ -111,9 +112,11 @@ namespace ZalroDex.Common.Models.Reporting
                     break;
                 case "Weekly":
                     {
-                        // Skips whole weeks past the first: frequency 2 starts 8 days on, then
-                        // walks forward to the first listed day.
-                        int daysUntilReportDay = 7 * ((WeeklyFrequency ?? 1) - 1) + 1;
+                        // A listed day later in the same week (weeks start on Monday) comes next.
+                        // After the week's last listed day, whole weeks past the first are skipped:
+                        // frequency 2 starts 8 days on, then walks forward to the first listed day.
+                        var laterThisWeek = Enumerable.Range(1, 6 - ((int)currentDate.DayOfWeek + 6) % 7).Any(d => OnDays.Contains(currentDate.AddDays(d).DayOfWeek.ToString()));
+                        int daysUntilReportDay = laterThisWeek ? 1 : 7 * ((WeeklyFrequency ?? 1) - 1) + 1;
                         nextDate = currentDate.AddDays(daysUntilReportDay);
                         // With OnDays empty, the start date is used as is; names must match
                         // DayOfWeek text such as "Monday".

@@ -124,23 +124,27 @@ namespace ZalroDex.Tests.Models
         }
 
         [Theory]
-        [InlineData("Event", 0, 8)]
-        [InlineData("AdImage", 0, 8)]
-        [InlineData("ReportSchedule", 0, 8)]
-        [InlineData("MenuDesignSchedule", 0, 8)]
-        [InlineData("Event", 10, 10)]
-        [InlineData("MenuDesignSchedule", 10, 10)]
-        public void WeeklyEveryTwoWeeksJumpsEightDaysThenWalksToAListedDay(string kind, int listedDayOffset, int expectedDays)
+        [InlineData("Event")]
+        [InlineData("AdImage")]
+        [InlineData("ReportSchedule")]
+        [InlineData("MenuDesignSchedule")]
+        public void WeeklyEveryTwoWeeksTakesTheListedDaysOfEveryOtherWeek(string kind)
         {
-            var today = DateTime.Today;
+            var monday = new DateTime(2026, 12, 7);
+            var unlisted = Next(kind, s => { s.RecurrencePattern = "Weekly"; s.WeeklyFrequency = 2; });
             var next = Next(kind, s =>
             {
                 s.RecurrencePattern = "Weekly";
                 s.WeeklyFrequency = 2;
-                if (listedDayOffset > 0) s.OnDays.Add(today.AddDays(listedDayOffset).DayOfWeek.ToString());
+                s.OnDays.Add("Monday");
+                s.OnDays.Add("Wednesday");
             });
 
-            Assert.Equal(today.AddDays(expectedDays), next(today).Date);
+            // With no day listed the date jumps 8 days. Monday and Wednesday give the Wednesday of
+            // the same week, then the Monday two weeks on.
+            Assert.Equal(monday.AddDays(8), unlisted(monday).Date);
+            Assert.Equal(monday.AddDays(2), next(monday).Date);
+            Assert.Equal(monday.AddDays(14), next(monday.AddDays(2)).Date);
         }
 
         [Fact]
