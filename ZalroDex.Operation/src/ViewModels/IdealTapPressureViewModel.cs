@@ -237,7 +237,7 @@ namespace ZalroDex.Operation.ViewModels
                     PerformCalculation();
                 // InRange is only recomputed here. It uses whatever style bounds are current when
                 // Co2Content is set.
-                InRange = (_co2Content >= _idealLowCo2Content) && (_co2Content <= _idealHighCo2Content);
+                InRange = (_co2Content / GramsPerVolume >= _idealLowCo2Content) && (_co2Content / GramsPerVolume <= _idealHighCo2Content);
             }
         }
 
@@ -322,7 +322,7 @@ namespace ZalroDex.Operation.ViewModels
         [MediatorMessageSink("selectbeverage", ParameterType = typeof(Beverage))]
         public void GotoBeverage(Beverage beverage)
         {
-            // UseMetricUnits only changes these labels. No value is converted in this class.
+            // The labels follow UseMetricUnits, and the calculations convert the metric values.
             TemperatureUnits = _currentLocalState.StoreLocation.UseMetricUnits ? "°C" : "°F";
             AltitudeUnits = _currentLocalState.StoreLocation.UseMetricUnits ? "m" : "ft";
             PressureUnits = _currentLocalState.StoreLocation.UseMetricUnits ? "bar" : "psi";
@@ -342,7 +342,7 @@ namespace ZalroDex.Operation.ViewModels
             if (beverage.CO2Content != null)
             {
                 _minCo2Content = (double) beverage.CO2Content;
-                Co2Content = _minCo2Content;
+                Co2Content = _minCo2Content * GramsPerVolume;
             }
 
             // Reset to the defaults on every beverage so a previous style's range is not carried
@@ -356,7 +356,7 @@ namespace ZalroDex.Operation.ViewModels
             if(beverage.BeverageStyle.RecommendedCO2ContentHigh != null && ((double) beverage.BeverageStyle.RecommendedCO2ContentHigh) > 0.0)
                 _idealHighCo2Content = (double) beverage.BeverageStyle.RecommendedCO2ContentHigh;
 
-            InRange = (_co2Content >= _idealLowCo2Content) && (_co2Content <= _idealHighCo2Content);
+            InRange = (_co2Content / GramsPerVolume >= _idealLowCo2Content) && (_co2Content / GramsPerVolume <= _idealHighCo2Content);
         }
 
         private void SaveTapInfo()
@@ -430,25 +430,34 @@ namespace ZalroDex.Operation.ViewModels
             SolveFor = "Blend";
         }
 
+        // A metric store enters °C, m and bar and reads g/L, as the labels show. The formulas work
+        // in °F, ft, psi and volumes of CO2, as the style ranges and the beverage's CO2 content are
+        // given (1 volume is 1.96 g/L).
+        private bool Metric => _currentLocalState.StoreLocation.UseMetricUnits;
+        private double Fahrenheit => Metric ? Temperature * 9 / 5 + 32 : Temperature;
+        private double Feet => Metric ? Altitude * 3.28084 : Altitude;
+        private double Psi => Metric ? Pressure * 14.5038 : Pressure;
+        private double GramsPerVolume => Metric ? 1.96 : 1;
+
         private void CalculateCo2Content()
         {
             // Example: Pressure 12, Altitude 0, Temperature 38, FinalGravity 1.0, Abv 5, Blend 100
             // gives 5.16 × 26.7 / 50.4 × 0.95 × 1 ≈ 2.60. The result never drops below
             // _minCo2Content.
-            Co2Content = Math.Max(_minCo2Content, 5.16 * (Pressure + (Altitude / 2000) + 14.7) / (Temperature + 12.4) * (FinalGravity * (1 - ((double) Abv / 100))) * ((double) Blend / 100));
+            Co2Content = Math.Max(_minCo2Content, 5.16 * (Psi + (Feet / 2000) + 14.7) / (Fahrenheit + 12.4) * (FinalGravity * (1 - ((double) Abv / 100))) * ((double) Blend / 100)) * GramsPerVolume;
         }
 
         private void CalculatePressure()
         {
             // Inverse of the CO2 formula, without the _minCo2Content floor. With the inputs in the
             // CO2 example, a Co2Content of 2.60 gives a Pressure of about 12.
-            var step01 = 5.16 / (Temperature + 12.4) * (FinalGravity * (1 - ((double) Abv / 100))) * ((double) Blend / 100) / Co2Content;
-            Pressure = (1 / step01) - (Altitude / 2000) - 14.7;
+            var step01 = 5.16 / (Fahrenheit + 12.4) * (FinalGravity * (1 - ((double) Abv / 100))) * ((double) Blend / 100) / (Co2Content / GramsPerVolume);
+            Pressure = ((1 / step01) - (Feet / 2000) - 14.7) / (Metric ? 14.5038 : 1);
         }
 
         private void CalculateBlend()
         {
-            var step01 = 5.16 * (Pressure + (Altitude / 2000) + 14.7) / (Temperature + 12.4) * (FinalGravity * (1 - ((double) Abv / 100))) / Co2Content;
+            var step01 = 5.16 * (Psi + (Feet / 2000) + 14.7) / (Fahrenheit + 12.4) * (FinalGravity * (1 - ((double) Abv / 100))) / (Co2Content / GramsPerVolume);
             // Inverse of the CO2 formula solved for Blend, also without the floor.
             Blend = (100 / step01);
         }

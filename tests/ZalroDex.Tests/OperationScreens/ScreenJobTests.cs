@@ -250,6 +250,15 @@ namespace ZalroDex.Tests.OperationScreens
             Assert.Equal(100 - viewModel.Blend, tap.NitroMix.Value, 6);
             Assert.Same(onTap, _dashboard.Posted("MenuItem").Single());
             Assert.Contains("updatetapstatus", _listener.Heard);
+
+            // A metric store enters the same tap in °C and bar and reads the content in g/L.
+            state.StoreLocation.UseMetricUnits = true;
+            viewModel.SolveForCO2Command.Execute(null);
+            viewModel.Blend = 100;
+            viewModel.Temperature = (38 - 32) / 1.8;
+            viewModel.Pressure = 12 / 14.5038;
+            state.StoreLocation.UseMetricUnits = false;
+            Assert.Equal(2.597 * 1.96, viewModel.Co2Content, 2);
         }
 
         [Fact]
