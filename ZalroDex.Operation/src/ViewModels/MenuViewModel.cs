@@ -237,6 +237,10 @@ namespace ZalroDex.Operation.ViewModels
                     // SaveMenu runs.
                     MenuElementsCollection =
                         new ObservableCollection<MenuElement>(selectedTemplate.MenuElements ?? new List<MenuElement>());
+                    // Clearing the durations keeps the previous menu's timing off the template's ad
+                    // element, which keeps its own when saved.
+                    AdImageOnDuration = null;
+                    AdImageOffDuration = null;
                     MenuSettings.MenuItemLayout = selectedTemplate.MenuItemLayout;
                     MenuSettings.MenuResourceDictionary = selectedTemplate.MenuResourceDictionary;
                     MenuSettings.Orientation = selectedTemplate.Orientation;
@@ -385,6 +389,9 @@ namespace ZalroDex.Operation.ViewModels
                     var selectedDesign = selectMenuDesignWindow.SelectedDesign;
                     MenuElementsCollection =
                         new ObservableCollection<MenuElement>(selectedDesign.MenuElements ?? new List<MenuElement>());
+                    // As with a template, the design's ad element keeps its own timing.
+                    AdImageOnDuration = null;
+                    AdImageOffDuration = null;
                     MenuSettings.MenuType = selectedDesign.MenuType;
                     MenuSettings.MenuTheme = selectedDesign.MenuTheme;
                     MenuSettings.MenuGroup = selectedDesign.MenuGroup;

@@ -22,6 +22,7 @@ using PictureBox = rest::Telerik.Reporting.PictureBox;
 using RoutedEventArgs = rest::System.Windows.RoutedEventArgs;
 using ClipboardHelper = rest::ZalroDex.Operation.Utilities.ClipboardHelper;
 using SelectEventPricingTemplateWindow = rest::ZalroDex.Operation.Controls.SelectEventPricingTemplateWindow;
+using SelectMenuTemplateWindow = rest::ZalroDex.Operation.Controls.SelectMenuTemplateWindow;
 using ShimWindow = rest::System.Windows.ShimWindow;
 using UploadImageControl = rest::ZalroDex.Operation.Controls.UploadImageControl;
 using UserWindow = rest::ZalroDex.Operation.Views.UserWindow;
@@ -215,6 +216,16 @@ namespace ZalroDex.Tests.OperationRest
 
             var saved = (MenuSettings)_dashboard.Posted("MenuSetting").Single();
             Assert.Equal("20,60", saved.MenuElements.Single(e => e.ElementType == MenuElements.Advertisements).Parameters);
+
+            // A template's ad element keeps its own timing when the menu is saved.
+            _dashboard.Answers["MenuTemplates"] = new List<MenuSettings>
+            {
+                new MenuSettings { MenuElements = new List<MenuElement> { new MenuElement { ElementType = MenuElements.Advertisements, Parameters = "5,30" } } }
+            };
+            ShimWindow.Answer = w => { ((SelectMenuTemplateWindow)w).SelectedTemplate = ((SelectMenuTemplateWindow)w).MenuTemplates.Single(); return true; };
+            viewModel.UseTemplateCommand.Execute(null);
+            viewModel.SaveCommand.Execute(null);
+            Assert.Equal("5,30", menu.MenuElements.Single().Parameters);
         }
 
         [Fact]
