@@ -105,8 +105,11 @@ namespace ZalroDex.Operation.ViewModels
                     VariableType = variables[i*3 + 2]
                 };
 
-                // Each named global must hold a number for AsNumber to succeed.
-                surfacedVariable.Value = engine.GetValue(surfacedVariable.VariableName).AsNumber();
+                // A global that is missing or not a number, as after a script error, is not listed,
+                // so saving leaves its line as it is.
+                var value = engine.GetValue(surfacedVariable.VariableName);
+                if (!value.IsNumber()) continue;
+                surfacedVariable.Value = value.AsNumber();
                 SurfacedVariables.Add(surfacedVariable);
             }
         }

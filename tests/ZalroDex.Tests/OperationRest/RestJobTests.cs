@@ -120,13 +120,14 @@ namespace ZalroDex.Tests.OperationRest
         public void PricingFormula_EditedValuesRewriteOnlyTheirLines()
         {
             var viewModel = new UserEditPricingFormulaViewModel(_mediator);
+            // A surfaced name that the script never sets is not listed.
             _mediator.NotifyColleagues("usepricingformula",
-                "var markupBottle = 4;\nvar markup = 3;\nvar surfacedVariables = 'markup,Markup,number';\nvar prices = JSON.stringify([]);");
+                "var markupBottle = 4;\nvar markup = 3;\nvar surfacedVariables = 'markup,Markup,number,base,Base,number';\nvar prices = JSON.stringify([]);");
 
             viewModel.SurfacedVariables.Single().Value = 2.5;
             viewModel.SaveCommand.Execute(null);
 
-            Assert.Equal("var markupBottle = 4;\r\nvar markup = 2.5;\r\nvar surfacedVariables = 'markup,Markup,number';\r\nvar prices = JSON.stringify([]);\r\n",
+            Assert.Equal("var markupBottle = 4;\r\nvar markup = 2.5;\r\nvar surfacedVariables = 'markup,Markup,number,base,Base,number';\r\nvar prices = JSON.stringify([]);\r\n",
                 _listener.UpdatedPricingFormula);
         }
 
