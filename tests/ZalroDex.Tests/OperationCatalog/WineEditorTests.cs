@@ -102,6 +102,12 @@ namespace ZalroDex.Tests.OperationCatalog
             _editor.SaveCommand.Execute(null);
             Assert.Equal(4, MessageBox.Shown.Count);
             Assert.Single(_dashboard.Posts);
+
+            // An opened wine's total follows the rows added to it.
+            _mediator.NotifyColleagues("selectbeverageWine", new Wine { Id = "w2", BeverageProducer = new Winery(), Collaborators = new List<BeverageProducer>(),
+                Varietal = new List<VarietalMakeup> { new VarietalMakeup { Varietal = "Syrah", Percentage = 60 } } });
+            AddVarietal("Grenache", 40);
+            Assert.Equal(100, _editor.VarietalTotal);
         }
     }
 }

@@ -560,6 +560,8 @@ namespace ZalroDex.Operation.ViewModels.CoffeeViewModels
       // back only by SaveCoffee.
       CoffeeVarietal = new ObservableCollection<VarietalMakeup>(
         Coffee.Varietal );
+      CoffeeVarietal.CollectionChanged +=
+        RecalculateVarietalTotal;
       CollaboratingCoffeeProducers = new ObservableCollection<CoffeeProducer>(
         Coffee.Collaborators.OfType<CoffeeProducer>() );
 

@@ -327,6 +327,7 @@ namespace ZalroDex.Operation.ViewModels.WineViewModels
         {
             Wine = wine;
             WineVarietal = new ObservableCollection<VarietalMakeup>(Wine.Varietal);
+            WineVarietal.CollectionChanged += RecalculateVarietalTotal;
             CollaboratingWineries = new ObservableCollection<Winery>(wine.Collaborators.OfType<Winery>());
             CanSave = true;
             // Editing is company-managed for super users, or when the wine's producer belongs to
