@@ -313,14 +313,15 @@ namespace ZalroDex.Operation.ViewModels
 
                     }
                 }
-                else if (new List<string> { "BottleSupply", "BottleQueue" }.Contains(SelectedMenuItem.MenuItemDisplayDetail.ItemType))
+                else if (new List<string> { "BottleDisplay", "BottleQueue" }.Contains(SelectedMenuItem.MenuItemDisplayDetail.ItemType))
                 {
-                    // A beverage already on the order as a bottle supply is not added again. The
-                    // cast throws if the product detail is not a BottleSupply.
+                    // A beverage already on the order as a bottle supply is not added again. A copy,
+                    // as for a keg, so the new Id leaves the search result as it was. The cast throws
+                    // if the product detail is not a BottleSupply.
                     if (!o.OrderItems.Any(oi => oi.MenuItemProductDetail is BottleSupply
                     && oi.MenuItemProductDetail.Beverage.Id == SelectedMenuItem.MenuItemProductDetail.Beverage.Id))
                     {
-                        BottleSupply b = (BottleSupply)SelectedMenuItem.MenuItemProductDetail;
+                        BottleSupply b = (BottleSupply)JsonConvert.DeserializeObject<MenuItem>(JsonConvert.SerializeObject(SelectedMenuItem)).MenuItemProductDetail;
                         b.Id = Guid.NewGuid();
 
                         ZalroDex.Common.Models.OrderItem oi = new ZalroDex.Common.Models.OrderItem

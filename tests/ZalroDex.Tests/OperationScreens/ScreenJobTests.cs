@@ -262,6 +262,28 @@ namespace ZalroDex.Tests.OperationScreens
         }
 
         [Fact]
+        public void OrderingSearchResultsAddsCopiesToThePendingOrderAndLeavesTheResultsAsTheyWere()
+        {
+            var state = Session.SignIn();
+            var order = new Order { DistributorId = "d1", OrderStatus = "Pending", OrderItems = new List<OrderItem>() };
+            state.CurrentOrders = new List<Order> { order };
+            state.LocalDistributors = new List<StoreLocationDistributor>();
+            var keg = new Keg { FromDistributorId = "d1", OuncesConsumed = 900, Beverage = new Beer { Id = "b1", BeverageProducer = new Brewery() } };
+            var bottle = new BottleSupply { FromDistributorId = "d1", Beverage = new Beer { Id = "b2", BeverageProducer = new Brewery() } };
+            var viewModel = new SearchHistoryViewModel(_dashboard, _mediator);
+
+            foreach (var (detail, itemType) in new[] { ((MenuItemProductDetail)keg, "Tap"), (bottle, "BottleDisplay") })
+            {
+                viewModel.SelectedMenuItem = new MenuItem { MenuItemProductDetail = detail, MenuItemDisplayDetail = new MenuItemDisplayDetail { ItemType = itemType } };
+                viewModel.AddKegToDistributorOrderCommand.Execute(null);
+            }
+
+            Assert.Equal(new[] { "b1", "b2" }, order.OrderItems.Select(i => i.MenuItemProductDetail.Beverage.Id));
+            Assert.Equal(0, ((Keg)order.OrderItems[0].MenuItemProductDetail).OuncesConsumed);
+            Assert.Equal((900.0, Guid.Empty, Guid.Empty), (keg.OuncesConsumed, keg.Id, bottle.Id));
+        }
+
+        [Fact]
         public void AvailableDistributorsMarkTheStoresOwnAndKeepItsDeliveryDays()
         {
             var state = Session.SignIn();

@@ -58,9 +58,25 @@ namespace System.Windows.Input
     {
         public static Cursor OverrideCursor { get; set; }
     }
+
+    public enum Key { None, Return }
+
+    public class KeyEventArgs : EventArgs
+    {
+        public Key Key { get; set; }
+
+        public bool Handled { get; set; }
+    }
 }
 
 namespace System.Windows.Media.Animation
+{
+    internal static class NamespaceMarker
+    {
+    }
+}
+
+namespace System.Runtime.Remoting
 {
     internal static class NamespaceMarker
     {
@@ -113,6 +129,10 @@ namespace ZalroDex.Operation.Views
     public class AddKegToQueueWindow : ShimDialog { }
 
     public class ScheduledReportWindow : ShimDialog { }
+
+    public class AddBottleToQueueWindow : ShimDialog { }
+
+    public class OrderDetailWindow : ShimDialog { }
 
     /// <summary>
     /// The parts of PutKegOnWindow that its XAML would generate.
