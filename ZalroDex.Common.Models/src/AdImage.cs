@@ -130,7 +130,7 @@ namespace ZalroDex.Common.Models
                     // A listed day later in the same week (weeks start on Monday) comes next. After
                     // the week's last listed day, a null WeeklyFrequency gives 7 * 0 + 1, the next
                     // day; a frequency of 2 skips one week, e.g. a Monday moves to the next Tuesday.
-                    var laterThisWeek = Enumerable.Range(1, 6 - ((int)currentDate.DayOfWeek + 6) % 7).Any(d => OnDays.Contains(currentDate.AddDays(d).DayOfWeek.ToString()));
+                    var laterThisWeek = currentDate.HasListedDayLaterInWeek(OnDays);
                     displayDate = currentDate.AddDays(laterThisWeek ? 1 : 7 * ((WeeklyFrequency - 1) ?? 0) + 1);
                     // The Count check stops the scan when no days are chosen; day names must match
                     // DayOfWeek names such as "Monday".

@@ -264,7 +264,7 @@ namespace ZalroDex.Common.Models
                     // weeks are jumped plus one day; for example, frequency 2 gives 7 * 1 + 1 = 8
                     // days. The loop then moves forward to the next listed day. It checks Count
                     // after Contains, so an empty OnDays leaves the jumped date unchanged.
-                    var laterThisWeek = Enumerable.Range(1, 6 - ((int)currentDate.DayOfWeek + 6) % 7).Any(d => this.OnDays.Contains(currentDate.AddDays(d).DayOfWeek.ToString()));
+                    var laterThisWeek = currentDate.HasListedDayLaterInWeek(this.OnDays);
                     eventDate = currentDate.AddDays(laterThisWeek ? 1 : (7 * ((this.WeeklyFrequency ?? 1) - 1)) + 1);
 
                     // OnDays entries are compared with DayOfWeek.ToString(), so they must be

@@ -113,7 +113,7 @@ namespace ZalroDex.Common.Models
 				// A listed day later in the same week (weeks start on Monday) comes next. After the
 				// week's last listed day, the skipped weeks are jumped then one day on, e.g.
 				// WeeklyFrequency 2 from a Monday gives the following Tuesday of next week (8 days).
-				var laterThisWeek = Enumerable.Range(1, 6 - ((int)currentDate.DayOfWeek + 6) % 7).Any(d => OnDays.Contains(currentDate.AddDays(d).DayOfWeek.ToString()));
+				var laterThisWeek = currentDate.HasListedDayLaterInWeek(OnDays);
 				nextDate = currentDate.AddDays(laterThisWeek ? 1 : (7 * (WeeklyFrequency - 1 ?? 0)) + 1);
 				// With OnDays empty the loop never runs, so the date stays at the jump result.
 				while ( !OnDays.Contains(nextDate.DayOfWeek.ToString()) && OnDays.Count > 0 )

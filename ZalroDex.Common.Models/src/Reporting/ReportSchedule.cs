@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using MongoDB.Bson.Serialization.Attributes;
 using ZalroDex.Common.Utilities;
 using MongoDB.Bson.Serialization.IdGenerators;
@@ -115,7 +114,7 @@ namespace ZalroDex.Common.Models.Reporting
                         // A listed day later in the same week (weeks start on Monday) comes next.
                         // After the week's last listed day, whole weeks past the first are skipped:
                         // frequency 2 starts 8 days on, then walks forward to the first listed day.
-                        var laterThisWeek = Enumerable.Range(1, 6 - ((int)currentDate.DayOfWeek + 6) % 7).Any(d => OnDays.Contains(currentDate.AddDays(d).DayOfWeek.ToString()));
+                        var laterThisWeek = currentDate.HasListedDayLaterInWeek(OnDays);
                         int daysUntilReportDay = laterThisWeek ? 1 : 7 * ((WeeklyFrequency ?? 1) - 1) + 1;
                         nextDate = currentDate.AddDays(daysUntilReportDay);
                         // With OnDays empty, the start date is used as is; names must match

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 
 namespace ZalroDex.Common.Utilities
@@ -37,6 +38,15 @@ namespace ZalroDex.Common.Utilities
             }
 
             return date.AddDays(days);
+        }
+
+        /// <summary>
+        /// Whether a day after the date and in its week (weeks start on Monday) is named in days,
+        /// e.g. a Monday with "Wednesday" listed.
+        /// </summary>
+        public static bool HasListedDayLaterInWeek(this DateTime date, ICollection<string> days)
+        {
+            return Enumerable.Range(1, 6 - ((int)date.DayOfWeek + 6) % 7).Any(d => days.Contains(date.AddDays(d).DayOfWeek.ToString()));
         }
 
         /// <summary>
