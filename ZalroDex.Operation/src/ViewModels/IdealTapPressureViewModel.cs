@@ -436,7 +436,7 @@ namespace ZalroDex.Operation.ViewModels
         private bool Metric => _currentLocalState.StoreLocation.UseMetricUnits;
         private double Fahrenheit => Metric ? Temperature * 9 / 5 + 32 : Temperature;
         private double Feet => Metric ? Altitude * 3.28084 : Altitude;
-        private double Psi => Metric ? Pressure * 14.5038 : Pressure;
+        private double PsiPerPressureUnit => Metric ? 14.5038 : 1;
         private double GramsPerVolume => Metric ? 1.96 : 1;
 
         private void CalculateCo2Content()
@@ -444,7 +444,7 @@ namespace ZalroDex.Operation.ViewModels
             // Example: Pressure 12, Altitude 0, Temperature 38, FinalGravity 1.0, Abv 5, Blend 100
             // gives 5.16 × 26.7 / 50.4 × 0.95 × 1 ≈ 2.60. The result never drops below
             // _minCo2Content.
-            Co2Content = Math.Max(_minCo2Content, 5.16 * (Psi + (Feet / 2000) + 14.7) / (Fahrenheit + 12.4) * (FinalGravity * (1 - ((double) Abv / 100))) * ((double) Blend / 100)) * GramsPerVolume;
+            Co2Content = Math.Max(_minCo2Content, 5.16 * (Pressure * PsiPerPressureUnit + (Feet / 2000) + 14.7) / (Fahrenheit + 12.4) * (FinalGravity * (1 - ((double) Abv / 100))) * ((double) Blend / 100)) * GramsPerVolume;
         }
 
         private void CalculatePressure()
@@ -452,12 +452,12 @@ namespace ZalroDex.Operation.ViewModels
             // Inverse of the CO2 formula, without the _minCo2Content floor. With the inputs in the
             // CO2 example, a Co2Content of 2.60 gives a Pressure of about 12.
             var step01 = 5.16 / (Fahrenheit + 12.4) * (FinalGravity * (1 - ((double) Abv / 100))) * ((double) Blend / 100) / (Co2Content / GramsPerVolume);
-            Pressure = ((1 / step01) - (Feet / 2000) - 14.7) / (Metric ? 14.5038 : 1);
+            Pressure = ((1 / step01) - (Feet / 2000) - 14.7) / PsiPerPressureUnit;
         }
 
         private void CalculateBlend()
         {
-            var step01 = 5.16 * (Psi + (Feet / 2000) + 14.7) / (Fahrenheit + 12.4) * (FinalGravity * (1 - ((double) Abv / 100))) / (Co2Content / GramsPerVolume);
+            var step01 = 5.16 * (Pressure * PsiPerPressureUnit + (Feet / 2000) + 14.7) / (Fahrenheit + 12.4) * (FinalGravity * (1 - ((double) Abv / 100))) / (Co2Content / GramsPerVolume);
             // Inverse of the CO2 formula solved for Blend, also without the floor.
             Blend = (100 / step01);
         }
